@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class EnemySkills : MonoBehaviour {
+	public int Hunting; 
+	
+}

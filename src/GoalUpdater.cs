@@ -1,0 +1,6 @@
+public class GoalUpdater
+{
+    public GoalUpdater()
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class HotDogCart : MonoBehaviour {
+
+	public Transform[] models;
+
+	private void Awake () {
+		Transform model = (Transform)Instantiate(models[Random.Range(0, models.Length)], transform.position, Quaternion.identity);
+		if (model != null) {
+			model.SetParent(transform);
+		}
+	}
+
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+using UnityEngine.UI;
+using UnityEngine.SceneManagement;
+
+public class LevelControllerMenu : MonoBehaviour
+{
+    public SceneAudioFiles sceneAudioFileAsset;
+}
