@@ -10,7 +10,7 @@
  */
 using System.Collections;
 using System.Collections.Generic;
-using DatabaseEscape;
+using static DatabaseEscape;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using Gval;
+using static Gval;
 
 public class DatabaseEscape : Database
 {

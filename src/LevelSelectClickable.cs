@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using DatabaseEscape;
+using static DatabaseEscape;
 using UnityEngine.UI;
 
 

@@ -25,6 +25,9 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Field)]
+    public sealed class SerializeField : Attribute { }
+
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
     public class HideInInspector : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class)]

@@ -136,6 +136,11 @@ namespace UnityEngine
         {
             GameObject go = new GameObject(src.name, false);
             go.tag = src.tag; go.layer = src.layer; go.activeSelfValue = src.activeSelf;
+            if (src.transform.GetType() != typeof(Transform))
+            {
+                go.AddComponentRaw(src.transform.GetType());
+                CopySerializedFields(src.transform, go.transform, map);
+            }
             map[src] = go; map[src.transform] = go.transform;
             foreach (Component c in src.ComponentList)
             {
@@ -155,7 +160,7 @@ namespace UnityEngine
             return go;
         }
 
-        // Copies what Unity serializes: public fields, not [NonSerialized] ones.
+        // Copies what Unity serializes: public and [SerializeField] fields, not [NonSerialized] ones.
         // References to objects inside the copied hierarchy point at their copies.
         internal static void CopySerializedFields(object from, object to, Dictionary<object, object> map)
         {
@@ -173,7 +178,7 @@ namespace UnityEngine
         {
             if (f.IsStatic || f.IsInitOnly || f.IsLiteral) return false;
             if (f.IsDefined(typeof(NonSerializedAttribute), true)) return false;
-            return f.IsPublic;
+            return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
         }
 
         static object CopyValue(object v, Dictionary<object, object> map, int depth)
