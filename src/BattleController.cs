@@ -147,7 +147,7 @@ public class BattleController : MonoBehaviour
 			// These events get no sprite. The cache is keyed only by globalType, so the first
 			// event of a type decides its sprite, and later values of that type reuse it. A
 			// missing resource is cached as null.
-			if (globalType != Gval.GLOBALTYPE.NURBSCURVEEFFECT)
+			if (globalType != Gval.GLOBALTYPE.None)
 			{
 				Sprite sprite = null;
 				if (!this.boostsSpriteDict.TryGetValue(globalType, out sprite))

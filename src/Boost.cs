@@ -327,7 +327,7 @@ public class Boost : MonoBehaviour
         // Otherwise, and when no daily event is loaded, they go back to the character defaults.
         if (ChallengeUpdater.instance != null && ChallengeUpdater.instance.currentClientDailyEvent != null)
         {
-            if (ChallengeUpdater.instance.currentClientDailyEvent.dailyEventType == (int)Gval.GAMEMODETYPE.SpeedRun)
+            if (ChallengeUpdater.instance.currentClientDailyEvent.dailyEventType == (int)Gval.DAILYEVENTTYPES.DET_SPEEDRUN)
             {
                 Gval.mainContScript.setSpeedRunValues();
             }
@@ -975,7 +975,7 @@ public class Boost : MonoBehaviour
                 listKill.RemoveAt(count - 1);
                 if (ogi != null && ogi.globalType != Gval.GLOBALTYPE.Big_mecha)
                 {
-                    Transform t = ogi.killWithBoost(Gval.GLOBALTYPE.boost_bambooarrow, startPos, 22f, false);
+                    Transform t = ogi.killWithBoost(Gval.GLOBALTYPE.boost_bambooarrow, startPos, 22f, false, Gval.DEATHEFFECTTYPE.NONE);
                     if (t != null)
                     {
                         Instantiate(bambooPrefab, t.position, Quaternion.identity);
@@ -1031,7 +1031,7 @@ public class Boost : MonoBehaviour
             {
                 if (ResLoad.instance.activeEnemies[i].globalType != Gval.GLOBALTYPE.Big_mecha)
                 {
-                    Transform instance = ResLoad.instance.activeEnemies[i].killWithBoost(Gval.GLOBALTYPE.boost_suckknockout, ResLoad.instance.activeEnemies[i].transform.position, 0f);
+                    Transform instance = ResLoad.instance.activeEnemies[i].killWithBoost(Gval.GLOBALTYPE.boost_suckknockout, ResLoad.instance.activeEnemies[i].transform.position, 0f, false, Gval.DEATHEFFECTTYPE.NONE);
                     if (instance != null)
                     {
                         enemiesRagdolls.Add(instance.GetComponent<ObjectGlobalInfo>().spine.GetComponent<Rigidbody>());
@@ -1268,7 +1268,7 @@ public class Boost : MonoBehaviour
 							clawGhost.rotation = Quaternion.LookRotation(target.position - lastPos);
 						lastPos = target.position;
                         ParticleSystem p = (ParticleSystem)Instantiate(particleSystem, target.position, Quaternion.identity);
-                        ogi.killWithBoost(Gval.GLOBALTYPE.boost_tigerclaw, myTransform.position, 10f, false);
+                        ogi.killWithBoost(Gval.GLOBALTYPE.boost_tigerclaw, myTransform.position, 10f, false, Gval.DEATHEFFECTTYPE.NONE);
                         Destroy(p.gameObject, 2f);
                         // The particle system on the effect object is stepped by hand with
                         // unscaled delta time, so it plays at real speed despite the 0.25 time
@@ -1744,7 +1744,7 @@ public class Boost : MonoBehaviour
                 listKill.RemoveAt(count - 1);
                 if (ogi != null)
                 {
-                    ogi.killWithBoost(Gval.GLOBALTYPE.boost_ice_shards, startPos, 22f, false);
+                    ogi.killWithBoost(Gval.GLOBALTYPE.boost_ice_shards, startPos, 22f, false, Gval.DEATHEFFECTTYPE.NONE);
                 }
             }
 
@@ -1817,7 +1817,7 @@ public class Boost : MonoBehaviour
         // seconds.
         while (Time.time < endTime)
         {
-            GloFu.killEnemiesWithBoost_circle(myTransform.position, 200f, false, Gval.GLOBALTYPE.boost_positivegravitation);
+            GloFu.killEnemiesWithBoost_circle(myTransform.position, 200f, false, Gval.GLOBALTYPE.boost_positivegravitation, null);
             yield return new WaitForSeconds(boost.duration * 0.25f);
         }
         // Downward gravity of 20 holds for 1.25 seconds before the saved original gravity is
@@ -1883,7 +1883,7 @@ public class Boost : MonoBehaviour
                     listKill.RemoveAt(count - 1);
                     if (ogi != null && ogi.active)
                     {
-                        ogi.killWithBoost(Gval.GLOBALTYPE.boost_flamer, startPos, 2f);
+                        ogi.killWithBoost(Gval.GLOBALTYPE.boost_flamer, startPos, 2f, false, Gval.DEATHEFFECTTYPE.NONE);
                     }
                 }
                 updateEnemyDamageInterval = 0.25f;
@@ -2275,7 +2275,7 @@ public class Boost : MonoBehaviour
             spikesParent.SetParent(null, true);
             // Enemies within the radius are knocked out at the start of each round, not when the
             // spikes reach them.
-            GloFu.killEnemiesWithBoost_circle(instance.position, distance, true, Gval.GLOBALTYPE.Boost_general_hedgehogSpikes);
+            GloFu.killEnemiesWithBoost_circle(instance.position, distance, true, Gval.GLOBALTYPE.Boost_general_hedgehogSpikes, null);
             // Cache, because the spikes will be destroyed when done.  
             Transform[] spikes = new Transform[numSpikes];
             for (int i = 0; i < numSpikes; i++)

@@ -21,13 +21,13 @@ public class Boost_throwobject : MonoBehaviour {
 
 	void OnTriggerEnter(Collider other)
 	{
-		if (other.gameObject.layer == (int)Gval.LAYER.Part) {
+		if (other.gameObject.layer == LayerMask.NameToLayer ("Part")) {
 			if (other.CompareTag ("Vehicle")) {
 				Vehicle v = null;
 				if (other.transform.parent != null)
 					v = other.transform.parent.GetComponent<Vehicle> ();
 				if (v != null) {
-					v.objGloInf.killWithBoost (Gval.GLOBALTYPE.Horseshoe, transform.position, myRigidbody.velocity.magnitude);
+					v.objGloInf.killWithBoost (Gval.GLOBALTYPE.Horseshoe, transform.position, myRigidbody.velocity.magnitude, false, Gval.DEATHEFFECTTYPE.NONE);
 					destroyObject ();
 				} else {
 					DmgObj dmgO = other.transform.GetComponent<DmgObj> ();
@@ -42,14 +42,14 @@ public class Boost_throwobject : MonoBehaviour {
 	void OnCollisionEnter(Collision collision)
 	{
 		Transform other = collision.transform;
-		if (other.gameObject.layer == (int)Gval.LAYER.Part || other.gameObject.layer == (int)Gval.LAYER.VehicleBody) {
+		if (other.gameObject.layer == LayerMask.NameToLayer ("Part") || other.gameObject.layer == LayerMask.NameToLayer ("VehicleBody")) {
 			if (other.CompareTag ("Vehicle")) {
 				Vehicle v = other.transform.GetComponent<Vehicle> ();
 				if (v == null && other.transform.parent != null)
 					v = other.transform.parent.GetComponent<Vehicle> ();
 				
 				if (v != null) {
-					v.objGloInf.killWithBoost (Gval.GLOBALTYPE.Horseshoe, transform.position, myRigidbody.velocity.magnitude);
+					v.objGloInf.killWithBoost (Gval.GLOBALTYPE.Horseshoe, transform.position, myRigidbody.velocity.magnitude, false, Gval.DEATHEFFECTTYPE.NONE);
 					destroyObject ();
 				} else {
 					DmgObj dmgO = other.transform.GetComponent<DmgObj> ();

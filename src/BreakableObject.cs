@@ -59,7 +59,7 @@ public class BreakableObject : MonoBehaviour {
                 if (myGlobalInfo != null) {
                     _gType = myGlobalInfo.globalType;
                 }
-                ScoreCounter.instance.updateChallenge(Gval.CHALLENGETYPE.KnockDownStructure, Gval.playerController.myGlobInfo.globalType, 1, false, _gType);
+                ScoreCounter.instance.updateChallenge(Gval.CHALLENGETYPE.KnockDownStructure, Gval.playerController.myGlobInfo.globalType, 1, false, _gType, Gval.GLOBALTYPE.None);
 
 
                 knockedDown = true;
@@ -86,7 +86,7 @@ public class BreakableObject : MonoBehaviour {
                 if (myGlobalInfo != null) {
                     _gType = myGlobalInfo.globalType;
                 }
-                ScoreCounter.instance.updateChallenge(Gval.CHALLENGETYPE.KnockDownStructure, Gval.playerController.myGlobInfo.globalType, 1, false, _gType);
+                ScoreCounter.instance.updateChallenge(Gval.CHALLENGETYPE.KnockDownStructure, Gval.playerController.myGlobInfo.globalType, 1, false, _gType, Gval.GLOBALTYPE.None);
                 knockedDown = true;
             }
         }

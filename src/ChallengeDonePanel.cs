@@ -310,7 +310,7 @@ public class ChallengeDonePanel : MenuPanelBase
 
                 // themeRestriction counts from 1 and the index from 0, so theme index 0 matches
                 // restriction 1; rows whose type is None are never listed.
-                if ((currentLevelID == currentChallenges[i].levelRestriction) && (currentThemeIndex + 1 == (int)currentChallenges[i].themeRestriction) && (currentChallenges[i].challengeType != ChallengeType.None))
+                if ((currentLevelID == currentChallenges[i].levelRestriction) && (currentThemeIndex + 1 == (int)currentChallenges[i].themeRestriction) && (currentChallenges[i].challengeType != Gval.CHALLENGETYPE.NONE))
                     {
                     Transform newCH = Transform.Instantiate(challengeItem);
                     newCH.SetParent(challengeLayouter, false);

@@ -102,7 +102,7 @@ public class ChallengeObject : MonoBehaviour {
             _gType = myGlobalInfo.globalType;
         }
 
-        ScoreCounter.instance.updateChallenge(Gval.CHALLENGETYPE.KnockDownStructure, Gval.playerController.myGlobInfo.globalType, 1, false, _gType);
+        ScoreCounter.instance.updateChallenge(Gval.CHALLENGETYPE.KnockDownStructure, Gval.playerController.myGlobInfo.globalType, 1, false, _gType, Gval.GLOBALTYPE.None);
     }
     void OnCollisionEnter(Collision collision) {
         switch (chalType) {

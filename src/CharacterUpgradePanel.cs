@@ -224,7 +224,7 @@ public class CharacterUpgradePanel : MenuPanelBase
             infoRefComp.header_text.text = string.Format("<color=green>{0}</color>", Loc.getString(Loc.ID.button_unlock));
             foxGuide.instance.foxGuideEventReceived(Loc.ID.event_switchinfoui, "1");
 
-            NotificationEventDispatcher.instance.AddEventToNotificationEventList(Loc.ID.button_unlock, transform);
+            NotificationEventDispatcher.instance.AddEventToNotificationEventList(Loc.ID.button_unlock, transform, string.Empty);
 
             if (upgradeButton.GetChild(1) != null)
             {
@@ -251,7 +251,7 @@ public class CharacterUpgradePanel : MenuPanelBase
             infoRefComp.header_nextlevel_text.text = nextlevel;
             foxGuide.instance.foxGuideEventReceived(Loc.ID.event_switchinfoui, "0");
 
-            NotificationEventDispatcher.instance.AddEventToNotificationEventList(Loc.ID.button_unlock, transform);
+            NotificationEventDispatcher.instance.AddEventToNotificationEventList(Loc.ID.button_unlock, transform, string.Empty);
 
             if (upgradeButton.GetChild(1) != null)
             {
@@ -293,7 +293,7 @@ public class CharacterUpgradePanel : MenuPanelBase
         else if (arg == "unlock_upgrade_item")
         {
             // Paid upgrade; the next case performs the same upgrade through the free-upgrade path.
-            ResLoad.instance.unlock_characterUpgrade(GlobalController.updgradeCharacter);
+            ResLoad.instance.unlock_characterUpgrade(GlobalController.updgradeCharacter, true);
 
             if (upgradeButton.GetChild(1) != null)
             {

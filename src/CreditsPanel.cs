@@ -22,7 +22,7 @@ private bool scroll = true;
 		string s = textElement.text;
 		string telecomDisclaimer = string.Empty;
 
-		if(GlobalController.instance.welsaNoSDK.GetComponent<MySDKListener> ().enabled && MySDKCaller.Features.Instance.IsTelecomDisclaimerVisible ())
+		if(GlobalController.instance.myGamezSDK.GetComponent<MySDKListener> ().enabled && MySDKCaller.Features.Instance.IsTelecomDisclaimerVisible ())
 			telecomDisclaimer = string.Format ("{0}\n\n<size=18>免责声明\n本游戏版权归北京示例游戏公司(ExampleGames)所有，游戏中的文字、\n图片等内容均为游戏版权所有者的个人态度或立场，\n炫彩公司（中国电信）对此不承担任何法律责任。</size>", Application.version);
 		else
 			telecomDisclaimer = Application.version;

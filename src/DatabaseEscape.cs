@@ -435,7 +435,7 @@ public class DatabaseEscape : Database
 	public void Update ()
     {
         timeSinceLastCheck += Time.deltaTime;
-        if (GloFu.gameState == GloFu.GAMESTATE.MAINMENU && timeSinceLastCheck >= 1.0f)
+        if (GloFu.gameState == GlobalController.CAMERASETTING.MAINMENU && timeSinceLastCheck >= 1.0f)
         {
             timeSinceLastCheck = 0;
 
@@ -1563,7 +1563,7 @@ public class DatabaseEscape : Database
     {
         Job job = new Job();
         job.statement = "UPDATE UnlockedCharacters SET staminaUsed = ?1 , staminaRegen = ?2 WHERE userID = ?3 AND characterID = ?4;";
-        job.binds = new List<Object>(4);
+        job.binds = new List<System.Object>(4);
 
         job.binds.Add(staminaUsed);
         job.binds.Add(staminaRegen);
@@ -1582,7 +1582,7 @@ public class DatabaseEscape : Database
     {
         Job job = new Job();
         job.statement = "UPDATE UnlockedCharacters SET level = ?3 WHERE userID = ?1 AND characterID = ?2;";
-        job.binds = new List<Object>(3);
+        job.binds = new List<System.Object>(3);
 
         job.binds.Add(userID);
         job.binds.Add((int)charType);
@@ -1599,13 +1599,13 @@ public class DatabaseEscape : Database
 
         jobs[1] = new Job();
         jobs[1].statement = "DELETE FROM SelectedCharacters WHERE userID = ?1 AND themeID = ?2;";
-        jobs[1].binds = new List<Object>(2);
+        jobs[1].binds = new List<System.Object>(2);
         jobs[1].binds.Add(userID);
         jobs[1].binds.Add((int)theme);
 
         jobs[2] = new Job();
         jobs[2].statement = "INSERT INTO SelectedCharacters (userID, themeID, characterID) VALUES (?1, ?2, ?3);";
-        jobs[2].binds = new List<Object>(3);
+        jobs[2].binds = new List<System.Object>(3);
         jobs[2].binds.Add(userID);
         jobs[2].binds.Add((int)theme);
         jobs[2].binds.Add((int)character);
@@ -1631,7 +1631,7 @@ public class DatabaseEscape : Database
         {
             job = new Job();
             job.statement = "INSERT INTO GoalCompletionCount (userID, challengeID, completionCount) VALUES(?1, ?2, ?3);";
-            job.binds = new List<Object>(3);
+            job.binds = new List<System.Object>(3);
             job.binds.Add(userID);
             job.binds.Add((int)ctype);
             job.binds.Add(tmpCnt + 1);
@@ -1640,7 +1640,7 @@ public class DatabaseEscape : Database
         {
             job = new Job();
             job.statement = "UPDATE GoalCompletionCount SET completionCount = ?1 WHERE challengeID = ?2 AND userID = ?3;";
-            job.binds = new List<Object>(3);
+            job.binds = new List<System.Object>(3);
             job.binds.Add(tmpCnt + 1);
             job.binds.Add((int)ctype);
             job.binds.Add(userID);
@@ -1664,7 +1664,7 @@ public class DatabaseEscape : Database
         if (cf.rowid == 0)
         {
             job.statement = "INSERT INTO ClientConfig (version, id, name, data) VALUES (?1, ?2, ?3, ?4);";
-            job.binds = new List<Object>(4);
+            job.binds = new List<System.Object>(4);
             job.binds.Add((int)cf.version);
             job.binds.Add((int)cf.id);
             job.binds.Add(cf.name);
@@ -1678,7 +1678,7 @@ public class DatabaseEscape : Database
         else
         {
             job.statement = "UPDATE ClientConfig SET version = ?1, id = ?2, data = ?3 WHERE rowid = ?4;";
-            job.binds = new List<Object>(4);
+            job.binds = new List<System.Object>(4);
             job.binds.Add((int)cf.version);
             job.binds.Add((int)cf.id);
             job.binds.Add(cf.data);
@@ -1709,7 +1709,7 @@ public class DatabaseEscape : Database
 
         Job job = new Job();
         job.statement = "INSERT INTO CompletedClientEvents (userID, id, stamp) VALUES (?, ?, ?);";
-        job.binds = new List<Object>(3);
+        job.binds = new List<System.Object>(3);
         job.binds.Add(userID);
         job.binds.Add(eventID);
         job.binds.Add(stamp);
@@ -1968,7 +1968,7 @@ public class DatabaseEscape : Database
     public Job LoadClientConfig()
     {
         Job job = new Job();
-        job.results = new List<Object[]>(5);
+        job.results = new List<System.Object[]>(5);
         job.statement = "SELECT rowid, version, id, name, data FROM ClientConfig;";
         job.id = (int)EJobID.LoadClientConfig;
         return job;
@@ -1977,7 +1977,7 @@ public class DatabaseEscape : Database
     public Job LoadCompletedClientEvents(long userID)
     {
         Job job = new Job();
-        job.results = new List<Object[]>(5);
+        job.results = new List<System.Object[]>(5);
         job.statement = "SELECT id, stamp FROM CompletedClientEvents WHERE userID = ?;";
         job.id = (int)EJobID.LoadCompletedClientEvents;
         job.binds = new List<object>(1);

@@ -699,7 +699,7 @@ public class EffectCaster : MonoBehaviour
 				
 				if (ogi != null && ogi.myCharacterInfo != null)
 				{
-					if (ogi.myCharacterInfo.restrictionValues.themeRestriction != ThemeInfo.THEME.Theme_independent
+					if (ogi.myCharacterInfo.restrictionValues.themeRestriction != ThemeInfo.THEME.NONE
 					    && (int)ogi.myCharacterInfo.restrictionValues.themeRestriction >= GlobalController.currentThemeIndexValue + 1)
 					{
 						effects[i].modelPrefabs.RemoveAt(j);

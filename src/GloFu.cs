@@ -430,7 +430,7 @@ public class GloFu : MonoBehaviour
 
         MainMenu.instance.setDarkenEnabled(false);
 
-		if (ScoreCounter.instance.currentlyOngoingRuntimeChallenge.challengeType != Gval.CHALLENGETYPE.NULL && GlobalController.currentGameMode == GlobalController.GAMEMODE.GAMEMODE_NORMAL)
+		if (ScoreCounter.instance.currentlyOngoingRuntimeChallenge.challengeType != Gval.CHALLENGETYPE.NONE && GlobalController.currentGameMode == GlobalController.GAMEMODE.GAMEMODE_NORMAL)
 		{
 			ScoreCounter.instance.updateAchievement(ScoreCounter.instance.currentlyOngoingRuntimeChallenge.challengeType, 0f, true, ScoreCounter.instance.currentlyOngoingRuntimeChallenge.targetID, ScoreCounter.instance.currentlyOngoingRuntimeChallenge.sourceID);       
 		}
@@ -1048,7 +1048,7 @@ public class GloFu : MonoBehaviour
 				GlobalController.activeAccessories.Add(ResLoad.instance.accessoryManager.listAccessorys[i]);				
         }
 
-		if(!GlobalController.currentAccessory.passive && GlobalController.currentAccessory.shopItems.shopItemID != Loc.ID.generic_empty)
+		if(!GlobalController.currentAccessory.passive && GlobalController.currentAccessory.shopItems.shopItemID != Loc.ID.loc_none)
 		{
 			GlobalController.activeAccessories.Add(GlobalController.currentAccessory);
 		}
@@ -1185,7 +1185,7 @@ public class GloFu : MonoBehaviour
         //Add to event notification dispatcher:
         NotificationEventDispatcher.instance.AddEventToNotificationEventList(Loc.ID.goal_unlockCharacter_target, caller, "none");
         NotificationEventDispatcher.instance.AddEventToNotificationEventList(Loc.ID.event_clientside,
-                caller, (int)Gval.EVENT_CLIENTSIDE.UNLOCK_ITEM + "", ((int)globalType).ToString());
+                caller, (int)Gval.CLIENTSIDEEVENTS.HELPER_UNLOCK + "", ((int)globalType).ToString());
 
 		return true;
 	}
@@ -1200,7 +1200,7 @@ public class GloFu : MonoBehaviour
 			//Add to event notification dispatcher:
 			NotificationEventDispatcher.instance.AddEventToNotificationEventList (Loc.ID.goal_unlockCharacter_target, caller, characterType.ToString());
             NotificationEventDispatcher.instance.AddEventToNotificationEventList(Loc.ID.event_clientside, 
-                    caller, (int)Gval.EVENT_CLIENTSIDE.UNLOCK_CHARACTER + "", ((int)characterType).ToString());
+                    caller, (int)Gval.CLIENTSIDEEVENTS.CHARACTER_UNLOCK + "", ((int)characterType).ToString());
 
 			return true;
 		}

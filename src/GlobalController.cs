@@ -251,7 +251,7 @@ public class GlobalController : MonoBehaviour {
 		switch(camSet)
 		{
 		case CAMERASETTING.MAINMENU:
-            if (ProgressPanelsV2.instance.currentMenuScreen == ProgressPanelsV2.MenuScreen.MainMenu
+            if (ProgressPanelsV2.instance.currentMenuScreen == ProgressPanelsV2.MenuScreen.LevelSelect
                 || ProgressPanelsV2.instance.currentMenuScreen == ProgressPanelsV2.MenuScreen.StartScreen)
             {
                 if(MenuPanels.instance.isPanelActiveOrLoading(Gval.MENUPANEL.BuyPanel))
@@ -458,7 +458,7 @@ public class GlobalController : MonoBehaviour {
         for (int i = 0; i < total; ++i )
         {
             Gval.CHALLENGETYPE challengeType = ScoreCounter.instance.completedGoalsDuringGameplay[i];
-            if(challengeType==Gval.CHALLENGETYPE.None)
+            if(challengeType==Gval.CHALLENGETYPE.NONE)
             {
                 continue;
             }
@@ -558,7 +558,7 @@ public class GlobalController : MonoBehaviour {
             // Game gose to diferent places
             if (currentGameMode == GAMEMODE.GAMEMODE_EVENT)
             {
-                ProgressPanelsV2.instance.changeMenuScreen((int)ProgressPanelsV2.MenuScreen.MainMenu);
+                ProgressPanelsV2.instance.changeMenuScreen((int)ProgressPanelsV2.MenuScreen.LevelSelect);
             }
             else if (currentGameMode == GAMEMODE.GAMEMODE_NORMAL || currentGameMode == GAMEMODE.GAMEMODE_CHALLENGE_SINGLERUN
                 || currentGameMode == GAMEMODE.GAMEMODE_BOSS_FIGHT || currentGameMode == GAMEMODE.GAMEMODE_DEFENCE)  
@@ -705,8 +705,9 @@ public class GlobalController : MonoBehaviour {
         }
     }
 
-    private void OnApplicationPause()
+    private void OnApplicationPause(bool pauseStatus)
     {
+        if (!pauseStatus) { OnApplicationResume(); return; }
         if (Settings.instance.features.notifications)
         {
             UTNotifications.Manager.Instance.ScheduleNotification(172800, Application.productName, Loc.getString(Loc.ID.ui_text_come_back_and_play), 1, null, "default_notification_profile");

@@ -222,7 +222,7 @@ public class HelperUpgradePanel : MenuPanelBase {
             }
         }
 
-        if (GlobalController.currentGeneralUpgradeBoost != null && GlobalController.currentGeneralUpgradeBoost.effectInfo != EBoostEffectInfo.None) {
+        if (GlobalController.currentGeneralUpgradeBoost != null && GlobalController.currentGeneralUpgradeBoost.effectInfo != Loc.ID.loc_none) {
             RectTransform effect_Slider = (RectTransform)Instantiate(infoPanelRefComp.slider_prefab, Vector3.zero, Quaternion.identity);
             effect_Slider.SetParent(infoPanelRefComp.sliders_layout_group, false);
 

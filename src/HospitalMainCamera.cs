@@ -89,7 +89,7 @@ public class HospitalMainCamera : MonoBehaviour
 		icons.fogMaterial.SetColor("_Color", new Color(newColor.r, newColor.g, newColor.b, fogDensity));
 		icons.face.sprite = GloFu.getMenuImage(ResLoad.EMenuImages.UI_HealthMeterIcon);
 
-		if (Gval.levelController.bossLevelType != LevelController.BOSSLEVEL.NO_BOSS 
+		if (Gval.levelController.bossLevelType != LevelController.BOSSLEVEL.NONE 
 			&& Gval.levelController.bossLevelType != LevelController.BOSSLEVEL.MECHAS) {
 			updateBossIconAndPositions();
 		}else {
@@ -368,7 +368,7 @@ public class HospitalMainCamera : MonoBehaviour
 	}
 
 	public void updateIconPositions(bool atlasToo) {
-		if (Gval.levelController.bossLevelType != LevelController.BOSSLEVEL.NO_BOSS
+		if (Gval.levelController.bossLevelType != LevelController.BOSSLEVEL.NONE
 			&& Gval.levelController.bossLevelType != LevelController.BOSSLEVEL.MECHAS) {
 			icons.bossIcons.gameObject.SetActive(true);
 		}else {

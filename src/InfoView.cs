@@ -49,7 +49,7 @@ public class InfoView : MonoBehaviour
         {
             this.facebookShareButton.gameObject.SetActive(false);
 
-            ChallengeSet selectedLevelChallengeSet = ChallengeUpdater.instance.returnChallengeSet(GlobalController.currentThemeIndexValue, GlobalController.currentLevelIndexValue);
+            ResLoad.MapLevelChallengeSet selectedLevelChallengeSet = ChallengeUpdater.instance.returnChallengeSet(GlobalController.currentThemeIndexValue, GlobalController.currentLevelIndexValue);
             if (selectedLevelChallengeSet.challengeId > 6)
             {
                 this.skipButton.gameObject.SetActive(false);

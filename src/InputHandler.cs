@@ -136,7 +136,7 @@ public class InputHandler: MonoBehaviour
                 } else {
                     ScoreCounter.instance.analytic.num_pressRight++;
                 }
-                ScoreCounter.instance.updateAchievement(Gval.CHALLENGETYPE.PressInput);
+                ScoreCounter.instance.updateAchievement(Gval.CHALLENGETYPE.PressInput, 1f, false);
             }
             else if (touch.phase == TouchPhase.Moved || touch.phase == TouchPhase.Stationary)
             {
@@ -190,7 +190,7 @@ public class InputHandler: MonoBehaviour
         else
         {
 
-            if(Gval.levelController.bossLevelType == BossController.BOSSLEVELTYPE.None){
+            if(Gval.levelController.bossLevelType == LevelController.BOSSLEVEL.NONE){
                 if (objectPressed.CompareTag("uib"))
                 {
                     objectPressed.GetComponent<MouseDownMethodCall>().OnPointerClick(null);
@@ -398,7 +398,7 @@ public class InputHandler: MonoBehaviour
             {
                 ScoreCounter.instance.analytic.num_pressRight++;
             }
-            ScoreCounter.instance.updateAchievement(Gval.CHALLENGETYPE.PressInput);
+            ScoreCounter.instance.updateAchievement(Gval.CHALLENGETYPE.PressInput, 1f, false);
         }
 
         if (Input.GetKeyUp(KeyCode.LeftArrow) || Input.GetKeyUp(KeyCode.RightArrow)) {
@@ -573,7 +573,7 @@ public class InputHandler: MonoBehaviour
         cursorPos.y = Screen.height - cursorPos.y;
         bool cursorHandled = false;
         // if uiPopup is active and hiding the boss fight, then do cursor detection
-        if (Gval.levelController.bossLevelType != BossController.BOSSLEVELTYPE.None && Gval.levelController.bossFightOnHold && ScoreCounter.instance.clockPaused)
+        if (Gval.levelController.bossLevelType != LevelController.BOSSLEVEL.NONE && Gval.levelController.bossFightOnHold && ScoreCounter.instance.clockPaused)
         {
             Vector2 inputCursor = Vector2.zero;
             for (int i = 0; i < numJoystics; i++)
@@ -617,7 +617,7 @@ public class InputHandler: MonoBehaviour
                 {
                     ScoreCounter.instance.analytic.num_pressRight++;
                 }
-                ScoreCounter.instance.updateAchievement(Gval.CHALLENGETYPE.PressInput);
+                ScoreCounter.instance.updateAchievement(Gval.CHALLENGETYPE.PressInput, 1f, false);
             }
 
             if (left.down > 0 && right.down > 0)
@@ -803,7 +803,7 @@ public class InputHandler: MonoBehaviour
                     {
                         ScoreCounter.instance.analytic.num_pressRight++;
                     }
-                    ScoreCounter.instance.updateAchievement(Gval.CHALLENGETYPE.PressInput);
+                    ScoreCounter.instance.updateAchievement(Gval.CHALLENGETYPE.PressInput, 1f, false);
 				}
 
 				if (turnLeftRelease || turnRightRelease)
@@ -1241,7 +1241,7 @@ public class InputHandler: MonoBehaviour
 			}
 			string levelStr = ResLoad.instance.themeInfos[c].theme.ToString() + (l + 1).ToString();
             NotificationEventDispatcher.instance.AddEventToNotificationEventList(Loc.ID.ui_restricted_clicked, info.target, levelStr);
-			NotificationEventDispatcher.instance.AddEventToNotificationEventList(Loc.ID.ui_level_up, this.transform);
+			NotificationEventDispatcher.instance.AddEventToNotificationEventList(Loc.ID.ui_level_up, this.transform, string.Empty);
 
 			if (l <= 0)
 			{
@@ -1249,7 +1249,7 @@ public class InputHandler: MonoBehaviour
 				temp3 = Loc.getString(Loc.ID.ui_text_clear_roadblock);
 
                 NotificationEventDispatcher.instance.AddEventToNotificationEventList(Loc.ID.event_show_roadblockinfo, info.target, c.ToString());
-                ProgressPanelsV2.instance.showFloatingText(temp3, Color.white, -1f, info.target, 0.1f, (byte)5,0);
+                ProgressPanelsV2.instance.showFloatingText(temp3, Color.white, -1f, info.target, 0.1f, (byte)5,0, false);
             }
 		}
 
@@ -1258,7 +1258,7 @@ public class InputHandler: MonoBehaviour
 
 	private void handle_dragTableMap(ObjectDragList.TouchInfo info, Vector2 inputPos, bool released){
 
-		if(foxGuide.instance.waitEvent != Loc.ID.NULL) return;
+		if(foxGuide.instance.waitEvent != Loc.ID.loc_none) return;
 		Vector2 lastPos = new Vector2(info.lastPos.x / Screen.width, info.lastPos.y / Screen.height);
 		Vector2 curPos = (Vector2) (new Vector3(inputPos.x / Screen.width, inputPos.y / Screen.height));
 

@@ -22,7 +22,7 @@ public class LevelAvalancheBlockade : MonoBehaviour
 			collapseChild.AddForce( -Vector3.forward * 100f + Vector3.up * 25f, ForceMode.Impulse );
 		}
 
-		ScoreCounter.instance.updateChallenge( Gval.CHALLENGETYPE.DestroyLogWall, Gval.playerController.myGlobInfo.globalType, 1 );
+		ScoreCounter.instance.updateChallenge( Gval.CHALLENGETYPE.DestroyLogWall, Gval.playerController.myGlobInfo.globalType, 1, false );
 	}
 
 	void OnCollisionEnter( Collision collision )

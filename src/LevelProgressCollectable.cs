@@ -154,7 +154,7 @@ public class LevelProgressCollectable : MonoBehaviour
 			{
 				challengeType = Gval.CHALLENGETYPE.CollectSnowmanBalls;
 			}
-			ScoreCounter.instance.updateChallenge(challengeType, Gval.playerController.myGlobInfo.globalType, 1, false, myType);
+			ScoreCounter.instance.updateChallenge(challengeType, Gval.playerController.myGlobInfo.globalType, 1, false, myType, Gval.GLOBALTYPE.None);
 			Destroy(gameObject);
 		}
 	}

@@ -102,7 +102,7 @@ public class LevelSelectClickable : MonoBehaviour
         ObjectGlobalInfo sink = GetComponent<ObjectGlobalInfo>();
         float force = 1.0f + (sink.myCharacterInfo.RagdollExtraForce * UnityEngine.Random.Range(ragdollForce - ragdollForce / 2.0f, ragdollForce));
         Vector3 dir = Vector3.up * force + GloFu.returnRandomDir() * force / 2.0f;
-        Transform ragdolledModel = ObjectToRagdoll.TurnObjectToRagdollNoDisable(this.transform, string.Empty, dir);
+        Transform ragdolledModel = ObjectToRagdoll.TurnObjectToRagdollNoDisable(this.transform, string.Empty, dir, true);
         if (ragdolledModel != null)
         {
             // swap prefab with its ragdolled version
@@ -113,7 +113,7 @@ public class LevelSelectClickable : MonoBehaviour
         Settings.setSettingUser(KeyValueUser.koins, DataUtils.intToString((int)ScoreCounter.instance.playerCoins));
         // not very effective update action, but we have a dedicated reference to that code
         ProgressPanelsV2.instance.updateCoinValue();
-        GloFu.playAudioInSpot(this.transform.position, ResLoad.instance.returnAudioFile(ResLoad.SOUNDEFFCLIPS.game_effect_koinget));
+        GloFu.playAudioInSpot(this.transform.position, ResLoad.instance.returnAudioFile(ResLoad.SOUNDEFFCLIPS.game_effect_koinget), 1f);
 
     }
     private void behaviour_genericEffect()

@@ -146,12 +146,12 @@ public class LevelUpPanel : MenuPanelBase {
 	}
 
 	void checkAndUnlockLevels() {
-		ResLoad.ThemeInfo[] themeInfos = ResLoad.instance.themeInfos;
+		ThemeInfo[] themeInfos = ResLoad.instance.themeInfos;
 		int themeInfosLength = themeInfos.Length;
 		for (int i = 0; i < themeInfosLength; ++i) {
 
 			// iterate through levels
-			ResLoad.ThemeInfo.LevelInfo[] levels = themeInfos[i].levels;
+			ThemeInfo.LevelID[] levels = themeInfos[i].levels;
 			int levelsNum = levels.Length;
 			for (int j = 0; j < levelsNum; ++j) {
 				if (levels[j].restrictionValues.unlock_challengesCompleted <= ScoreCounter.instance.playerLevel.level + 1) {

@@ -92,7 +92,7 @@ public class LocalizationUIElement : MonoBehaviour {
         currentLang = setLang;
         
         string makeStr = string.Empty;
-        if (id == Loc.ID.NONE) {
+        if (id == Loc.ID.loc_none) {
         	makeStr = text;
         } else {
             makeStr = Loc.getString (id);

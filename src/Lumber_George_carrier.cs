@@ -25,7 +25,7 @@ public class Lumber_George_carrier : MonoBehaviour
 	
 	void Start ()
 	{
-		if (startsFromScene || objGloInf.myPoolType == ResLoad.PoolType.Enemy) {
+		if (startsFromScene || objGloInf.myPoolType == Gval.POOLTYPE.Enemy) {
 			ObjectStart ();
 		}
 	}

@@ -96,7 +96,7 @@ public class MainController : MonoBehaviour
 		continueAfterDeathDiamondsExpenceIncrease_value = ResLoad.instance.generalConfigsAsset.continueAfterDeathDiamondsExpenceIncrease;
 		continueAfterDeathCount_value = ResLoad.instance.generalConfigsAsset.continueAfterDeathMaxCount;
 
-		if (ScoreCounter.instance.currentRuntimeChallenges.Count == 0 || ScoreCounter.instance.currentlyOngoingRuntimeChallenge.challengeType == Gval.CHALLENGETYPE.Nothing)
+		if (ScoreCounter.instance.currentRuntimeChallenges.Count == 0 || ScoreCounter.instance.currentlyOngoingRuntimeChallenge.challengeType == Gval.CHALLENGETYPE.NONE)
 		{
 			ScoreCounter.instance.zeroChallengeLevel = true;
 		}
@@ -214,7 +214,7 @@ public class MainController : MonoBehaviour
 		}
 		
 		
-		if (GlobalController.currentGameMode != GlobalController.GAMEMODE.GAMEMODE_MULTIPLAYER_BATTLE && ScoreCounter.instance.currentRuntimeChallenges.Count > 0 && ScoreCounter.instance.currentlyOngoingRuntimeChallenge.challengeType != Gval.CHALLENGETYPE.Nothing)
+		if (GlobalController.currentGameMode != GlobalController.GAMEMODE.GAMEMODE_MULTIPLAYER_BATTLE && ScoreCounter.instance.currentRuntimeChallenges.Count > 0 && ScoreCounter.instance.currentlyOngoingRuntimeChallenge.challengeType != Gval.CHALLENGETYPE.NONE)
 		{
 			string message = ScoreCounter.instance.currentRuntimeChallenges.Count + " " +  Loc.getString(Loc.ID.ui_text_goals_to_do);
 
@@ -317,7 +317,7 @@ public class MainController : MonoBehaviour
 
 			
 			if (!gameOver)
-				ProgressPanelsV2.instance.changeMenuScreen(ProgressPanelsV2.menuScreens.IngamePause);
+				ProgressPanelsV2.instance.changeMenuScreen((int)ProgressPanelsV2.MenuScreen.Paused);
 
 			
 			
@@ -352,7 +352,7 @@ public class MainController : MonoBehaviour
 			}
 			
 			
-			ProgressPanelsV2.instance.changeMenuScreen(ProgressPanelsV2.menuScreens.IngamePlay);
+			ProgressPanelsV2.instance.changeMenuScreen((int)ProgressPanelsV2.MenuScreen.Game);
 			MainMenu.instance.hide.SetActive(false);
 			Gval.mainCamScript.updateIconPositions();
 			

@@ -234,6 +234,7 @@ public class MainMenu : MonoBehaviour
                 yield return null;
                 safety -= Time.deltaTime;
             }
+            DatabaseDoneSender.databaseLoaded();
 		}
 
 
@@ -716,7 +717,7 @@ public class MainMenu : MonoBehaviour
 		}
 		
 		
-		ProgressPanelsV2.instance.changeMenuScreen((int)ProgressPanelsV2.MenuScreen.Level);
+		ProgressPanelsV2.instance.changeMenuScreen((int)ProgressPanelsV2.MenuScreen.Game);
 		ResLoad.instance.startLoading_ingameAssets();
 
 		// start loading
@@ -1486,7 +1487,7 @@ public class MainMenu : MonoBehaviour
 		else
 		{
 			// try medium
-            Settings.setSettingDevice(DatabaseEscape.KeyValueDevice.quality, DataUtils.intToString((int)Gval.Quality.Medium));
+            Settings.setSettingDevice(DatabaseEscape.KeyValueDevice.quality, DataUtils.intToString((int)Gval.Quality.Med));
             Settings.setSettingDevice(DatabaseEscape.KeyValueDevice.antialiasing, "0");
 			loadQualitySettings();
 		}
@@ -1523,7 +1524,7 @@ public class MainMenu : MonoBehaviour
 		LoadingPanel.loadingType = LoadingPanel.LoadingType.Default;
 		
         if (Settings.instance.features.startScreen)
-			ProgressPanelsV2.instance.changeMenuScreen((int)ProgressPanelsV2.MenuScreen.Start);
+			ProgressPanelsV2.instance.changeMenuScreen((int)ProgressPanelsV2.MenuScreen.StartScreen);
 			
 		// testlog
 		if (!Application.isEditor)

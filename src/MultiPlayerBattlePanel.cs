@@ -366,7 +366,7 @@ public class MultiPlayerBattlePanel : MenuPanelBase
         {
             skipPrice = (int)((float)ResLoad.instance.generalConfigsAsset.MPEnergyTimerSkipPrice * ScoreCounter.instance.getMPEnergyFillAmount());
             getMPEnergyRect.GetChild(1).GetChild(0).GetChild(0).GetComponent<LocalizationUIElement>().text = skipPrice.ToString();
-            GloFu.SetAdsAvailabeUI(Gval.ADSUITYPE.MULTIPLAYERAD, true, new Transform[] { getMPEnergyRect.GetChild(2).transform }); //Show ad icon at startup if available
+            GloFu.SetAdsAvailabeUI(Gval.ADSUITYPE.MULTIPLAYERAD, true, new Transform[] { getMPEnergyRect.GetChild(2).transform }, 0); //Show ad icon at startup if available
             if (ResLoad.instance.generalConfigsAsset.MPEnergyTimerSkipPrice * ScoreCounter.instance.getMPEnergyFillAmount() > 0)
             {
                 getMPEnergyRect.gameObject.SetActive(true);
@@ -462,7 +462,7 @@ public class MultiPlayerBattlePanel : MenuPanelBase
         {
             return false;
         }
-        PacketUpdateMedals packetUpdateMedals = new PacketUpdateMedals(new PacketUpdateMedals.Data { action = (byte)Gval.UPDATE_MEDALS_TYPE.GETPLAYERRANKING });
+        PacketUpdateMedals packetUpdateMedals = new PacketUpdateMedals(new PacketUpdateMedals.Data { action = (byte)Network.enums.UpdateMedalAction.GetRank });
         return NetworkClient.instance.sendPacket(packetUpdateMedals);
     }
 

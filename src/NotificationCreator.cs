@@ -221,7 +221,7 @@ public class NotificationCreator : MonoBehaviour, IPointerClickHandler
 
 
 
-        if (type == (int)Gval.CLIENTSIDEEVENTS.NEW_BOOST)
+        if (type == (int)Gval.CLIENTSIDEEVENTS.CHARACTER_UNLOCK)
         {
             GameObject go = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/Menu/Templates/NotificationObject"), objects[0].position, Quaternion.identity, objects[0]);
             NotificationObject noteObject = go.GetComponent<NotificationObject>();
@@ -244,7 +244,7 @@ public class NotificationCreator : MonoBehaviour, IPointerClickHandler
             }
         }
 
-        if (type == (int)Gval.CLIENTSIDEEVENTS.NEW_HELPER)
+        if (type == (int)Gval.CLIENTSIDEEVENTS.HELPER_UNLOCK)
         {
             GameObject go = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/Menu/Templates/NotificationObject"), objects[0].position, Quaternion.identity, objects[0]);
             NotificationObject noteObject = go.GetComponent<NotificationObject>();
@@ -306,7 +306,7 @@ public class NotificationCreator : MonoBehaviour, IPointerClickHandler
             }
         }
 
-        if (type == (int)Gval.CLIENTSIDEEVENTS.HUNTERS_VAULT_ALERT)
+        if (type == (int)Gval.CLIENTSIDEEVENTS.HUNTERSBASE_HIT)
         {
             GameObject go = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/Menu/Templates/NotificationObject"), objects[0].position, Quaternion.identity, objects[0]);
             NotificationObject noteObject = go.GetComponent<NotificationObject>();

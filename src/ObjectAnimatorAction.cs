@@ -14,6 +14,9 @@ public abstract class ActionBase
     /// </summary>
     public bool canClean = false;
     public bool onCleanCalled = false;
+    // Given anew when the action is made or taken from the pool, so a holder can tell it is still its own.
+    public int id = nextId++;
+    private static int nextId = 1;
 
     /// <summary>
     /// This runs once per ObjectAnimator script Update when the action is default/has customAction returning true.
@@ -54,6 +57,7 @@ public abstract class ActionBase
         customAction = null;
         customDone = null;
         customClean = null;
+        id = nextId++;
     }
 }
 

@@ -106,7 +106,7 @@ public class ObjectGlobalInfo : MonoBehaviour {
 				}
 			}
 		}
-		if(highlightChallengeType != Gval.CHALLENGETYPE.A_NONE){
+		if(highlightChallengeType != Gval.CHALLENGETYPE.NONE){
 			if(Gval.levelController != null && Gval.levelController.goalIndicatorList != null){
 				Gval.levelController.goalIndicatorList.Add(this) ;
 			}
@@ -139,11 +139,11 @@ public class ObjectGlobalInfo : MonoBehaviour {
     void checkFoxGuideActivation(){
         if(foxGuide.instance.tutorialEvents.enabled){
             if(foxGuide.instance.foxGuideActive && foxGuide.instance.activeTutorialAsset != null){
-                if(tutorialType != Gval.TUTORIALINDTYPE.A_NONE){
+                if(tutorialType != Gval.TUTORIALINDTYPE.NONE){
                     MouseDownMethodCall thetrigger = GetComponent<MouseDownMethodCall>() ;
                     if(thetrigger == null){
                         if(myCharacterInfo != null){
-                            if(myCharacterInfo.charNameId != Gval.CHARACTERNAMEID.A_NONE){
+                            if(myCharacterInfo.charNameId != Loc.ID.loc_none){
                                 gameObject.AddComponent<MouseDownMethodCall>();
                                 thetrigger = GetComponent<MouseDownMethodCall>();
                                 thetrigger.arg2 = myCharacterInfo.charNameId;

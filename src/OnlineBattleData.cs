@@ -132,7 +132,7 @@ public class OnlineBattleData
 		
 		long battleID = 0;
 		
-		if(GlobalController.currentGameMode == Gval.GAMEMODE.Challenge)
+		if(GlobalController.currentGameMode == GlobalController.GAMEMODE.GAMEMODE_CHALLENGE_SINGLERUN)
 		{
 			battleID = 1;
 		}

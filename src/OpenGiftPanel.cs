@@ -221,7 +221,7 @@ public class OpenGiftPanel : MenuPanelBase
         }
         else if (rewards[rewards.Count - numOfItems].rewardType == GeneralConfigsAsset.GIFT_REWARDS.DIAMONDS)
         {
-            if (giftType == GeneralConfigsAsset.GIFT_TYPE.LOOTBOX1 && ScoreCounter.instance.playerLevel.level == 2)
+            if (giftType == GeneralConfigsAsset.GIFT_TYPE.FREE && ScoreCounter.instance.playerLevel.level == 2)
             {
                 int rewardAmount = 200;
                 RewardsFromGift handle = new RewardsFromGift();

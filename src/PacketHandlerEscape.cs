@@ -378,7 +378,7 @@ public class PacketHandlerEscape : Network.NetworkPacketHandler
 		this.checkMessages();
 		this.checkUnhandledPackets();
 		this.checkLoginStatus();
-		if( GloFu.gameState == GloFu.GameState.Game ) // if not done loading yet, table doesn't exist and send requests will fail and spam
+		if( GloFu.gameState == GlobalController.CAMERASETTING.GAME ) // if not done loading yet, table doesn't exist and send requests will fail and spam
 		{
 			this.checkUnsentPackets();
 			this.checkNotifyClientSettingsChanged();
@@ -898,7 +898,7 @@ public class PacketHandlerEscape : Network.NetworkPacketHandler
 		this.currentPass = password;
 		
 		Network.PacketLogin.Data data = new Network.PacketLogin.Data();
-		data.action = (short) Network.enums.Login.RegisterRequest;
+		data.action = (short) Network.enums.Login.TryRegister;
 		data.val1 = iters;
 		data.text = password;
 		data.textLen = (short) data.text.Length;
@@ -1711,7 +1711,7 @@ public class PacketHandlerEscape : Network.NetworkPacketHandler
 		for( int i = 0 ; i < len2 ; i++ )
 		{
 			// empty achievements are 0 score and default type
-			if ( levelGoals[ i ].challengeType == Gval.CHALLENGETYPE.None )
+			if ( levelGoals[ i ].challengeType == Gval.CHALLENGETYPE.NONE )
 			{
 				continue;
 			}
@@ -2046,7 +2046,7 @@ public class PacketHandlerEscape : Network.NetworkPacketHandler
 			}
 		}
 
-		DatabaseEscape.instance.removeClientConfigsNotMarked();
+		DatabaseEscape.instance.removeClientConfigsNotMarked(null);
 		
 		// The null entry makes changedConfigsList non-empty, so checkNotifyClientSettingsChanged
 		// reports a finished list check even when nothing changed.
@@ -2174,6 +2174,13 @@ public class PacketHandlerEscape : Network.NetworkPacketHandler
 	
 	public override void sendPing()
 	{
+		Message msg;
+		sendPing( out msg );
+	}
+	
+	public void sendPing( out Message msg )
+	{
+		msg = new Message();
 		// Pings go out only while idle in None; during any login step none are sent.
 		if ( this.currentLoginStatus != LoginStatus.None )
 		{
@@ -2182,6 +2189,7 @@ public class PacketHandlerEscape : Network.NetworkPacketHandler
 		
 		Network.PacketPing.Data data = new Network.PacketPing.Data();
 		data.ticks = System.DateTime.UtcNow.Ticks;
+		msg = new Message( MessageType.Ping, data.ticks );
 		Network.PacketPing packet = new Network.PacketPing( data, 16 );
 		Network.NetworkClient.instance.sendPacket( packet );
 	}
@@ -2201,7 +2209,7 @@ public class PacketHandlerEscape : Network.NetworkPacketHandler
 		// trySendUnsentWonBattle succeeds, either after a save is sent or when checkUnsentPackets
 		// runs.
 		Network.PacketUpdateMedals.Data data = new Network.PacketUpdateMedals.Data();
-		data.action = (int) Network.PacketUpdateMedals.Action.GameWon;
+		data.action = (int) Network.enums.UpdateMedalAction.BattleWon;
 		data.medalsMe = ScoreCounter.instance.playerMedals;
 		data.medalsOpponent = ScoreCounter.instance.onlineBattleData.getData.medalCount;
 		data.id = 0; // not used
@@ -2233,9 +2241,9 @@ public class PacketHandlerEscape : Network.NetworkPacketHandler
 	
 	public void sendGetHighscores( ThemeInfo.THEME theme, short levelID, int page )
 	{
-		// Themes outside DESERT to SPACE and levels outside 1 to 5 are dropped silently; page is
+		// Themes outside FOREST to ORIENTAL and levels outside 1 to 5 are dropped silently; page is
 		// 0-based.
-		if ( (short) theme < (short) ThemeInfo.THEME.DESERT || (short) theme > (short) ThemeInfo.THEME.SPACE )
+		if ( (short) theme < (short) ThemeInfo.THEME.FOREST || (short) theme > (short) ThemeInfo.THEME.ORIENTAL )
 		{
 			return;
 		}
@@ -2492,7 +2500,7 @@ public class PacketHandlerEscape : Network.NetworkPacketHandler
 	private bool requestPuzzle()
 	{
 		Network.PacketLogin.Data data = new Network.PacketLogin.Data();
-		data.action = (short) Network.enums.Login.PuzzleRequest;
+		data.action = (short) Network.enums.Login.RequestPuzzle;
 		Network.PacketLogin packet = new Network.PacketLogin( data, 20 );
 		
 		return Network.NetworkClient.instance.sendPacket( packet );
@@ -2519,7 +2527,7 @@ public class PacketHandlerEscape : Network.NetworkPacketHandler
 		}
 		
 		Network.PacketLogin.Data data = new Network.PacketLogin.Data();
-		data.action = (short) Network.enums.Login.LoginRequest;
+		data.action = (short) Network.enums.Login.TryLogin;
 		data.text = account.loginToken;
 		data.textLen = (short) data.text.Length;
 		data.val1 = account.userID;
@@ -2678,7 +2686,7 @@ public class PacketHandlerEscape : Network.NetworkPacketHandler
 		{
 			DatabaseEscape.UnsentPacket up = DatabaseEscape.instance.listUnsentPackets[ 0 ];
 			IAsyncResult ar = null;
-			bool ok = Network.NetworkClient.instance.sendData( up.data, ref ar );
+			bool ok = Network.NetworkClient.instance.sendData( up.data, ref ar, null );
 			if ( ok == true )
 			{
 				Database.Job job = DatabaseEscape.instance.deleteUnsendPacket( up.ticks );
@@ -2789,7 +2797,7 @@ public class PacketHandlerEscape : Network.NetworkPacketHandler
 	
 	private void checkNotifyClientSettingsChanged()
 	{
-		if ( ProgressPanelsV2.instance.currentMenuScreen == ProgressPanelsV2.MENUSCREEN.None )
+		if ( ProgressPanelsV2.instance.currentMenuScreen == ProgressPanelsV2.MenuScreen.LevelSelect )
 		{
 			// not initialized still
 			return;

@@ -18,7 +18,7 @@ public class PausePanel : MenuPanelBase
 	{
 		if (GlobalController.currentGameMode != GlobalController.GAMEMODE.GAMEMODE_MULTIPLAYER_BATTLE)
 		{
-			if (ScoreCounter.instance.currentlyOngoingRuntimeChallenge.challengeType != GoalType.TimeAttack)
+			if (ScoreCounter.instance.currentlyOngoingRuntimeChallenge.challengeType != Gval.CHALLENGETYPE.NONE)
 			{
 				goalTypeText.text = ScoreCounter.instance.currentlyOngoingRuntimeChallenge.getDescription_goal();
 				goalProgressFill.value = ScoreCounter.instance.currentlyOngoingRuntimeChallenge.getFillAmount_goal();

@@ -835,7 +835,7 @@ public class ProgressPanelsV2 : MonoBehaviour
 				Analytics.CustomEvent(object01, dict);
 				
 				string nameTmp = "None";
-				if (GlobalController.currentAccessory.shopItems.shopItemID!= ShopInfo.SHOPITEMS.NONE)
+				if (GlobalController.currentAccessory.shopItems.shopItemID!= Loc.ID.loc_none)
 				{
 					nameTmp = GlobalController.currentAccessory.shopItems.shopItemID.ToString();
 				}
@@ -993,7 +993,7 @@ public class ProgressPanelsV2 : MonoBehaviour
 		        if (text != null)
 		        {
 			        long secondsUntilRegen = ScoreCounter.instance.secondsUntilEnergyRegen();
-			        text.text = GloFu.returnTimeInMinutesSecondsFormat(secondsUntilRegen);
+			        text.text = GloFu.returnTimeInMinutesSecondsFormat((int)secondsUntilRegen);
 		        }
 	        }
         } else {

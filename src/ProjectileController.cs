@@ -383,7 +383,7 @@ public class ProjectileController : MonoBehaviour
                         ObjectGlobalInfo myObGI = GetComponent<ObjectGlobalInfo>();
                         if (myObGI != null && myObGI.active)
                         {
-                            ScoreCounter.instance.updateChallenge(Gval.CHALLENGETYPE.DodgeProjectile, Gval.GLOBALTYPE.None);
+                            ScoreCounter.instance.updateChallenge(Gval.CHALLENGETYPE.DodgeProjectile, Gval.GLOBALTYPE.None, 1f, false);
                         }
                     }
                 }
@@ -1081,7 +1081,7 @@ public class ProjectileController : MonoBehaviour
                     float currDist = Vector3.Distance(Gval.player.position, myTransform.position);
                     if (currDist <= minDistanceToCountAsDodged)
                     {
-                        ScoreCounter.instance.updateChallenge(Gval.CHALLENGETYPE.DodgeProjectile, Gval.GLOBALTYPE.None);
+                        ScoreCounter.instance.updateChallenge(Gval.CHALLENGETYPE.DodgeProjectile, Gval.GLOBALTYPE.None, 1f, false);
                         dodged = 100;
                     }
                 }
@@ -1167,7 +1167,7 @@ public class ProjectileController : MonoBehaviour
                 {
                     // Outside the blast but within 10 units counts as a dodge, except for fragment
                     // shells, whose fragments are handled separately.
-                    ScoreCounter.instance.updateChallenge(Gval.CHALLENGETYPE.DodgeProjectile, Gval.GLOBALTYPE.None);
+                    ScoreCounter.instance.updateChallenge(Gval.CHALLENGETYPE.DodgeProjectile, Gval.GLOBALTYPE.None, 1f, false);
                     dodged = 100;
                 }
 

@@ -465,7 +465,7 @@ public class ResLoad : MonoBehaviour
             //2.9 Character voice support on scene load
             GameObject lc = GameObject.FindGameObjectWithTag("LC");
 
-            if (lc != null && lc.GetComponent<LevelController>().bossLevelType == GGval.BOSSTYPE.None && Gval.player != null)
+            if (lc != null && lc.GetComponent<LevelController>().bossLevelType == LevelController.BOSSLEVEL.NONE && Gval.player != null)
             {
                 GloFu.playAudioInSpot(Gval.player.position, ResLoad.instance.returnAudioFile(Gval.playerController.myGlobInfo.myCharacterInfo.startSound), 1f);
 
@@ -737,7 +737,7 @@ public class ResLoad : MonoBehaviour
 
     public CharacterInfoAsset findCharacterInfoAsset_all(Gval.GLOBALTYPE globalType)
     {
-        if (globalType == Gval.GLOBALTYPE.NA)
+        if (globalType == Gval.GLOBALTYPE.None)
             return null;
 
         for (int i = 0; i < this.CharacterAssets.characters.Length; i++)
@@ -752,7 +752,7 @@ public class ResLoad : MonoBehaviour
 
     public BoostInfoAsset findBoostInfoAsset_all(Gval.GLOBALTYPE globalType)
     {
-        if (globalType == Gval.GLOBALTYPE.NA)
+        if (globalType == Gval.GLOBALTYPE.None)
             return generalBoostInfo;
 
         for (int i = 0; i < this.CharacterAssets.characters.Length; i++)
@@ -795,7 +795,7 @@ public class ResLoad : MonoBehaviour
 
     public ThemeInfo findThemeInfoAsset(ThemeInfo.THEME theme)
     {
-        if (theme == ThemeInfo.THEME.None)
+        if (theme == ThemeInfo.THEME.NONE)
             return null;
 
         int themeIndex = (int)theme - 1;
@@ -804,7 +804,7 @@ public class ResLoad : MonoBehaviour
 
     public CharacterInfoAsset findCharacterInfoAsset(Gval.GLOBALTYPE globalType)
     {
-        if (globalType == Gval.GLOBALTYPE.NA)
+        if (globalType == Gval.GLOBALTYPE.None)
             return null;
 
         for (int i = 0; i < themeInfos.Length; i++)
@@ -822,7 +822,7 @@ public class ResLoad : MonoBehaviour
 
     public BoostInfoAsset findBoostInfoAsset(Gval.GLOBALTYPE globalType)
     {
-        if (globalType == Gval.GLOBALTYPE.NA)
+        if (globalType == Gval.GLOBALTYPE.None)
             return generalBoostInfo;
 
         for (int i = 0; i < themeInfos.Length; i++)
@@ -1442,7 +1442,7 @@ public class ResLoad : MonoBehaviour
 
             if (!Application.isEditor)
             {
-                string evName = helperInfo.myGlobalType.ToString() + "_" + ((int)helperInfo.myGlobalType).intToString();
+                string evName = helperInfo.myGlobalType.ToString() + "_" + DataUtils.intToString((int)helperInfo.myGlobalType);
                 evName = "Upg_" + evName;
                 Dictionary<string, object> dict = new Dictionary<string, object>();
                 dict.Add("Play Count", ScoreCounter.instance.numPlays);
@@ -1492,7 +1492,7 @@ public class ResLoad : MonoBehaviour
 
             if (!Application.isEditor)
             {
-                string evName = charInfo.myType.ToString() + "_" + ((int)charInfo.myType).intToString();
+                string evName = charInfo.myType.ToString() + "_" + DataUtils.intToString((int)charInfo.myType);
                 evName = "Upg_" + evName;
                 Dictionary<string, object> dict = new Dictionary<string, object>();
                 dict.Add("Play Count", ScoreCounter.instance.numPlays);

@@ -475,7 +475,7 @@ public class ScoreCounter : MonoBehaviour
 
 
 	public void checkTimedBoostActivation(ref BoostInfoAsset.Boost boost){
-		if(boost.timedBoostState == BoostInfoAsset.TIMED_BOOST_STATE.NONE && boost.boostButtonType != Gval.BOOSTBUTTON.cButton){
+		if(boost.timedBoostState == BoostInfoAsset.TIMED_BOOST_STATE.NOT_READY && boost.boostButtonType != Gval.BOOSTTYPE.ACCESSORY){
 
 			float relativeTimeScale = 1;
 			GloFu.returnAccessoryEffectValue(Gval.ACCESSORYEFFECTTYPE.INCREASE_BOOST_RELOAD, ref relativeTimeScale);
@@ -544,7 +544,7 @@ public class ScoreCounter : MonoBehaviour
 			updateComboAndScore();
 
 			if(GlobalController.currentCharacterBoost.knocksIncTime){
-				if(GlobalController.currentCharacterBoost.timedBoostState == BoostInfoAsset.TIMED_BOOST_STATE.NONE){
+				if(GlobalController.currentCharacterBoost.timedBoostState == BoostInfoAsset.TIMED_BOOST_STATE.NOT_READY){
 					boostSpeedUpTime = 1;
 				}
 			}
@@ -569,7 +569,7 @@ public class ScoreCounter : MonoBehaviour
 			updateComboAndScore();
 
 			if(GlobalController.currentCharacterBoost.knocksIncTime){
-				if(GlobalController.currentCharacterBoost.timedBoostState == BoostInfoAsset.TIMED_BOOST_STATE.NONE){
+				if(GlobalController.currentCharacterBoost.timedBoostState == BoostInfoAsset.TIMED_BOOST_STATE.NOT_READY){
 					boostSpeedUpTime = 1;
 				}
 			}
@@ -580,7 +580,7 @@ public class ScoreCounter : MonoBehaviour
 		case Gval.CHALLENGETYPE.TakeHitsTotal:
 
 			if(GlobalController.currentCharacterBoost.hitsIncTime){
-				if(GlobalController.currentCharacterBoost.timedBoostState == BoostInfoAsset.TIMED_BOOST_STATE.NONE){
+				if(GlobalController.currentCharacterBoost.timedBoostState == BoostInfoAsset.TIMED_BOOST_STATE.NOT_READY){
 					boostSpeedUpTime = 0.2f;
 				}
 			}
@@ -975,7 +975,7 @@ public class ScoreCounter : MonoBehaviour
 				instance.currentlyOngoingRuntimeChallenge = new ThemeInfo.Challenge();
 			}
 			
-			if(GlobalController.currentGameMode == GlobalController.GAMEMODE.GAMEMODE_SCOREATTACK
+			if(GlobalController.currentGameMode == GlobalController.GAMEMODE.GAMEMODE_NORMAL
 			   || GlobalController.currentGameMode == GlobalController.GAMEMODE.GAMEMODE_CHALLENGE_SINGLERUN
 			   || GlobalController.currentGameMode == GlobalController.GAMEMODE.GAMEMODE_DEFENCE
 			   || GlobalController.currentGameMode == GlobalController.GAMEMODE.GAMEMODE_EVENT
@@ -1177,7 +1177,7 @@ public class ScoreCounter : MonoBehaviour
 
 		if(GlobalController.currentGameMode == GlobalController.GAMEMODE.GAMEMODE_MULTIPLAYER_BATTLE){
 			levelGoalIndexes.Clear();
-		} else if(GlobalController.currentGameMode == GlobalController.GAMEMODE.GAMEMODE_SCOREATTACK
+		} else if(GlobalController.currentGameMode == GlobalController.GAMEMODE.GAMEMODE_NORMAL
 		          || GlobalController.currentGameMode == GlobalController.GAMEMODE.GAMEMODE_BOSS_FIGHT ){
 			getLevelGoals((ThemeInfo.THEME)(GlobalController.currentThemeIndexValue + 1), (short)(ProgressPanelsV2.instance.selectedLevelIndex + 1), (short)instance.playerLevel.level, Gval.GLOBALTYPE.None, true, levelGoalIndexes);
 		}

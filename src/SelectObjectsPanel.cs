@@ -68,7 +68,7 @@ public class SelectObjectsPanel : MonoBehaviour
 			GlobalController.cameFromPauseState = false;
 		}
 		
-		if(GlobalController.selectedCharacter.characterEnergyState != Gval.CHARACTERENERGYSTATE.AVAILABLE){
+		if(GlobalController.selectedCharacter.characterEnergyState != Gval.CHARACTERENERGYSTATE.INACTION){
 			int remainingSeconds = ScoreCounter.instance.secondsUntilCharacterEnergyRegen(GlobalController.selectedCharacter);
 			
 			if(GlobalController.selectedCharacter.characterEnergyState == Gval.CHARACTERENERGYSTATE.SLEEPING){
@@ -135,13 +135,13 @@ public class SelectObjectsPanel : MonoBehaviour
 		
 		if(ScoreCounter.instance.playerLevel.level > 1 && ScoreCounter.instance.playerLevel.level < 4){
 			NotificationEventDispatcher.instance.AddEventToNotificationEventList(
-					Loc.ID.event_showselecobjinfo, transform);
+					Loc.ID.event_showselecobjinfo, transform, string.Empty);
 		}
 		
 		if(GlobalController.selectedCharacter.hasNextLvl && ScoreCounter.instance.playerCoins >= 
 				GlobalController.selectedCharacter.characterLevelValues[GlobalController.selectedCharacter.currLevelIndex+1].priceKoins){
 			NotificationEventDispatcher.instance.AddEventToNotificationEventList(
-					Loc.ID.button_buy, transform);
+					Loc.ID.button_buy, transform, string.Empty);
 		}else{
 			NotificationObject nof_object_check = upgradeButton.GetComponentInChildren<NotificationObject>();
 			if(null != nof_object_check){
@@ -169,7 +169,7 @@ public class SelectObjectsPanel : MonoBehaviour
 		if(GlobalController.currentGeneralBoost != null && GlobalController.currentGeneralBoost.hasNextLvl && ScoreCounter.instance.playerCoins >= 
 				GlobalController.currentGeneralBoost.nextLvl.restrictionValues.priceKoins){
 			NotificationEventDispatcher.instance.AddEventToNotificationEventList(
-					Loc.ID.button_buy, transform);
+					Loc.ID.button_buy, transform, string.Empty);
 		}else{
 			NotificationObject nof_object_check = upgradeButton.GetComponentInChildren<NotificationObject>();
 			if(null != nof_object_check){
@@ -208,7 +208,7 @@ public class SelectObjectsPanel : MonoBehaviour
 		if(GlobalController.selectedCharacter.hasNextLvl && ScoreCounter.instance.playerCoins >= 
 				GlobalController.selectedCharacter.characterLevelValues[GlobalController.selectedCharacter.currLevelIndex+1].priceKoins){
 						NotificationEventDispatcher.instance.AddEventToNotificationEventList(
-								Loc.ID.button_buy, transform);
+								Loc.ID.button_buy, transform, string.Empty);
 		}else{
 			//check first if we have notification object on here
 			//destroy it if we have one
@@ -241,7 +241,7 @@ public class SelectObjectsPanel : MonoBehaviour
 	public void changeHelper(Gval.GLOBALTYPE globalType, SelectionItemTemplate SelectionItemTemplateComp) {
 		bool differentObjWasSelected =  unselectAllHighlights(SelectionItemTemplateComp);
 
-		ProgressPanelsV2.instance.updateHelperDisplay(MainMenu.instance.helperholder, null, 0);
+		ProgressPanelsV2.instance.updateHelperDisplay(MainMenu.instance.helperholder, null, 0, null);
 		
 		if(SelectionItemTemplateComp.arg2 == "0" || differentObjWasSelected) {
 			SelectionItemTemplateComp.arg2 = "1";
@@ -262,7 +262,7 @@ public class SelectObjectsPanel : MonoBehaviour
 			if(GlobalController.currentGeneralBoost != null && GlobalController.currentGeneralBoost.hasNextLvl && ScoreCounter.instance.playerCoins >= 
 					GlobalController.currentGeneralBoost.nextLvl.restrictionValues.priceKoins){
 				NotificationEventDispatcher.instance.AddEventToNotificationEventList(
-						Loc.ID.button_buy, transform);
+						Loc.ID.button_buy, transform, string.Empty);
 			}else{
 				//check first if we have notification object on here
 				//destroy it if we have one
@@ -564,7 +564,7 @@ public class SelectObjectsPanel : MonoBehaviour
                         }else if (boostInfoAsset != null){
                         	priceValue = (boostInfoAsset.boostLevels[0].restrictionValues.unlock_challengesCompleted);
                         	return "unlock_by_chal";
-                        }else if(accessoryInfoAsset.shopItems.shopItemID != Loc.ID.null_value){
+                        }else if(accessoryInfoAsset.shopItems.shopItemID != Loc.ID.loc_none){
                         	if(GloFu.getPrice(accessoryInfoAsset.restrictionValues.priceDiamonds,
                         		                  accessoryInfoAsset.restrictionValues.priceKoins,
                         		                  ref priceValue)){
@@ -629,7 +629,7 @@ public class SelectObjectsPanel : MonoBehaviour
 				CharacterInfoAsset aModelAsset = ResLoad.instance.findCharacterInfoAsset_all (globalType);
 				
 				SelectionItemTemplateComp.bottom_info.GetComponent<Image>().sprite = GloFu.getMenuImage(ResLoad.EMenuImages.UI_EnergyIcon);
-				if(aModelAsset.characterEnergyState != Gval.CHARACTERENERGYSTATE.AVAILABLE){
+				if(aModelAsset.characterEnergyState != Gval.CHARACTERENERGYSTATE.INACTION){
 					if(aModelAsset.characterEnergyState == Gval.CHARACTERENERGYSTATE.RESTING){
 						if(highlightObj){
 							disableOrEnableContinueButton(true);
@@ -699,7 +699,7 @@ public class SelectObjectsPanel : MonoBehaviour
 		for(int i=0; i < itemCount; i++){
 			SelectionItemTemplate SelectionItemTemplateComp = items.GetChild(i).GetComponent<SelectionItemTemplate>();
 
-			if(SelectionItemTemplateComp.globalType == charInfo.myType && charInfo.characterEnergyState == Gval.CHARACTERENERGYSTATE.AVAILABLE){
+			if(SelectionItemTemplateComp.globalType == charInfo.myType && charInfo.characterEnergyState == Gval.CHARACTERENERGYSTATE.INACTION){
 				if(SelectionItemTemplateComp.item_image.transform.childCount > 0){
 					Destroy(SelectionItemTemplateComp.item_image.transform.GetChild(0).gameObject);
 				}
@@ -785,7 +785,7 @@ public class SelectObjectsPanel : MonoBehaviour
 			helperSelect.GetChild(2).gameObject.SetActive(false);
 		}
 		
-		if(GlobalController.currentAccessory.shopItems.shopItemID != Loc.ID.null_value){
+		if(GlobalController.currentAccessory.shopItems.shopItemID != Loc.ID.loc_none){
 			accessoriesSelect.GetChild(1).GetComponent<Image>().sprite = GlobalController.currentAccessory.shopItems.getIcon_hat;
 			accessoriesSelect.GetChild(1).GetComponent<Image>().color = Color.white;
 		}else{

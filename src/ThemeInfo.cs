@@ -372,15 +372,15 @@ public class ThemeInfo : ScriptableObject
 
             goalArgs[0] = (int)completionMax;
             goalArgs[1] = challengeCompletionReward;
-            if (targetID != Gval.GLOBALTYPE.NONE)
+            if (targetID != Gval.GLOBALTYPE.None)
                 goalArgs[2] = Loc.getString(ResLoad.instance.globalTypeInfoAsset.getLocalizationID(targetID));
             else goalArgs[2] = string.Empty;
 
-            if (sourceID != Gval.GLOBALTYPE.NONE)
+            if (sourceID != Gval.GLOBALTYPE.None)
                 goalArgs[3] = Loc.getString(ResLoad.instance.globalTypeInfoAsset.getLocalizationID(sourceID));
             else goalArgs[3] = string.Empty;
 
-            if (charRestriction != Gval.GLOBALTYPE.NONE)
+            if (charRestriction != Gval.GLOBALTYPE.None)
                 goalArgs[4] = Loc.getString(ResLoad.instance.globalTypeInfoAsset.getLocalizationID(charRestriction));
             else goalArgs[4] = string.Empty;
 

@@ -89,7 +89,7 @@ public class UnlockPanel : MenuPanelBase
 		updateHeaderText(Loc.ID.ui_confirm);
 		objectName.GetComponent<LocalizationUIElement>().text = String.Format(Loc.getString(Loc.ID.ui_character_unlock_question), Loc.getString(charInfo.charNameId));
 		int price = 0;
-		GloFu.getPrice(charInfo.restrictionValues.priceDiamonds, charInfo.restrictionValues.priceKoins, out price);
+		GloFu.getPrice(charInfo.restrictionValues.priceDiamonds, charInfo.restrictionValues.priceKoins, ref price);
 		okButtonText.GetComponent<LocalizationUIElement>().text = price.ToString();
 		okayButtonMouseDownMethodCall.arg1 = String.Empty;
 	}
@@ -193,7 +193,7 @@ public class UnlockPanel : MenuPanelBase
 	bool returnCanPayAndConsumeResources(int priceDiamonds, int priceKoins)
 	{
 		int price = 0;
-		bool priceGoingToBeCalculatedInDiamonds = GloFu.getPrice(charInfo.restrictionValues.priceDiamonds, charInfo.restrictionValues.priceKoins, out price);
+		bool priceGoingToBeCalculatedInDiamonds = GloFu.getPrice(charInfo.restrictionValues.priceDiamonds, charInfo.restrictionValues.priceKoins, ref price);
 		bool payed = false;
 
 		if (priceGoingToBeCalculatedInDiamonds)

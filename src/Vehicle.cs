@@ -70,7 +70,7 @@ public class Vehicle : MonoBehaviour, ObjectGlobalInfo.IKillableEnemy, ObjectGlo
 		{
 			ObjectGlobalInfo objGlo = myTransform.GetChild(0).GetComponent<ObjectGlobalInfo>();
 			ragDollEnemy = ObjectToRagdoll.TurnObjectToRagdoll(myTransform.GetChild(0), 1 * Vector3.down, 
-				objGlo.myCharacterInfo.deathCries[Random.Range(0, objGlo.myCharacterInfo.deathCries.Length)]);
+				objGlo.myCharacterInfo.deathCries[Random.Range(0, objGlo.myCharacterInfo.deathCries.Length)], null);
 		}
 		killed = true;
 		Object.Destroy(myTransform.gameObject, 2f);
@@ -193,7 +193,7 @@ public class Vehicle : MonoBehaviour, ObjectGlobalInfo.IKillableEnemy, ObjectGlo
 		}
 		if (other.transform.CompareTag("Trap"))
 		{
-			objGloInf.killWithBoost(Gval.GLOBALTYPE.Turd, other.transform.position, 10, false);
+			objGloInf.killWithBoost(Gval.GLOBALTYPE.Turd, other.transform.position, 10, false, Gval.DEATHEFFECTTYPE.NONE);
 		}
 	}
 
@@ -236,7 +236,7 @@ public class Vehicle : MonoBehaviour, ObjectGlobalInfo.IKillableEnemy, ObjectGlo
 				{
 					lastBoostEffect = GlobalController.activeBoost;
 				}
-				objGloInf.killWithBoost(lastBoostEffect, collision.transform.position, 10, false);
+				objGloInf.killWithBoost(lastBoostEffect, collision.transform.position, 10, false, Gval.DEATHEFFECTTYPE.NONE);
 			}
 			else
 			{

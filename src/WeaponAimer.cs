@@ -272,7 +272,7 @@ public class WeaponAimer : MonoBehaviour
         //Deffine shoot type
         ProjectileController firedProjectileScript = firedProjectile.GetComponent<ProjectileController>();
 
-        firedProjectileScript.shootType = useAdvancedPredict ? ProjectileController.ShootType.Advanced : ProjectileController.ShootType.Simple;
+        firedProjectileScript.shootType = useAdvancedPredict ? ProjectileController.ShootType.Predict : ProjectileController.ShootType.Basic;
         firedProjectileScript.shotBy = shooter;
         // The multiplier is applied to the claimed instance's current speed, not to the prefab's
         // value.
@@ -306,7 +306,7 @@ public class WeaponAimer : MonoBehaviour
         if (firingSounds.Length > 0)
         {
             ResLoad.SOUNDEFFCLIPS chosenSound = firingSounds[UnityEngine.Random.Range(0, firingSounds.Length)];
-            GloFu.playAudioInSpot(instantiatedProjectile.position, chosenSound, 0.6f);
+            GloFu.playAudioInSpot(instantiatedProjectile.position, chosenSound, 0.6f, false);
         }
 
         //Get reference of projectile controller script attached to the instantiated projectile
@@ -314,7 +314,7 @@ public class WeaponAimer : MonoBehaviour
 
         ProjectileController.TravelType travelType = projectileScript.travelType;
         //Fire projectiles depending on their travel types (flat, arcing fixed speed, arcing fixed angle)
-        if (travelType == ProjectileController.TravelType.Flat)
+        if (travelType == ProjectileController.TravelType.Linear)
         {
             //Try to spread fire projectiles, aim FirstOrderIntercept for better accuracy
             if (useAdvancedPredict)
@@ -472,7 +472,7 @@ public class WeaponAimer : MonoBehaviour
                 // instead of the target's own height.
                 targetPosition = enemyScript.getTargetPos(out targetVelocity);
                 //Mute vertical position
-                if (firedProjectile.GetComponent<ProjectileController>().travelType != ProjectileController.TravelType.Flat)
+                if (firedProjectile.GetComponent<ProjectileController>().travelType != ProjectileController.TravelType.Linear)
                 {
                     targetPosition.y = 0.1f;//Projectiles go somewhat off hold, adjust firing otherwise
                 }
@@ -488,7 +488,7 @@ public class WeaponAimer : MonoBehaviour
                 targetVelocity = Gval.playerController.myRigidbody.velocity;
 
                 //Shoot custom target if set
-                if (firedProjectile.GetComponent<ProjectileController>().travelType == ProjectileController.TravelType.Flat)
+                if (firedProjectile.GetComponent<ProjectileController>().travelType == ProjectileController.TravelType.Linear)
                     targetPosition = (Gval.playerController.shootTarget != null) ? Gval.playerController.shootTarget.bounds.center : Gval.player.position + Vector3.up * 0.5f;
             }
 

@@ -70,7 +70,7 @@ public class laserDestroyer : MonoBehaviour
 				laserBeam.SetPosition( 1, collider.transform.position );
 				laserBeamTime = 0.2f;
 				laserBeamIsEnabled = true;
-				ScoreCounter.instance.updateChallenge( Gval.CHALLENGETYPE.KnockOutMadScientist, Gval.GLOBALTYPE.None, 1 );
+				ScoreCounter.instance.updateChallenge( Gval.CHALLENGETYPE.KnockOutMadScientist, Gval.GLOBALTYPE.None, 1, false );
 			} else if( myGlobInfo.globalType == Gval.GLOBALTYPE.Samurai ) {
 				destroyerHitter.GetComponent<TrainingDummy>().RotateAndHit( collider.transform );
 			}

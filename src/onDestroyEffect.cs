@@ -6,7 +6,7 @@ public class onDestroyEffect : MonoBehaviour {
 
     void OnDestroy()
     {
-        if (effect != ResLoad.EspecialEffects.None)
+        if (effect != ResLoad.EspecialEffects.none)
         {
             if (Gval.playerController != null)
             {

@@ -132,7 +132,7 @@ public class opendoor : MonoBehaviour
             moving = true;
             currentanimDoorCloseTime = animDoorCloseTime;
             GetComponent<Animator>().SetBool("open", true);
-            GloFu.playAudioInSpot(myTransform.position, ResLoad.instance.returnAudioFile(ResLoad.SOUNDEFFCLIPS.game_open_fence));
+            GloFu.playAudioInSpot(myTransform.position, ResLoad.instance.returnAudioFile(ResLoad.SOUNDEFFCLIPS.game_open_fence), 1f);
             if (childAnimator != null)
             {
                 childAnimator.GetComponent<Animator>().SetTrigger("play");
@@ -143,7 +143,7 @@ public class opendoor : MonoBehaviour
 
 	IEnumerator rotateDoor(bool o)
     {
-        GloFu.playAudioInSpot(myTransform.position, ResLoad.instance.returnAudioFile(ResLoad.SOUNDEFFCLIPS.game_open_fence));
+        GloFu.playAudioInSpot(myTransform.position, ResLoad.instance.returnAudioFile(ResLoad.SOUNDEFFCLIPS.game_open_fence), 1f);
         moving = true;
         Vector3 openDir = new Vector3(0, 0, 0);;
         if (DoorOpenDirection == OPENDIRECTION.LEFT)

@@ -181,7 +181,7 @@ public class rollingRock : MonoBehaviour, ObjectGlobalInfo.IKillableEnemy, Objec
         }
     }
 
-    void OnEnterTrigger(Collider other)
+    void OnTriggerEnter(Collider other)
     {
         ObjectGlobalInfo otherInfo = other.GetComponent<ObjectGlobalInfo>();
         if (otherInfo != null)
@@ -242,7 +242,7 @@ public class rollingRock : MonoBehaviour, ObjectGlobalInfo.IKillableEnemy, Objec
     public Transform knockout(bool playeffect, float extraRagdollForce, Vector3 forceDirection, float collisionForce, Gval.DEATHEFFECTTYPE dType)
     {
         killed = true;
-        ObjectToRagdoll.TurnObjectToRagdoll(driver, new Vector3(0, objGloInf.myCharacterInfo.RagdollExtraForce + extraRagdollForce), objGloInf.myCharacterInfo.deathCries[Random.Range(0, objGloInf.myCharacterInfo.deathCries.Length)]);
+        ObjectToRagdoll.TurnObjectToRagdoll(driver, new Vector3(0, objGloInf.myCharacterInfo.RagdollExtraForce + extraRagdollForce), objGloInf.myCharacterInfo.deathCries[Random.Range(0, objGloInf.myCharacterInfo.deathCries.Length)], null);
         GloFu.playAudioInSpot(myTransform.position, ResLoad.instance.returnAudioFile(ResLoad.SOUNDEFFCLIPS.game_hit_rock), 3);
         myRigidBody.AddForce(Vector3.up * 35000f * 10f, ForceMode.Impulse);
         return null;

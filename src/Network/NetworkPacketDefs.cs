@@ -231,7 +231,7 @@ namespace Network
     {
         public Data data;
 
-        public PacketSoMeAuth(Data createData, int dataLen) : base(PacketID.AuthBySocialNetwork, dataLen)
+        public PacketSoMeAuth(Data createData, int dataLen) : base(PacketID.SoMeAuth, dataLen)
         {
             data = createData;
             addData();
@@ -482,7 +482,7 @@ namespace Network
     {
         public Data data;
 
-        public PacketBattleList(Data createData, int dataLen) : base(PacketID.ListBattles, dataLen)
+        public PacketBattleList(Data createData, int dataLen) : base(PacketID.BattleList, dataLen)
         {
             data = createData;
             addData();
@@ -997,7 +997,7 @@ namespace Network
     {
         public Data data;
 
-        public PacketConfigList () : base(PacketID.GetConfigList, sizeof(short))
+        public PacketConfigList () : base(PacketID.ConfigList, sizeof(short))
         {
 			addData();
         }

@@ -189,7 +189,7 @@ namespace CS.Boss
             if (!killed) {
                 if (!Gval.levelController.bossFightOnHold) {
                     if (spawnPipeHunter && pipe.onTarget) {
-                        myAimer.fireProjectile(myShootTarget.position, Vector3.zero, myTransform);
+                        myAimer.fireProjectile(myShootTarget.position, Vector3.zero, myTransform, 0);
                         spawnPipeHunter = false;
                     }
                     speedInc = 0.5f;
@@ -212,14 +212,14 @@ namespace CS.Boss
                             myBehaviour = EXCAVATORBOSSBEHAVIOURS.FALLBACK;
                             Vector3 middleDirectionVector =
                                   mapMiddlePoint.position - myTransform.position;
-                            float angleOfPos =
+                            float angleOfMiddlePos =
                                   Vector3.Angle(middleDirectionVector, myTransform.forward);
 
                             fallBackPoint =
                                   myTransform.position + (middleDirectionVector)
                                   * (middlePointDistance / 100f);
 
-                            if (angleOfPos > 90) {
+                            if (angleOfMiddlePos > 90) {
                                 //move backwards
                                 backUp = true;
 
@@ -699,7 +699,7 @@ namespace CS.Boss
 			: Gval.player.position + Vector3.up * 0.5f;
 		    myAimer.fireProjectile(playerTarget,
 		                           Gval.playerController.myRigidbody.velocity,
-		                           myTransform);
+		                           myTransform, 0);
 		}
 	    }
 

@@ -111,7 +111,7 @@ namespace CS.Boss
         {
             barrelSmokeTime -= Time.deltaTime;
             bool checkForLevelOnHold = false;
-            if (Gval.levelController.bossLevelType != Gval.BOSSLEVELTYPE.BossConversation)
+            if (Gval.levelController.bossLevelType != LevelController.BOSSLEVEL.NONE)
             {
                 checkForLevelOnHold = Gval.levelController.bossFightOnHold;
             }

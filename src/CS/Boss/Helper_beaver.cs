@@ -56,7 +56,7 @@ namespace CS.Boss
 
 		public LayerMask targetingMask;
 
-		public Gval.KILLTYPE myKillType = Gval.KILLTYPE.STANDARD;
+		public Gval.KILLTYPE myKillType = Gval.KILLTYPE.NONE;
 		public Gval.CURRENTACTION myAction = Gval.CURRENTACTION.NONE;
 		
 		public delegate void movementRespond (Gval.MOVEMENTRESPONSE resp);

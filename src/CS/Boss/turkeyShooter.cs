@@ -239,7 +239,7 @@ namespace CS.Boss
 					if (hitByObjectInfo != null) {
 						hitBy = hitByObjectInfo.globalType;
 					}
-					ScoreCounter.instance.updateTimePool(ScoreCounter.TimeAddition.KnockoutNoBoost);
+					ScoreCounter.instance.updateTimePool(ScoreCounter.TimeAddition.KnockoutNoBoost, 0f);
 					ScoreCounter.instance.updateChallengeScores(Gval.CHALLENGETYPE.HitEnemies, Gval.playerController.myGlobInfo.globalType, objGloInf.globalType, hitBy);
 	
 					ScoreCounter.instance.updateChallenge(Gval.CHALLENGETYPE.KnockOutEnemiesWithItem, Gval.playerController.myGlobInfo.globalType, 1, false, objGloInf.globalType, hitBy);
@@ -261,14 +261,14 @@ namespace CS.Boss
 					ScoreCounter.instance.updateChallenge(Gval.CHALLENGETYPE.KnockoutEnemiesWithBoost, Gval.playerController.myGlobInfo.globalType, 1, false, objGloInf.globalType, boost);
 					ScoreCounter.instance.analytic.num_knockoutBoost++;
 					ScoreCounter.instance.boostEnemiesKOd++;
-					ScoreCounter.instance.updateTimePool(ScoreCounter.TimeAddition.KnockoutBoost);
+					ScoreCounter.instance.updateTimePool(ScoreCounter.TimeAddition.KnockoutBoost, 0f);
 					if (Gval.playerController.activeBoost != Gval.GLOBALTYPE.None) {
 						ScoreCounter.instance.updateChallenge(Gval.CHALLENGETYPE.KnockoutEnemiesWithCharacterBoost, Gval.playerController.myGlobInfo.globalType, 1, false, objGloInf.globalType, boost);
 					} else if (Gval.playerController.activeGeneralBoost != Gval.GLOBALTYPE.None) {
 						ScoreCounter.instance.updateChallenge(Gval.CHALLENGETYPE.KnockoutEnemiesWithGeneralBoost, Gval.playerController.myGlobInfo.globalType, 1, false, objGloInf.globalType, boost);
 					}
 				} else {
-					ScoreCounter.instance.updateTimePool(ScoreCounter.TimeAddition.KnockoutNoBoost);
+					ScoreCounter.instance.updateTimePool(ScoreCounter.TimeAddition.KnockoutNoBoost, 0f);
 				}
 				GloFu.throwOutItems(ScoreCounter.instance.currentCombo, myTransform.position, ResLoad.instance.PrefabKoin);
 				knockOutObject(true, objGloInf.myCharacterInfo.RagdollExtraForce, collision.contacts[0].point - collision.transform.position, collision.transform.GetComponent<Rigidbody>().velocity.magnitude, true, true, Gval.DEATHEFFECTTYPE.PLAYERHIT);
@@ -308,7 +308,7 @@ namespace CS.Boss
 				}
 				
 				if (isPlayerShot) {
-					ScoreCounter.instance.updateTimePool(ScoreCounter.TimeAddition.KnockoutNoBoost);
+					ScoreCounter.instance.updateTimePool(ScoreCounter.TimeAddition.KnockoutNoBoost, 0f);
 					ScoreCounter.instance.updateChallengeScores(Gval.CHALLENGETYPE.HitEnemies, Gval.playerController.myGlobInfo.globalType, objGloInf.globalType, projectileHitBy);
 					ScoreCounter.instance.analytic.num_knockoutBoost++;
 				}
@@ -358,7 +358,7 @@ namespace CS.Boss
 			
 			//play zombie die audio
 			if (objGloInf.myCharacterInfo.deathClips.Length > 0) {
-				GloFu.playAudioInSpot(myTransform.position, ResLoad.instance.returnAudioFile(objGloInf.myCharacterInfo.deathClips[0]));
+				GloFu.playAudioInSpot(myTransform.position, ResLoad.instance.returnAudioFile(objGloInf.myCharacterInfo.deathClips[0]), 1f);
 			}
 			ObjectToRagdoll.TurnObjectToRagdoll(myTransform, forceDirection * (1 + extraRagdollForce * Random.Range((collisionForce - collisionForce/2.0f), collisionForce)), objGloInf.myCharacterInfo.deathCries[Random.Range(0,objGloInf.myCharacterInfo.deathCries.Length)], null);
 		}

@@ -1,0 +1,285 @@
+/*
+ * Keeps the per-level goal sets (ResLoad.MapLevelChallengeSet, stored in DatabaseEscape) and the
+ * level unlocks that depend on goals and stars. Created by GlobalController.Awake; instance is the
+ * last one created. Theme and level arguments are 0-based indexes into ResLoad.themeInfos, while the
+ * stored sets use the THEME value and the 1-based levelID.
+ * challengeId of a set: <= 1 normal play, 2..6 challenge stages, > 6 all goals done, >= 999999 boss fight.
+ */
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+
+public class ChallengeUpdater
+{
+    public static ChallengeUpdater instance;
+
+    // the daily event being played (Gval.DAILYEVENTTYPES value; completed = 1 when its goals are done)
+    public class ClientDailyEvent
+    {
+        public int dailyEventType;
+        public int completed;
+    }
+
+    [NonSerialized]
+    public ClientDailyEvent currentClientDailyEvent;
+
+    public ChallengeUpdater()
+    {
+        instance = this;
+    }
+
+    // the user's goal sets were (re)loaded: every unlocked level gets its set
+    public void init()
+    {
+        ThemeInfo[] themes = ResLoad.instance.themeInfos;
+        for (int t = 0; t < themes.Length; t++)
+        {
+            for (int l = 0; l < themes[t].levels.Length; l++)
+            {
+                if (ProgressPanelsV2.isLevelUnlocked((int)themes[t].theme, themes[t].levels[l].levelID))
+                {
+                    returnChallengeSet(t, l);
+                }
+            }
+        }
+    }
+
+    public ResLoad.MapLevelChallengeSet findChallengeSet(int themeIndex, int levelIndex)
+    {
+        if (!validLevel(themeIndex, levelIndex))
+            return null;
+        int themeId = (int)ResLoad.instance.themeInfos[themeIndex].theme;
+        int levelId = ResLoad.instance.themeInfos[themeIndex].levels[levelIndex].levelID;
+        List<ResLoad.MapLevelChallengeSet> sets = DatabaseEscape.instance.listChallengeSets;
+        for (int i = 0; i < sets.Count; i++)
+        {
+            if (sets[i].themeId == themeId && sets[i].levelId == levelId)
+                return sets[i];
+        }
+        return null;
+    }
+
+    // the current goal set of the level; a level without one gets its first set (the level's goals), saved
+    public ResLoad.MapLevelChallengeSet returnChallengeSet(int themeIndex, int levelIndex)
+    {
+        if (!validLevel(themeIndex, levelIndex))
+            return null;
+        ResLoad.MapLevelChallengeSet set = findChallengeSet(themeIndex, levelIndex);
+        if (set == null)
+        {
+            ThemeInfo theme = ResLoad.instance.themeInfos[themeIndex];
+            ThemeInfo.Challenge[] goals = theme.levels[levelIndex].Challenges;
+            set = new ResLoad.MapLevelChallengeSet((int)theme.theme, theme.levels[levelIndex].levelID, 1,
+                goals != null ? (ThemeInfo.Challenge[])goals.Clone() : null);
+            DatabaseEscape.instance.executeAsync(DatabaseEscape.instance.updateChallengeSet(Settings.instance.currentUserID, set, false));
+        }
+        return set;
+    }
+
+    // the goals of the selected level become the goals of the next run, and the goal view shows them
+    public void initChallengeData(RectTransform goalView)
+    {
+        ScoreCounter sc = ScoreCounter.instance;
+        ResLoad.MapLevelChallengeSet set = returnChallengeSet(GlobalController.currentThemeIndexValue, GlobalController.currentLevelIndexValue);
+
+        sc.currentRuntimeChallenges.Clear();
+        if (set != null && set.challengeSet != null)
+        {
+            for (int i = 0; i < set.challengeSet.Length; i++)
+            {
+                ThemeInfo.Challenge goal = set.challengeSet[i];
+                if (goal.challengeType == Gval.CHALLENGETYPE.NONE)
+                    continue;
+                goal.score = 0;
+                goal.completed = false;
+                sc.currentRuntimeChallenges.Add(goal);
+            }
+        }
+        int count = sc.currentRuntimeChallenges.Count;
+        sc.currentlyOngoingRuntimeChallenge = count > 0 ? sc.currentRuntimeChallenges[0] : new ThemeInfo.Challenge();
+
+        InfoView view = goalView.GetComponentInParent<InfoView>();
+        if (view == null)
+            return;
+        if (set != null && set.challengeId > 6)
+            view.showAllGoalsDone();
+        else if (count > 0)
+            view.updateChallengeStatus(count, sc.currentlyOngoingRuntimeChallenge.getDescription_goal(), false);
+    }
+
+    // unlocks every level whose star requirement is met, in later themes only once the previous boss is beaten
+    public void checkAndUnlockLevels()
+    {
+        if (GlobalController.currentGameMode == GlobalController.GAMEMODE.GAMEMODE_MULTIPLAYER_BATTLE)
+            return;
+        int stars = ScoreCounter.instance.playerLevel.level;
+        ThemeInfo[] themes = ResLoad.instance.themeInfos;
+        for (int t = 0; t < themes.Length; t++)
+        {
+            for (int l = 0; l < themes[t].levels.Length; l++)
+            {
+                if (themes[t].levels[l].restrictionValues.unlock_challengesCompleted > stars)
+                    continue;
+                if (t > 0 && !checkBossLevelAlreadyCompleted((ThemeInfo.THEME)t))
+                    continue;
+                GloFu.unlockLevelDataSave(t, l);
+            }
+        }
+    }
+
+    // whether the boss goal of that theme is done; a theme without a boss goal in the data has no gate
+    public bool checkBossLevelAlreadyCompleted(ThemeInfo.THEME theme)
+    {
+        Gval.CHALLENGETYPE bossGoal = bossGoalOf(theme);
+        if (bossGoal == Gval.CHALLENGETYPE.NONE)
+            return false;
+        int index = LEGACY_getCorrectLevelAchievementId(bossGoal);
+        return index < 0 || ResLoad.instance.levelAchievements.achievements[index].completed;
+    }
+
+    public int LEGACY_getCorrectLevelAchievementId(Gval.CHALLENGETYPE type)
+    {
+        if (ResLoad.instance.levelAchievements == null)
+            return -1;
+        ThemeInfo.Challenge[] goals = ResLoad.instance.levelAchievements.achievements;
+        for (int i = 0; i < goals.Length; i++)
+        {
+            if (goals[i].challengeType == type)
+                return i;
+        }
+        return -1;
+    }
+
+    // whether every goal of that level (0-based theme and level index) is done
+    public bool areAllLevelOneGoalsCompleted(int themeIndex, int levelIndex)
+    {
+        if (!validLevel(themeIndex, levelIndex) || ResLoad.instance.levelAchievements == null)
+            return false;
+        ThemeInfo.THEME theme = ResLoad.instance.themeInfos[themeIndex].theme;
+        int levelId = ResLoad.instance.themeInfos[themeIndex].levels[levelIndex].levelID;
+        bool any = false;
+        ThemeInfo.Challenge[] goals = ResLoad.instance.levelAchievements.achievements;
+        for (int i = 0; i < goals.Length; i++)
+        {
+            if (goals[i].themeRestriction != theme || goals[i].levelRestriction != levelId)
+                continue;
+            if (!goals[i].completed)
+                return false;
+            any = true;
+        }
+        return any;
+    }
+
+    // old saves unlocked levels by player level (restrictionValues.playerLevel): keep those levels open
+    public void LEGACY_checkUpdateLevelUnlocksAndStarBasedOnPlayerLevel()
+    {
+        int playerLevel = ScoreCounter.instance.playerLevel.level;
+        ThemeInfo[] themes = ResLoad.instance.themeInfos;
+        for (int t = 0; t < themes.Length; t++)
+        {
+            for (int l = 0; l < themes[t].levels.Length; l++)
+            {
+                int legacyLevel = themes[t].levels[l].restrictionValues.playerLevel;
+                if (legacyLevel > 0 && legacyLevel <= playerLevel)
+                    GloFu.unlockLevelDataSave(t, l);
+            }
+        }
+    }
+
+    // a defence stage starts with its Defend_object goal (MainController drops to single run otherwise):
+    // stored sets from older versions get that goal moved to the front
+    public void LEGACY_checkDefenceModeCatapultStatus()
+    {
+        List<ResLoad.MapLevelChallengeSet> sets = DatabaseEscape.instance.listChallengeSets;
+        for (int i = sets.Count - 1; i >= 0; i--)
+        {
+            ResLoad.MapLevelChallengeSet set = sets[i];
+            if (set.challengeSet == null || set.challengeSet.Length < 2 || set.challengeId < 1 || set.challengeId >= 999998)
+                continue;
+            int themeIndex = set.themeId - 1;
+            int levelIndex = set.levelId - 1;
+            if (!validLevel(themeIndex, levelIndex))
+                continue;
+            ThemeInfo.LevelID level = ResLoad.instance.themeInfos[themeIndex].levels[levelIndex];
+            if (level.challengeBasedLevelSettings == null
+                || level.getCorrectChallengeBasedLevelSetting(set.challengeId).gameMode != GlobalController.GAMEMODE.GAMEMODE_DEFENCE)
+                continue;
+            int defend = Array.FindIndex(set.challengeSet, c => c.challengeType == Gval.CHALLENGETYPE.Defend_object);
+            if (defend <= 0)
+                continue;
+            ThemeInfo.Challenge goal = set.challengeSet[defend];
+            Array.Copy(set.challengeSet, 0, set.challengeSet, 1, defend);
+            set.challengeSet[0] = goal;
+            DatabaseEscape.instance.executeAsync(DatabaseEscape.instance.updateChallengeSet(Settings.instance.currentUserID, set, true));
+        }
+    }
+
+    // the next theme is already open, so its previous boss was beaten: mark that boss goal done and save it
+    public void LEGACY_setBossLevelGoalCompleted(ThemeInfo.THEME theme)
+    {
+        int index = LEGACY_getCorrectLevelAchievementId(bossGoalOf(theme));
+        if (index < 0)
+            return;
+        ThemeInfo.Challenge[] goals = ResLoad.instance.levelAchievements.achievements;
+        if (goals[index].completed)
+            return;
+        goals[index].score = goals[index].getCompletionMax_goal();
+        goals[index].completed = true;
+        bool update = !float.IsNaN(goals[index].savedScore);
+        goals[index].savedScore = goals[index].score;
+        DatabaseEscape.instance.executeAsync(DatabaseEscape.instance.updateLevelAchievement(Settings.instance.currentUserID, goals[index].id, goals[index].score, update));
+    }
+
+    // characters whose star requirement is met (and that are not premium) get unlocked
+    public void LEGACY_checkAllCharactersForProgressHasBeenUnlocked()
+    {
+        int stars = ScoreCounter.instance.playerLevel.level;
+        CharacterInfoAsset[] characters = ResLoad.instance.CharacterAssets.characters;
+        for (int i = 0; i < characters.Length; i++)
+        {
+            if (characters[i].restrictionValues.unlock_challengesCompleted <= stars && !characters[i].restrictionValues.premiumCharacter)
+                GloFu.unlockCharacterDataSave(characters[i].myType, ProgressPanelsV2.instance.transform);
+        }
+    }
+
+    // helpers (general boosts) whose star requirement is met get unlocked
+    public void LEGACY_checkAllHelpersForProgressHasBeenUnlocked()
+    {
+        int stars = ScoreCounter.instance.playerLevel.level;
+        BoostInfoAsset.Boost[] boosts = ResLoad.instance.generalBoostInfo.boosts;
+        for (int i = 0; i < boosts.Length; i++)
+        {
+            if (boosts[i].unlocked)
+                continue;
+            for (int j = 0; j < boosts[i].boostLevels.Length; j++)
+            {
+                int needed = boosts[i].boostLevels[j].restrictionValues.unlock_challengesCompleted;
+                if (needed != 0 && needed <= stars)
+                {
+                    GloFu.unlockHelperDataSave(boosts[i].myGlobalType, ProgressPanelsV2.instance.transform);
+                    boosts[i].unlocked = true;
+                    break;
+                }
+            }
+        }
+    }
+
+    static Gval.CHALLENGETYPE bossGoalOf(ThemeInfo.THEME theme)
+    {
+        switch (theme)
+        {
+            case ThemeInfo.THEME.FOREST: return Gval.CHALLENGETYPE.DefeatForestBoss;
+            case ThemeInfo.THEME.WILDWEST: return Gval.CHALLENGETYPE.DefeatDesertBoss;
+            case ThemeInfo.THEME.ARCTIC: return Gval.CHALLENGETYPE.DefeatArcticBoss;
+            case ThemeInfo.THEME.ORIENTAL: return Gval.CHALLENGETYPE.DefeatOrientalBoss;
+        }
+        return Gval.CHALLENGETYPE.NONE;
+    }
+
+    static bool validLevel(int themeIndex, int levelIndex)
+    {
+        ThemeInfo[] themes = ResLoad.instance.themeInfos;
+        return DatabaseEscape.instance != null && themeIndex >= 0 && themeIndex < themes.Length
+            && levelIndex >= 0 && levelIndex < themes[themeIndex].levels.Length;
+    }
+}

@@ -1,0 +1,47 @@
+/*
+ * Destroys its GameObject once time seconds have passed; with needsToBeInvisible it also waits
+ * until none of the object's renderers is seen by a camera. PersistentPhysicsObject adds it to a
+ * prop that left the level and then clones that prop, so the respawned clone (the copy that gets
+ * enlargeObject) drops its inherited copy of this component.
+ */
+using UnityEngine;
+
+public class DestroyAfterTime : MonoBehaviour
+{
+    public float time = 1f;
+    public bool needsToBeInvisible;
+
+    float timeLeft;
+    Renderer[] renderers;
+
+    void Start()
+    {
+        if (GetComponent<enlargeObject>() != null)
+        {
+            Destroy(this);
+            return;
+        }
+        timeLeft = time;
+        renderers = GetComponentsInChildren<Renderer>();
+    }
+
+    void Update()
+    {
+        timeLeft -= Time.deltaTime;
+        if (timeLeft > 0f)
+        {
+            return;
+        }
+        if (needsToBeInvisible)
+        {
+            for (int i = 0; i < renderers.Length; i++)
+            {
+                if (renderers[i] != null && renderers[i].isVisible)
+                {
+                    return;
+                }
+            }
+        }
+        Destroy(gameObject);
+    }
+}

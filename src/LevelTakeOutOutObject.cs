@@ -1,0 +1,41 @@
+/*
+ * Parent of an object carried by Lumber_George_carrier enemies. Each carrier reports its knockout;
+ * when the last one is gone the carried object is dropped: the group's animation stops and the
+ * remaining bodies fall under physics.
+ */
+using UnityEngine;
+
+public class LevelTakeOutOutObject : MonoBehaviour
+{
+    int holdersLeft;
+
+    void Awake()
+    {
+        holdersLeft = GetComponentsInChildren<Lumber_George_carrier>(true).Length;
+    }
+
+    public void HolderKnockedOut()
+    {
+        holdersLeft--;
+        if (holdersLeft > 0)
+        {
+            return;
+        }
+        Animator groupAnim = GetComponent<Animator>();
+        if (groupAnim != null)
+        {
+            groupAnim.enabled = false;
+        }
+        Rigidbody[] bodies = GetComponentsInChildren<Rigidbody>();
+        for (int i = 0; i < bodies.Length; i++)
+        {
+            if (bodies[i].GetComponent<Lumber_George_carrier>() != null)
+            {
+                continue;
+            }
+            bodies[i].isKinematic = false;
+            bodies[i].useGravity = true;
+        }
+        enabled = false;
+    }
+}
