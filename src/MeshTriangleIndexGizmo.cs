@@ -20,4 +20,19 @@ public class MeshTriangleIndexGizmo : MonoBehaviour {
 	void Update () {
 	
 	}
+
+    // Outlines triangle highlightTri, pulled in toward its middle by highLightSmaller so it stands out from the
+    // mesh's own edges (the index labels at fontSize are the editor's Handles, which the player has not).
+    void OnDrawGizmos () {
+        if (!drawGizmo) return;
+        Mesh mesh = GetComponent<MeshFilter>().sharedMesh;
+        int[] tris = mesh.triangles;
+        if (highlightTri < 0 || highlightTri * 3 + 2 >= tris.Length) return;
+        Vector3[] verts = mesh.vertices;
+        Vector3[] corners = new Vector3[3];
+        for (int i = 0; i < 3; i++) corners[i] = transform.TransformPoint(verts[tris[highlightTri * 3 + i]]);
+        Vector3 middle = (corners[0] + corners[1] + corners[2]) / 3f;
+        for (int i = 0; i < 3; i++) corners[i] = Vector3.Lerp(corners[i], middle, highLightSmaller);
+        for (int i = 0; i < 3; i++) Gizmos.DrawLine(corners[i], corners[(i + 1) % 3]);
+    }
 }

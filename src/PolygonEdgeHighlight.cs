@@ -106,6 +106,7 @@ public class PolygonEdgeHighlight : MonoBehaviour {
     public void generate()
     {
         generated = true;
+        myTransform = transform; // PolygonConstellation.Awake may call this before this object's Awake
 
         getPointsBasedOnPreference();
 

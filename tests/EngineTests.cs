@@ -20,7 +20,7 @@ namespace Tests
             child.transform.SetParent(parent.transform);
             child.AddComponent<PingPongPosition>();
 
-            PlayerLoop.Run(300);
+            PlayerLoop.Run(150);
 
             Vector3 p = child.transform.position;
             Assert.InRange(p.x, 3.9f, 4.1f);

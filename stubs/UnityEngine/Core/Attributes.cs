@@ -30,6 +30,13 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
     public class HideInInspector : Attribute { }
 
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class RequireComponent : Attribute
+    {
+        public Type m_Type0;
+        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+    }
+
     [AttributeUsage(AttributeTargets.Class)]
     public class ExecuteInEditMode : Attribute { }
 

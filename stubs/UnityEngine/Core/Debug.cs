@@ -1,5 +1,5 @@
 // Stand-in for Unity's Debug and UnityException: written from Unity's documented behaviour. Messages go to
-// standard error; drawing calls draw nothing (there is no renderer) and are kept for the last frame.
+// standard error; drawing calls draw nothing (there is no renderer).
 using System;
 
 namespace UnityEngine

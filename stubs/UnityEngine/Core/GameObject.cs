@@ -107,6 +107,8 @@ namespace UnityEngine
                 transformValue = t;
                 return t;
             }
+            foreach (RequireComponent req in (RequireComponent[])type.GetCustomAttributes(typeof(RequireComponent), true))
+                if (GetComponent(req.m_Type0) == null) AddComponentRaw(req.m_Type0);
             Component c = (Component)Activator.CreateInstance(type, true);
             c.Attach(this);
             ComponentList.Add(c);

@@ -1,7 +1,7 @@
 // Stand-in for Unity's player loop (the engine's own frame loop, not a Unity API class): it runs the
 // messages by name as Unity does (Awake/OnEnable when added or activated, Start before the first Update,
 // FixedUpdate/Update/LateUpdate, OnDisable/OnDestroy), coroutines, Invoke, deferred Destroy and scene loads.
-// The host (examples/Start, the tests) calls Frame/Run/RunUntil.
+// The host (examples/Start, the tests) calls Frame/Run/RunUntil. Frames keep pace with real time.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -56,12 +56,20 @@ namespace UnityEngine
             objects.Clear(); coroutines.Clear(); invokes.Clear(); pendingDestroys.Clear(); Exceptions.Clear();
             QuitRequested = false; HasQuit = false;
             Time.Reset();
+            clockOffset = clock.Elapsed.TotalSeconds;
             Resources.Reset();
             SceneManager.Reset();
         }
 
+        static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        static double clockOffset;
+
         public static void Frame()
         {
+            // Frames keep pace with real time, as Unity's do: the game's own threads (the database,
+            // the network) and its timeouts count on it.
+            double ahead = Time.unscaledTime - (clock.Elapsed.TotalSeconds - clockOffset);
+            if (ahead > 0) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(ahead));
             Time.BeginFrame();
             RunStarts();
             while (Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-6f)
@@ -76,6 +84,8 @@ namespace UnityEngine
             RunInvokes();
             ResumeCoroutines(Phase.Update);
             Broadcast("LateUpdate");
+            Render();
+            Broadcast("OnGUI");
             ResumeCoroutines(Phase.EndOfFrame);
             ProcessDestroys();
             SceneManager.ProcessPending();
@@ -166,6 +176,17 @@ namespace UnityEngine
                 foreach (Component c in go.ComponentList.ToArray())
                     if (c is MonoBehaviour m && m.started && m.enabledValue && !m.destroyed && go.activeInHierarchy)
                         Send(m, message, null, false);
+            }
+        }
+
+        // Each enabled camera "renders": the scripts on its object get OnPreRender and OnPostRender.
+        static void Render()
+        {
+            foreach (Camera cam in Object.FindObjectsOfType<Camera>())
+            {
+                MonoBehaviour[] scripts = cam.GetComponents<MonoBehaviour>();
+                foreach (MonoBehaviour m in scripts) if (m.enabledValue && m.started) Send(m, "OnPreRender", null, false);
+                foreach (MonoBehaviour m in scripts) if (m.enabledValue && m.started && !m.destroyed) Send(m, "OnPostRender", null, false);
             }
         }
 

@@ -40,7 +40,10 @@ namespace UnityEngine
             set { skinValue = value; }
         }
 
-        /// <summary>Draws nothing here.</summary>
-        public static void DrawTexture(Rect position, Texture image) { }
+        /// <summary>Stand-in only: what DrawTexture was given, for the host that sends OnGUI (it clears the list first).</summary>
+        public static readonly System.Collections.Generic.List<(Rect position, Texture image)> Drawn = new System.Collections.Generic.List<(Rect, Texture)>();
+
+        /// <summary>Draws nothing here: the call is kept in Drawn.</summary>
+        public static void DrawTexture(Rect position, Texture image) { Drawn.Add((position, image)); }
     }
 }

@@ -331,12 +331,16 @@ namespace UnityEngine
         public static void Blit(Texture source, RenderTexture dest, Material mat, int pass) { }
     }
 
+    // Nothing is drawn: each call is kept in Drawn (stand-in only) in the colour set at the time, for the host that
+    // plays the editor's scene view; it clears Drawn before it sends OnDrawGizmos.
     public static class Gizmos
     {
+        public static readonly List<(string shape, Vector3 a, Vector3 b, float radius, Color color)> Drawn = new List<(string, Vector3, Vector3, float, Color)>();
         public static Color color { get; set; } = Color.white;
-        public static void DrawLine(Vector3 from, Vector3 to) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
+        public static void DrawLine(Vector3 from, Vector3 to) { Drawn.Add(("line", from, to, 0f, color)); }
+        public static void DrawWireCube(Vector3 center, Vector3 size) { Drawn.Add(("wirecube", center, size, 0f, color)); }
+        public static void DrawWireSphere(Vector3 center, float radius) { Drawn.Add(("wiresphere", center, Vector3.zero, radius, color)); }
+        public static void DrawSphere(Vector3 center, float radius) { Drawn.Add(("sphere", center, Vector3.zero, radius, color)); }
     }
 
     public static class QualitySettings

@@ -20,6 +20,7 @@ namespace UnityEngine
         }
     }
 
+    [RequireComponent(typeof(MeshRenderer))]
     public sealed class TextMesh : Component
     {
         [field: SerializeField] public string text { get; set; } = "";

@@ -1,0 +1,200 @@
+// Scene "init" as the host builds it: the persistent menu hierarchy under MainMenu, with the game's
+// own components and the references between them that a scene file would hold. Objects are made
+// inactive and activated at the end, so that every Awake sees its references set, as in Unity; the
+// order of the children is the order of the Awake calls (GlobalController comes last).
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using static Start.Build;
+
+namespace Start
+{
+    public static class MenuScene
+    {
+        public static void Build(GameObject root)
+        {
+            Transform r = root.transform;
+            MainMenu mainMenu = root.AddComponent<MainMenu>();
+
+            // cameras and listener
+            Camera menuCam = Add<Camera>("MenuCamera", r);
+            Camera backgroundCam = Add<Camera>("BackgroundCamera", r);
+            Camera characterCam = Add<Camera>("CharacterDisplayCamera", r);
+            Obj("CharacterHole", characterCam.transform, typeof(MeshRenderer));
+            mainMenu.cameraMainMenu = menuCam.transform;
+            mainMenu.backgroundCam = backgroundCam;
+            mainMenu.characterDisplayCamera = characterCam.transform;
+            mainMenu.audioListener = Obj("AudioListener", r, typeof(AudioListener)).transform;
+            mainMenu.matCharacterHole = new Material(Shader.Find("Standard"));
+
+            // the UI: Hide holds the menu canvas and the event system
+            GameObject hide = Obj("Hide", r);
+            mainMenu.hide = hide;
+            Obj("EventSystem", hide.transform, typeof(EventSystem), typeof(StandaloneInputModule));
+            RectTransform canvas = Ui("MenuCanvas", hide.transform, typeof(Canvas));
+            mainMenu.menuCanvas = canvas;
+            mainMenu.imageDarken = Ui("Darken", canvas, typeof(RawImage)).GetComponent<RawImage>();
+            mainMenu.characterholder = Obj("CharacterHolder", r, typeof(NotificationEventListener)).transform;
+            mainMenu.helperholder = Obj("HelperHolder", r).transform;
+
+            Settings settings = Add<Settings>("Settings", r);
+            settings.features = Asset<FeatureOnOff>("Data/FeatureOnOff");
+            settings.qualitySelect = Ui("QualitySelect", canvas);
+            settings.languageSelect = Ui("LanguageSelect", canvas);
+
+            Obj("DatabaseEscape", r, typeof(DatabaseEscape));
+            BuildResLoad(r);
+            BuildAudio(r);
+
+            TableMap tableMap = BuildTableMap(r);
+            BuildProgressPanels(r, canvas, tableMap, settings);
+            Add<MenuPanels>("MenuPanels", canvas);
+            BuildFoxGuide(r);
+
+            GameObject net = Obj("Network", r, typeof(PacketHandlerEscape), typeof(Network.NetworkClient));
+            Obj("NotificationEventDispatcher", r, typeof(NotificationEventDispatcher));
+            Obj("InputHandler", r, typeof(InputHandler));
+            mainMenu.mapPathController = BuildMapPaths(r);
+
+            GameObject global = Obj("GlobalController", r);
+            global.tag = "GlobCont";
+            global.AddComponent<ScoreCounter>();
+            GlobalController gc = global.AddComponent<GlobalController>();
+            gc.myGamezSDK = Obj("MyGamezSDK", r);
+        }
+
+        static void BuildResLoad(Transform r)
+        {
+            ResLoad res = Add<ResLoad>("ResLoad", r);
+            res.themeInfos = new[]
+            {
+                Asset<ThemeInfo>("Data/ThemeInfo_Forest"), Asset<ThemeInfo>("Data/ThemeInfo_WildWest"),
+                Asset<ThemeInfo>("Data/ThemeInfo_Arctic"), Asset<ThemeInfo>("Data/ThemeInfo_Oriental"),
+            };
+            res.CharacterAssets = Asset<CharacterAssets>("Data/CharacterAssets");
+            res.generalBoostInfo = Asset<BoostInfoAsset>("Data/GeneralBoostInfo");
+            res.achievementsAsset = Asset<Achievements>("Data/Achievements");
+            res.accessoryManager = Asset<AccessoryManager>("Data/AccessoryManager");
+            res.generalConfigsAsset = Asset<GeneralConfigsAsset>("Data/GeneralConfigsAsset");
+            res.globalTypeInfoAsset = Asset<GlobalTypeInfoAsset>("Data/GlobalTypeInfoAsset");
+            res.effAssets = Asset<effectsAssets>("Data/effectsAssets");
+            res.nativeStringsAsset = Asset<PlatformNativeStringsAsset>("Data/PlatformNativeStringsAsset");
+            res.challengesInfoAsset = Asset<ChallengesInfoAsset>("Data/ChallengesInfoAsset");
+            res.levelControllerMenuPrefab = Asset<Transform>("Prefabs/Menu/LevelControllerMenu");
+            // effect and text animators: Start clones their parents
+            res.EffectAnimators = new[] { Obj("EffectAnimator", Obj("EffectAnimators", r).transform, typeof(Animator)) };
+            res.TextAnimators = new[] { Obj("TextAnimator", Obj("TextAnimators", r).transform, typeof(Animator)) };
+        }
+
+        static void BuildAudio(Transform r)
+        {
+            GameObject audio = Obj("AudioLoading", r);
+            audio.SetActive(false);
+            for (int i = 0; i < 3; i++) Obj("Audio" + i, audio.transform, typeof(AudioSource));
+            audio.AddComponent<AudioLoading>();
+            audio.SetActive(true);
+        }
+
+        static TableMap BuildTableMap(Transform r)
+        {
+            GameObject go = Obj("TableMap", r);
+            go.SetActive(false);
+            TableMap map = go.AddComponent<TableMap>();
+            map.myCam = Add<Camera>("MapCamera", go.transform);
+            map.myCam.transform.position = new Vector3(0f, 30f, -20f);
+            map.cameraBoundsParent = Obj("CameraBounds", go.transform).transform;
+            for (int i = 0; i < 8; i++)
+                Obj("Bound" + i, map.cameraBoundsParent).transform.position = new Vector3((i & 1) * 100f - 50f, 0f, (i >> 1) * 30f - 45f);
+            map.autowanderBoundsParent = Obj("AutowanderBounds", go.transform).transform;
+            Obj("Bounds0", map.autowanderBoundsParent, typeof(rangedPosition));
+            map.themeLevelAreas = new Transform[4];
+            map.themeRouteControllers = new WorldMapRouteController[4];
+            for (int i = 0; i < 4; i++)
+            {
+                map.themeLevelAreas[i] = Obj("ThemeArea" + i, go.transform).transform;
+                map.themeRouteControllers[i] = Add<WorldMapRouteController>("Routes" + i, go.transform);
+            }
+            go.SetActive(true);
+            return map;
+        }
+
+        static void BuildProgressPanels(Transform r, RectTransform canvas, TableMap tableMap, Settings settings)
+        {
+            GameObject go = Obj("ProgressPanelsV2", canvas);
+            go.SetActive(false);
+            ProgressPanelsV2 pp = go.AddComponent<ProgressPanelsV2>();
+            pp.tableMap = tableMap;
+            pp.settingsPanel = settings;
+            // the main header: [1] energy (text at 2, indicator at 3), [2] koins, [3] diamonds, [5] level, [6] header text
+            pp.MainHeaderIndicator = Ui("MainHeader", canvas);
+            for (int i = 0; i < 7; i++)
+            {
+                RectTransform h = Ui("Header" + i, pp.MainHeaderIndicator, typeof(AnimatedMenuElement));
+                Children(h, 2);
+                Text("Text", h);
+                Ui("Indicator", h);
+            }
+            Text("LevelText", Ui("Level", pp.MainHeaderIndicator.GetChild(5).GetChild(0)));
+            pp.betaText = Text("BetaText", canvas);
+            pp.challengeStarCountHeader = Text("StarCount", Ui("StarHeader", canvas));
+            pp.levelUnlockCostText = Text("LevelUnlockCost", canvas);
+            pp.characterUnlockCostText = Text("CharacterUnlockCost", canvas);
+            pp.FeedView = Ui("FeedView", canvas, typeof(FeedView));
+            pp.floatingTextHolder = Ui("FloatingTexts", canvas);
+            pp.characterHolder = Obj("CharacterHolderPP", r).transform;
+            pp.characterDisplay = Ui("CharacterDisplay", canvas, typeof(AnimatedMenuElement));
+            pp.characterSelect = Ui("CharacterSelect", canvas);
+            pp.infoView = Ui("InfoView", canvas, typeof(InfoView)).GetComponent<InfoView>();
+            pp.SelectObjectsPanel = Ui("SelectObjectsPanel", canvas, typeof(SelectObjectsPanel)).GetComponent<SelectObjectsPanel>();
+            pp.grayscaleMaterial = Asset<Material>("Materials/Grayscale");
+            pp.facebookPanel = Ui("FacebookPanel", canvas);
+            pp.twitterPanel = Ui("TwitterPanel", canvas);
+            pp.ButtonMap_Multiplayer = Ui("ButtonMap_Multiplayer", canvas);
+            pp.ButtonMap_UpgradeCharacter = Ui("ButtonMap_UpgradeCharacter", canvas);
+            pp.ButtonMap_secondaryboostbutton = Ui("ButtonMap_secondaryboostbutton", canvas);
+            pp.ButtonMap_AccessorysButton = Ui("ButtonMap_AccessorysButton", canvas);
+            pp.backgroundImages = new[]
+            {
+                Obj("Background0", r, typeof(MeshRenderer), typeof(AnimatedMenuElement)).GetComponent<AnimatedMenuElement>(),
+                Obj("Background1", r, typeof(MeshRenderer), typeof(AnimatedMenuElement)).GetComponent<AnimatedMenuElement>(),
+            };
+            // one AnimatedMenu a menu screen, and the group of every hideable element
+            int screens = System.Enum.GetValues(typeof(ProgressPanelsV2.MenuScreen)).Length;
+            pp.menuScreens = new AnimatedMenu[screens];
+            for (int i = 0; i < screens; i++)
+            {
+                RectTransform screen = Ui("Screen_" + (ProgressPanelsV2.MenuScreen)i, canvas, typeof(AnimatedMenu));
+                pp.menuScreens[i] = screen.GetComponent<AnimatedMenu>();
+            }
+            pp.allHideableElements = Ui("AllHideable", canvas, typeof(AnimatedMenu)).GetComponent<AnimatedMenu>();
+            go.SetActive(true);
+        }
+
+        static void BuildFoxGuide(Transform r)
+        {
+            GameObject go = Obj("FoxGuide", r);
+            go.SetActive(false);
+            RectTransform canvas = Ui("FoxCanvas", go.transform, typeof(Canvas));
+            Obj("Fox", canvas, typeof(Animator));
+            Text("FoxText", canvas);
+            go.AddComponent<foxGuide>();
+            go.SetActive(true);
+        }
+
+        static mapPathController BuildMapPaths(Transform r)
+        {
+            GameObject go = Obj("MapPaths", r);
+            go.SetActive(false);
+            mapPathController paths = go.AddComponent<mapPathController>();
+            paths.ThemeMapPath = new Transform[4];
+            paths.starIndications = new Transform[4];
+            for (int i = 0; i < 4; i++)
+            {
+                paths.ThemeMapPath[i] = Obj("MapPath" + i, go.transform, typeof(mapPath)).transform;
+                paths.starIndications[i] = Obj("Stars" + i, go.transform).transform;
+            }
+            go.SetActive(true);
+            return paths;
+        }
+    }
+}
