@@ -16,42 +16,41 @@ namespace Start
             Transform r = root.transform;
             MainMenu mainMenu = root.AddComponent<MainMenu>();
 
+            Settings settings = Add<Settings>("Settings", r);
+            settings.features = Asset<FeatureOnOff>("Data/FeatureOnOff");
+            Obj("DatabaseEscape", r, typeof(DatabaseEscape));
+            BuildResLoad(r);
+            BuildAudio(r);
+
             // cameras and listener
             Camera menuCam = Add<Camera>("MenuCamera", r);
             Camera backgroundCam = Add<Camera>("BackgroundCamera", r);
             Camera characterCam = Add<Camera>("CharacterDisplayCamera", r);
             Obj("CharacterHole", characterCam.transform, typeof(MeshRenderer));
+            characterCam.gameObject.SetActive(false);
             mainMenu.cameraMainMenu = menuCam.transform;
             mainMenu.backgroundCam = backgroundCam;
             mainMenu.characterDisplayCamera = characterCam.transform;
             mainMenu.audioListener = Obj("AudioListener", r, typeof(AudioListener)).transform;
             mainMenu.matCharacterHole = new Material(Shader.Find("Standard"));
+            mainMenu.characterholder = Obj("CharacterHolder", r, typeof(NotificationEventListener)).transform;
+            mainMenu.helperholder = Obj("HelperHolder", r).transform;
+            TableMap tableMap = BuildTableMap(r);
 
-            // the UI: Hide holds the menu canvas and the event system
+            // the UI: Hide holds the event system and the menu canvas
             GameObject hide = Obj("Hide", r);
             mainMenu.hide = hide;
             Obj("EventSystem", hide.transform, typeof(EventSystem), typeof(StandaloneInputModule));
             RectTransform canvas = Ui("MenuCanvas", hide.transform, typeof(Canvas));
             mainMenu.menuCanvas = canvas;
             mainMenu.imageDarken = Ui("Darken", canvas, typeof(RawImage)).GetComponent<RawImage>();
-            mainMenu.characterholder = Obj("CharacterHolder", r, typeof(NotificationEventListener)).transform;
-            mainMenu.helperholder = Obj("HelperHolder", r).transform;
-
-            Settings settings = Add<Settings>("Settings", r);
-            settings.features = Asset<FeatureOnOff>("Data/FeatureOnOff");
             settings.qualitySelect = Ui("QualitySelect", canvas);
             settings.languageSelect = Ui("LanguageSelect", canvas);
-
-            Obj("DatabaseEscape", r, typeof(DatabaseEscape));
-            BuildResLoad(r);
-            BuildAudio(r);
-
-            TableMap tableMap = BuildTableMap(r);
             BuildProgressPanels(r, canvas, tableMap, settings);
             Add<MenuPanels>("MenuPanels", canvas);
-            BuildFoxGuide(r);
 
-            GameObject net = Obj("Network", r, typeof(PacketHandlerEscape), typeof(Network.NetworkClient));
+            BuildFoxGuide(r);
+            Obj("Network", r, typeof(PacketHandlerEscape), typeof(Network.NetworkClient));
             Obj("NotificationEventDispatcher", r, typeof(NotificationEventDispatcher));
             Obj("InputHandler", r, typeof(InputHandler));
             mainMenu.mapPathController = BuildMapPaths(r);
@@ -127,25 +126,24 @@ namespace Start
             pp.settingsPanel = settings;
             // the main header: [1] energy (text at 2, indicator at 3), [2] koins, [3] diamonds, [5] level, [6] header text
             pp.MainHeaderIndicator = Ui("MainHeader", canvas);
-            for (int i = 0; i < 7; i++)
+            for (int i = 0; i < 6; i++)
             {
                 RectTransform h = Ui("Header" + i, pp.MainHeaderIndicator, typeof(AnimatedMenuElement));
                 Children(h, 2);
                 Text("Text", h);
                 Ui("Indicator", h);
             }
-            Text("LevelText", Ui("Level", pp.MainHeaderIndicator.GetChild(5).GetChild(0)));
+            Text("LevelText", pp.MainHeaderIndicator.GetChild(5).GetChild(0));
+            Text("HeaderText", pp.MainHeaderIndicator);
             pp.betaText = Text("BetaText", canvas);
             pp.challengeStarCountHeader = Text("StarCount", Ui("StarHeader", canvas));
             pp.levelUnlockCostText = Text("LevelUnlockCost", canvas);
             pp.characterUnlockCostText = Text("CharacterUnlockCost", canvas);
             pp.FeedView = Ui("FeedView", canvas, typeof(FeedView));
+            pp.FeedView.GetComponent<FeedView>().FeedLayout = Ui("FeedLayout", pp.FeedView);
             pp.floatingTextHolder = Ui("FloatingTexts", canvas);
             pp.characterHolder = Obj("CharacterHolderPP", r).transform;
             pp.characterDisplay = Ui("CharacterDisplay", canvas, typeof(AnimatedMenuElement));
-            pp.characterSelect = Ui("CharacterSelect", canvas);
-            pp.infoView = Ui("InfoView", canvas, typeof(InfoView)).GetComponent<InfoView>();
-            pp.SelectObjectsPanel = Ui("SelectObjectsPanel", canvas, typeof(SelectObjectsPanel)).GetComponent<SelectObjectsPanel>();
             pp.grayscaleMaterial = Asset<Material>("Materials/Grayscale");
             pp.facebookPanel = Ui("FacebookPanel", canvas);
             pp.twitterPanel = Ui("TwitterPanel", canvas);
@@ -158,15 +156,24 @@ namespace Start
                 Obj("Background0", r, typeof(MeshRenderer), typeof(AnimatedMenuElement)).GetComponent<AnimatedMenuElement>(),
                 Obj("Background1", r, typeof(MeshRenderer), typeof(AnimatedMenuElement)).GetComponent<AnimatedMenuElement>(),
             };
-            // one AnimatedMenu a menu screen, and the group of every hideable element
-            int screens = System.Enum.GetValues(typeof(ProgressPanelsV2.MenuScreen)).Length;
+            // one AnimatedMenu a menu screen, each showing one panel; allHideableElements hides them all
+            int screens = (int)ProgressPanelsV2.MenuScreen.COUNT;
             pp.menuScreens = new AnimatedMenu[screens];
+            AnimatedMenuElement[] panels = new AnimatedMenuElement[screens];
             for (int i = 0; i < screens; i++)
             {
                 RectTransform screen = Ui("Screen_" + (ProgressPanelsV2.MenuScreen)i, canvas, typeof(AnimatedMenu));
                 pp.menuScreens[i] = screen.GetComponent<AnimatedMenu>();
+                panels[i] = Ui("Panel", screen, typeof(AnimatedMenuElement)).GetComponent<AnimatedMenuElement>();
+                panels[i].gameObject.SetActive(false);
             }
             pp.allHideableElements = Ui("AllHideable", canvas, typeof(AnimatedMenu)).GetComponent<AnimatedMenu>();
+            pp.allHideableElements.elements = panels;
+            // the character select screen's panel holds the selection and the info view
+            Transform select = panels[(int)ProgressPanelsV2.MenuScreen.CharacterSelect].transform;
+            pp.characterSelect = Ui("CharacterSelect", select);
+            pp.infoView = Ui("InfoView", select, typeof(InfoView)).GetComponent<InfoView>();
+            pp.SelectObjectsPanel = Ui("SelectObjectsPanel", select, typeof(SelectObjectsPanel)).GetComponent<SelectObjectsPanel>();
             go.SetActive(true);
         }
 
@@ -181,20 +188,48 @@ namespace Start
             go.SetActive(true);
         }
 
+        // one path a theme, from the map's start to the theme's level button, drawn dot by dot; the
+        // scene holds a copy of each theme's path prefab, which the controller makes anew on a reset
         static mapPathController BuildMapPaths(Transform r)
         {
             GameObject go = Obj("MapPaths", r);
             go.SetActive(false);
             mapPathController paths = go.AddComponent<mapPathController>();
+            Transform[] prefabs = new Transform[4];
+            using (PlayerLoop.Assets())
+                for (int t = 0; t < 4; t++) prefabs[t] = MapPath(t);
+            paths.ForestMapPathPrefab = prefabs[0];
+            paths.wildWestMapPathPrefab = prefabs[1];
+            paths.ArcticMapPathPrefab = prefabs[2];
+            paths.OrientalMapPathPrefab = prefabs[3];
             paths.ThemeMapPath = new Transform[4];
             paths.starIndications = new Transform[4];
-            for (int i = 0; i < 4; i++)
+            for (int t = 0; t < 4; t++)
             {
-                paths.ThemeMapPath[i] = Obj("MapPath" + i, go.transform, typeof(mapPath)).transform;
-                paths.starIndications[i] = Obj("Stars" + i, go.transform).transform;
+                paths.ThemeMapPath[t] = Object.Instantiate(prefabs[t], go.transform);
+                paths.starIndications[t] = Obj("Stars" + t, r).transform;
+                // the stars of the theme's level on the map
+                GameObject holder = Obj("StarHolder", paths.starIndications[t], typeof(ChallengeStarsOnMapHolder));
+                for (int i = 0; i < 6; i++) Obj("Star" + i, holder.transform).SetActive(false);
             }
             go.SetActive(true);
             return paths;
+        }
+
+        static Transform MapPath(int t)
+        {
+            GameObject p = Obj("MapPath" + t, null, typeof(combineMeshesDynamically));
+            mapPath path = p.AddComponent<mapPath>();
+            path.myTheme = (ThemeInfo.THEME)(t + 1);
+            path.pathNodes = new System.Collections.Generic.List<Transform>();
+            for (int n = 0; n < 3; n++)
+            {
+                GameObject dot = Obj("Dot" + n, p.transform, typeof(MeshFilter), typeof(MeshRenderer));
+                dot.transform.localPosition = new Vector3(t * 20f, 0f, n * 2f);
+                path.pathNodes.Add(dot.transform);
+            }
+            path.pathLevelNodePoints.Add(new mapPath.LevelNodeInfo(2, 1, path.pathNodes[2], path.pathNodes[2].position, path.pathNodes[2].position));
+            return p.transform;
         }
     }
 }

@@ -17,6 +17,36 @@ namespace Start
                 go.GetComponent<SceneAudioFiles>().sceneAudioClips = new[] { ResLoad.SOUNDEFFCLIPS.menu_button_click };
                 return go;
             });
+            Resources.RegisterPrefab("Prefabs/GeneralPrefabs/Cartoon1", () => Cartoon(2));
+        }
+
+        // The intro cartoon: pages of one part each, an Animator whose clips "pageN_on" and
+        // "pageN_off" end with the page's animationEnd event, and the next button.
+        static GameObject Cartoon(int pages)
+        {
+            GameObject go = new GameObject("Cartoon1");
+            go.AddComponent<AudioSource>();
+            System.Collections.Generic.List<AnimationClip> clips = new System.Collections.Generic.List<AnimationClip>();
+            CartoonPage cartoon = go.AddComponent<CartoonPage>();
+            cartoon.background = Obj("Background", go.transform, typeof(MeshRenderer)).transform;
+            cartoon.background.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Texture"));
+            cartoon.pages = new Transform[pages];
+            for (int i = 0; i < pages; i++)
+            {
+                cartoon.pages[i] = Obj("Page" + (i + 1), go.transform).transform;
+                Obj("Part", Obj("Holder", cartoon.pages[i]).transform, typeof(MeshRenderer));
+                foreach (string state in new[] { "_on", "_off" })
+                {
+                    AnimationClip clip = new AnimationClip { name = "page" + (i + 1) + state, length = 1.5f };
+                    clip.events = new[] { new AnimationEvent { functionName = "animationEnd", time = 1.5f, intParameter = i + 1 } };
+                    clips.Add(clip);
+                }
+            }
+            cartoon.nextButton = Obj("Next", go.transform, typeof(MouseDownMethodCall)).GetComponent<MouseDownMethodCall>();
+            cartoon.nextButton.arg2 = Loc.ID.button_cartoon;
+            // the Animator after the page: CartoonPage.Awake finds it bound
+            go.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController(clips.ToArray(), null, null);
+            return go;
         }
     }
 }

@@ -1,6 +1,6 @@
 // The start: runs the game from its first scene (Init) to the main menu, as Unity would, printing each
-// Init.LoadProgress step it reaches and the account it loaded; then quits as Unity does
-// (OnApplicationQuit), so that the database thread ends.
+// Init.LoadProgress step it reaches and the account it loaded; then quits as Unity does, so that the
+// database thread ends.
 using System;
 using UnityEngine;
 
@@ -10,26 +10,16 @@ namespace Start
     {
         public static int Main(string[] args)
         {
-            Init init = Scenes.LoadFirstScene();
-            Init.LoadProgress last = (Init.LoadProgress)(-1);
-            bool menu = PlayerLoop.RunUntil(() =>
-            {
-                if (Init.instance != null && Init.instance.currentProgress != last)
-                {
-                    last = Init.instance.currentProgress;
-                    Console.WriteLine("Init: " + last);
-                }
-                return Game.MenuShown();
-            }, 20000);
+            bool menu = Game.Start(step => Console.WriteLine("Init: " + step));
             if (menu)
             {
+                if (Game.CartoonShown) Console.WriteLine("Intro cartoon shown");
                 Console.WriteLine("Main menu shown: " + ProgressPanelsV2.instance.currentMenuScreen);
                 DatabaseEscape.Account account = Settings.instance.currentAccount;
                 Console.WriteLine("Account: " + account.userID + " " + account.name);
             }
-            Application.Quit();
-            PlayerLoop.Run(2);
-            foreach (Exception e in PlayerLoop.Exceptions) Console.Error.WriteLine(e);
+            else Console.WriteLine("The main menu was not reached.");
+            Game.Quit();
             return menu && PlayerLoop.Exceptions.Count == 0 ? 0 : 1;
         }
     }

@@ -81,6 +81,7 @@ namespace UnityEngine
             }
             RunStarts();
             Broadcast("Update");
+            foreach (Animator a in Object.FindObjectsOfType<Animator>()) a.Tick(Time.deltaTime);
             RunInvokes();
             ResumeCoroutines(Phase.Update);
             Broadcast("LateUpdate");

@@ -2,7 +2,9 @@
 // RuntimeAnimatorController, StateMachineBehaviour, Animation (legacy), AnimationClip, WrapMode. Written from
 // Unity's documented behaviour. Nothing is animated: the Animator keeps its parameters, layer weights and the
 // state that Play/CrossFade recorded; the legacy Animation plays its clips by the clock (a clip plays for its
-// length). State machine messages (OnStateEnter…) are sent by the host or a test, as Unity would.
+// length). A clip of the Animator's controller plays (by the clock) when a trigger of its name is set or Play
+// names it, and its animation events are sent to the object's scripts at their times, as Unity sends them.
+// State machine messages (OnStateEnter…) are sent by the host or a test, as Unity would.
 using System.Collections.Generic;
 using System.Text;
 
@@ -17,6 +19,16 @@ namespace UnityEngine
         /// <summary>Settable here (stand-in only): the clip's length in seconds (a placeholder clip is 0 long).</summary>
         [field: SerializeField] public float length { get; set; }
         [field: SerializeField] public WrapMode wrapMode { get; set; }
+        public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
+    }
+
+    public sealed class AnimationEvent
+    {
+        public string functionName = "";
+        public float time;
+        public int intParameter;
+        public float floatParameter;
+        public string stringParameter = "";
     }
 
     public class RuntimeAnimatorController : Object
@@ -76,7 +88,7 @@ namespace UnityEngine
         readonly Dictionary<string, Parameter> values = new Dictionary<string, Parameter>();
         readonly List<string> order = new List<string>();
         readonly Dictionary<int, LayerState> layerStates = new Dictionary<int, LayerState>();
-        RuntimeAnimatorController controller;
+        [SerializeField] RuntimeAnimatorController controller;
 
         [field: SerializeField] public float speed { get; set; } = 1f;
 
@@ -120,8 +132,47 @@ namespace UnityEngine
             foreach (AnimatorControllerParameter p in controller.parameters) Set(p.name, p.type, 0f);
         }
 
-        /// <summary>Evaluates nothing here (there are no animation curves).</summary>
-        public void Update(float deltaTime) { }
+        /// <summary>Evaluates no curves (there are none here); the playing clip's events come due.</summary>
+        public void Update(float deltaTime) { Tick(deltaTime); }
+
+        AnimationClip playing;
+        float playingTime;
+        int nextEvent;
+
+        void StartClip(string name)
+        {
+            if (controller == null) return;
+            foreach (AnimationClip clip in controller.animationClips)
+                if (clip != null && clip.name == name) { playing = clip; playingTime = 0f; nextEvent = 0; return; }
+        }
+
+        // Called each frame by the frame loop: sends the events of the playing clip whose time has come.
+        internal void Tick(float deltaTime)
+        {
+            if (playing == null) return;
+            AnimationClip clip = playing;
+            playingTime += deltaTime * speed;
+            while (playing == clip && nextEvent < clip.events.Length && clip.events[nextEvent].time <= playingTime)
+                Fire(clip.events[nextEvent++]);
+            if (playing == clip && playingTime >= clip.length && nextEvent >= clip.events.Length) playing = null;
+        }
+
+        void Fire(AnimationEvent e)
+        {
+            foreach (MonoBehaviour m in GetComponents<MonoBehaviour>())
+            {
+                System.Reflection.MethodInfo method = m.GetType().GetMethod(e.functionName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                if (method == null) continue;
+                System.Reflection.ParameterInfo[] ps = method.GetParameters();
+                object arg = null;
+                if (ps.Length == 1)
+                {
+                    System.Type t = ps[0].ParameterType;
+                    arg = t == typeof(int) ? e.intParameter : t == typeof(float) ? e.floatParameter : t == typeof(string) ? (object)e.stringParameter : e;
+                }
+                PlayerLoop.Send(m, e.functionName, arg, ps.Length == 1);
+            }
+        }
 
         void Set(string name, AnimatorControllerParameterType type, float value)
         {
@@ -142,7 +193,7 @@ namespace UnityEngine
         public bool GetBool(string name) { return Get(name) != 0f; }
         public bool GetBool(int id) { return GetBool(NameOf(id)); }
         // A trigger stays set until a transition uses it (there are none here).
-        public void SetTrigger(string name) { Set(name, AnimatorControllerParameterType.Trigger, 1f); }
+        public void SetTrigger(string name) { Set(name, AnimatorControllerParameterType.Trigger, 1f); StartClip(name); }
         public void SetTrigger(int id) { SetTrigger(NameOf(id)); }
 
         LayerState Layer(int index)
@@ -155,7 +206,7 @@ namespace UnityEngine
         // Play and CrossFade record the state the layer is in (layer -1 means the first layer).
         public void Play(string stateName) { Play(stateName, -1, 0f); }
         public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
-        public void Play(string stateName, int layer, float normalizedTime) { Layer(layer < 0 ? 0 : layer).state = stateName; }
+        public void Play(string stateName, int layer, float normalizedTime) { Layer(layer < 0 ? 0 : layer).state = stateName; StartClip(stateName); }
         public void CrossFade(string stateName, float normalizedTransitionDuration) { Play(stateName, -1, 0f); }
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer) { Play(stateName, layer, 0f); }
 

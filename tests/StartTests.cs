@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Start;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    // The start as examples/Start runs it: Init → scene "init" → database → main menu.
+    public class StartTests : IDisposable
+    {
+        readonly string dataPath = Path.Combine(Path.GetTempPath(), "start-test-" + Guid.NewGuid().ToString("N"));
+
+        public StartTests() { Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath); }
+        public void Dispose() { Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null); Directory.Delete(dataPath, true); }
+
+        [Fact]
+        public void FirstStartCreatesTheAccountAndShowsTheCartoonTheSecondFindsBoth()
+        {
+            List<Init.LoadProgress> steps = new List<Init.LoadProgress>();
+            Assert.True(Game.Start(s => { steps.Add(s); }));
+            Assert.True(Game.CartoonShown);
+            Assert.Contains(Init.LoadProgress.DatabaseLoaded, steps);
+            Assert.Equal(ProgressPanelsV2.MenuScreen.LevelSelect, ProgressPanelsV2.instance.currentMenuScreen);
+            Assert.Equal(1L, Settings.instance.currentUserID);
+            Game.Quit();
+            Assert.Empty(PlayerLoop.Exceptions);
+
+            SQLite db = new SQLite();
+            Assert.True(db.open(Directory.GetFiles(dataPath, "*.sqlite")[0]));
+            List<object> binds = new List<object> { "cartoonWatched" };
+            List<object[]> rows = new List<object[]>();
+            Assert.True(db.executeSelect("SELECT a.userID, k.value FROM Accounts a JOIN KeyValueUser k ON k.userID = a.userID WHERE k.key = ?", ref binds, ref rows));
+            db.close();
+            Assert.Single(rows);
+            Assert.Equal(1L, Convert.ToInt64(rows[0][0]));
+            Assert.Equal("1", rows[0][1]);
+
+            // the second start loads the same account and, the cartoon watched, goes straight to the map
+            Assert.True(Game.Start());
+            Assert.False(Game.CartoonShown);
+            Assert.Equal(1L, Settings.instance.currentUserID);
+            Game.Quit();
+        }
+    }
+}
