@@ -8,13 +8,8 @@ using Xunit;
 namespace Tests
 {
     // The start as examples/Start runs it: Init → scene "init" → database → main menu.
-    public class StartTests : IDisposable
+    public class StartTests : GameTest
     {
-        readonly string dataPath = Path.Combine(Path.GetTempPath(), "start-test-" + Guid.NewGuid().ToString("N"));
-
-        public StartTests() { Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath); }
-        public void Dispose() { Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null); Directory.Delete(dataPath, true); }
-
         [Fact]
         public void FirstStartCreatesTheAccountAndShowsTheCartoonTheSecondFindsBoth()
         {
@@ -41,7 +36,6 @@ namespace Tests
             Assert.True(Game.Start());
             Assert.False(Game.CartoonShown);
             Assert.Equal(1L, Settings.instance.currentUserID);
-            Game.Quit();
         }
     }
 }

@@ -9,7 +9,20 @@ using static Start.Build;
 
 namespace Start
 {
-    public static class MenuScene
+    /// <summary>What the menu scene holds, for the parts of the host that add the objects of a job.</summary>
+    public sealed class MenuContext
+    {
+        public GameObject root;
+        public MainMenu mainMenu;
+        public RectTransform canvas;
+        public ProgressPanelsV2 panels;
+        public AnimatedMenuElement[] screenPanels;
+        public TableMap tableMap;
+        public mapPathController mapPaths;
+        public Settings settings;
+    }
+
+    public static partial class MenuScene
     {
         public static void Build(GameObject root)
         {
@@ -55,12 +68,31 @@ namespace Start
             Obj("InputHandler", r, typeof(InputHandler));
             mainMenu.mapPathController = BuildMapPaths(r);
 
+            MenuContext c = new MenuContext
+            {
+                root = root, mainMenu = mainMenu, canvas = canvas, panels = ProgressPanelsV2Of(canvas),
+                screenPanels = screenPanelsBuilt, tableMap = tableMap, mapPaths = mainMenu.mapPathController, settings = settings,
+            };
+            BuildMap(c);
+            BuildSelection(c);
+            BuildShopAndScreens(c);
+            BuildAfterRun(c);
+
             GameObject global = Obj("GlobalController", r);
             global.tag = "GlobCont";
             global.AddComponent<ScoreCounter>();
             GlobalController gc = global.AddComponent<GlobalController>();
             gc.myGamezSDK = Obj("MyGamezSDK", r);
         }
+
+        // The objects of the menu jobs, each part in its own file (MenuScene.<part>.cs).
+        static partial void BuildMap(MenuContext c);
+        static partial void BuildSelection(MenuContext c);
+        static partial void BuildShopAndScreens(MenuContext c);
+        static partial void BuildAfterRun(MenuContext c);
+
+        static AnimatedMenuElement[] screenPanelsBuilt;
+        static ProgressPanelsV2 ProgressPanelsV2Of(RectTransform canvas) { return canvas.GetComponentInChildren<ProgressPanelsV2>(true); }
 
         static void BuildResLoad(Transform r)
         {
@@ -169,6 +201,7 @@ namespace Start
             }
             pp.allHideableElements = Ui("AllHideable", canvas, typeof(AnimatedMenu)).GetComponent<AnimatedMenu>();
             pp.allHideableElements.elements = panels;
+            screenPanelsBuilt = panels;
             // the character select screen's panel holds the selection and the info view
             Transform select = panels[(int)ProgressPanelsV2.MenuScreen.CharacterSelect].transform;
             pp.characterSelect = Ui("CharacterSelect", select);

@@ -6,7 +6,7 @@ using static Start.Build;
 
 namespace Start
 {
-    public static class Prefabs
+    public static partial class Prefabs
     {
         public static void Register()
         {
@@ -18,7 +18,13 @@ namespace Start
                 return go;
             });
             Resources.RegisterPrefab("Prefabs/GeneralPrefabs/Cartoon1", () => Cartoon(2));
+            RegisterMenuPrefabs();
+            RegisterLevelPrefabs();
         }
+
+        // The prefabs of the menu and level jobs, each part in its own file (Prefabs.<part>.cs).
+        static partial void RegisterMenuPrefabs();
+        static partial void RegisterLevelPrefabs();
 
         // The intro cartoon: pages of one part each, an Animator whose clips "pageN_on" and
         // "pageN_off" end with the page's animationEnd event, and the next button.
