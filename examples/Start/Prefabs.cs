@@ -18,12 +18,10 @@ namespace Start
                 return go;
             });
             Resources.RegisterPrefab("Prefabs/GeneralPrefabs/Cartoon1", () => Cartoon(2));
-            RegisterMenuPrefabs();
             RegisterLevelPrefabs();
         }
 
-        // The prefabs of the menu and level jobs, each part in its own file (Prefabs.<part>.cs).
-        static partial void RegisterMenuPrefabs();
+        // The prefabs of the levels (Prefabs.Levels.cs).
         static partial void RegisterLevelPrefabs();
 
         // The intro cartoon: pages of one part each, an Animator whose clips "pageN_on" and
