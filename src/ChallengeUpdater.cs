@@ -69,7 +69,9 @@ public class ChallengeUpdater
         {
             ThemeInfo theme = ResLoad.instance.themeInfos[themeIndex];
             ThemeInfo.Challenge[] goals = theme.levels[levelIndex].Challenges;
-            set = new ResLoad.MapLevelChallengeSet((int)theme.theme, theme.levels[levelIndex].levelID, 1,
+            // a boss level's set stays the boss fight (999999)
+            int challengeId = ResLoad.instance.isLevelBossLevel((int)theme.theme, theme.levels[levelIndex].levelID) ? 999999 : 1;
+            set = new ResLoad.MapLevelChallengeSet((int)theme.theme, theme.levels[levelIndex].levelID, challengeId,
                 goals != null ? (ThemeInfo.Challenge[])goals.Clone() : null);
             DatabaseEscape.instance.executeAsync(DatabaseEscape.instance.updateChallengeSet(Settings.instance.currentUserID, set, false));
         }

@@ -401,6 +401,7 @@ public class GloFu : MonoBehaviour
 				{
 					Gval.levelController.bossFightOnHold = false;
 					stopActions = false;
+					ScoreCounter.instance.clockPaused = false; // the revived character's run goes on
 					Gval.mainCamScript.icons.boostFrame.gameObject.SetActive(true);
 
 					if (GlobalController.currentGeneralBoost != null && GlobalController.currentGeneralBoost.usesLeft > 0 && !Gval.mainContScript.receivedFreeBoostDrop){
@@ -1234,6 +1235,8 @@ public class GloFu : MonoBehaviour
 	public static void challengeCompletionAndKeyUpdate(Transform callerTransform, Vector3 pos, Gval.CHALLENGETYPE chalType)
 	{
         Gval.levelController.GetComponent<BossSpecialLevelController>().endBossFightCheckChallenges();
+		ScoreCounter.instance.bossDefeated = true;
+		Gval.levelController.bossDefeated = true;
 
 		bool achievementAlreadyCompleted = ScoreCounter.instance.isAchievementCompleted(chalType);
 		if(!achievementAlreadyCompleted)

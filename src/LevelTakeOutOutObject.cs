@@ -1,7 +1,7 @@
 /*
  * Parent of an object carried by Lumber_George_carrier enemies. Each carrier reports its knockout;
  * when the last one is gone the carried object is dropped: the group's animation stops and the
- * remaining bodies fall under physics.
+ * remaining bodies fall under physics; a boss they carried (the lumberjack) is set down and starts.
  */
 using UnityEngine;
 
@@ -35,6 +35,13 @@ public class LevelTakeOutOutObject : MonoBehaviour
             }
             bodies[i].isKinematic = false;
             bodies[i].useGravity = true;
+        }
+        CS.Boss.Lumberjack carried = GetComponentInChildren<CS.Boss.Lumberjack>(true);
+        if (carried != null)
+        {
+            // the boss they carried is set down and starts the fight
+            carried.transform.SetParent(null, true);
+            carried.ObjectStart();
         }
         enabled = false;
     }

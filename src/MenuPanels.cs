@@ -139,7 +139,8 @@ public class MenuPanels : MonoBehaviour
 		if (action != ActionOnLoadDone.InstantiateShowAnimated)
 			return;
 
-		// only one instance of a panel at a time
+		// only one instance of a panel at a time (closing the old one unloads the prefab)
+		Transform prefab = loadedPrefabs[panel];
 		MenuPanelBase old;
 		if (instances.TryGetValue(panel, out old) && old != null)
 		{
@@ -147,7 +148,7 @@ public class MenuPanels : MonoBehaviour
 			old.destroy();
 		}
 
-		Transform t = (Transform)Instantiate(loadedPrefabs[panel]);
+		Transform t = (Transform)Instantiate(prefab);
 		t.SetParent(transform, false);
 		MenuPanelBase p = t.GetComponent<MenuPanelBase>();
 		if (p == null)

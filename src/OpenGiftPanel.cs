@@ -114,7 +114,7 @@ public class OpenGiftPanel : MenuPanelBase
 
         if (numOfItems == 0)
         {
-            closeMe();
+            close();
 			return;
         }
         else if(rewards[rewards.Count - numOfItems].rewardType == GeneralConfigsAsset.GIFT_REWARDS.NONE)
@@ -122,7 +122,7 @@ public class OpenGiftPanel : MenuPanelBase
             numOfItems--;
             if(numOfItems == 0)
             {
-                closeMe();
+                close();
                 return;
             }
         }

@@ -549,7 +549,10 @@ public class PacketHandlerEscape : Network.NetworkPacketHandler
 			// ends the loop, since continuing would index into the list that was just emptied, so
 			// later messages in this batch are skipped.
 			case MessageType.Disconnected:
+				// the rest of the batch may be a new connection's (its Connected sends the version): kept for the next frame
+				List< Message > later = this.m_handleMessages.GetRange( i + 1, numMessages - i - 1 );
 				this.reset();
+				lock( listMessages ) { this.listMessages.InsertRange( 0, later ); }
 				i = numMessages;
 				break;
 			// A Ping message moves to the unhandled list only if a caller registered it with

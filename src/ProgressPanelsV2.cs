@@ -293,6 +293,8 @@ public class ProgressPanelsV2 : MonoBehaviour
 		Time.timeScale = 1;
 		MainMenu.instance.setDarkenEnabled(false);
 		MenuPanels.instance.closeAllPanels();
+		if (index == (int)MenuScreen.StartScreen)
+			MenuPanels.instance.showPanelAsync(Gval.MENUPANEL.StartScreen);
 		MainMenu.instance.showUI();
 		allHideableElements.hideAllImmediate();
 		menuScreens[index].showAllImmediate();
@@ -356,6 +358,8 @@ public class ProgressPanelsV2 : MonoBehaviour
 		}
         
         MenuPanels.instance.closeAllPanels();
+        if (index == (int)MenuScreen.StartScreen)
+            MenuPanels.instance.showPanelAsync(Gval.MENUPANEL.StartScreen);
         if (Time.timeScale < 0.1f)
 		{
         	allHideableElements.hideAllImmediate(true);
@@ -424,6 +428,7 @@ public class ProgressPanelsV2 : MonoBehaviour
 		{
 			selectedMenuScreenIndex = (int)MenuScreen.PlatformDisplay;
 			previousMenuScreen = selectedMenuScreenIndex;
+			allHideableElements.hideAllImmediate(); // the loadout clears the character holder when it hides: hide it before the platform shows its character
 			updateCharacterDisplay(true, false,GlobalController.updgradeCharacter);
 		}else if (index == (int)MenuScreen.SelectionScreen) {
 			selectedMenuScreenIndex = (int)MenuScreen.SelectionScreen;
@@ -455,6 +460,7 @@ public class ProgressPanelsV2 : MonoBehaviour
 
 			selectedMenuScreenIndex = index;
 			allHideableElements.hideAllImmediate();
+			StartCoroutine(showRunResults(ScoreCounter.instance.isChallengeCompleted()));
 			
 		    if(renderTextureLastDeath != null)
 		    {
@@ -490,6 +496,25 @@ public class ProgressPanelsV2 : MonoBehaviour
 		GlobalController.setActiveCamera(GlobalController.CAMERASETTING.MAINMENU);
 
 		checkMainHeaderIndicator();
+	}
+
+	// the results of a run on the game over screen: the game over panel, the challenges the run completed
+	// (until accepted), then the level up when the run passed all its goals
+	IEnumerator showRunResults(bool levelUp)
+	{
+		MenuPanels.instance.showPanelAsync(Gval.MENUPANEL.GameOverPanel);
+		if (latestCompletedChallenges.Count > 0)
+		{
+			MenuPanels.instance.showPanelAsync(Gval.MENUPANEL.ChallengeCompleted);
+			while (MenuPanels.instance.isPanelActiveOrLoading(Gval.MENUPANEL.ChallengeCompleted) && MenuPanels.instance.getInstance(Gval.MENUPANEL.ChallengeCompleted) == null)
+				yield return null;
+			ChallengeDonePanel challengeDone = (ChallengeDonePanel)MenuPanels.instance.getInstance(Gval.MENUPANEL.ChallengeCompleted);
+			if (challengeDone != null)
+				yield return challengeDone.waitAcceptListenerPressed();
+			MenuPanels.instance.closePanel(Gval.MENUPANEL.ChallengeCompleted);
+		}
+		if (levelUp && currentMenuScreen == MenuScreen.GameOver)
+			MenuPanels.instance.showPanelAsync(Gval.MENUPANEL.LevelUpPanel);
 	}
 
 	IEnumerator blurWhenAnimDone(AnimatedMenuElement elem, Texture source, Material target)

@@ -1337,6 +1337,8 @@ public class ResLoad : MonoBehaviour
         if (usingDiamonds)
         {
             purchaseAffordable = ScoreCounter.instance.payWithDiamonds(priceNew);
+            if (purchaseAffordable)
+                Settings.saveSettingsUserAsync(); // so the diamonds paid are not lost (the koins' payment saves itself)
         }
         else
         {

@@ -815,6 +815,7 @@ public class SelectObjectsPanel : MonoBehaviour
 	public void infoButtonClicked(int arg){
 		if(arg == 1){
 			infoButton.sprite = GloFu.getMenuImage(ResLoad.EMenuImages.UI_BUTTON_Cancel_Yellow);
+			infoButton.GetComponent<MouseDownMethodCall>().arg1 = "0"; // the next click closes the pane
 			selectedInfoRect.gameObject.SetActive(true);
 			upgradeButton.parent.gameObject.SetActive(false);
 			selectedInfoRect.showSelectedInfo();
@@ -832,6 +833,7 @@ public class SelectObjectsPanel : MonoBehaviour
 			//---
 		}else{
 			infoButton.sprite = GloFu.getMenuImage(ResLoad.EMenuImages.UI_BUTTON_GoalInfo);
+			infoButton.GetComponent<MouseDownMethodCall>().arg1 = "1";
 			selectedInfoRect.gameObject.SetActive(false);
 			upgradeButton.parent.gameObject.SetActive(true);
 			infoIsShown = false;

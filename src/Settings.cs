@@ -17,6 +17,9 @@ public class Settings : MonoBehaviour
 
     public Transform qualitySelect;
     public Transform languageSelect;
+    public Transform musicSelect;
+    public Transform effectsSelect;
+    public Transform cameraShakeSelect;
 
     [NonSerialized]
     public DatabaseEscape.Account currentAccount;
@@ -159,15 +162,71 @@ public class Settings : MonoBehaviour
 
         if (qualitySelect != null)
         {
-            LocalizationUIElement label = qualitySelect.GetComponentInChildren<LocalizationUIElement>();
+            LocalizationUIElement label = qualitySelect.GetComponentInChildren<LocalizationUIElement>(true);
             if (label != null)
                 label.text = ((Gval.Quality)qualitySetting).ToString();
         }
         if (languageSelect != null && Loc.instance != null)
         {
-            LocalizationUIElement label = languageSelect.GetComponentInChildren<LocalizationUIElement>();
+            LocalizationUIElement label = languageSelect.GetComponentInChildren<LocalizationUIElement>(true);
             if (label != null)
                 label.text = Loc.instance.getLanguageNativeName(Loc.instance.loadedLang);
         }
+        setOnOffLabel(musicSelect, GiveMusicEnabled());
+        float effectVol;
+        float.TryParse(getSettingDevice(DatabaseEscape.KeyValueDevice.effectVol), out effectVol);
+        setOnOffLabel(effectsSelect, effectVol >= 0);
+        setOnOffLabel(cameraShakeSelect, cameraShakeEnabled);
+    }
+
+    static void setOnOffLabel(Transform select, bool on)
+    {
+        LocalizationUIElement label = select != null ? select.GetComponentInChildren<LocalizationUIElement>(true) : null;
+        if (label != null)
+            label.text = Loc.getString(on ? Loc.ID.ui_on : Loc.ID.ui_off);
+    }
+
+    // the settings screen's buttons: each change is applied and kept in the device settings
+
+    // Low -> Med -> High -> Low
+    public void changeQuality()
+    {
+        setSettingDevice(DatabaseEscape.KeyValueDevice.quality, DataUtils.intToString(qualitySetting % (int)Gval.Quality.High + 1));
+        MainMenu.instance.loadQualitySettings();
+        saveSettingsDeviceAsync();
+        refresh();
+    }
+
+    // the next language of the translations; the texts shown switch to it
+    public void changeLanguage()
+    {
+        int lang = Loc.instance.loadedLang % Loc.instance.listLanguages.Count + 1;
+        Loc.instance.loadLang(lang);
+        loadFontAsset(Loc.instance.getLangName(lang));
+        setSettingDevice(DatabaseEscape.KeyValueDevice.lang, Loc.instance.getLangName(lang));
+        saveSettingsDeviceAsync();
+        foreach (LocalizationUIElement element in FindObjectsOfType<LocalizationUIElement>())
+            element.refresh();
+        refresh();
+    }
+
+    // music or effects: on (0 dB) or off (-80 dB)
+    public void toggleVolume(DatabaseEscape.KeyValueDevice key)
+    {
+        float vol;
+        float.TryParse(getSettingDevice(key), out vol);
+        setSettingDevice(key, vol < 0 ? "0" : "-80");
+        saveSettingsDeviceAsync();
+        AudioLoading.instance.updateMusicAndEffectVolume();
+        if (key == DatabaseEscape.KeyValueDevice.musicVol && vol < 0)
+            AudioLoading.instance.changeMusicState(true);
+        refresh();
+    }
+
+    public void toggleCameraShake()
+    {
+        setSettingDevice(DatabaseEscape.KeyValueDevice.screenShake, cameraShakeEnabled ? "0" : "1");
+        saveSettingsDeviceAsync();
+        refresh();
     }
 }

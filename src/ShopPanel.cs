@@ -28,6 +28,7 @@ public class ShopPanel : MenuPanelBase
 
 	protected override void closeMe()
 	{
+		ProgressPanelsV2.instance.SelectObjectsPanel.gameObject.SetActive(true); // show() hid the loadout
 		animatedMenuElement.hideAnimated();
 	}
 

@@ -537,6 +537,22 @@ public class foxGuide : MonoBehaviour
 		case Loc.ID.button_settings:
 			pp.changeMenuScreen((int)ProgressPanelsV2.MenuScreen.ShowSettings);
 			break;
+		// the settings screen's buttons
+		case Loc.ID.ui_text_quality:
+			Settings.instance.changeQuality();
+			break;
+		case Loc.ID.ui_text_language:
+			Settings.instance.changeLanguage();
+			break;
+		case Loc.ID.ui_music:
+			Settings.instance.toggleVolume(DatabaseEscape.KeyValueDevice.musicVol);
+			break;
+		case Loc.ID.ui_effects:
+			Settings.instance.toggleVolume(DatabaseEscape.KeyValueDevice.effectVol);
+			break;
+		case Loc.ID.button_togglecamerashake:
+			Settings.instance.toggleCameraShake();
+			break;
 		case Loc.ID.button_highscores:
 			pp.changeMenuScreen((int)ProgressPanelsV2.MenuScreen.Highscore);
 			break;
@@ -581,10 +597,28 @@ public class foxGuide : MonoBehaviour
 				panels.closePanel(Gval.MENUPANEL.PausePanel);
 				Time.timeScale = 1f;
 				GlobalController.instance.gameEnded(true);
+				pp.menuScreenIndexWhilePaused = (int)ProgressPanelsV2.MenuScreen.LevelSelect;
+				pp.changeMenuScreenWhilePausedEnabled = true; // ProgressPanelsV2 loads the menu scene
 			}
 			else
 			{
 				pp.changeMenuScreen((int)ProgressPanelsV2.MenuScreen.LevelSelect, true);
+			}
+			break;
+		case Loc.ID.ui_text_return_map:
+			{
+				// the pause panel's leave button: it asks first, then sends button_menu
+				PausePanel pause = (PausePanel)panels.getInstance(Gval.MENUPANEL.PausePanel);
+				if (pause != null)
+					pause.StartCoroutine(pause.confirmPauseExit());
+			}
+			break;
+		case Loc.ID.fox_level_progress_passed:
+			// all goals done: the run ends once the koins the magnet gathers are in
+			if (!GloFu.isMenuScene)
+			{
+				levelEndTime = Mathf.Max(levelEndTime, Time.time + koinCollectTime);
+				GloFu.stopActions = true;
 			}
 			break;
 		case Loc.ID.button_restart:
@@ -604,7 +638,7 @@ public class foxGuide : MonoBehaviour
 			{
 				// the price shown on the continue button, before GloFu raised it for the next time
 				int price = (int)(Gval.mainContScript.continueAfterDeathDiamondsExpenceIncrease_value - ResLoad.instance.generalConfigsAsset.continueAfterDeathDiamondsExpenceIncrease);
-				if (ScoreCounter.instance.payWithDiamonds(price))
+				if (ScoreCounter.instance.canPayWithDiamonds(price) && ScoreCounter.instance.payWithDiamonds(price))
 				{
 					hideContinueButtons();
 					Gval.playerController.reviveCharacter();
@@ -657,6 +691,17 @@ public class foxGuide : MonoBehaviour
 			break;
 		case Loc.ID.ui_text_nointernetconnection:
 			pp.showPopup(PopupPanel.POPUPTYPE.INFO, Loc.getString(Loc.ID.ui_text_nointernetconnection), true);
+			break;
+
+		// ---- social ----
+		case Loc.ID.button_fb_login:
+			SocialMediaManager.instance.facebook.startAuthenticate();
+			break;
+		case Loc.ID.ui_login_google:
+			SocialMediaManager.instance.gplay.startAuthenticate();
+			break;
+		case Loc.ID.button_twitter:
+			pp.showTwitterPanel();
 			break;
 
 		// ---- shop ----
@@ -752,6 +797,20 @@ public class foxGuide : MonoBehaviour
 				GameOverPanel gameOver = (GameOverPanel)panels.getInstance(Gval.MENUPANEL.GameOverPanel);
 				if (gameOver != null)
 					gameOver.cancelFacebookShare();
+			}
+			break;
+		case Loc.ID.button_next:
+			{
+				ChallengeDonePanel challengeDone = (ChallengeDonePanel)panels.getInstance(Gval.MENUPANEL.ChallengeCompleted);
+				if (challengeDone != null)
+					challengeDone.acceptListenerPressed();
+			}
+			break;
+		case Loc.ID.ui_gift:
+			{
+				OpenGiftPanel gift = (OpenGiftPanel)panels.getInstance(Gval.MENUPANEL.OpenGiftPanel);
+				if (gift != null)
+					gift.giftClicked();
 			}
 			break;
 		case Loc.ID.ui_text_claim:
@@ -947,6 +1006,7 @@ public class foxGuide : MonoBehaviour
 			break;
 		case "3":
 			GlobalController.currentUpgradeAccessory = GlobalController.currentAccessory;
+			GlobalController.updgradeCharacter = GlobalController.selectedCharacter; // the platform shows the hat on it
 			openUpgradePanel(Gval.MENUPANEL.AccessoryPanel, "3c");
 			break;
 		case "3c":
@@ -1014,6 +1074,7 @@ public class foxGuide : MonoBehaviour
 			break;
 		case "SelectObjectsPanel_locked_accessory":
 			GlobalController.currentUpgradeAccessory = ResLoad.instance.findAccessoryInfoAsset(item.id);
+			GlobalController.updgradeCharacter = GlobalController.selectedCharacter;
 			openUpgradePanel(Gval.MENUPANEL.AccessoryPanel, "3c");
 			break;
 		}

@@ -32,6 +32,8 @@ namespace Start
             Settings settings = Add<Settings>("Settings", r);
             settings.features = Asset<FeatureOnOff>("Data/FeatureOnOff");
             Obj("DatabaseEscape", r, typeof(DatabaseEscape));
+            // before the notification listeners, which subscribe to it when they are enabled
+            Obj("NotificationEventDispatcher", r, typeof(NotificationEventDispatcher));
             BuildResLoad(r);
             BuildAudio(r);
 
@@ -39,7 +41,7 @@ namespace Start
             Camera menuCam = Add<Camera>("MenuCamera", r);
             Camera backgroundCam = Add<Camera>("BackgroundCamera", r);
             Camera characterCam = Add<Camera>("CharacterDisplayCamera", r);
-            Obj("CharacterHole", characterCam.transform, typeof(MeshRenderer));
+            Obj("CharacterHole", characterCam.transform, typeof(MeshRenderer)).GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Transparent"));
             characterCam.gameObject.SetActive(false);
             mainMenu.cameraMainMenu = menuCam.transform;
             mainMenu.backgroundCam = backgroundCam;
@@ -47,6 +49,7 @@ namespace Start
             mainMenu.audioListener = Obj("AudioListener", r, typeof(AudioListener)).transform;
             mainMenu.matCharacterHole = new Material(Shader.Find("Standard"));
             mainMenu.characterholder = Obj("CharacterHolder", r, typeof(NotificationEventListener)).transform;
+            mainMenu.characterholder.GetComponent<NotificationEventListener>().MyNotificationEvents = new Loc.ID[0];
             mainMenu.helperholder = Obj("HelperHolder", r).transform;
             TableMap tableMap = BuildTableMap(r);
 
@@ -63,8 +66,7 @@ namespace Start
             Add<MenuPanels>("MenuPanels", canvas);
 
             BuildFoxGuide(r);
-            Obj("Network", r, typeof(PacketHandlerEscape), typeof(Network.NetworkClient));
-            Obj("NotificationEventDispatcher", r, typeof(NotificationEventDispatcher));
+            Online.Build(Obj("Network", r, typeof(PacketHandlerEscape), typeof(Network.NetworkClient)), settings);
             Obj("InputHandler", r, typeof(InputHandler));
             mainMenu.mapPathController = BuildMapPaths(r);
 
@@ -82,7 +84,7 @@ namespace Start
             global.tag = "GlobCont";
             global.AddComponent<ScoreCounter>();
             GlobalController gc = global.AddComponent<GlobalController>();
-            gc.myGamezSDK = Obj("MyGamezSDK", r);
+            gc.myGamezSDK = Obj("MyGamezSDK", r, typeof(MySDKListener));
         }
 
         // The objects of the menu jobs, each part in its own file (MenuScene.<part>.cs).
@@ -112,9 +114,21 @@ namespace Start
             res.nativeStringsAsset = Asset<PlatformNativeStringsAsset>("Data/PlatformNativeStringsAsset");
             res.challengesInfoAsset = Asset<ChallengesInfoAsset>("Data/ChallengesInfoAsset");
             res.levelControllerMenuPrefab = Asset<Transform>("Prefabs/Menu/LevelControllerMenu");
+            res.stars = Add<ParticleSystem>("Stars", r);
+            // the effects played by name (ResLoad.EspecialEffects): each a burst of particles through its partsysPlayer
+            string[] effects = System.Enum.GetNames(typeof(ResLoad.EspecialEffects));
+            res.specialEffects = new Transform[effects.Length];
+            for (int i = 0; i < effects.Length; i++)
+            {
+                ParticleSystem effect = Add<ParticleSystem>(effects[i], r);
+                effect.gameObject.AddComponent<partsysPlayer>().particleSystems = new[] { new partsysPlayer.parSysSettings(10, effect) };
+                res.specialEffects[i] = effect.transform;
+            }
+            res.PrefabKoin = Asset<Transform>("Prefabs/GeneralPrefabs/Koin");
             // effect and text animators: Start clones their parents
-            res.EffectAnimators = new[] { Obj("EffectAnimator", Obj("EffectAnimators", r).transform, typeof(Animator)) };
-            res.TextAnimators = new[] { Obj("TextAnimator", Obj("TextAnimators", r).transform, typeof(Animator)) };
+            res.EffectAnimators = new[] { Obj("EffectAnimator", Obj("EffectAnimators", r).transform, typeof(Animator), typeof(CS.General.EffectAnimator)) };
+            res.TextAnimators = new[] { Obj("TextAnimator", Obj("TextAnimators", r).transform, typeof(Animator), typeof(MeshRenderer), typeof(TextMesh), typeof(LocalizationUIElement), typeof(CS.General.EffectAnimator)) };
+            res.TextAnimators[0].GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Texture"));
         }
 
         static void BuildAudio(Transform r)
@@ -188,6 +202,7 @@ namespace Start
                 Obj("Background0", r, typeof(MeshRenderer), typeof(AnimatedMenuElement)).GetComponent<AnimatedMenuElement>(),
                 Obj("Background1", r, typeof(MeshRenderer), typeof(AnimatedMenuElement)).GetComponent<AnimatedMenuElement>(),
             };
+            foreach (AnimatedMenuElement b in pp.backgroundImages) b.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Texture"));
             // one AnimatedMenu a menu screen, each showing one panel; allHideableElements hides them all
             int screens = (int)ProgressPanelsV2.MenuScreen.COUNT;
             pp.menuScreens = new AnimatedMenu[screens];

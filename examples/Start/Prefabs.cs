@@ -18,11 +18,17 @@ namespace Start
                 return go;
             });
             Resources.RegisterPrefab("Prefabs/GeneralPrefabs/Cartoon1", () => Cartoon(2));
+            RegisterSelectionPrefabs();
             RegisterLevelPrefabs();
+            RegisterLevelPlayPrefabs();
         }
 
         // The prefabs of the levels (Prefabs.Levels.cs).
         static partial void RegisterLevelPrefabs();
+        // The characters, helpers and hats that the data refers to, for the loadout screen (Prefabs.Selection.cs).
+        static partial void RegisterSelectionPrefabs();
+        // The enemies, hazards, boosts and helpers that the level data names (Levels.Hazards.cs, Levels.Gameplay.cs).
+        static partial void RegisterLevelPlayPrefabs();
 
         // The intro cartoon: pages of one part each, an Animator whose clips "pageN_on" and
         // "pageN_off" end with the page's animationEnd event, and the next button.

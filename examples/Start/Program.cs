@@ -15,6 +15,7 @@ namespace Start
             {
                 if (Game.CartoonShown) Console.WriteLine("Intro cartoon shown");
                 Console.WriteLine("Main menu shown: " + ProgressPanelsV2.instance.currentMenuScreen);
+                Online.WaitForLogin();
                 DatabaseEscape.Account account = Settings.instance.currentAccount;
                 Console.WriteLine("Account: " + account.userID + " " + account.name);
             }

@@ -24,8 +24,8 @@ namespace Start
             SceneManager.BuildSettingsScenes.Clear();
             SceneManager.BuildSettingsScenes.Add(Boot);
             SceneManager.BuildSettingsScenes.Add(Menu);
-            Levels.Register();
             Prefabs.Register();
+            Levels.Register();
             SceneManager.sceneLoaded += OnSceneLoaded;
             return BuildBoot();
         }
@@ -33,6 +33,7 @@ namespace Start
         static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
         {
             if (scene.name == Menu) { if (MainMenu.instance == null) BuildMenu(); }
+            else if (scene.name == Boot) BuildBoot(); // loaded again by ApplicationReloader
             else Levels.BuildLevel(scene.name);
         }
 

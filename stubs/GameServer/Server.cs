@@ -220,7 +220,11 @@ namespace GameServer
             req.CertificateExtensions.Add(new X509EnhancedKeyUsageExtension(new OidCollection { new Oid("1.3.6.1.5.5.7.3.1") }, false));
             using X509Certificate2 made = req.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
             byte[] pfx = made.Export(X509ContentType.Pfx);
-            if (pfxPath != null) File.WriteAllBytes(pfxPath, pfx);
+            if (pfxPath != null)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(pfxPath)));
+                File.WriteAllBytes(pfxPath, pfx);
+            }
             return X509CertificateLoader.LoadPkcs12(pfx, null);
         }
 

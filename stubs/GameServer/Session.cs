@@ -24,7 +24,6 @@ namespace GameServer
         private readonly Stream stream;
         private readonly int number;
         private readonly List<byte[]> output = new List<byte[]>();
-        private bool versionOk;
         private long sessionToken;
         private long puzzleLevel;
         private int puzzleAnswer;
@@ -92,16 +91,13 @@ namespace GameServer
                 Log("version " + version);
                 Send(new PacketWriter(PacketId.Version).I32(NetworkVersion));
                 if (version != NetworkVersion) return true;
-                versionOk = true;
                 sessionToken = RandomNonZero();
                 Send(new PacketWriter(PacketId.SessionToken).I64(sessionToken).I64(UnixTicks()));
                 return false;
             }
-            if (!versionOk)
-            {
-                Log("packet " + id + " before the version check, dropped");
-                return false;
-            }
+            // Other packets are taken before the version too: the client's idle poll can ask for a registration
+            // puzzle as soon as the socket is up, before its Connected message sends the version
+            // (PacketHandlerEscape.checkLoginStatus, NetworkClient.OnAuthenticateCallback).
             switch (id)
             {
                 case PacketId.Login: HandleLogin(r); break;
@@ -152,6 +148,7 @@ namespace GameServer
                 for (int i = 1; store.NickTaken(u.Nick, u.Id); i++) u.Nick = "PLAYER" + u.Id + "_" + i;
                 store.Data.Users.Add(u);
                 store.Save();
+                Log("registered user " + u.Id);
                 Send(Login(Actions.RegisterSuccess, u.Id, 0, u.Nick));
                 LoggedIn(u);
             }
@@ -159,7 +156,10 @@ namespace GameServer
             {
                 User u = store.FindUser(val1);
                 if (u == null || u.Token != text)
+                {
+                    Log("login of user " + val1 + " refused: wrong password");
                     Send(Login(Actions.LoginFail, 2, 0, "")); // 2 = wrong password: the client registers anew
+                }
                 else if (val2 != sessionToken)
                     Send(Login(Actions.LoginFail, 1, 0, "")); // 1 = internal
                 else
@@ -182,6 +182,7 @@ namespace GameServer
         private void LoggedIn(User u)
         {
             user = u;
+            Log("logged in as " + u.Nick);
             Send(Login(Actions.LoginSuccess, u.Id, 0, u.Nick));
             if (u.Save != null) Send(SaveFrame(u));
             Send(ConfigListFrame());

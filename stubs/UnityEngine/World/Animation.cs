@@ -124,6 +124,9 @@ namespace UnityEngine
         }
         static string NameOf(int id) { lock (hashNames) return hashNames.TryGetValue(id, out string n) ? n : id.ToString(); }
 
+        // A copy made by Instantiate binds its controller when it wakes, as Unity's does: it has the controller's parameters.
+        void Awake() { if (order.Count == 0) Rebind(); }
+
         // Back to the start: the controller's parameters at 0, no recorded states, default layer weights.
         public void Rebind()
         {

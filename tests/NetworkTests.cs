@@ -1,0 +1,246 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using GameServer;
+using Start;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    // The online start against the stand-in server (stubs/GameServer) run in the test: the game's own client
+    // (NetworkClient, PacketHandlerEscape, SendDataWaiter, OnlineBattleData, HeatmapSender) over TLS 1.0.
+    public class NetworkTests : GameTest
+    {
+        // the certificate the client trusts: SSL_CERT_FILE must name this file before the test process starts
+        static readonly string certPem = Path.Combine(Path.GetTempPath(), "game-server-tests", "server-cert.pem");
+        readonly Server server;
+        readonly string serverPath;
+        static readonly TextWriter DebugLog = TextWriter.Synchronized(new StreamWriter("/tmp/net/testlog", true) { AutoFlush = true });
+
+        public NetworkTests()
+        {
+            string conf = Environment.GetEnvironmentVariable("OPENSSL_CONF"), trusted = Environment.GetEnvironmentVariable("SSL_CERT_FILE");
+            if (string.IsNullOrEmpty(conf) || !File.Exists(conf) || string.IsNullOrEmpty(trusted) || Path.GetFullPath(trusted) != certPem)
+                throw new InvalidOperationException("The network tests need TLS 1.0 and the test server's certificate, set before the test process starts: "
+                    + "OPENSSL_CONF=<repo>/stubs/GameServer/openssl-tls1.cnf SSL_CERT_FILE=" + certPem + " (.ci/run sets both; see README.md, Network)");
+            serverPath = dataPath + "-server";
+            Directory.CreateDirectory(Path.Combine(serverPath, "configs"));
+            server = new Server(new ServerOptions
+            {
+                TcpPort = 0, StatePath = Path.Combine(serverPath, "state.json"), ConfigDir = Path.Combine(serverPath, "configs"),
+                CertPath = Path.ChangeExtension(certPem, ".pfx"), CertPemPath = certPem, Log = DebugLog,
+            });
+            server.Start();
+            Environment.SetEnvironmentVariable("GAME_NETWORK", "1");
+            Environment.SetEnvironmentVariable("GAME_SERVER_HOST", "127.0.0.1");
+            Environment.SetEnvironmentVariable("GAME_SERVER_PORT", server.TcpPort.ToString());
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            server.Stop();
+            foreach (string v in new[] { "GAME_NETWORK", "GAME_SERVER_HOST", "GAME_SERVER_PORT" }) Environment.SetEnvironmentVariable(v, null);
+            // a static of the game that outlives its start in this process (Unity resets statics with the domain)
+            Network.LoadBalancerConnection.ticksLastReceive = 0;
+            try { Directory.Delete(serverPath, true); } catch (IOException) { }
+        }
+
+        static DatabaseEscape.Account Account { get { return Settings.instance.currentAccount; } }
+
+        static bool RunUntil(Func<bool> cond, int seconds = 15) { return PlayerLoop.RunUntil(cond, seconds * 50); }
+
+        User ServerUser(long id) { lock (server.Store.Lock) return server.Store.FindUser(id); }
+
+        [Fact]
+        public void RegistersOnTheFirstStartLogsInWithTheTokenOnTheNextAndRegistersAnewAfterAWrongPassword()
+        {
+            StartToMenu();
+            Assert.True(Account.logged_in);
+            User user = ServerUser(Account.userID);
+            Assert.True(user.Id >= 2);
+            Assert.Equal(user.Nick, Account.name);
+            Assert.Equal(user.Token, Account.loginToken);
+            Game.Quit();
+
+            StartToMenu();
+            Assert.Equal(user.Id, Settings.instance.currentUserID);
+            Assert.True(RunUntil(() => Account.logged_in));
+            Assert.Single(server.Store.Data.Users);
+
+            // the server no longer takes the token: the client drops the account and registers a new one
+            lock (server.Store.Lock) user.Token = "changed";
+            Network.NetworkClient.instance.shutdownSocket(Network.NetworkClient.State.Disconnected);
+            Assert.True(RunUntil(() => Settings.instance.currentUserID != user.Id && PacketHandlerEscape.instance.canSendPackets(), 30));
+            User second = ServerUser(Settings.instance.currentUserID);
+            Assert.NotEqual(user.Id, second.Id);
+            Assert.Equal(second.Token, Account.loginToken);
+            Assert.Empty(PlayerLoop.Exceptions);
+        }
+
+        [Fact]
+        public void SendsTheSaveWhenPausedAndRestoresANewerSaveFromTheServer()
+        {
+            StartToMenu();
+            Assert.True(RunUntil(() => PacketHandlerEscape.instance.canSendPackets()));
+            long id = Account.userID;
+            ScoreCounter.instance.playerCoins = 1234;
+            PlayerLoop.SendToAll("OnApplicationPause", true); // the app goes to the background: ProgressPanelsV2 sends the save
+            Assert.True(RunUntil(() => ServerUser(id).Save != null));
+            SaveRecord save = ServerUser(id).Save;
+            Assert.Equal(1234, save.Koins);
+            Assert.Equal(4, save.Unlocks.Split('|').Length);
+            Assert.Equal(save.TimeStamp.ToString(), Settings.getSettingUser(DatabaseEscape.KeyValueUser.saveTimeStamp));
+
+            // another device saved later: the client's next login gets that save, restores it and reloads
+            lock (server.Store.Lock) { save.Koins = 98765; save.Diamonds = 55; save.TimeStamp = DateTime.UtcNow.Ticks; }
+            PlayerLoop.SendToAll("OnApplicationPause", false);
+            Assert.True(RunUntil(() => ApplicationReloader.instance != null));
+            Assert.True(RunUntil(() => ApplicationReloader.instance == null && Game.MenuShown(), 60));
+            Assert.Equal(98765, ScoreCounter.instance.playerCoins);
+            Assert.Equal(55, ScoreCounter.instance.playerDiamonds);
+            Assert.Equal(id, Settings.instance.currentUserID);
+            Assert.Empty(PlayerLoop.Exceptions);
+        }
+
+        // Plays the first level from the map until the clock passes the seconds, then the character falls off
+        // the level and the continue offer is declined: GlobalController.gameEnded banks the run.
+        static void PlayAndEndRun(float seconds)
+        {
+            Assert.True(Levels.Play(0, 0), "DEBUG " + ProgressPanelsV2.instance.currentMenuScreen + " " + string.Join("\n", PlayerLoop.Exceptions));
+            string dbg = "pos " + Gval.player.position + " hp " + Gval.playerController.myGlobInfo.Health + " killed " + Gval.playerController.killed + " lastTheme " + GlobalController.lastThemeID;
+            Assert.True(PlayerLoop.RunUntil(() => ScoreCounter.instance.clockedTime >= seconds, (int)(seconds * 50) + 500), dbg + " DEBUG clock " + ScoreCounter.instance.clockedTime + " scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + " screen " + ProgressPanelsV2.instance.currentMenuScreen + " ts " + Time.timeScale + " mode " + GlobalController.currentGameMode + " " + string.Join("\n", PlayerLoop.Exceptions));
+            Gval.player.position = new Vector3(400f, 0f, 400f);
+            Assert.True(PlayerLoop.RunUntil(() => Gval.mainCamScript.icons.giveupButton.gameObject.activeInHierarchy, 100));
+            Gval.mainCamScript.icons.giveupButton.GetComponent<MouseDownMethodCall>().OnPointerClick(null);
+            Assert.True(PlayerLoop.RunUntil(() => GloFu.isMenuScene, 300));
+        }
+
+        [Fact]
+        public void ARunsHighscoreGoesUpDuringTheNextRunAndComesBackInTheOnlineList()
+        {
+            User other;
+            lock (server.Store.Lock)
+            {
+                other = new User { Id = server.Store.Data.NextUserId++, Nick = "RIVAL", Token = "t" };
+                server.Store.Data.Users.Add(other);
+                server.Store.Data.Scores.Add(new Score { UserId = other.Id, Theme = 1, Level = 1, CharacterId = 80, Points = 500f, Time = 90f, Kills = 3f });
+            }
+            StartToMenu();
+            Assert.True(DatabaseEscape.instance.dictLocalScores.Count == 0, "DBGPATH " + typeof(Database).GetField("filepath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(DatabaseEscape.instance) + " " + dataPath + " acc " + Account.userID + " " + DatabaseEscape.instance.listUnsentPackets.Count);
+            Assert.True(RunUntil(() => PacketHandlerEscape.instance.canSendPackets()));
+            PlayAndEndRun(4f);
+            DatabaseEscape.LocalScore record = DatabaseEscape.instance.dictLocalScores[new KeyValuePair<ThemeInfo.THEME, short>(ThemeInfo.THEME.FOREST, 1)][0];
+            Assert.True(record.score > 0f);
+
+            // queued, the record goes up while a run is played, once the connection shows life (the next ping)
+            Assert.True(Levels.Play(0, 0));
+            Func<Score> mine = () => { lock (server.Store.Lock) return server.Store.Data.Scores.Find(x => x.UserId == Account.userID); };
+            Assert.True(RunUntil(() => mine() != null, 40));
+            Assert.Equal(record.score, mine().Points);
+            Assert.Equal((short)Gval.GLOBALTYPE.Character_Bear, mine().CharacterId);
+
+            // the online list: the rival's better score, then the player's own (its local copy merged into the uploaded one)
+            PacketHandlerEscape.instance.sendGetHighscores(ThemeInfo.THEME.FOREST, 1, 0);
+            Assert.True(RunUntil(() => DatabaseEscape.instance.dictOnlineScores.ContainsKey(new KeyValuePair<ThemeInfo.THEME, short>(ThemeInfo.THEME.FOREST, 1))));
+            PacketHandlerEscape.HighscoreList list = PacketHandlerEscape.instance.getHighscoreList(ThemeInfo.THEME.FOREST, 1);
+            list.generateList(true, true);
+            string dbg = string.Join(" | ", list.listHighscores.ConvertAll(h => h.name + " " + h.score + " " + h.time + " " + h.kills + " " + h.characterID)) + " local " + string.Join(" | ", DatabaseEscape.instance.dictLocalScores[new KeyValuePair<ThemeInfo.THEME, short>(ThemeInfo.THEME.FOREST, 1)].ConvertAll(h => h.userID + " " + h.score + " " + h.time + " " + h.kills));
+            Assert.True(list.listHighscores.Count == 2, dbg);
+            Assert.Equal(new[] { "RIVAL", Account.name }, list.listHighscores.ConvertAll(h => h.name).ToArray());
+            Assert.Equal(new[] { 500f, record.score }, list.listHighscores.ConvertAll(h => h.score).ToArray());
+            Assert.Empty(PlayerLoop.Exceptions);
+        }
+
+        [Fact]
+        public void AGhostRunGoesUpAndAnotherPlayerGetsItAndWinsMedals()
+        {
+            StartToMenu();
+            Assert.True(RunUntil(() => PacketHandlerEscape.instance.canSendPackets()));
+            long first = Account.userID;
+            PlayAndEndRun(31f); // a run of more than 30 s is uploaded as a ghost
+            Func<Battle> ghost = () => { lock (server.Store.Lock) return server.Store.Data.Battles.Find(b => b.UserId == first); };
+            Assert.True(RunUntil(() => ghost() != null));
+            Assert.Equal(new byte[] { 1, 1 }, new[] { ghost().Theme, ghost().Level });
+            Assert.True(ghost().Snaps.Length >= 7 && ghost().Events.Length >= 1); // a snapshot every 5 s; the fall
+            Game.Quit();
+            if (Environment.GetEnvironmentVariable("DBG_SKIP") == "1") return;//DBG
+
+            // another player, on another device, searches an opponent as the multiplayer panel does
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath + "-second");
+            try
+            {
+                StartToMenu();
+                Assert.True(RunUntil(() => PacketHandlerEscape.instance.canSendPackets()));
+                Assert.NotEqual(first, Account.userID);
+                ProgressPanelsV2.instance.selectedThemeIndex = 0;
+                ProgressPanelsV2.instance.selectedLevelIndex = 0;
+                GlobalController.selectedCharacter = ResLoad.instance.themeInfos[0].characters[0];
+                OnlineBattleData battle = ScoreCounter.instance.onlineBattleData;
+                Assert.True(battle.getFromServer());
+                Assert.True(RunUntil(() => !battle.loadingData));
+                Assert.Equal(ghost().Id, battle.getData.battleID);
+                Assert.Equal(ServerUser(first).Nick, battle.getData.playerName);
+                Assert.Equal(ghost().Snaps.Length, battle.getData.numSnapshots);
+                Assert.Equal(new[] { 20, 0 }, new[] { battle.medalsIfWon, battle.medalsIfLost }); // the stake (none yet) and the reward
+
+                // the battle is won (GloFu.StartWatch); the result goes up with the save when the app is paused
+                PacketHandlerEscape.instance.sendWonBattle((int)ghost().Score + 1);
+                PlayerLoop.SendToAll("OnApplicationPause", true);
+                Assert.True(RunUntil(() => ServerUser(Account.userID).Medals == 20));
+                Assert.True(RunUntil(() => ScoreCounter.instance.playerMedals == 20)); // back from the server at the next login
+                Assert.Equal(0, ServerUser(first).Medals);
+                Assert.Empty(PlayerLoop.Exceptions);
+            }
+            finally
+            {
+                Game.Quit();
+                try { Directory.Delete(dataPath + "-second", true); } catch (IOException) { }
+            }
+        }
+
+        [Fact]
+        public void FetchesTheServersConfigsAfterLoginAndAgainWhenOneChanges()
+        {
+            string configs = Path.Combine(serverPath, "configs");
+            File.WriteAllText(Path.Combine(configs, "DailyEvent.json"), "{\"events\":[]}");
+            File.WriteAllText(Path.Combine(configs, "SpecialEvent.json"), "{\"events\":[{\"eventId\":7,\"eventType\":3,\"timestamp1\":\"2000-01-01\",\"timestamp2\":\"2000-01-02\"}]}");
+            StartToMenu();
+            Assert.True(RunUntil(() => DatabaseEscape.instance.getConfig("SpecialEvent") != null && DatabaseEscape.instance.getConfig("DailyEvent") != null));
+            ClientConfig special = DatabaseEscape.instance.getConfig("SpecialEvent");
+            Assert.Equal(server.LoadConfigs().Find(c => c.Name == "SpecialEvent").Id, special.id);
+            // a special event of type 3 runs from the server's day for three days
+            ClientSideEventsBase.ClientSideEvent ev = JsonUtility.FromJson<ClientSideEventCreatorAsset.Events>(special.data).events[0];
+            DateTime day = PacketHandlerEscape.instance.dateTimeServer;
+            Assert.Equal(new[] { day.ToString("yyyy-MM-dd"), day.AddDays(3).ToString("yyyy-MM-dd") }, new[] { ev.timestamp1, ev.timestamp2 });
+
+            // edited on the server: a new revision, fetched at the next login
+            File.WriteAllText(Path.Combine(configs, "DailyEvent.json"), "{\"events\":[{\"eventId\":9,\"eventType\":1}]}");
+            Network.NetworkClient.instance.shutdownSocket(Network.NetworkClient.State.Disconnected);
+            Assert.True(RunUntil(() => DatabaseEscape.instance.getConfig("DailyEvent").data.Contains("\"eventId\":9")));
+            Assert.Equal(server.LoadConfigs().Find(c => c.Name == "DailyEvent").Id, DatabaseEscape.instance.getConfig("DailyEvent").id);
+            Assert.Empty(PlayerLoop.Exceptions);
+        }
+
+        [Fact]
+        public void SendsTheMenuTapsAsAHeatmapAtTheNextScreenChange()
+        {
+            StartToMenu();
+            Assert.True(RunUntil(() => PacketHandlerEscape.instance.canSendPackets()));
+            for (int i = 0; i < 25; i++)
+            {
+                Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(10f + i, 20f), phase = TouchPhase.Began });
+                PlayerLoop.Run(1);
+                Input.SetTouches();
+                PlayerLoop.Run(1);
+            }
+            Assert.Equal(25, ScoreCounter.instance.heatmapSenderClicks.count);
+            foxGuide.instance.foxGuideEventReceived(Loc.ID.button_select_level, "0,0"); // the player taps the first level
+            Assert.True(RunUntil(() => { lock (server.Store.Lock) return server.Store.Data.HeatmapPackets == 1; }));
+            lock (server.Store.Lock) Assert.Equal(25L, server.Store.Data.HeatmapSnapshots[1]); // scene 1: the menu
+            Assert.Equal(0, ScoreCounter.instance.heatmapSenderClicks.count);
+            Assert.Empty(PlayerLoop.Exceptions);
+        }
+    }
+}
