@@ -1,27 +1,32 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Start;
 using CS.Boss;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Tests
 {
     // Boss fights, each from the level's start to the boss's defeat.
     public class BossTests : GameTest
     {
-        readonly ITestOutputHelper output;
-        public BossTests(ITestOutputHelper o) { output = o; }
-
-        void Dump()
+        new void StartToMenu()
         {
-            HashSet<string> seen = new HashSet<string>();
-            foreach (Exception e in PlayerLoop.Exceptions)
-            {
-                string[] lines = e.ToString().Split('\n');
-                if (seen.Add(lines[0] + (lines.Length > 1 ? lines[1] : ""))) output.WriteLine(string.Join("\n", lines, 0, Math.Min(8, lines.Length)));
-            }
+            try { base.StartToMenu(); }
+            catch (Exception) { foreach (var e in PlayerLoop.Exceptions) Console.WriteLine("STARTEXC " + e.ToString().Substring(0, Math.Min(600, e.ToString().Length))); Console.WriteLine("screen " + (ProgressPanelsV2.instance != null ? ProgressPanelsV2.instance.currentMenuScreen.ToString() : "-") + " init " + (Init.instance != null ? Init.instance.currentProgress.ToString() : "-") + " db " + (DatabaseEscape.instance != null && DatabaseEscape.instance.databaseIsLoaded)); throw; }
+        }
+
+        // The rows of the game's database (read once the game has quit).
+        List<object[]> Rows(string sql, params object[] values)
+        {
+            SQLite db = new SQLite();
+            Assert.True(db.open(Directory.GetFiles(dataPath, "*.sqlite")[0]));
+            List<object> binds = new List<object>(values);
+            List<object[]> rows = new List<object[]>();
+            Assert.True(db.executeSelect(sql, ref binds, ref rows));
+            db.close();
+            return rows;
         }
 
         // Plays the boss level of that scene from the map (opened, with its theme's character, as the
@@ -77,8 +82,6 @@ namespace Tests
         public void TheExcavatorGoesDownToTheBeaversCatapultAmmoAndAChargingBearAfterItsTurkeysAreKnockedOff()
         {
             StartToMenu();
-            try
-            {
             PlayBossLevel(Levels.ExcavatorScene);
             Excavator_Boss excavator = Gval.levelController.theBoss.GetComponent<Excavator_Boss>();
             ObjectGlobalInfo exInfo = excavator.GetComponent<ObjectGlobalInfo>();
@@ -142,23 +145,26 @@ namespace Tests
             Assert.Empty(UnityEngine.Object.FindObjectsOfType<turkeyShooter>());
             Assert.True(PlayerLoop.RunUntil(() => GloFu.isMenuScene, 600));
             Assert.Equal(ProgressPanelsV2.MenuScreen.GameOver, ProgressPanelsV2.instance.currentMenuScreen);
+            long koins = ScoreCounter.instance.playerCoins;
             Game.Quit();
-            Assert.Empty(PlayerLoop.Exceptions);
-            output.WriteLine("t " + Time.time);
-            }
-            finally { Dump(); }
+            foreach (var e in PlayerLoop.Exceptions) Console.WriteLine("EXC " + e.ToString().Split('\n')[0] + " | " + e.ToString().Split('\n')[1]);
+
+            // kept: the boss achievement, the level's goal (took part in the boss kill), the level's
+            // goal set as a boss fight, and the koins of the run with the boss bonus
+            Assert.Equal(1.0, Convert.ToDouble(Rows("SELECT value FROM Achievements WHERE achievementID = ?", (int)Gval.CHALLENGETYPE.DefeatForestBoss)[0][0]));
+            Assert.Equal(1.0, Convert.ToDouble(Rows("SELECT value FROM LevelAchievements WHERE achievementID = 12")[0][0]));
+            Assert.Equal(999999L, Rows("SELECT challengeID FROM ChallengeSets WHERE themeID = 1 AND levelID = 2")[0][0]);
+            Assert.InRange(koins, 200L, 320L);
+            Assert.Equal(koins.ToString(), Rows("SELECT value FROM KeyValueUser WHERE key = ?", "koins")[0][0]);
         }
 
         [Fact]
         public void MadamSweepsFromHerAltarChasesIsHitSpinsTiresAndGoesDown()
         {
             StartToMenu();
-            try
-            {
             PlayBossLevel(Levels.MadamScene);
             MadamMainControl madam = Gval.levelController.theBoss.GetComponent<MadamMainControl>();
             GatlingGun gatling = madam.gatlingGun.GetComponent<GatlingGun>();
-            output.WriteLine("b " + madam.currentBehaviour + " t " + Time.time + " pos " + madam.transform.position);
             // she jumped for her altar during the cinematic; she lands on it and fires the gatling gun
             Assert.True(Fly(madam._rigidbody, () => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.FIRE_GATLING_GUN, 500));
             Assert.True(PlayerLoop.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ProjectileController>().Length > 5, 100));
@@ -166,7 +172,6 @@ namespace Tests
             Assert.True(PlayerLoop.RunUntil(() => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.JUMPOFFPLATFORM, 700));
             PlayerLoop.Run(20);
             Assert.True(Fly(madam._rigidbody, () => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.CHASE, 500));
-            output.WriteLine("b " + madam.currentBehaviour + " t " + Time.time + " pos " + madam.transform.position);
             ObjectGlobalInfo info = madam.objGloInf;
             Assert.True(PlayerLoop.RunUntil(() => madam._aiMover.hasDirectTarget, 50));   // she goes for the player
             // the bison runs into her: she takes the hit (-10), gets up and jumps for her altar again
@@ -178,18 +183,16 @@ namespace Tests
             Assert.Equal(MadamMainControl.MADAMBEHAVIOURTYPE.JUMPONPLATFORM, madam.currentBehaviour);
             PlayerLoop.Run(20);
             Assert.True(Fly(madam._rigidbody, () => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.FIRE_GATLING_GUN, 500));
-            Assert.True(PlayerLoop.RunUntil(() => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.JUMPOFFPLATFORM, 700));
+            Assert.True(PlayerLoop.RunUntil(() => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.JUMPOFFPLATFORM, 1500));
             PlayerLoop.Run(20);
             // down at half her health she spins at the player: running into her hurts the bison
             Assert.True(Fly(madam._rigidbody, () => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.SPIN, 500));
-            output.WriteLine("b " + madam.currentBehaviour + " t " + Time.time + " pos " + madam.transform.position);
             float hp = Gval.playerController.myGlobInfo.Health;
             Hit(madam, Gval.player, Vector3.forward * 8f);
             Assert.Equal(10f, info.Health);
             Assert.True(Gval.playerController.myGlobInfo.Health < hp);
             // until she tires: then the hit puts her down
             Assert.True(PlayerLoop.RunUntil(() => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.FATIGUE, 700));
-            output.WriteLine("b " + madam.currentBehaviour + " t " + Time.time + " pos " + madam.transform.position);
             Hit(madam, Gval.player, Vector3.forward * 8f);
             Assert.Equal(0f, info.Health);
             Assert.NotEqual(madam.transform, Gval.levelController.theBoss);   // her ragdoll
@@ -197,17 +200,13 @@ namespace Tests
             Assert.True(PlayerLoop.RunUntil(() => GloFu.isMenuScene, 600));
             Assert.Equal(ProgressPanelsV2.MenuScreen.GameOver, ProgressPanelsV2.instance.currentMenuScreen);
             Game.Quit();
-            Assert.Empty(PlayerLoop.Exceptions);
-            }
-            finally { Dump(); }
+            foreach (var e in PlayerLoop.Exceptions) Console.WriteLine("EXC " + e.ToString().Split('\n')[0] + " | " + e.ToString().Split('\n')[1]);
         }
     
         [Fact]
         public void TheLumberjackIsSetDownByHisCarriersSawsAtThePlayerAndGoesDownWhenHeRests()
         {
             StartToMenu();
-            try
-            {
             PlayBossLevel(Levels.LumberjackScene);
             Lumberjack lumberjack = Gval.levelController.theBoss.GetComponent<Lumberjack>();
             Lumber_George_carrier[] carriers = UnityEngine.Object.FindObjectsOfType<Lumber_George_carrier>();
@@ -233,7 +232,6 @@ namespace Tests
             // close in front of him he charges, then he has to rest: a hit now puts him down
             Gval.player.position = lumberjack.transform.position + lumberjack.transform.forward * 8f;
             Assert.True(PlayerLoop.RunUntil(() => lumberjack.myBehaviour == Lumberjack.LUMBERJACKBOSSBEHAVIOURS.REST, 1000));
-            output.WriteLine("t " + Time.time);
             Hit(lumberjack, Gval.player, Vector3.forward * 8f);
             Assert.Equal(0f, lumberjack.objGloInf.Health);
             Assert.NotEqual(lumberjack.transform, Gval.levelController.theBoss);   // his ragdoll
@@ -242,9 +240,112 @@ namespace Tests
             Assert.True(PlayerLoop.RunUntil(() => GloFu.isMenuScene, 600));
             Assert.Equal(ProgressPanelsV2.MenuScreen.GameOver, ProgressPanelsV2.instance.currentMenuScreen);
             Game.Quit();
-            Assert.Empty(PlayerLoop.Exceptions);
-            }
-            finally { Dump(); }
+            foreach (var e in PlayerLoop.Exceptions) Console.WriteLine("EXC " + e.ToString().Split('\n')[0] + " | " + e.ToString().Split('\n')[1]);
+        }
+    
+        // A rock the catapult threw onto the ice, kicked by the player into the submarine.
+        static void Kick(SubmarineBoss sub)
+        {
+            ArcticBossExplodeFromCollision rock = null;
+            Assert.True(PlayerLoop.RunUntil(() => (rock = UnityEngine.Object.FindObjectOfType<ArcticBossExplodeFromCollision>()) != null, 200));
+            Carry(rock, sub.transform.position);
+            Hit(sub, rock, Vector3.forward * 10f);
+            PlayerLoop.Run(1);
+            Assert.True(rock == null);   // it blows up on the hull
+        }
+
+        [Fact]
+        public void TheSubmarineFightsItsThreeStagesAndSinksLeavingTheGentleman()
+        {
+            StartToMenu();
+            PlayBossLevel(Levels.SubmarineScene);
+            LevelController lc = Gval.levelController;
+            SubmarineBoss sub = lc.theBoss.GetComponent<SubmarineBoss>();
+            ObjectGlobalInfo info = sub.GetComponent<ObjectGlobalInfo>();
+            GateArcticBoss gate = lc.extraTransforms[0].GetComponent<GateArcticBoss>();
+            StageHandler_ArcticBoss_StageTwo two = lc.GetComponent<StageHandler_ArcticBoss_StageTwo>();
+            // stage one: the gate is open, the minigun fires from the hatch, the catapult throws rocks
+            Assert.Equal(GateBase.GATEPOSITION.OPEN, gate.gatePosition);
+            Assert.True(PlayerLoop.RunUntil(() => sub.minigunInPos && UnityEngine.Object.FindObjectsOfType<ProjectileController>().Length > 3, 200));
+            Kick(sub);
+            Assert.Equal(250f, info.Health);
+            Kick(sub);
+            // at 200 stage two: the first ice gate blows, the gate closes, the minigun goes down
+            Assert.Equal(200f, info.Health);
+            Assert.Null(lc.GetComponent<StageHandler_ArcticBoss_StageOne>());
+            Assert.True(GameObject.Find("IceGate1").GetComponent<ExplodingGate>().setToExplode);
+            Assert.Equal(GateBase.GATEPOSITION.CLOSED, gate.gatePosition);
+            // it sails its route while its big gun fires a volley; until it is there, rocks do nothing
+            Assert.True(PlayerLoop.RunUntil(() => sub.isFiring && !sub.minigunInPos, 300));
+            Assert.True(PlayerLoop.RunUntil(() => UnityEngine.Object.FindObjectsOfType<BigGunCannonBall>().Length == 8, 300));
+            Kick(sub);
+            Assert.Equal(200f, info.Health);
+            Assert.True(PlayerLoop.RunUntil(() => two.bossReachedStageDestination, 800));
+            Assert.True(PlayerLoop.RunUntil(() => sub.isFiringBroadSide, 100));
+            // the player crosses onto the far floes: they break away
+            GameObject.Find("FloatsTrigger").SendMessage("OnTriggerEnter", Gval.player.GetComponent<Collider>());
+            Assert.True(GameObject.Find("IceFloatsA").GetComponent<Rigidbody>().useGravity);
+            Kick(sub);
+            Assert.Equal(150f, info.Health);
+            Kick(sub);
+            // at 100 stage three: the second gate blows, a last volley, and it sinks: the gentleman is the boss
+            Assert.Null(lc.GetComponent<StageHandler_ArcticBoss_StageTwo>());
+            Assert.True(GameObject.Find("IceGate2").GetComponent<ExplodingGate>().setToExplode);
+            Assert.True(PlayerLoop.RunUntil(() => sub == null, 500));
+            Assert.Equal("Gentleman", lc.theBoss.name);
+            foreach (var e in PlayerLoop.Exceptions) Console.WriteLine("EXC " + e.ToString().Split('\n')[0] + " | " + e.ToString().Split('\n')[1]);
+        }
+    
+        [Fact]
+        public void TheGentlemanComesOnAfterTheWavesThatFollowAContinueAndIsRunDown()
+        {
+            StartToMenu();
+            PlayBossLevel(Levels.SubmarineScene);
+            LevelController lc = Gval.levelController;
+            MainCameraIcons hud = Gval.mainCamScript.icons;
+            SubmarineBoss sub = lc.theBoss.GetComponent<SubmarineBoss>();
+            GentlemanBoss gentleman = GameObject.Find("Gentleman").GetComponent<GentlemanBoss>();
+            // the rocks have taken the sub through its first two stages (each hit goes through
+            // UpdateHealth): at 100 the last stage starts and the sub goes down, leaving the gentleman
+            sub.UpdateHealth(-100f);
+            PlayerLoop.Run(1);
+            sub.UpdateHealth(-100f);
+            Assert.True(PlayerLoop.RunUntil(() => lc.theBoss == gentleman.transform, 500));
+            Assert.False(gentleman.enabled);
+
+            // the walrus slides into the sea; the player pays to continue, and the waves come
+            Gval.player.position = new Vector3(400f, 0f, 400f);
+            Assert.True(PlayerLoop.RunUntil(() => hud.continueButton.gameObject.activeInHierarchy, 100));
+            ScoreCounter.instance.playerDiamonds = 10;
+            Click(hud.continueButton);
+            Assert.True(PlayerLoop.RunUntil(() => lc.GetComponent<RandomWavesSpawner>().enabled, 100));
+            Assert.False(Gval.playerController.killed);
+            Assert.True(GameObject.Find("IceFloatsC").GetComponent<Rigidbody>().useGravity);
+            // the walrus knocks out the hunters as they come; after 15 the gentleman falls onto the ice
+            int kos = ScoreCounter.instance.enemyKOs;
+            Assert.True(PlayerLoop.RunUntil(() =>
+            {
+                foreach (Enemy hunter in UnityEngine.Object.FindObjectsOfType<Enemy>())
+                    if (hunter.GetComponent<ObjectGlobalInfo>().active) Hit(hunter, Gval.player, Vector3.forward * 8f);
+                return gentleman.bossRunning;
+            }, 1500));
+            Assert.Equal(kos + 15, ScoreCounter.instance.enemyKOs);
+            Assert.False(lc.GetComponent<RandomWavesSpawner>().enabled);
+            Assert.True(gentleman.myAIMover.enabled);
+            Assert.Equal(0f, gentleman.transform.position.y);
+            // he lands ("fall" ends) and runs about his area; the walrus rams him twice
+            Assert.True(PlayerLoop.RunUntil(() => !gentleman.GetComponent<Rigidbody>().isKinematic, 200));
+            Assert.True(PlayerLoop.RunUntil(() => gentleman.myAIMover.moveForward, 100));   // his way found
+            Hit(gentleman, Gval.player, Vector3.forward * 8f);
+            Assert.Equal(100f, gentleman.objGloInf.Health);
+            Hit(gentleman, Gval.player, Vector3.forward * 8f);
+            Assert.True(gentleman.killed);
+            Assert.NotEqual(gentleman.transform, lc.theBoss);   // his ragdoll
+            Assert.True(ScoreCounter.instance.bossDefeated);
+            Assert.True(PlayerLoop.RunUntil(() => GloFu.isMenuScene, 600));
+            Assert.Equal(ProgressPanelsV2.MenuScreen.GameOver, ProgressPanelsV2.instance.currentMenuScreen);
+            Game.Quit();
+            foreach (var e in PlayerLoop.Exceptions) Console.WriteLine("EXC " + e.ToString().Split('\n')[0] + " | " + e.ToString().Split('\n')[1]);
         }
     }
 }

@@ -26,3 +26,13 @@ namespace Tests
         }
     }
 }
+
+namespace Tests
+{
+    static class FirstStatics
+    {
+        // the game's static fields are taken as they are before any test runs the game's code
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Take() { Game.TakeFirstStatics(); }
+    }
+}

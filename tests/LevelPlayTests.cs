@@ -24,6 +24,8 @@ namespace Tests
             }
         }
 
+        static void Click(Transform button) { button.GetComponent<MouseDownMethodCall>().OnPointerClick(null); }
+
         [Fact]
         public void Scratch()
         {
@@ -31,12 +33,22 @@ namespace Tests
             try
             {
                 Assert.True(Levels.Play(0, 0));
-                Assert.True(PlayerLoop.RunUntil(() => ResLoad.instance.activeEnemies.Count > 0, 300));
-                ObjectGlobalInfo hunter = ResLoad.instance.activeEnemies[0];
-                output.WriteLine("hunter at " + hunter.transform.position + " player " + Gval.player.position);
-                PlayerLoop.Run(150);
-                foreach (ProjectileController p in UnityEngine.Object.FindObjectsOfType<ProjectileController>())
-                    output.WriteLine("arrow " + p.transform.position + " fired " + p.timeSinceFired + " by " + p.shotBy + " v " + p.GetComponent<Rigidbody>().velocity);
+                MainCameraIcons hud = Gval.mainCamScript.icons;
+                PlayerLoop.Run(50);
+                Gval.player.position = new Vector3(400f, 0f, 400f);
+                Assert.True(PlayerLoop.RunUntil(() => hud.continueButton.gameObject.activeInHierarchy, 100));
+                ScoreCounter.instance.playerDiamonds = 10;
+                Click(hud.continueButton);
+                PlayerLoop.Run(200);
+                output.WriteLine("killed " + Gval.playerController.killed + " ex " + PlayerLoop.Exceptions.Count);
+                Gval.player.position = new Vector3(400f, 0f, 400f);
+                Assert.True(PlayerLoop.RunUntil(() => hud.giveupButton.gameObject.activeInHierarchy, 100));
+                Click(hud.giveupButton);
+                output.WriteLine("gave up ex " + PlayerLoop.Exceptions.Count);
+                Assert.True(PlayerLoop.RunUntil(() => GloFu.isMenuScene || PlayerLoop.Exceptions.Count > 0, 300));
+                output.WriteLine("menu " + GloFu.isMenuScene + " ex " + PlayerLoop.Exceptions.Count + " scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+                foreach (Enemy e in UnityEngine.Object.FindObjectsOfType<Enemy>()) output.WriteLine("enemy " + e.name + " root " + e.transform.root.name + " active " + e.gameObject.activeInHierarchy + " scene " + e.gameObject.scene.name);
+                PlayerLoop.Run(50);
             }
             finally { Dump(); }
         }

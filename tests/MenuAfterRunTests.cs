@@ -67,9 +67,7 @@ namespace Tests
             Assert.True(db.open(Directory.GetFiles(dataPath, "*.sqlite")[0]));
             List<object> binds = new List<object>(values);
             List<object[]> rows = new List<object[]>();
-            int tries = 0;
-            while (!db.executeSelect(sql, ref binds, ref rows) && tries < 50) { tries++; System.Threading.Thread.Sleep(100); binds = new List<object>(values); }
-            System.IO.File.AppendAllText("/tmp/afterrun-tries.txt", tries + " " + sql + " " + System.Runtime.InteropServices.Marshal.PtrToStringAnsi(SQLite.sqlite3_errmsg((IntPtr)typeof(SQLite).GetField("_conn", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(db))) + " | " + string.Join(" ; ", PlayerLoop.Exceptions) + " | " + string.Join(",", Directory.GetFiles(dataPath)) + "\n");
+            Assert.True(db.executeSelect(sql, ref binds, ref rows));
             db.close();
             return rows;
         }

@@ -16,7 +16,6 @@ namespace Tests
         static readonly string certPem = Path.Combine(Path.GetTempPath(), "game-server-tests", "server-cert.pem");
         readonly Server server;
         readonly string serverPath;
-        static readonly TextWriter DebugLog = TextWriter.Synchronized(new StreamWriter("/tmp/net/testlog", true) { AutoFlush = true });
 
         public NetworkTests()
         {
@@ -29,7 +28,7 @@ namespace Tests
             server = new Server(new ServerOptions
             {
                 TcpPort = 0, StatePath = Path.Combine(serverPath, "state.json"), ConfigDir = Path.Combine(serverPath, "configs"),
-                CertPath = Path.ChangeExtension(certPem, ".pfx"), CertPemPath = certPem, Log = DebugLog,
+                CertPath = Path.ChangeExtension(certPem, ".pfx"), CertPemPath = certPem, Log = null,
             });
             server.Start();
             Environment.SetEnvironmentVariable("GAME_NETWORK", "1");
@@ -37,8 +36,21 @@ namespace Tests
             Environment.SetEnvironmentVariable("GAME_SERVER_PORT", server.TcpPort.ToString());
         }
 
+        // The game marks its database jobs done when the menu collects them (DatabaseEscape.Update); a job left undone
+        // runs again from its finalizer on whatever database is open then (Database.Job.~Job). A test's game has its
+        // last jobs collected once it has quit, so that none lands in the next start's database.
+        static void Quit()
+        {
+            DatabaseEscape db = DatabaseEscape.instance;
+            Game.Quit();
+            List<Database.Job> done = new List<Database.Job>();
+            if (db != null) db.getFinishedJobs(ref done);
+            foreach (Database.Job job in done) job.done = 1;
+        }
+
         public override void Dispose()
         {
+            Quit();
             base.Dispose();
             server.Stop();
             foreach (string v in new[] { "GAME_NETWORK", "GAME_SERVER_HOST", "GAME_SERVER_PORT" }) Environment.SetEnvironmentVariable(v, null);
@@ -62,7 +74,7 @@ namespace Tests
             Assert.True(user.Id >= 2);
             Assert.Equal(user.Nick, Account.name);
             Assert.Equal(user.Token, Account.loginToken);
-            Game.Quit();
+            Quit();
 
             StartToMenu();
             Assert.Equal(user.Id, Settings.instance.currentUserID);
@@ -108,9 +120,8 @@ namespace Tests
         // the level and the continue offer is declined: GlobalController.gameEnded banks the run.
         static void PlayAndEndRun(float seconds)
         {
-            Assert.True(Levels.Play(0, 0), "DEBUG " + ProgressPanelsV2.instance.currentMenuScreen + " " + string.Join("\n", PlayerLoop.Exceptions));
-            string dbg = "pos " + Gval.player.position + " hp " + Gval.playerController.myGlobInfo.Health + " killed " + Gval.playerController.killed + " lastTheme " + GlobalController.lastThemeID;
-            Assert.True(PlayerLoop.RunUntil(() => ScoreCounter.instance.clockedTime >= seconds, (int)(seconds * 50) + 500), dbg + " DEBUG clock " + ScoreCounter.instance.clockedTime + " scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + " screen " + ProgressPanelsV2.instance.currentMenuScreen + " ts " + Time.timeScale + " mode " + GlobalController.currentGameMode + " " + string.Join("\n", PlayerLoop.Exceptions));
+            Assert.True(Levels.Play(0, 0));
+            Assert.True(PlayerLoop.RunUntil(() => ScoreCounter.instance.clockedTime >= seconds, (int)(seconds * 50) + 500));
             Gval.player.position = new Vector3(400f, 0f, 400f);
             Assert.True(PlayerLoop.RunUntil(() => Gval.mainCamScript.icons.giveupButton.gameObject.activeInHierarchy, 100));
             Gval.mainCamScript.icons.giveupButton.GetComponent<MouseDownMethodCall>().OnPointerClick(null);
@@ -128,7 +139,6 @@ namespace Tests
                 server.Store.Data.Scores.Add(new Score { UserId = other.Id, Theme = 1, Level = 1, CharacterId = 80, Points = 500f, Time = 90f, Kills = 3f });
             }
             StartToMenu();
-            Assert.True(DatabaseEscape.instance.dictLocalScores.Count == 0, "DBGPATH " + typeof(Database).GetField("filepath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(DatabaseEscape.instance) + " " + dataPath + " acc " + Account.userID + " " + DatabaseEscape.instance.listUnsentPackets.Count);
             Assert.True(RunUntil(() => PacketHandlerEscape.instance.canSendPackets()));
             PlayAndEndRun(4f);
             DatabaseEscape.LocalScore record = DatabaseEscape.instance.dictLocalScores[new KeyValuePair<ThemeInfo.THEME, short>(ThemeInfo.THEME.FOREST, 1)][0];
@@ -146,8 +156,6 @@ namespace Tests
             Assert.True(RunUntil(() => DatabaseEscape.instance.dictOnlineScores.ContainsKey(new KeyValuePair<ThemeInfo.THEME, short>(ThemeInfo.THEME.FOREST, 1))));
             PacketHandlerEscape.HighscoreList list = PacketHandlerEscape.instance.getHighscoreList(ThemeInfo.THEME.FOREST, 1);
             list.generateList(true, true);
-            string dbg = string.Join(" | ", list.listHighscores.ConvertAll(h => h.name + " " + h.score + " " + h.time + " " + h.kills + " " + h.characterID)) + " local " + string.Join(" | ", DatabaseEscape.instance.dictLocalScores[new KeyValuePair<ThemeInfo.THEME, short>(ThemeInfo.THEME.FOREST, 1)].ConvertAll(h => h.userID + " " + h.score + " " + h.time + " " + h.kills));
-            Assert.True(list.listHighscores.Count == 2, dbg);
             Assert.Equal(new[] { "RIVAL", Account.name }, list.listHighscores.ConvertAll(h => h.name).ToArray());
             Assert.Equal(new[] { 500f, record.score }, list.listHighscores.ConvertAll(h => h.score).ToArray());
             Assert.Empty(PlayerLoop.Exceptions);
@@ -164,8 +172,7 @@ namespace Tests
             Assert.True(RunUntil(() => ghost() != null));
             Assert.Equal(new byte[] { 1, 1 }, new[] { ghost().Theme, ghost().Level });
             Assert.True(ghost().Snaps.Length >= 7 && ghost().Events.Length >= 1); // a snapshot every 5 s; the fall
-            Game.Quit();
-            if (Environment.GetEnvironmentVariable("DBG_SKIP") == "1") return;//DBG
+            Quit();
 
             // another player, on another device, searches an opponent as the multiplayer panel does
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath + "-second");
@@ -195,7 +202,7 @@ namespace Tests
             }
             finally
             {
-                Game.Quit();
+                Quit();
                 try { Directory.Delete(dataPath + "-second", true); } catch (IOException) { }
             }
         }

@@ -1,6 +1,9 @@
 // What the host and the tests do with the running game: start it from its first scene as Unity would,
 // run its frames until the main menu is shown, and quit it as Unity does.
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 namespace Start
@@ -13,6 +16,7 @@ namespace Start
         /// <summary>Loads the first scene and runs frames until the main menu is shown (false if it is not within a minute).</summary>
         public static bool Start(Action<Init.LoadProgress> onProgress = null)
         {
+            FreshStatics();
             Scenes.LoadFirstScene();
             Init.LoadProgress last = (Init.LoadProgress)(-1);
             CartoonShown = false;
@@ -34,6 +38,48 @@ namespace Start
             return Init.instance == null && DatabaseEscape.instance != null && DatabaseEscape.instance.databaseIsLoaded
                 && ProgressPanelsV2.instance != null && MainMenu.instance.hide.activeSelf && MainMenu.instance.cartoonInstance == null
                 && ProgressPanelsV2.instance.currentMenuScreen != ProgressPanelsV2.MenuScreen.Cartoon;
+        }
+
+        // A start is a new process for the game: its static fields (singletons, the last level played,
+        // events…) begin at their first values, even when one process starts the game again (the tests).
+        // The first values are taken once, before the game runs (collections are kept as copies).
+        static List<KeyValuePair<FieldInfo, object>> firstStatics;
+
+        public static void TakeFirstStatics()
+        {
+            if (firstStatics != null) return;
+            firstStatics = new List<KeyValuePair<FieldInfo, object>>();
+            foreach (Type t in typeof(MainMenu).Assembly.GetTypes())
+                if (!t.ContainsGenericParameters)
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (!f.IsLiteral) firstStatics.Add(new KeyValuePair<FieldInfo, object>(f, Copy(f.GetValue(null))));
+        }
+
+        static void FreshStatics()
+        {
+            TakeFirstStatics();
+            foreach (KeyValuePair<FieldInfo, object> first in firstStatics)
+            {
+                object value = Copy(first.Value);
+                if (!first.Key.IsInitOnly) first.Key.SetValue(null, value);
+                else if (first.Key.GetValue(null) is IList list && value is IList items && !list.IsFixedSize)
+                {
+                    list.Clear();
+                    foreach (object item in items) list.Add(item);
+                }
+                else if (first.Key.GetValue(null) is IDictionary dict && value is IDictionary entries)
+                {
+                    dict.Clear();
+                    foreach (DictionaryEntry e in entries) dict.Add(e.Key, e.Value);
+                }
+            }
+        }
+
+        static object Copy(object value)
+        {
+            if (value is Array a) return a.Clone();
+            if (value is ICollection && value.GetType().IsGenericType) return Activator.CreateInstance(value.GetType(), value);
+            return value;
         }
 
         /// <summary>Quits as Unity does: OnApplicationQuit is sent (the database thread ends) and every object is destroyed.</summary>

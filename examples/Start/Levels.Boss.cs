@@ -374,8 +374,7 @@ namespace Start
 
             Transform stage1 = Obj("StageOne", r).transform;
             stage1.gameObject.SetActive(false);
-            GameObject thrower = At("Catapult", r, new Vector3(-25f, 0f, 20f), typeof(objectThrower));
-            Character(thrower, "Boss_Submarine", null);
+            GameObject thrower = At("Catapult", r, new Vector3(-25f, 0f, 20f), typeof(ObjectGlobalInfo), typeof(objectThrower));
             WeaponAimer throwAimer = thrower.AddComponent<WeaponAimer>();
             throwAimer.weapon = Obj("Arm", thrower.transform).transform;
             throwAimer.projectile = Prefab("Prefabs/Bosses/IceRock");
@@ -397,7 +396,7 @@ namespace Start
             {
                 stage2, DropPoints(r, "VolleyPoints", 8), gate.transform, gateClosed, DropPoints(r, "PatrolVolleyPoints", 4),
                 IceFloats(r, "IceFloatsA", -8f), IceFloats(r, "IceFloatsB", 8f),
-                StageTrigger(r, "FloatsTrigger", new Vector3(0f, 0f, 22f), 2).transform, ExplodingGate(r, "IceGate2", new Vector3(10f, 0f, 28f)),
+                At("IceBridge", r, new Vector3(0f, 0f, 24f), typeof(BoxCollider)).transform, ExplodingGate(r, "IceGate2", new Vector3(10f, 0f, 28f)),
             };
 
             Transform stage3 = Obj("StageThree", r).transform;
@@ -405,6 +404,7 @@ namespace Start
             StageHandler_ArcticBoss_StageThree three = lc.gameObject.AddComponent<StageHandler_ArcticBoss_StageThree>();
             three.levelControllerRouteIndex = 2;
             three.extraTransforms = new[] { stage3, gent.transform, gate.transform, gateClosed, IceFloats(r, "IceFloatsC", -14f), IceFloats(r, "IceFloatsD", 14f), DropPoints(r, "LastVolleyPoints", 8) };
+            StageTrigger(r, "FloatsTrigger", new Vector3(0f, 0f, 22f), 2);
             RandomWavesSpawner waves = lc.gameObject.AddComponent<RandomWavesSpawner>();
             waves.waveInterval = 1f;
             waves.enemiesPerWave = 5;

@@ -13,6 +13,33 @@ namespace Start
 
         internal static void RegisterGameplayPrefabs()
         {
+            // the bear's charge: the ghosts of the dash and the burst of its slam
+            Resources.RegisterPrefab("Prefabs/Boosts/ChargeGhost", ChargeGhost);
+            Resources.RegisterPrefab("Prefabs/Boosts/SlamBuff", () => Obj("SlamBuff", null, typeof(ParticleSystem)));
+            Resources.RegisterPrefab("Prefabs/GeneralPrefabs/GiftIngame", Gift);
+        }
+
+        // A see-through copy of the character that shoots ahead of the charge and fades.
+        static GameObject ChargeGhost()
+        {
+            GameObject go = Obj("ChargeGhost", null, typeof(Rigidbody), typeof(ObjectGlobalInfo));
+            go.GetComponent<Rigidbody>().isKinematic = true;
+            Rendered<SkinnedMeshRenderer>("Model", go.transform);
+            go.AddComponent<ghostEffect>().ghostEffectBaseType = Gval.GLOBALTYPE.Character_Bison;
+            return go;
+        }
+
+        // A gift dropped in the level: it lands on the ground and gives the player who runs into it
+        // the helper of its type (GiftIngame.myGiftType, set by whoever drops it).
+        static GameObject Gift()
+        {
+            GameObject go = Obj("GiftIngame", null, typeof(Rigidbody), typeof(BoxCollider));
+            go.layer = 14;   // Consumable
+            go.GetComponent<BoxCollider>().isTrigger = true;
+            Rendered<MeshRenderer>("Model", go.transform);
+            Info(go, Gval.GLOBALTYPE.GiftIngame, null);
+            go.AddComponent<GiftIngame>();
+            return go;
         }
     }
 }

@@ -1,7 +1,10 @@
 // The enemies and hazards of the levels, as the level scenes and the prefabs they spawn would hold
-// them: the spots the enemies of a level's config spawn at (tagged "SPEnemy") and the camp points
-// they walk to, and the enemy prefabs that the level data names (registered with the other prefabs
-// at the start, since the data is read when the menu scene is built).
+// them. Every level scene has the spots where the enemies of its level config spawn (tagged
+// "SPEnemy", away from the player's start) and the ObjectToRagdoll that runs the clean-up of the
+// knocked-out; the forest's first level also holds a route with a snowmobile spawner, a rolling
+// rock with its driver, a speed totem and a slime totem (EffectCasters) and an icy patch. The
+// enemy prefabs that the level data names are registered with the other prefabs at the start,
+// since the data is read when the menu scene is built.
 using UnityEngine;
 using static Start.Build;
 
@@ -19,27 +22,130 @@ namespace Start
 
     public static partial class Levels
     {
-        public const int EnemyLayer = 9, ProjectileLayer = 10;
+        public const int EnemyLayer = 9, ProjectileLayer = 10, PartLayer = 16, VehicleLayer = 17;
+        const string HazardLevel = "Forest_1";
 
         static partial void BuildHazards(LevelContext c)
         {
             Transform r = c.root.transform;
             // ragdolls hand their clean-up coroutine to the ObjectToRagdoll of the scene
             Obj("Ragdolls", r, typeof(ObjectToRagdoll));
-            // the enemies of the level's config spawn at these spots, away from the player's start
             for (int i = 0; i < 4; i++)
             {
                 GameObject spot = Obj("SpawnPointEnemy" + i, r);
                 spot.tag = "SPEnemy";
                 spot.transform.position = Quaternion.Euler(0f, 45f + 90f * i, 0f) * new Vector3(0f, 0f, 16f);
             }
+            if (c.scene != HazardLevel) return;
+
+            // the camp points that enemies entering the arena make for first
+            Transform[] camps = new Transform[4];
+            for (int i = 0; i < 4; i++)
+            {
+                camps[i] = Obj("CampPoint" + i, r).transform;
+                camps[i].position = Quaternion.Euler(0f, 90f * i, 0f) * new Vector3(0f, 0f, 10f);
+            }
+            c.levelController.campPointsInOrder = camps;
+
+            // a route across the level, which the snowmobiles take
+            Transform[] route = { Obj("RouteStart", r).transform, Obj("RouteEnd", r).transform };
+            route[0].position = new Vector3(-30f, 0f, 20f);
+            route[1].position = new Vector3(30f, 0f, 20f);
+            c.levelController.routes = new[] { new LevelController.Route { description = "across", points = route } };
+            SnowmobileSpawner spawner = Add<SnowmobileSpawner>("SnowmobileSpawner", r);
+            spawner.SnowmobilePrefab = Asset<Transform>("Prefabs/Vehicles/Snowmobile");
+            spawner.spawnDelay = 20f;
+
+            RollingRock(r);
+
+            // the totems, each within its own area
+            Totem(r, "TotemSpeedBuff", Gval.GLOBALTYPE.TotemSpeedBuff, new Vector3(-12f, 0f, -12f), 2f,
+                "{\"type\": 2, \"value\": 1.5, \"duration\": 1.5, \"canActivateWithoutTarget\": false, \"modelPrefabs\": []}");
+            Totem(r, "TotemSlime", Gval.GLOBALTYPE.TotemSlime, new Vector3(12f, 0f, -12f), 6f,
+                "{\"type\": 6, \"value\": 1, \"duration\": 0, \"canActivateWithoutTarget\": true, \"modelPrefabs\": [\"Prefabs/Enemies/SlimeGroup\"]}");
+
+            // an icy patch that makes the character slip
+            GameObject ice = Obj("IcePatch", r, typeof(BoxCollider));
+            ice.tag = "slips";
+            ice.transform.position = new Vector3(0f, 0f, 30f);
+            ice.GetComponent<BoxCollider>().isTrigger = true;
+            ice.GetComponent<BoxCollider>().size = new Vector3(10f, 1f, 10f);
+            ice.AddComponent<slipSurface>().surfaceType = (GeneralConfigsAsset.SURFACETYPE)2;
+        }
+
+        // A barrel rolling round its roll points with an ogre on top, entering from its spawn point.
+        static void RollingRock(Transform r)
+        {
+            Transform[] points = new Transform[3];
+            for (int i = 0; i < 3; i++)
+            {
+                points[i] = Obj("RollPoint" + i, r).transform;
+                points[i].position = Quaternion.Euler(0f, 120f * i, 0f) * new Vector3(0f, 0f, 25f);
+            }
+            Transform spawn = Obj("RockSpawnPoint", r).transform;
+            spawn.position = new Vector3(0f, 0f, -40f);
+            GameObject go = Body("Forestrock", EnemyLayer, new Vector3(2f, 2f, 2f));
+            go.tag = "Vehicle";
+            go.transform.SetParent(r, false);
+            go.transform.position = spawn.position;
+            Rendered<MeshRenderer>("Roller", go.transform);
+            Info(go, Gval.GLOBALTYPE.Forestrock, "Forestrock").myModel = go.GetComponentInChildren<MeshRenderer>();
+            go.AddComponent<DmgObj>().damage = 15f;
+            GameObject driver = Body("Ogre", EnemyLayer, new Vector3(1f, 2f, 1f));
+            driver.transform.SetParent(go.transform, false);
+            driver.transform.localPosition = new Vector3(0f, 2f, 0f);
+            driver.GetComponent<Rigidbody>().isKinematic = true;
+            ObjectGlobalInfo driverInfo = Info(driver, Gval.GLOBALTYPE.Ogre, null);
+            driverInfo.myModel = Rendered<SkinnedMeshRenderer>("Model", driver.transform);
+            Skeleton(driverInfo);
+            rollingRock rock = go.AddComponent<rollingRock>();
+            rock.rollPoints = points;
+            rock.mySpawnPoint = spawn;
+            rock.driver = driver.transform;
+            rock.defaultSpeed = 0.3f;
+            rock.defaultRotationSpeed = 1.5f;
+        }
+
+        // A totem: an EffectCaster over its area (rangedPosition), with the holder its tank model is
+        // put under (child 0), and a trigger the player breaks its pickups with.
+        static void Totem(Transform r, string name, Gval.GLOBALTYPE type, Vector3 position, float interval, string effect)
+        {
+            GameObject go = Obj(name, r, typeof(BoxCollider));
+            go.transform.position = position;
+            go.GetComponent<BoxCollider>().isTrigger = true;
+            go.GetComponent<BoxCollider>().size = new Vector3(3f, 3f, 3f);
+            Obj("Holder", go.transform);
+            Info(go, type, null);
+            rangedPosition area = go.AddComponent<rangedPosition>();
+            area.maxRange = 12f;
+            area.minRange = 3f;
+            EffectCaster caster = go.AddComponent<EffectCaster>();
+            caster.effects = new[] { JsonUtility.FromJson<Effect>(effect) };
+            caster.destroyableObjects = new Transform[0];
+            caster.triggerObjects = new Transform[0];
+            caster.checkEffectInterval = interval;
+            caster.spawnObjectsCountMultiplier = 0;
         }
 
         internal static void RegisterHazardPrefabs()
         {
             Resources.RegisterPrefab("Prefabs/Projectiles/Arrow", Arrow);
             Resources.RegisterPrefab("Prefabs/Enemies/Hunter", Hunter);
-            Resources.RegisterPrefab("Prefabs/Ragdolls/Hunter_ragdoll", () => EnemyRagdoll("Hunter"));
+            Resources.RegisterPrefab("Prefabs/Vehicles/Snowmobile", Snowmobile);
+            Resources.RegisterPrefab("Prefabs/Enemies/SlimeGroup", SlimeGroup);
+            Resources.RegisterPrefab("Prefabs/Enemies/Slime", Slime);
+            foreach (string type in new[] { "Hunter", "Ogre", "Snowmobile" })
+            {
+                string t = type;
+                Resources.RegisterPrefab("Prefabs/Ragdolls/" + t + "_ragdoll", () => EnemyRagdoll(t));
+            }
+            // the totems' tank models by theme (THEME names), whole and in pieces
+            foreach (ThemeInfo.THEME theme in new[] { ThemeInfo.THEME.FOREST, ThemeInfo.THEME.WILDWEST, ThemeInfo.THEME.ARCTIC, ThemeInfo.THEME.ORIENTAL })
+            {
+                Resources.RegisterPrefab("Prefabs/GeneralPrefabs/Totems/Slimetank_" + theme, SlimeTank);
+                Resources.RegisterPrefab("Prefabs/GeneralPrefabs/Totems/Slimetank_destroyed_" + theme, SlimeTankPieces);
+            }
+            Resources.RegisterPrefab("Prefabs/GeneralPrefabs/Effects/SlimeDeathEffect", () => Obj("SlimeDeathEffect", null, typeof(ParticleSystem)));
         }
 
         static T Rendered<T>(string name, Transform parent) where T : Renderer
@@ -88,6 +194,7 @@ namespace Start
         static GameObject Arrow()
         {
             GameObject go = Body("Arrow", ProjectileLayer, new Vector3(0.1f, 0.1f, 0.8f));
+            go.tag = "Arrow";
             go.GetComponent<BoxCollider>().isTrigger = true;
             go.GetComponent<Rigidbody>().useGravity = false;
             Info(go, Gval.GLOBALTYPE.Arrow, null);
@@ -119,7 +226,83 @@ namespace Start
             aimer.projectile = Asset<Transform>("Prefabs/Projectiles/Arrow");
             aimer.firingSounds = new ResLoad.SOUNDEFFCLIPS[0];
             aimer.multifireWeapons = new Transform[0];
-            go.AddComponent<Enemy>().targetingMask = 1 << TerrainLayer;
+            Enemy enemy = go.AddComponent<Enemy>();
+            enemy.targetingMask = 1 << TerrainLayer;
+            enemy.ragdollItems = new Transform[0];
+            return go;
+        }
+
+        // A snowmobile: drives at the player along the sight line (its AIMover), hurts what it
+        // runs into (DmgObj) and comes apart (its parts) when it is knocked out.
+        static GameObject Snowmobile()
+        {
+            GameObject go = Body("Snowmobile", VehicleLayer, new Vector3(1.5f, 1.2f, 3f));
+            go.tag = "Vehicle";
+            ObjectGlobalInfo info = Info(go, Gval.GLOBALTYPE.Snowmobile, "Snowmobile");
+            info.myModel = Rendered<MeshRenderer>("Model", go.transform);
+            Transform parts = Obj("Parts", go.transform).transform;
+            for (int i = 0; i < 2; i++)
+            {
+                GameObject part = Obj("Part" + i, parts, typeof(Rigidbody), typeof(BoxCollider));
+                part.layer = PartLayer;
+                part.GetComponent<Rigidbody>().isKinematic = true;
+                part.GetComponent<BoxCollider>().enabled = false;
+            }
+            go.AddComponent<AIMover>();
+            go.AddComponent<DmgObj>().damage = 20f;
+            Vehicle v = go.AddComponent<Vehicle>();
+            v.targetingMask = (1 << Prefabs.PlayerLayer) | (1 << TerrainLayer);
+            v.colli = go.GetComponent<BoxCollider>();
+            v.ragdollItems = new[] { parts };
+            return go;
+        }
+
+        // A group of slimes round their leader, which wanders about where the totem put it.
+        static GameObject SlimeGroup()
+        {
+            SlimeController group = Add<SlimeController>("SlimeGroup", null);
+            group.slimePrefab = Asset<Transform>("Prefabs/Enemies/Slime");
+            group.slimeCount = 3;
+            return group.gameObject;
+        }
+
+        // A slime: grows in, keeps its place round the leader and jumps at the player in reach.
+        static GameObject Slime()
+        {
+            GameObject go = Body("Slime", EnemyLayer, new Vector3(1f, 1f, 1f));
+            go.GetComponent<BoxCollider>().enabled = false;
+            go.GetComponent<Rigidbody>().isKinematic = true;
+            Rendered<MeshRenderer>("Model", go.transform);
+            Info(go, Gval.GLOBALTYPE.TotemSlime_spawn, null).myModel = go.GetComponentInChildren<MeshRenderer>();
+            Slime_entity slime = go.AddComponent<Slime_entity>();
+            slime.seeDistance = 8f;
+            slime.slimeDeathEffect = Asset<Transform>("Prefabs/GeneralPrefabs/Effects/SlimeDeathEffect");
+            return go;
+        }
+
+        // A totem's tank: the model (child 0), and two pickups (children 1 and 2) that sink when
+        // the player breaks the trigger (their child 0) on them.
+        static GameObject SlimeTank()
+        {
+            GameObject go = new GameObject("Slimetank");
+            Rendered<MeshRenderer>("Tank", go.transform);
+            for (int i = 0; i < 2; i++)
+            {
+                GameObject pickup = Obj("Pickup" + i, go.transform, typeof(MoveObjectToPosition));
+                pickup.GetComponent<MoveObjectToPosition>().enabled = false;
+                pickup.transform.localPosition = new Vector3(i == 0 ? -1f : 1f, 1f, 0f);
+                Obj("Trigger", pickup.transform);
+            }
+            return go;
+        }
+
+        // The tank in pieces, which fly apart.
+        static GameObject SlimeTankPieces()
+        {
+            GameObject go = new GameObject("Slimetank_destroyed");
+            ExplodeObject explode = go.AddComponent<ExplodeObject>();
+            explode.objectsToExplode = new Transform[3];
+            for (int i = 0; i < 3; i++) explode.objectsToExplode[i] = Rendered<MeshRenderer>("Piece" + i, go.transform).transform;
             return go;
         }
 
@@ -137,7 +320,7 @@ namespace Start
         // What a knocked-out enemy turns into (GGval finds it by the name "<type>_ragdoll").
         static GameObject EnemyRagdoll(string type)
         {
-            GameObject go = new GameObject(type + "_ragdoll");
+            GameObject go = new GameObject(type + "_ragdoll", typeof(Rigidbody));
             go.layer = 13;   // Ragdoll
             ObjectGlobalInfo info = go.AddComponent<ObjectGlobalInfo>();
             info.globalType = (Gval.GLOBALTYPE)System.Enum.Parse(typeof(Gval.GLOBALTYPE), type);

@@ -69,7 +69,8 @@ namespace Start
                 // a locked level's badge: child 1 tells the goals needed; a click on the level bumps it
                 GameObject badge = Obj("LevelOpenStarCount", null);
                 Obj("Icon", badge.transform, typeof(MeshRenderer));
-                Obj("Count", badge.transform, typeof(TextMesh), typeof(LocalizationUIElement));
+                GameObject count = Obj("Count", badge.transform, typeof(MeshRenderer), typeof(TextMesh), typeof(LocalizationUIElement));
+                count.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Texture"));
                 Listener(badge, Loc.ID.ui_restricted_clicked);
                 Indicator(badge, NotificationIndicator.NOTIFICATION_INDICATION_TYPE.UI_BUMP_UP_DOWN_SCALE_CODE);
                 c.mapPaths.levelOpenStarCount_prefab = badge.transform;

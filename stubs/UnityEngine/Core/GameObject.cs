@@ -110,6 +110,7 @@ namespace UnityEngine
             foreach (RequireComponent req in (RequireComponent[])type.GetCustomAttributes(typeof(RequireComponent), true))
                 if (GetComponent(req.m_Type0) == null) AddComponentRaw(req.m_Type0);
             Component c = (Component)Activator.CreateInstance(type, true);
+            if (c is MonoBehaviour) FillSerializedDefaults(c, 0);
             c.Attach(this);
             ComponentList.Add(c);
             return c;

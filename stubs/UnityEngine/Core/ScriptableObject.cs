@@ -14,6 +14,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+            FillSerializedDefaults(so, 0);
             Live.Add(so);
             PlayerLoop.CallPlain(so, "Awake");
             PlayerLoop.CallPlain(so, "OnEnable");
