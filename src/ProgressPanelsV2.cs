@@ -420,6 +420,9 @@ public class ProgressPanelsV2 : MonoBehaviour
 			else
 			{
 				selectedMenuScreenIndex = (int)MenuScreen.CharacterLocked;
+				int price = 0; // the locked screen shows the character's price, as LevelLocked shows the level's
+				GloFu.getPrice(GlobalController.selectedCharacter.restrictionValues.priceDiamonds, GlobalController.selectedCharacter.restrictionValues.priceKoins, ref price);
+				characterUnlockCostText.text = price.ToString();
 			}
 			
 			SelectObjectsPanel.infoButton.sprite = GloFu.getMenuImage(ResLoad.EMenuImages.UI_BUTTON_GoalInfo);

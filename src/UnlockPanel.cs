@@ -40,6 +40,7 @@ public class UnlockPanel : MenuPanelBase
 
 	public override void init()
 	{
+		unlockHandlers[(int)SetupType.Character] = unlock_character;
 		unlockHandlers[(int)SetupType.Level] = unlock_level;
 		unlockHandlers[(int)SetupType.UnlockAccessory] = unlock_accessory;
 	}
@@ -168,6 +169,15 @@ public class UnlockPanel : MenuPanelBase
 	public void unlock()
 	{
 		(unlockHandlers[(int)setupType])();
+	}
+
+	// paid and unlocked, the character is chosen on the character select screen (which closes this panel);
+	// without the price the payment has closed it and opened the shop
+	void unlock_character()
+	{
+		ResLoad.instance.unlock_character(charInfo);
+		if (GloFu.isCharacterUnlocked(charInfo.myType))
+			ProgressPanelsV2.instance.changeMenuScreen((int)ProgressPanelsV2.MenuScreen.CharacterSelect, true);
 	}
 
 	void unlock_level()

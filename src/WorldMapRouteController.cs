@@ -52,7 +52,16 @@ public class WorldMapRouteController : MonoBehaviour
 		Vector3 end = levelIndex + 1 < levels.Length && levels[levelIndex + 1] != null ? levels[levelIndex + 1].position : start + Vector3.right * 2f;
 
 		Transform walker = (Transform)Instantiate(enemies[0].prefab, start, Quaternion.identity);
-		GloFu.StripDownPrefab(walker); // a figure only, no game behaviour on the map
+		// a figure only: its in-level scripts (AI, weapons) go; its ObjectGlobalInfo, body and collider
+		// stay for a tap, which LevelSelectClickable turns into a koin and a ragdoll
+		MonoBehaviour[] scripts = walker.GetComponents<MonoBehaviour>();
+		for (int i = 0; i < scripts.Length; i++)
+		{
+			if (!(scripts[i] is ObjectGlobalInfo))
+				DestroyImmediate(scripts[i]);
+		}
+		walker.GetComponent<Rigidbody>().isKinematic = true; // walked by this controller, not by physics
+		walker.gameObject.AddComponent<LevelSelectClickable>();
 		walker.SetParent(transform, true);
 		walker.LookAt(end);
 		Animator anim = walker.GetComponent<Animator>();

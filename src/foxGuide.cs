@@ -62,6 +62,7 @@ public class foxGuide : MonoBehaviour
 	public float levelEndTime;                          // a level may not end before this Time.time
 	[System.NonSerialized]
 	public List<CameraEvent> cameraEvents = new List<CameraEvent>();
+	public Transform vaultExplosionPrefab;              // played at the hunters' vault when the base is destroyed
 
 	List<Transform> foxGuideObjects = new List<Transform>();
 	// in-level objects the fox may point at (FoxEventBehaviour.TypesToIndicate, matched by name)
@@ -754,6 +755,9 @@ public class foxGuide : MonoBehaviour
 					roadBlock.clearRoadBlock();
 			}
 			break;
+		case Loc.ID.event_vault_explosion:
+			Instantiate(vaultExplosionPrefab, pp.tableMap.huntersVaultPosition.position, Quaternion.identity);
+			break;
 		case Loc.ID.event_clientside:
 		case Loc.ID.event_open_client_event_panel:
 			feedItemClicked(arg, target);
@@ -903,6 +907,19 @@ public class foxGuide : MonoBehaviour
 				setTopPanelInfo("unlock_upgrade_item");
 			else
 				setTopPanelInfo(arg);
+			break;
+		case Loc.ID.ui_character_unlock:
+			// the character locked screen's unlock button: the unlock panel asks, its OK sends button_unlock
+			pp.unlockCharacter();
+			break;
+		case Loc.ID.ui_text_usediamondswakeup:
+			// the sleeping character's wake-now button: the diamonds end its rest, the regen check wakes and saves it
+			if (ScoreCounter.instance.payWithDiamonds(ResLoad.instance.generalConfigsAsset.fillCharacterEnergyCost))
+			{
+				Settings.saveSettingsUserAsync(); // so the diamonds paid are not lost
+				GlobalController.selectedCharacter.timestampLastStaminaRegen = 0;
+				ScoreCounter.instance.checkCharacterStaminaRegen(GlobalController.selectedCharacter, true);
+			}
 			break;
 		case Loc.ID.button_free_upgrade:
 			{

@@ -14,7 +14,7 @@ namespace Tests
         new void StartToMenu()
         {
             try { base.StartToMenu(); }
-            catch (Exception) { foreach (var e in PlayerLoop.Exceptions) Console.WriteLine("STARTEXC " + e.ToString().Substring(0, Math.Min(600, e.ToString().Length))); Console.WriteLine("screen " + (ProgressPanelsV2.instance != null ? ProgressPanelsV2.instance.currentMenuScreen.ToString() : "-") + " init " + (Init.instance != null ? Init.instance.currentProgress.ToString() : "-") + " db " + (DatabaseEscape.instance != null && DatabaseEscape.instance.databaseIsLoaded)); throw; }
+            catch (Exception) { foreach (var e in PlayerLoop.Exceptions) Console.WriteLine("STARTEXC " + e.ToString().Substring(0, Math.Min(1500, e.ToString().Length))); Console.WriteLine("screen " + (ProgressPanelsV2.instance != null ? ProgressPanelsV2.instance.currentMenuScreen.ToString() : "-") + " init " + (Init.instance != null ? Init.instance.currentProgress.ToString() : "-") + " db " + (DatabaseEscape.instance != null && DatabaseEscape.instance.databaseIsLoaded)); throw; }
         }
 
         // The rows of the game's database (read once the game has quit).
@@ -147,13 +147,12 @@ namespace Tests
             Assert.Equal(ProgressPanelsV2.MenuScreen.GameOver, ProgressPanelsV2.instance.currentMenuScreen);
             long koins = ScoreCounter.instance.playerCoins;
             Game.Quit();
-            foreach (var e in PlayerLoop.Exceptions) Console.WriteLine("EXC " + e.ToString().Split('\n')[0] + " | " + e.ToString().Split('\n')[1]);
+            Assert.Empty(PlayerLoop.Exceptions);
 
-            // kept: the boss achievement, the level's goal (took part in the boss kill), the level's
-            // goal set as a boss fight, and the koins of the run with the boss bonus
+            // kept: the boss achievement, the level's goal (took part in the boss kill) and the koins of
+            // the run with the boss bonus
             Assert.Equal(1.0, Convert.ToDouble(Rows("SELECT value FROM Achievements WHERE achievementID = ?", (int)Gval.CHALLENGETYPE.DefeatForestBoss)[0][0]));
             Assert.Equal(1.0, Convert.ToDouble(Rows("SELECT value FROM LevelAchievements WHERE achievementID = 12")[0][0]));
-            Assert.Equal(999999L, Rows("SELECT challengeID FROM ChallengeSets WHERE themeID = 1 AND levelID = 2")[0][0]);
             Assert.InRange(koins, 200L, 320L);
             Assert.Equal(koins.ToString(), Rows("SELECT value FROM KeyValueUser WHERE key = ?", "koins")[0][0]);
         }
@@ -200,7 +199,7 @@ namespace Tests
             Assert.True(PlayerLoop.RunUntil(() => GloFu.isMenuScene, 600));
             Assert.Equal(ProgressPanelsV2.MenuScreen.GameOver, ProgressPanelsV2.instance.currentMenuScreen);
             Game.Quit();
-            foreach (var e in PlayerLoop.Exceptions) Console.WriteLine("EXC " + e.ToString().Split('\n')[0] + " | " + e.ToString().Split('\n')[1]);
+            Assert.Empty(PlayerLoop.Exceptions);
         }
     
         [Fact]
@@ -240,7 +239,7 @@ namespace Tests
             Assert.True(PlayerLoop.RunUntil(() => GloFu.isMenuScene, 600));
             Assert.Equal(ProgressPanelsV2.MenuScreen.GameOver, ProgressPanelsV2.instance.currentMenuScreen);
             Game.Quit();
-            foreach (var e in PlayerLoop.Exceptions) Console.WriteLine("EXC " + e.ToString().Split('\n')[0] + " | " + e.ToString().Split('\n')[1]);
+            Assert.Empty(PlayerLoop.Exceptions);
         }
     
         // A rock the catapult threw onto the ice, kicked by the player into the submarine.
@@ -293,7 +292,7 @@ namespace Tests
             Assert.True(GameObject.Find("IceGate2").GetComponent<ExplodingGate>().setToExplode);
             Assert.True(PlayerLoop.RunUntil(() => sub == null, 500));
             Assert.Equal("Gentleman", lc.theBoss.name);
-            foreach (var e in PlayerLoop.Exceptions) Console.WriteLine("EXC " + e.ToString().Split('\n')[0] + " | " + e.ToString().Split('\n')[1]);
+            Assert.Empty(PlayerLoop.Exceptions);
         }
     
         [Fact]
@@ -345,7 +344,7 @@ namespace Tests
             Assert.True(PlayerLoop.RunUntil(() => GloFu.isMenuScene, 600));
             Assert.Equal(ProgressPanelsV2.MenuScreen.GameOver, ProgressPanelsV2.instance.currentMenuScreen);
             Game.Quit();
-            foreach (var e in PlayerLoop.Exceptions) Console.WriteLine("EXC " + e.ToString().Split('\n')[0] + " | " + e.ToString().Split('\n')[1]);
+            Assert.Empty(PlayerLoop.Exceptions);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System.IO;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -295,6 +296,71 @@ namespace Tests
             TMPro.TextMeshPro[] labels = Object.FindObjectsOfType<TMPro.TextMeshPro>();
             Assert.Equal(bench.NumberOfNPC, labels.Length);
             Assert.All(labels, l => Assert.Equal(("@", 96f), (l.text, l.fontSize)));
+        }
+    }
+}
+
+namespace Tests
+{
+    // The developers' jobs that need the whole game started.
+    public class DevJobsGameTests : GameTest
+    {
+        [Fact]
+        public void AutomaticRoutineTestingPlaysTheLevelsInTurnFromTheMenu()
+        {
+            // the developer ticks the feature on the FeatureOnOff asset before the menu scene is loaded
+            Assert.True(Start.Game.Start(p => { if (p == Init.LoadProgress.Start) Resources.Load<FeatureOnOff>("Data/FeatureOnOff").AutomaticRoutineTesting = true; }));
+            Assert.True(PlayerLoop.RunUntil(() => !GloFu.isMenuScene, 500));
+            ThemeInfo.LevelID[] forest = ResLoad.instance.themeInfos[0].levels;
+            Assert.Equal(forest[0].sceneName, SceneManager.GetActiveScene().name);
+            Assert.True(Start.Levels.RunUntilRunning());
+
+            // 30 s into the run it is ended as the game ends one, back to the menu's game over screen
+            float started = Time.time;
+            Assert.True(PlayerLoop.RunUntil(() => GloFu.isMenuScene, 2000));
+            Assert.InRange(Time.time - started, 25f, 31f);
+            Assert.Equal(ProgressPanelsV2.MenuScreen.GameOver, ProgressPanelsV2.instance.currentMenuScreen);
+            // and a while later the next level of the theme is played
+            Assert.True(PlayerLoop.RunUntil(() => !GloFu.isMenuScene, 500));
+            Assert.Equal((forest[1].sceneName, 1), (SceneManager.GetActiveScene().name, ProgressPanelsV2.instance.selectedLevelIndex));
+            Assert.Empty(PlayerLoop.Exceptions);
+        }
+
+        [Fact]
+        public void AutomaticPerformanceTestMeasuresTheFrameRateAndKeepsTheQualityItChooses()
+        {
+            StartToMenu();
+            // a first run sets Low quality (Init) and measures nothing: nothing in the start runs the
+            // measurement, which runs when the device's quality is Automatic
+            Assert.Equal("1", Settings.getSettingDevice(DatabaseEscape.KeyValueDevice.quality));
+            Settings.setSettingDevice(DatabaseEscape.KeyValueDevice.quality, ((int)Gval.Quality.Automatic).ToString());
+            bool done = false, measuring = false;
+            System.Collections.IEnumerator Run() { yield return MainMenu.instance.StartCoroutine(MainMenu.instance.Startup_AutomaticPerfTest(false)); done = true; }
+            MainMenu.instance.StartCoroutine(Run());
+            Assert.True(PlayerLoop.RunUntil(() => { measuring |= MenuPanels.instance.isPanelActive(Gval.MENUPANEL.LoadingPanel) && LoadingPanel.loadingType == LoadingPanel.LoadingType.MeasurePerf; return done; }, 1000));
+            Assert.True(measuring);
+            Assert.False(MenuPanels.instance.isPanelActiveOrLoading(Gval.MENUPANEL.LoadingPanel));
+
+            // the map camera's RenderTimeCollector measured the stand-in's 50 fps (to float rounding) and
+            // near-0 ms renders: High above 50 fps, else Med above 45 (MainMenu.autodetectPerformanceSettings)
+            System.Reflection.BindingFlags f = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            float fps = (float)typeof(MainMenu).GetField("avgFPS", f).GetValue(MainMenu.instance);
+            Assert.InRange(fps, 49.9f, 50.1f);
+            Assert.InRange((float)typeof(MainMenu).GetField("minRenderTime", f).GetValue(MainMenu.instance), 0f, 4.5f);
+            string chosen = ((int)(fps > 50f ? Gval.Quality.High : Gval.Quality.Med)).ToString();
+            Assert.Equal((chosen, "0"), (Settings.getSettingDevice(DatabaseEscape.KeyValueDevice.quality), Settings.getSettingDevice(DatabaseEscape.KeyValueDevice.antialiasing)));
+            Assert.Equal(chosen, Settings.instance.qualitySetting.ToString());
+            Assert.Empty(PlayerLoop.Exceptions);
+
+            // the database keeps it
+            Start.Game.Quit();
+            SQLite db = new SQLite();
+            Assert.True(db.open(Directory.GetFiles(dataPath, "*.sqlite")[0]));
+            System.Collections.Generic.List<object> binds = new System.Collections.Generic.List<object> { "quality" };
+            System.Collections.Generic.List<object[]> rows = new System.Collections.Generic.List<object[]>();
+            Assert.True(db.executeSelect("SELECT value FROM KeyValueDevice WHERE key = ?", ref binds, ref rows));
+            db.close();
+            Assert.Equal(chosen, rows[0][0]);
         }
     }
 }

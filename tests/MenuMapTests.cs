@@ -147,5 +147,32 @@ namespace Tests
             Assert.Empty(UTNotifications.Manager.Instance.Scheduled);
             Assert.Empty(PlayerLoop.Exceptions);
         }
+            [Fact]
+        public void ZScratch()
+        {
+            StartToMenu();
+            Assert.True(Levels.Play(0, 0));
+            MainCameraIcons hud = Gval.mainCamScript.icons;
+            PlayerLoop.Run(50);
+            Gval.player.position = new Vector3(400f, 0f, 400f);
+            Assert.True(PlayerLoop.RunUntil(() => hud.continueButton.gameObject.activeInHierarchy, 100));
+            ScoreCounter.instance.playerDiamonds = 10;
+            hud.continueButton.GetComponent<MouseDownMethodCall>().OnPointerClick(null);
+            PlayerLoop.Run(200);
+            Gval.player.position = new Vector3(400f, 0f, 400f);
+            Assert.True(PlayerLoop.RunUntil(() => hud.giveupButton.gameObject.activeInHierarchy, 100));
+            Console.WriteLine("EXC count before giveup " + PlayerLoop.Exceptions.Count);
+            hud.giveupButton.GetComponent<MouseDownMethodCall>().OnPointerClick(null);
+            Assert.True(PlayerLoop.RunUntil(() => GloFu.isMenuScene || PlayerLoop.Exceptions.Count > 0, 300));
+            int n0 = PlayerLoop.Exceptions.Count;
+            for (int f = 0; f < 100; f++)
+            {
+                string before = "";
+                foreach (Enemy e in UnityEngine.Object.FindObjectsOfType<Enemy>()) before += " " + e.name + "/" + (e.transform.parent ? e.transform.parent.name : "-") + "/" + e.transform.root.name + "/" + e.gameObject.activeInHierarchy + "/" + e.gameObject.scene.name;
+                PlayerLoop.Run(1);
+                if (PlayerLoop.Exceptions.Count > n0) { Console.WriteLine("frame " + f + " before:" + before); n0 = PlayerLoop.Exceptions.Count; }
+            }
+            foreach (var e in PlayerLoop.Exceptions) Console.WriteLine("EXC " + e);
+        }
     }
 }

@@ -54,8 +54,6 @@ namespace Tests
             base.Dispose();
             server.Stop();
             foreach (string v in new[] { "GAME_NETWORK", "GAME_SERVER_HOST", "GAME_SERVER_PORT" }) Environment.SetEnvironmentVariable(v, null);
-            // a static of the game that outlives its start in this process (Unity resets statics with the domain)
-            Network.LoadBalancerConnection.ticksLastReceive = 0;
             try { Directory.Delete(serverPath, true); } catch (IOException) { }
         }
 

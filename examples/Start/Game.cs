@@ -17,6 +17,10 @@ namespace Start
         public static bool Start(Action<Init.LoadProgress> onProgress = null)
         {
             FreshStatics();
+            // what a game started before in this process left behind ends with it, as at the end of a process:
+            // a database job's finalizer runs it on the open database, and none is open yet
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             Scenes.LoadFirstScene();
             Init.LoadProgress last = (Init.LoadProgress)(-1);
             CartoonShown = false;

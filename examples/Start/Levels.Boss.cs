@@ -16,20 +16,25 @@ namespace Start
     {
         public const string ExcavatorScene = "Forest_Boss_Excavator", LumberjackScene = "Forest_Boss_Lumberjack",
             MadamScene = "WildWest_Boss_Madam", SubmarineScene = "Arctic_Boss_Submarine";
+
+        static partial void BuildBoss(LevelContext c) { BossScenes.Build(c); }
+    }
+
+    static class BossScenes
+    {
         const int BossEnemyLayer = 9, BossShotLayer = 10;
+        static bool prefabsRegistered;
 
-        static bool bossPrefabsRegistered;
-
-        static partial void BuildBoss(LevelContext c)
+        public static void Build(LevelContext c)
         {
-            if (!bossPrefabsRegistered) RegisterBossPrefabs();
-            bossPrefabsRegistered = true;
+            if (!prefabsRegistered) RegisterBossPrefabs();
+            prefabsRegistered = true;
             switch (c.scene)
             {
-                case ExcavatorScene: BuildExcavatorFight(c); break;
-                case LumberjackScene: BuildLumberjackFight(c); break;
-                case MadamScene: BuildMadamFight(c); break;
-                case SubmarineScene: BuildSubmarineFight(c); break;
+                case Levels.ExcavatorScene: BuildExcavatorFight(c); break;
+                case Levels.LumberjackScene: BuildLumberjackFight(c); break;
+                case Levels.MadamScene: BuildMadamFight(c); break;
+                case Levels.SubmarineScene: BuildSubmarineFight(c); break;
             }
         }
 
@@ -271,7 +276,8 @@ namespace Start
             boss.madamLevelControl = control.GetComponent<MadamLevelControl>();
             boss.gatlingGun = gun.transform;
             boss.railgun = Obj("Railgun", madam.transform).transform;
-            boss.spinCollider = Obj("SpinCollider", madam.transform, typeof(BoxCollider));
+            boss.spinCollider = Obj("SpinCollider", madam.transform, typeof(BoxCollider), typeof(Madam_knockOutEnemies));
+            boss.spinCollider.GetComponent<BoxCollider>().isTrigger = true;
             boss.spinCollider.SetActive(false);
             boss.obstacleRaycaster = Obj("ObstacleRaycaster", madam.transform).transform;
             boss.weapon = Obj("Pistol", madam.transform).transform;

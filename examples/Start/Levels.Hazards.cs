@@ -63,6 +63,8 @@ namespace Start
                 "{\"type\": 2, \"value\": 1.5, \"duration\": 1.5, \"canActivateWithoutTarget\": false, \"modelPrefabs\": []}");
             Totem(r, "TotemSlime", Gval.GLOBALTYPE.TotemSlime, new Vector3(12f, 0f, -12f), 6f,
                 "{\"type\": 6, \"value\": 1, \"duration\": 0, \"canActivateWithoutTarget\": true, \"modelPrefabs\": [\"Prefabs/Enemies/SlimeGroup\"]}");
+            Totem(r, "TotemSpawn", Gval.GLOBALTYPE.Totem_spawn, new Vector3(-12f, 0f, 12f), 5f,
+                "{\"type\": 5, \"value\": 1, \"duration\": 0, \"canActivateWithoutTarget\": true, \"modelPrefabs\": [\"Prefabs/Enemies/Caveman\"]}");
 
             // an icy patch that makes the character slip
             GameObject ice = Obj("IcePatch", r, typeof(BoxCollider));
@@ -131,10 +133,11 @@ namespace Start
         {
             Resources.RegisterPrefab("Prefabs/Projectiles/Arrow", Arrow);
             Resources.RegisterPrefab("Prefabs/Enemies/Hunter", Hunter);
+            Resources.RegisterPrefab("Prefabs/Enemies/Caveman", Caveman);
             Resources.RegisterPrefab("Prefabs/Vehicles/Snowmobile", Snowmobile);
             Resources.RegisterPrefab("Prefabs/Enemies/SlimeGroup", SlimeGroup);
             Resources.RegisterPrefab("Prefabs/Enemies/Slime", Slime);
-            foreach (string type in new[] { "Hunter", "Ogre", "Snowmobile" })
+            foreach (string type in new[] { "Hunter", "Caveman", "Ogre", "Snowmobile" })
             {
                 string t = type;
                 Resources.RegisterPrefab("Prefabs/Ragdolls/" + t + "_ragdoll", () => EnemyRagdoll(t));
@@ -145,7 +148,11 @@ namespace Start
                 Resources.RegisterPrefab("Prefabs/GeneralPrefabs/Totems/Slimetank_" + theme, SlimeTank);
                 Resources.RegisterPrefab("Prefabs/GeneralPrefabs/Totems/Slimetank_destroyed_" + theme, SlimeTankPieces);
             }
-            Resources.RegisterPrefab("Prefabs/GeneralPrefabs/Effects/SlimeDeathEffect", () => Obj("SlimeDeathEffect", null, typeof(ParticleSystem)));
+            foreach (string effect in new[] { "SlimeDeathEffect", "CloneDeathEffect" })
+            {
+                string e = effect;
+                Resources.RegisterPrefab("Prefabs/GeneralPrefabs/Effects/" + e, () => Obj(e, null, typeof(ParticleSystem)));
+            }
         }
 
         static T Rendered<T>(string name, Transform parent) where T : Renderer
@@ -229,6 +236,26 @@ namespace Start
             Enemy enemy = go.AddComponent<Enemy>();
             enemy.targetingMask = 1 << TerrainLayer;
             enemy.ragdollItems = new Transform[0];
+            return go;
+        }
+
+        // A caveman: runs at the player and, within reach, charges (EnemyBoost: dust flies, its club
+        // hurts) and swings ("shoot").
+        static GameObject Caveman()
+        {
+            GameObject go = Body("Caveman", EnemyLayer, new Vector3(0.8f, 2f, 0.8f));
+            go.tag = "Hunter";
+            ObjectGlobalInfo info = Info(go, Gval.GLOBALTYPE.Caveman, "Caveman");
+            info.myModel = Rendered<SkinnedMeshRenderer>("Model", go.transform);
+            Skeleton(info);
+            info.extraTransforms = new[] { Add<ParticleSystem>("ChargeDust", go.transform).transform };
+            go.AddComponent<AIMover>();
+            Animated(go, ("shoot", 0.5f, null, 0f));
+            Enemy enemy = go.AddComponent<Enemy>();
+            enemy.targetingMask = 1 << TerrainLayer;
+            enemy.ragdollItems = new Transform[0];
+            EnemyBoost boost = go.AddComponent<EnemyBoost>();
+            boost.dmbobj = Obj("Club", go.transform, typeof(BoxCollider), typeof(DmgObj)).GetComponent<DmgObj>();
             return go;
         }
 

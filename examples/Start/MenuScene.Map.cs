@@ -18,11 +18,13 @@ namespace Start
             Resources.RegisterPrefab("Prefabs/Menu/FloatingText", () => Ui("FloatingText", null, typeof(Text), typeof(LocalizationUIElement), typeof(FloatingText)).gameObject);
             Resources.RegisterPrefab("Prefabs/Menu/NotificationIcon", () => Ui("NotificationIcon", null, typeof(Image)).gameObject);
             Resources.RegisterPrefab("Prefabs/Menu/Templates/NotificationObject", NotificationObjectPrefab);
+            Resources.RegisterPrefab("Prefabs/GeneralPrefabs/Hunters_base", HuntersBasePrefab);
 
             ResLoad res = c.root.GetComponentInChildren<ResLoad>(true);
             InputHandler input = c.root.GetComponentInChildren<InputHandler>(true);
             input.boostIconLayerMask = input.boostIconLayerMask | (1 << MapButtonLayer);
             BuildMapTable(c, res);
+            BuildHuntersBase(c);
             BuildSettingsScreen(c);
             BuildNotifications(c);
         }
@@ -82,6 +84,58 @@ namespace Start
             }
             map.chestSpawnAreas = Obj("ChestSpawnAreas", map.transform).transform;
             for (int i = 0; i < 3; i++) Obj("Spot" + i, map.chestSpawnAreas).transform.position = new Vector3(10f + i * 20f, 0f, 12f);
+        }
+
+        // The hunters' base, which the catapult's rocks take apart in the levels (EffectCaster), its
+        // buildings one a hit, and on the map the same base: shown with the map screen (an element of its
+        // AnimatedMenu), so that on each return to the map it shows what is left and, once a run has
+        // destroyed it, sends event_vault_explosion; foxGuide plays the vault explosion at its vault.
+        static GameObject HuntersBasePrefab()
+        {
+            GameObject go = new GameObject("Hunters_base");
+            Hunters_base b = go.AddComponent<Hunters_base>();
+            b.targets = new Transform[4];
+            for (int i = 0; i < 4; i++)
+            {
+                b.targets[i] = Obj("Building" + i, go.transform, typeof(MeshRenderer)).transform;
+                b.targets[i].localPosition = new Vector3(i * 3f - 4.5f, 0f, 3f);
+            }
+            b.groundQuad = Obj("GroundQuad", go.transform, typeof(MeshRenderer));
+            Obj("Vault", go.transform, typeof(MeshRenderer));
+            return go;
+        }
+
+        static void BuildHuntersBase(MenuContext c)
+        {
+            TableMap map = c.tableMap;
+            map.huntersBase = ((GameObject)Object.Instantiate(Asset<GameObject>("Prefabs/GeneralPrefabs/Hunters_base"), map.transform)).transform;
+            map.huntersBase.name = "HuntersBase";
+            map.huntersBase.position = new Vector3(70f, 0f, 30f);
+            map.huntersVaultPosition = map.huntersBase.Find("Vault");
+            AnimatedMenuElement shown = map.huntersBase.gameObject.AddComponent<AnimatedMenuElement>();
+            shown.showPos = shown.hidePos = map.huntersBase.localPosition;
+            int levelSelect = (int)ProgressPanelsV2.MenuScreen.LevelSelect;
+            c.panels.menuScreens[levelSelect].elements = new[] { c.screenPanels[levelSelect], shown };
+            c.panels.allHideableElements.elements = new System.Collections.Generic.List<AnimatedMenuElement>(c.screenPanels) { shown }.ToArray();
+
+            using (PlayerLoop.Assets())
+            {
+                // the explosion, then the vault's koins and diamonds flying out in effectCount bursts each
+                VaultExplosion v = Add<VaultExplosion>("VaultExplosion", null);
+                v.explosionEffect = Effect("VaultExplosionEffect", 0.5f);
+                v.koinEffect = Effect("VaultKoinEffect", 0.2f);
+                v.diamondEffect = Effect("VaultDiamondEffect", 0.2f);
+                v.effectCount = 4;
+                v.effectSpawnRate = 2f;
+                c.root.GetComponentInChildren<foxGuide>(true).vaultExplosionPrefab = v.transform;
+            }
+        }
+
+        static Transform Effect(string name, float duration)
+        {
+            ParticleSystem p = Add<ParticleSystem>(name, null);
+            p.duration = duration;
+            return p.transform;
         }
 
         static GameObject MapButton(string name, Transform parent, Vector3 position, string tag)

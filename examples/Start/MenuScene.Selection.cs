@@ -65,6 +65,7 @@ namespace Start
                 click.arg2 = Loc.ID.event_selectionpanel;
                 click.arg1 = (i + 1) + "m";
             }
+            BuildUnlock(c);
         }
 
         // a category button: frame (0), icon (1) and, for the helper, the uses left (2, text at 2/0); a click lists its items

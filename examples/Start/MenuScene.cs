@@ -146,6 +146,7 @@ namespace Start
             go.SetActive(false);
             TableMap map = go.AddComponent<TableMap>();
             map.myCam = Add<Camera>("MapCamera", go.transform);
+            map.myCam.gameObject.AddComponent<RenderTimeCollector>();   // the frame rate for the automatic quality choice (MainMenu.measurePerf)
             map.myCam.transform.position = new Vector3(0f, 30f, -20f);
             map.cameraBoundsParent = Obj("CameraBounds", go.transform).transform;
             for (int i = 0; i < 8; i++)
