@@ -163,7 +163,7 @@ public class GloFu : MonoBehaviour
 		MonoBehaviour[] monoScripts = obj.GetComponents <MonoBehaviour> ();
 		int max = monoScripts.Length;
 		for (int i = 0; i < max; i++) {
-			DestroyImmediate(monoScripts [i]);
+			Destroy(monoScripts [i]);
 		}
 		Collider[] colliders = obj.GetComponents <Collider> ();
 		max = colliders.Length;

@@ -142,6 +142,12 @@ public class LevelController : MonoBehaviour
 
 		updateQuality();
 
+		// a defence stage: the catapult to defend stands at its point
+		if (GlobalController.currentGameMode == GlobalController.GAMEMODE.GAMEMODE_DEFENCE && defenceObjectPoint != null)
+		{
+			Instantiate(ResLoad.instance.getEffectCasterPrefab(Gval.EffectCasters.DefenceObject), defenceObjectPoint.position, defenceObjectPoint.rotation);
+		}
+
 		if (!GloFu.isMenuScene)
 		{
 			float currentLocalMusicVolume = 0;

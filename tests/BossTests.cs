@@ -11,12 +11,6 @@ namespace Tests
     // Boss fights, each from the level's start to the boss's defeat.
     public class BossTests : GameTest
     {
-        new void StartToMenu()
-        {
-            try { base.StartToMenu(); }
-            catch (Exception) { foreach (var e in PlayerLoop.Exceptions) Console.WriteLine("STARTEXC " + e.ToString().Substring(0, Math.Min(1500, e.ToString().Length))); Console.WriteLine("screen " + (ProgressPanelsV2.instance != null ? ProgressPanelsV2.instance.currentMenuScreen.ToString() : "-") + " init " + (Init.instance != null ? Init.instance.currentProgress.ToString() : "-") + " db " + (DatabaseEscape.instance != null && DatabaseEscape.instance.databaseIsLoaded)); throw; }
-        }
-
         // The rows of the game's database (read once the game has quit).
         List<object[]> Rows(string sql, params object[] values)
         {
@@ -139,7 +133,7 @@ namespace Tests
             Assert.True(excavator.explosion.gameObject.activeSelf);
             Assert.True(GloFu.stopActions);
             Assert.True(ScoreCounter.instance.bossDefeated);
-            Assert.True(ScoreCounter.instance.isAchievementCompleted(Gval.CHALLENGETYPE.DefeatForestBoss) || ScoreCounter.instance.achievements[(int)Gval.CHALLENGETYPE.DefeatForestBoss].score == 1f);
+            Assert.Equal(1f, ScoreCounter.instance.achievements[(int)Gval.CHALLENGETYPE.DefeatForestBoss].score);
             // the turkeys left are knocked off, the boss's koins are thrown out, and the run ends
             PlayerLoop.Run(2);
             Assert.Empty(UnityEngine.Object.FindObjectsOfType<turkeyShooter>());
@@ -166,6 +160,7 @@ namespace Tests
             GatlingGun gatling = madam.gatlingGun.GetComponent<GatlingGun>();
             // she jumped for her altar during the cinematic; she lands on it and fires the gatling gun
             Assert.True(Fly(madam._rigidbody, () => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.FIRE_GATLING_GUN, 500));
+            Assert.Equal(GatlingGun.FIRINGMODE.SPINNINGHELL, gatling.myFiringMode);   // above half her health
             Assert.True(PlayerLoop.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ProjectileController>().Length > 5, 100));
             // out of ammo, she jumps down towards the player and chases them
             Assert.True(PlayerLoop.RunUntil(() => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.JUMPOFFPLATFORM, 700));
@@ -201,7 +196,7 @@ namespace Tests
             Game.Quit();
             Assert.Empty(PlayerLoop.Exceptions);
         }
-    
+
         [Fact]
         public void TheLumberjackIsSetDownByHisCarriersSawsAtThePlayerAndGoesDownWhenHeRests()
         {
@@ -241,7 +236,7 @@ namespace Tests
             Game.Quit();
             Assert.Empty(PlayerLoop.Exceptions);
         }
-    
+
         // A rock the catapult threw onto the ice, kicked by the player into the submarine.
         static void Kick(SubmarineBoss sub)
         {
@@ -294,7 +289,7 @@ namespace Tests
             Assert.Equal("Gentleman", lc.theBoss.name);
             Assert.Empty(PlayerLoop.Exceptions);
         }
-    
+
         [Fact]
         public void TheGentlemanComesOnAfterTheWavesThatFollowAContinueAndIsRunDown()
         {

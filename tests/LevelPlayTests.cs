@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Start;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 using Xunit.Abstractions;
 
@@ -64,7 +65,7 @@ namespace Tests
             arrow.transform.position = Gval.playerController.shootTarget.bounds.center;
             PlayerLoop.Run(20);
             float health = Health;
-            arrow.SendMessage("OnTriggerEnter", Gval.player.GetComponentInChildren<BoxCollider>().transform.parent.Find("KillCheck").GetComponent<Collider>());
+            arrow.SendMessage("OnTriggerEnter", Gval.player.Find("KillCheck").GetComponent<Collider>());
             Assert.InRange(health - Health, 7f, 9f);   // 15 × the damage reduction of the first seconds
             Assert.False(arrow.GetComponent<ObjectGlobalInfo>().active);
             Assert.Equal(1, ScoreCounter.instance.analytic.num_projectilesShot);
@@ -84,36 +85,197 @@ namespace Tests
         }
 
         [Fact]
+        public void ASnowmobileComesFromItsRouteAndWithTheRollingRockHurtsTheCharacterAndTheIceMakesItSlip()
+        {
+            StartToMenu();
+            Assert.True(Levels.Play(0, 0));
+            // the spawner sent a snowmobile along the route; it makes for the nearest camp point first
+            Vehicle snowmobile = UnityEngine.Object.FindObjectOfType<Vehicle>();
+            AIMover mover = snowmobile.GetComponent<AIMover>();
+            Assert.Equal(Gval.levelController.routes[0].points[0].position, snowmobile.transform.position);
+            Assert.Contains(snowmobile.objGloInf, ResLoad.instance.activeEnemies);
+            PlayerLoop.Run(60);
+            Assert.True(mover.hasDirectTarget);
+            // there (its AIMover would drive it) it sees the character and chases it
+            snowmobile.transform.position = Gval.levelController.campPointsInOrder[3].position;
+            Assert.True(PlayerLoop.RunUntil(() => snowmobile.myAction == Gval.CURRENTACTION.GOTDIRECTTARGET, 100));
+
+            // it runs into the character: hurt and sent spinning, the snowmobile drives on
+            float health = Health;
+            Collide(snowmobile, Gval.playerController, Vector3.right * 12f);
+            Assert.InRange(health - Health, 10f, 12f);
+            Assert.True(Gval.playerController.moveFlagCheck(Gval.MovementMode.UncontrolledSpin));
+            Assert.True(snowmobile.objGloInf.active && snowmobile.gameObject.activeSelf);
+            // a hunter in its way is knocked out by it
+            Enemy hunter = null;
+            Assert.True(PlayerLoop.RunUntil(() => (hunter = Spawned<Enemy>()) != null, 300));
+            Collide(hunter, snowmobile, Vector3.right * 12f);
+            Assert.False(hunter.objGloInf.active);
+            // so does the rolling rock, which rolls on
+            rollingRock rock = UnityEngine.Object.FindObjectOfType<rollingRock>();
+            health = Health;
+            Collide(rock, Gval.playerController, Vector3.back * 5f);
+            Assert.InRange(health - Health, 7f, 9f);
+            Assert.True(rock.objGloInf.active);
+
+            // the icy patch: the character slips while it is on it
+            Collider ice = GameObject.Find("IcePatch").GetComponent<Collider>();
+            Gval.player.SendMessage("OnTriggerEnter", ice);
+            Assert.True(Gval.playerController.moveFlagCheck(Gval.MovementMode.Slipping));
+            Gval.player.SendMessage("OnTriggerExit", ice);
+            Assert.False(Gval.playerController.moveFlagCheck(Gval.MovementMode.Slipping));
+            Assert.Empty(PlayerLoop.Exceptions);
+        }
+
+        [Fact]
+        public void TotemsSpeedUpHuntersInTheirAreaSpawnSlimesAndClonesAndBreakWhenRunInto()
+        {
+            StartToMenu();
+            Assert.True(Levels.Play(0, 0));
+            // a hunter in the speed totem's area runs 1.5 times as fast while the effect lasts
+            EffectCaster speedTotem = GameObject.Find("TotemSpeedBuff").GetComponent<EffectCaster>();
+            Assert.Contains(speedTotem, Gval.mainContScript.activeEffectCasters);
+            Enemy hunter = null;
+            Assert.True(PlayerLoop.RunUntil(() => (hunter = Spawned<Enemy>()) != null, 300));
+            hunter.transform.position = speedTotem.transform.position + Vector3.right * 4f;
+            Assert.True(PlayerLoop.RunUntil(() => hunter.GetComponent<EffectHandler>() != null, 150));
+            Assert.Equal(9f, hunter.aiMover.speed);
+            // out of the area the effect wears off
+            hunter.transform.position += Vector3.right * 30f;
+            Assert.True(PlayerLoop.RunUntil(() => hunter.aiMover.speed == 6f, 100));
+
+            // the slime totem puts out groups of slimes; one that jumps at the character hurts it and bursts
+            Slime_entity slime = null;
+            Assert.True(PlayerLoop.RunUntil(() => (slime = UnityEngine.Object.FindObjectOfType<Slime_entity>()) != null, 300));
+            Assert.True(PlayerLoop.RunUntil(() => slime._state == SlimeController.State.Patrolling, 200));
+            Gval.player.position = slime.transform.position + Vector3.forward * 3f;
+            Assert.True(PlayerLoop.RunUntil(() => slime._state == SlimeController.State.Attacking, 100));
+            float health = Health;
+            Collide(slime, Gval.playerController, Vector3.forward * 10f);
+            PlayerLoop.Run(1);
+            Assert.True(slime == null);
+            Assert.InRange(health - Health, 10f, 13f);
+            // running into the totem twice breaks it: it flies apart and its goal counts
+            EffectCaster slimeTotem = GameObject.Find("TotemSlime").GetComponent<EffectCaster>();
+            for (int i = 0; i < 2; i++) slimeTotem.SendMessage("OnTriggerEnter", Gval.player.GetComponent<Collider>());
+            PlayerLoop.Run(1);
+            Assert.True(slimeTotem == null);
+            Assert.DoesNotContain(slimeTotem, Gval.mainContScript.activeEffectCasters);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<ExplodeObject>());
+
+            // the spawn totem's clones swell and charge; one that stops beside the character bursts and hurts it
+            Enemy_Totem_Clone clone = null;
+            Assert.True(PlayerLoop.RunUntil(() => (clone = UnityEngine.Object.FindObjectOfType<Enemy_Totem_Clone>()) != null, 300));
+            clone.transform.position = Gval.player.position + Vector3.right * 2f;
+            health = Health;
+            Assert.True(PlayerLoop.RunUntil(() => clone == null, 300));
+            Assert.True(Health < health);
+            Assert.Empty(PlayerLoop.Exceptions);
+        }
+
+        static void Tap(Component c)
+        {
+            ExecuteEvents.Execute(c.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            PlayerLoop.Run(5);
+        }
+
+        [Fact]
+        public void TheBoostButtonChargesThroughEnemiesAndTheHelperButtonSpendsAHelperUseAndAGiftOneFree()
+        {
+            StartToMenu();
+            // the koin magnet was unlocked in the helpers' panel (5 uses) and is chosen in the loadout
+            BoostInfoAsset.Boost magnet = ResLoad.instance.returnHelperAsset(Gval.GLOBALTYPE.Boost_general_koinMagnet);
+            ResLoad.instance.unlock_helper(magnet);
+            foxGuide.instance.foxGuideEventReceived(Loc.ID.button_select_level, "0,0");
+            Assert.True(PlayerLoop.RunUntil(() => ProgressPanelsV2.instance.currentMenuScreen == ProgressPanelsV2.MenuScreen.CharacterSelect, 100));
+            SelectObjectsPanel loadout = ProgressPanelsV2.instance.SelectObjectsPanel;
+            Tap(loadout.helperSelect);
+            Tap(Array.Find(loadout.items.GetComponentsInChildren<SelectionItemTemplate>(), item => item.globalType == magnet.myGlobalType));
+            foxGuide.instance.foxGuideEventReceived(Loc.ID.button_start);
+            Assert.True(Levels.RunUntilRunning());
+            MainCameraIcons hud = Gval.mainCamScript.icons;
+            BoostInfoAsset.Boost charge = GlobalController.currentCharacterBoost;
+            Assert.Equal("3", hud.boostFrameGeneral.GetChild(0).GetComponent<LocalizationUIElement>().text);   // 3 uses a run
+
+            // the boost button does nothing until the meter has filled, in 10 s less the knockouts' speed-up
+            Click(hud.boostFrame.Find("BoostButton"));
+            Assert.Equal(Gval.GLOBALTYPE.None, Gval.playerController.activeBoost);
+            Assert.True(PlayerLoop.RunUntil(() => charge.timedBoostState == BoostInfoAsset.TIMED_BOOST_STATE.READY, 600));
+            // then the bear charges: time slows, the slam knocks out the hunter near it, and while
+            // it is invulnerable it knocks out the snowmobile and the rock's driver it runs into
+            Enemy hunter = Spawned<Enemy>();
+            hunter.transform.position = Gval.player.position + Gval.player.forward * 2.5f;
+            Click(hud.boostFrame.Find("BoostButton"));
+            Assert.Equal((Gval.GLOBALTYPE.Boost_charge, true), (Gval.playerController.activeBoost, Gval.playerController.invulnerable));
+            Assert.Equal(1f / 6f, Time.timeScale, 3);
+            Assert.False(hunter.objGloInf.active);
+            Vehicle snowmobile = UnityEngine.Object.FindObjectOfType<Vehicle>();
+            float health = Health;
+            Collide(snowmobile, Gval.playerController, Gval.player.forward * 20f);
+            rollingRock rock = UnityEngine.Object.FindObjectOfType<rollingRock>();
+            Collide(rock, Gval.playerController, Gval.player.forward * 20f);
+            Assert.Equal(health, Health);
+            Assert.False(snowmobile.gameObject.activeSelf);
+            Assert.True(snowmobile.ragdollItems[0].childCount == 0);   // its parts fly off
+            Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<rollingRock>().Length);   // a new rock comes from the spawn point
+            Assert.Equal(2, ScoreCounter.instance.boostEnemiesKOd);   // the snowmobile and the rock
+            // the dash and its ghosts, then the boost is over and the meter starts again
+            Assert.True(PlayerLoop.RunUntil(() => charge.timedBoostState == BoostInfoAsset.TIMED_BOOST_STATE.NOT_READY, 100));
+            Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<ghostEffect>());
+            Assert.Equal((1f, false, Gval.GLOBALTYPE.None), (Time.timeScale, Gval.playerController.invulnerable, Gval.playerController.activeBoost));
+            Assert.True(charge.cameraValueInc < 0.1f);
+
+            // the helper's meter fills in 15 s: its button puts the koin magnet on the bear for 5 s and spends a use
+            Assert.True(PlayerLoop.RunUntil(() => magnet.timedBoostState == BoostInfoAsset.TIMED_BOOST_STATE.READY, 400));
+            Click(hud.boostFrameGeneral.Find("BoostButton"));
+            Assert.Equal(Gval.GLOBALTYPE.Boost_general_koinMagnet, Gval.playerController.activeGeneralBoost);
+            Assert.Equal("Helper_koinMagnet(Clone)", Gval.playerController.ridePoint.GetChild(0).name);
+            Assert.Equal((4, "2"), (magnet.usesLeft, hud.boostFrameGeneral.GetChild(0).GetComponent<LocalizationUIElement>().text));
+            Assert.True(PlayerLoop.RunUntil(() => Gval.playerController.activeGeneralBoost == Gval.GLOBALTYPE.None, 300));
+            PlayerLoop.Run(1);
+            Assert.Equal(0, Gval.playerController.ridePoint.childCount);
+
+            // a gift dropped in the level gives the magnet once more, at once and for free
+            GiftIngame gift = UnityEngine.Object.Instantiate(Resources.Load<GiftIngame>("Prefabs/GeneralPrefabs/GiftIngame"), Gval.player.position, Quaternion.identity);
+            gift.myGiftType = Gval.GLOBALTYPE.Boost_general_koinMagnet;
+            PlayerLoop.Run(1);
+            gift.SendMessage("OnTriggerEnter", Gval.player.GetComponent<Collider>());
+            Assert.Equal(Gval.GLOBALTYPE.Boost_general_koinMagnet, Gval.playerController.activeGeneralBoost);
+            PlayerLoop.Run(1);
+            Assert.True(gift == null);
+            Game.Quit();
+            Assert.Empty(PlayerLoop.Exceptions);
+            Assert.Equal(4L, Rows("SELECT uses FROM BoostUsesLeft WHERE boostID = ?", (int)magnet.myGlobalType)[0][0]);
+        }
+
+        // The rows of the game's database (read once the game has quit).
+        List<object[]> Rows(string sql, params object[] values)
+        {
+            SQLite db = new SQLite();
+            Assert.True(db.open(System.IO.Directory.GetFiles(dataPath, "*.sqlite")[0]));
+            List<object> binds = new List<object>(values);
+            List<object[]> rows = new List<object[]>();
+            Assert.True(db.executeSelect(sql, ref binds, ref rows));
+            db.close();
+            return rows;
+        }
+
+        [Fact]
         public void Scratch()
         {
             StartToMenu();
             try
             {
+                ThemeInfo.Challenge defend = new ThemeInfo.Challenge { challengeType = Gval.CHALLENGETYPE.Defend_object, completionMax = 10, themeRestriction = ThemeInfo.THEME.FOREST, levelRestriction = 1, stringId = Loc.ID.loc_none };
+                DatabaseEscape.instance.executeAsync(DatabaseEscape.instance.updateChallengeSet(Settings.instance.currentUserID, new ResLoad.MapLevelChallengeSet(1, 1, 2, new[] { defend }), true));
                 Assert.True(Levels.Play(0, 0));
-                Vehicle snowmobile = UnityEngine.Object.FindObjectOfType<Vehicle>();
-                PlayerLoop.Run(60);
-                output.WriteLine("snow " + snowmobile.transform.position + " target " + snowmobile.GetComponent<AIMover>().hasDirectTarget);
-                snowmobile.transform.position = Gval.levelController.campPointsInOrder[3].position;
-                PlayerLoop.Run(60);
-                output.WriteLine("snow chasing " + snowmobile.GetComponent<AIMover>().hasDirectTarget + " " + snowmobile.myAction);
-                float h = Health;
-                Collide(snowmobile, Gval.playerController, Vector3.left * 10f);
-                output.WriteLine("hit " + (h - Health) + " spin " + Gval.playerController.moveFlagCheck(Gval.MovementMode.UncontrolledSpin));
-                Enemy hunter = null;
-                Assert.True(PlayerLoop.RunUntil(() => (hunter = Spawned<Enemy>()) != null, 300));
-                Collide(hunter, snowmobile, Vector3.left * 10f);
-                output.WriteLine("hunter active " + hunter.objGloInf.active);
-                rollingRock rock = UnityEngine.Object.FindObjectOfType<rollingRock>();
-                h = Health;
-                Collide(rock, Gval.playerController, Vector3.left * 5f);
-                output.WriteLine("rock hit " + (h - Health));
-                GameObject ice = GameObject.Find("IcePatch");
-                Gval.player.SendMessage("OnTriggerEnter", ice.GetComponent<Collider>());
-                output.WriteLine("slip " + Gval.playerController.moveFlagCheck(Gval.MovementMode.Slipping) + " drag " + Gval.playerController.myRigidbody.drag);
-                Gval.player.SendMessage("OnTriggerExit", ice.GetComponent<Collider>());
-                output.WriteLine("slip " + Gval.playerController.moveFlagCheck(Gval.MovementMode.Slipping) + " drag " + Gval.playerController.myRigidbody.drag);
-                PlayerLoop.Run(200);
-                foreach (ObjectGlobalInfo e in ResLoad.instance.activeEnemies) output.WriteLine("  " + e.globalType + " " + e.transform.position + " clone " + (e.GetComponent<Enemy_Totem_Clone>() != null));
+                output.WriteLine("mode " + GlobalController.currentGameMode + " goal " + ScoreCounter.instance.currentlyOngoingRuntimeChallenge.challengeType);
+                EffectCaster catapult = Array.Find(UnityEngine.Object.FindObjectsOfType<EffectCaster>(), e => e.effects[0].type == Effect.EffectType.Defence_object);
+                output.WriteLine("catapult " + (catapult != null));
+                PlayerLoop.Run(150);
+                output.WriteLine("goal " + ScoreCounter.instance.currentlyOngoingRuntimeChallenge.score + " active pieces " + catapult.destroyableObjects.Length);
+                bool ok = PlayerLoop.RunUntil(() => GloFu.isMenuScene, 1500);
+                output.WriteLine("menu " + ok + " screen " + ProgressPanelsV2.instance.currentMenuScreen + " base " + ScoreCounter.instance.getAchievement(Gval.CHALLENGETYPE.DestroyHunterBase).score + " clock " + ScoreCounter.instance.clockedTime);
             }
             finally { Dump(); }
         }

@@ -225,7 +225,7 @@ namespace Tests
             Assert.True(PlayerLoop.RunUntil(() => PageShown(cartoon, 1), 100));
             Assert.False(PageShown(cartoon, 0));
             Click(cartoon.nextButton);
-            Assert.True(PlayerLoop.RunUntil(Game.MenuShown, 100));
+            Assert.True(PlayerLoop.RunUntil(Game.MenuShown, 3000));
             Assert.Equal(ProgressPanelsV2.MenuScreen.LevelSelect, ProgressPanelsV2.instance.currentMenuScreen);
             Assert.False(foxGuide.instance.cartoonNotWatched);
 

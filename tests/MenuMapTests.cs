@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Start;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -147,32 +148,71 @@ namespace Tests
             Assert.Empty(UTNotifications.Manager.Instance.Scheduled);
             Assert.Empty(PlayerLoop.Exceptions);
         }
-            [Fact]
-        public void ZScratch()
+
+        [Fact]
+        public void AfterARunTheLevelsHunterWalksTheMapAndATapKnocksItOutForAKoin()
         {
             StartToMenu();
             Assert.True(Levels.Play(0, 0));
-            MainCameraIcons hud = Gval.mainCamScript.icons;
-            PlayerLoop.Run(50);
-            Gval.player.position = new Vector3(400f, 0f, 400f);
-            Assert.True(PlayerLoop.RunUntil(() => hud.continueButton.gameObject.activeInHierarchy, 100));
-            ScoreCounter.instance.playerDiamonds = 10;
-            hud.continueButton.GetComponent<MouseDownMethodCall>().OnPointerClick(null);
-            PlayerLoop.Run(200);
-            Gval.player.position = new Vector3(400f, 0f, 400f);
-            Assert.True(PlayerLoop.RunUntil(() => hud.giveupButton.gameObject.activeInHierarchy, 100));
-            Console.WriteLine("EXC count before giveup " + PlayerLoop.Exceptions.Count);
-            hud.giveupButton.GetComponent<MouseDownMethodCall>().OnPointerClick(null);
-            Assert.True(PlayerLoop.RunUntil(() => GloFu.isMenuScene || PlayerLoop.Exceptions.Count > 0, 300));
-            int n0 = PlayerLoop.Exceptions.Count;
-            for (int f = 0; f < 100; f++)
+            GlobalController.instance.gameEnded(false);
+            Assert.True(PlayerLoop.RunUntil(() => GloFu.isMenuScene, 300));
+            foxGuide.instance.foxGuideEventReceived(Loc.ID.button_map);
+            PlayerLoop.Run(2);
+
+            // the forest's first level has hunters: one walks from its button towards the next, a figure without the level's AI
+            Transform walker = Assert.Single(ProgressPanelsV2.instance.tableMap.themeRouteControllers[0].transform.Cast<Transform>());
+            Assert.Null(walker.GetComponent<Enemy>());
+            Vector3 next = MenuScene.LevelButtonPosition(0, 1);
+            float before = Vector3.Distance(walker.position, next);
+            PlayerLoop.Run(100);
+            Assert.True(Vector3.Distance(walker.position, next) < before - 0.5f);
+
+            long koins = ScoreCounter.instance.playerCoins;
+            Tap(walker.position + Vector3.up);
+            Assert.True(walker == null);
+            Assert.NotNull(GameObject.Find("Hunter_ragdoll(Clone)"));
+            Assert.Equal(koins + 1, ScoreCounter.instance.playerCoins);
+            Assert.Equal((koins + 1).ToString(), Settings.getSettingUser(DatabaseEscape.KeyValueUser.koins));
+            Assert.Equal(ProgressPanelsV2.MenuScreen.LevelSelect, ProgressPanelsV2.instance.currentMenuScreen);
+            Assert.Empty(PlayerLoop.Exceptions);
+        }
+
+        [Fact]
+        public void TheHuntersBaseDestroyedInARunBlowsUpItsVaultOnTheMapOnceAndItsKoinsAndDiamondsAreKept()
+        {
+            StartToMenu();
+            ScoreCounter sc = ScoreCounter.instance;
+            long koins = sc.playerCoins;
+            int diamonds = sc.playerDiamonds;
+            Hunters_base mapBase = ProgressPanelsV2.instance.tableMap.huntersBase.GetComponent<Hunters_base>();
+            // earlier runs' catapult left the base one hit from destroyed; a level is chosen, the map screen left
+            sc.updateAchievement(Gval.CHALLENGETYPE.DestroyHunterBase, 39f, false);
+            foxGuide.instance.foxGuideEventReceived(Loc.ID.button_select_level, "0,0");
+            PlayerLoop.Run(2);
+            // in the run the catapult's last rock hits the level's copy of the base (EffectCaster)
+            UnityEngine.Object.Instantiate(Resources.Load<Transform>("Prefabs/GeneralPrefabs/Hunters_base")).GetComponent<Hunters_base>().hitBase();
+
+            // back on the map: no building is left, the vault explodes and pays out, once
+            for (int visit = 0; visit < 2; visit++)
             {
-                string before = "";
-                foreach (Enemy e in UnityEngine.Object.FindObjectsOfType<Enemy>()) before += " " + e.name + "/" + (e.transform.parent ? e.transform.parent.name : "-") + "/" + e.transform.root.name + "/" + e.gameObject.activeInHierarchy + "/" + e.gameObject.scene.name;
+                foxGuide.instance.foxGuideEventReceived(Loc.ID.button_map);
                 PlayerLoop.Run(1);
-                if (PlayerLoop.Exceptions.Count > n0) { Console.WriteLine("frame " + f + " before:" + before); n0 = PlayerLoop.Exceptions.Count; }
+                Assert.Equal(visit == 0, UnityEngine.Object.FindObjectOfType<VaultExplosion>() != null);
+                Assert.True(PlayerLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<VaultExplosion>() == null, 500));
+                foxGuide.instance.foxGuideEventReceived(Loc.ID.button_select_level, "0,0");
+                PlayerLoop.Run(2);
             }
-            foreach (var e in PlayerLoop.Exceptions) Console.WriteLine("EXC " + e);
+            Assert.All(mapBase.targets, t => Assert.False(t.gameObject.activeSelf));
+            Assert.Equal(koins + ResLoad.instance.generalConfigsAsset.vaultDestroyKoinReward, sc.playerCoins);
+            Assert.Equal(diamonds + ResLoad.instance.generalConfigsAsset.vaultDestroyDiamondReward, sc.playerDiamonds);
+            Assert.Empty(PlayerLoop.Exceptions);
+            PlayerLoop.RunUntil(() => DatabaseEscape.instance.allJobsDone, 200);
+            Game.Quit();
+
+            Dictionary<string, string> kept = new Dictionary<string, string>();
+            foreach (object[] r in Select("SELECT key, value FROM KeyValueUser WHERE key IN ('koins', 'diamonds')")) kept[(string)r[0]] = (string)r[1];
+            Assert.Equal(sc.playerCoins.ToString(), kept["koins"]);
+            Assert.Equal(sc.playerDiamonds.ToString(), kept["diamonds"]);
         }
     }
 }

@@ -28,15 +28,17 @@ namespace Tests
             return ProgressPanelsV2.instance.currentMenuScreen;
         }
 
-        static object Select(string dataPath, string sql, params object[] values)
+        // the game's database (the account is user 1): the value of the one row selected, or a change
+        object Sql(string sql, params object[] values)
         {
             SQLite db = new SQLite();
             Assert.True(db.open(Directory.GetFiles(dataPath, "*.sqlite")[0]));
             List<object> binds = new List<object>(values);
             List<object[]> rows = new List<object[]>();
-            Assert.True(db.executeSelect(sql, ref binds, ref rows));
+            bool select = sql.StartsWith("SELECT");
+            Assert.True(select ? db.executeSelect(sql, ref binds, ref rows) : db.executeNonSelect(sql, ref binds));
             db.close();
-            return Assert.Single(rows)[0];
+            return select ? Assert.Single(rows)[0] : null;
         }
 
         [Fact]
@@ -71,11 +73,15 @@ namespace Tests
             Assert.False(sop.rest_character_immediately.gameObject.activeSelf);
             Assert.True(start.enabled);
 
-            // the arctic's first level is open, but its walrus is a premium character, still locked: the
-            // loadout chooses it, and coming back to the level shows the character locked screen
-            GloFu.unlockLevelDataSave(2, 0);
+            // the arctic's first character, the walrus, costs 100 diamonds; the road block before the arctic
+            // gave it away at the start (its first level is open): this account has yet to buy it
+            CharacterInfoAsset walrus = ResLoad.instance.findCharacterInfoAsset_all(Gval.GLOBALTYPE.Character_Walrus);
+            Sql("DELETE FROM UnlockedCharacters WHERE userID = 1 AND characterID = ?", (int)walrus.myType);
+            DatabaseEscape.instance.listUnlockedCharacters.Remove(walrus.myType);
+            walrus.unlocked = false;
+            // the loadout of its level chooses it, and coming back to the level shows the character locked screen
             SelectLevel("2,0");
-            Assert.Equal(Gval.GLOBALTYPE.Character_Walrus, GlobalController.selectedCharacter.myType);
+            Assert.Equal(walrus, GlobalController.selectedCharacter);
             Assert.Equal(ProgressPanelsV2.MenuScreen.CharacterLocked, SelectLevel("2,0"));
             LocalizationUIElement cost = ProgressPanelsV2.instance.characterUnlockCostText;
             Assert.Equal("100", cost.text);
@@ -95,9 +101,9 @@ namespace Tests
             PlayerLoop.Run(10);
             Game.Quit();
             Assert.Empty(PlayerLoop.Exceptions);
-            Assert.Equal(0L, Convert.ToInt64(Select(dataPath, "SELECT staminaUsed FROM UnlockedCharacters WHERE userID = 1 AND characterID = ?", (int)Gval.GLOBALTYPE.Character_Bear)));
-            Assert.Equal(0L, Convert.ToInt64(Select(dataPath, "SELECT level FROM UnlockedCharacters WHERE userID = 1 AND characterID = ?", (int)Gval.GLOBALTYPE.Character_Walrus)));
-            Assert.Equal("40", Select(dataPath, "SELECT value FROM KeyValueUser WHERE userID = 1 AND key = ?", "diamonds"));
+            Assert.Equal(0L, Convert.ToInt64(Sql("SELECT staminaUsed FROM UnlockedCharacters WHERE userID = 1 AND characterID = ?", (int)Gval.GLOBALTYPE.Character_Bear)));
+            Assert.Equal(0L, Convert.ToInt64(Sql("SELECT level FROM UnlockedCharacters WHERE userID = 1 AND characterID = ?", (int)Gval.GLOBALTYPE.Character_Walrus)));
+            Assert.Equal("40", Sql("SELECT value FROM KeyValueUser WHERE userID = 1 AND key = ?", "diamonds"));
         }
     }
 }

@@ -36,6 +36,9 @@ namespace Start
                 spot.tag = "SPEnemy";
                 spot.transform.position = Quaternion.Euler(0f, 45f + 90f * i, 0f) * new Vector3(0f, 0f, 16f);
             }
+            // where the catapult of a defence stage stands (LevelController puts it there)
+            c.levelController.defenceObjectPoint = Obj("DefenceObjectPoint", r).transform;
+            c.levelController.defenceObjectPoint.position = new Vector3(0f, 0f, -8f);
             if (c.scene != HazardLevel) return;
 
             // the camp points that enemies entering the arena make for first
@@ -148,6 +151,14 @@ namespace Start
                 Resources.RegisterPrefab("Prefabs/GeneralPrefabs/Totems/Slimetank_" + theme, SlimeTank);
                 Resources.RegisterPrefab("Prefabs/GeneralPrefabs/Totems/Slimetank_destroyed_" + theme, SlimeTankPieces);
             }
+            Resources.RegisterPrefab("Prefabs/GeneralPrefabs/Totems/DefenceObject", DefenceObject);
+            Resources.RegisterPrefab("Prefabs/GeneralPrefabs/Totems/Defence_ORIENTAL", Catapult);
+            Resources.RegisterPrefab("Prefabs/GeneralPrefabs/targetindicator_holder", () =>
+            {
+                bossIndicator indicator = Add<bossIndicator>("targetindicator_holder", null);
+                indicator.arrow = Rendered<SpriteRenderer>("Arrow", indicator.transform).transform;
+                return indicator.gameObject;
+            });
             foreach (string effect in new[] { "SlimeDeathEffect", "CloneDeathEffect" })
             {
                 string e = effect;
@@ -330,6 +341,38 @@ namespace Start
             ExplodeObject explode = go.AddComponent<ExplodeObject>();
             explode.objectsToExplode = new Transform[3];
             for (int i = 0; i < 3; i++) explode.objectsToExplode[i] = Rendered<MeshRenderer>("Piece" + i, go.transform).transform;
+            return go;
+        }
+
+        // The catapult of a defence stage: an EffectCaster that builds it piece by piece (under its
+        // holder, child 0) and, when it stands, throws its rock at the hunters' base.
+        static GameObject DefenceObject()
+        {
+            GameObject go = Obj("DefenceObject", null);
+            Obj("Holder", go.transform);
+            Info(go, Gval.GLOBALTYPE.DefenceObject, null);
+            go.AddComponent<rangedPosition>().maxRange = 10f;
+            EffectCaster caster = go.AddComponent<EffectCaster>();
+            caster.effects = new[] { JsonUtility.FromJson<Effect>("{\"type\": 4, \"value\": 1, \"duration\": 0, \"modelPrefabs\": []}") };
+            caster.destroyableObjects = new Transform[0];
+            caster.triggerObjects = new Transform[0];
+            caster.checkEffectInterval = 0.5f;
+            return go;
+        }
+
+        // The catapult's pieces; the tenth is the throwing arm, holding its rock.
+        static GameObject Catapult()
+        {
+            GameObject go = new GameObject("Defence_ORIENTAL");
+            for (int i = 0; i < 10; i++)
+            {
+                Transform piece = Rendered<MeshRenderer>(i < 9 ? "Piece" + i : "ThrowingArm", go.transform).transform;
+                piece.gameObject.AddComponent<BoxCollider>();
+                piece.localPosition = new Vector3(i % 3 - 1f, i / 3, 0f);
+            }
+            GameObject rock = Obj("Rock", go.transform.GetChild(9), typeof(Rigidbody), typeof(BoxCollider));
+            rock.GetComponent<Rigidbody>().isKinematic = true;
+            rock.SetActive(false);
             return go;
         }
 

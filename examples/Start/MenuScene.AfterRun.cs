@@ -1,6 +1,6 @@
 // What scene "init" and the panel prefabs hold for the results after a run (the game over, challenges
 // done, level up and gift panels with the goal view), the profile with its achievements, and the fox
-// guide's menu tutorial: the fox's click and animation events, the tutorial asset and its sender.
+// guide's menu tutorial: the fox's click and animation events, the tutorial asset, the level up's hint.
 using UnityEngine;
 using UnityEngine.UI;
 using static Start.Build;
@@ -74,6 +74,7 @@ namespace Start
             return b;
         }
 
+        // a panel prefab's root (MenuScene.Shop.cs builds its panels with it too)
         static T Panel<T>(Gval.MENUPANEL panel) where T : MenuPanelBase
         {
             T p = Ui(panel.ToString(), null, typeof(AnimatedMenuElement), typeof(T)).GetComponent<T>();

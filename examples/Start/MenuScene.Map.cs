@@ -1,7 +1,7 @@
 // Scene "init", the parts of the world map, the settings screen and the notification objects: the
 // level buttons of each theme's area with their stars, the road blocks between the themes, the
-// chest spots, the settings screen's buttons, the notification listeners of the header and the
-// feed, and the prefabs these load.
+// chest spots, the hunters' base with its vault explosion, the settings screen's buttons, the
+// notification listeners of the header and the feed, and the prefabs these load.
 using UnityEngine;
 using UnityEngine.UI;
 using static Start.Build;
@@ -110,7 +110,7 @@ namespace Start
             TableMap map = c.tableMap;
             map.huntersBase = ((GameObject)Object.Instantiate(Asset<GameObject>("Prefabs/GeneralPrefabs/Hunters_base"), map.transform)).transform;
             map.huntersBase.name = "HuntersBase";
-            map.huntersBase.position = new Vector3(70f, 0f, 30f);
+            map.huntersBase.position = new Vector3(30f, 0f, 30f);
             map.huntersVaultPosition = map.huntersBase.Find("Vault");
             AnimatedMenuElement shown = map.huntersBase.gameObject.AddComponent<AnimatedMenuElement>();
             shown.showPos = shown.hidePos = map.huntersBase.localPosition;

@@ -14,6 +14,7 @@ namespace UnityEngine
         static int nextId = 1;
         readonly int instanceId = nextId++;
         internal bool destroyed;
+        internal bool destroyPending; // Destroy was called for the end of this frame
         string objectName = "";
 
         public virtual string name { get { return objectName; } set { objectName = value ?? ""; } }

@@ -161,7 +161,7 @@ namespace UnityEngine
             {
                 if (!go.activeInHierarchy) continue;
                 foreach (Component c in go.ComponentList.ToArray())
-                    if (c is MonoBehaviour m && !m.started && m.awoken && m.enabledValue && !m.destroyed && go.activeInHierarchy)
+                    if (c is MonoBehaviour m && !m.started && m.awoken && m.enabledValue && !m.destroyed && go.activeInHierarchy && !Doomed(m))
                     {
                         m.started = true;
                         Send(m, "Start", null, false);
@@ -175,7 +175,7 @@ namespace UnityEngine
             {
                 if (!go.activeInHierarchy) continue;
                 foreach (Component c in go.ComponentList.ToArray())
-                    if (c is MonoBehaviour m && m.started && m.enabledValue && !m.destroyed && go.activeInHierarchy)
+                    if (c is MonoBehaviour m && m.started && m.enabledValue && !m.destroyed && go.activeInHierarchy && !Doomed(m))
                         Send(m, message, null, false);
             }
         }
@@ -189,6 +189,14 @@ namespace UnityEngine
                 foreach (MonoBehaviour m in scripts) if (m.enabledValue && m.started) Send(m, "OnPreRender", null, false);
                 foreach (MonoBehaviour m in scripts) if (m.enabledValue && m.started && !m.destroyed) Send(m, "OnPostRender", null, false);
             }
+        }
+
+        // A script whose Destroy is pending (its own, or its object's or a parent's) gets no more Start or Update.
+        static bool Doomed(Component c)
+        {
+            if (c.destroyPending) return true;
+            for (Transform t = c.transform; t != null; t = t.parent) if (t.gameObject.destroyPending) return true;
+            return false;
         }
 
         // ---------- messages ----------
@@ -347,6 +355,7 @@ namespace UnityEngine
         // ---------- Destroy ----------
         internal static void ScheduleDestroy(Object obj, float delay)
         {
+            if (delay <= 0f) obj.destroyPending = true;
             pendingDestroys.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
         }
 
