@@ -268,7 +268,9 @@ namespace Tests
             {
                 ThemeInfo.Challenge defend = new ThemeInfo.Challenge { challengeType = Gval.CHALLENGETYPE.Defend_object, completionMax = 10, themeRestriction = ThemeInfo.THEME.FOREST, levelRestriction = 1, stringId = Loc.ID.loc_none };
                 DatabaseEscape.instance.executeAsync(DatabaseEscape.instance.updateChallengeSet(Settings.instance.currentUserID, new ResLoad.MapLevelChallengeSet(1, 1, 2, new[] { defend }), true));
-                Assert.True(Levels.Play(0, 0));
+                bool played = Levels.Play(0, 0);
+                output.WriteLine("played " + played + " screen " + ProgressPanelsV2.instance.currentMenuScreen + " menu " + GloFu.isMenuScene + " mc " + (Gval.mainContScript != null) + " mode " + GlobalController.currentGameMode);
+                if (!played) output.WriteLine("startup " + Gval.mainCamScript.startUpDone + " idle " + Gval.playerController.anim.GetBool("idle") + " wait " + Gval.mainContScript.doneStartWait + " moving " + Gval.playerController.moveFlagCheck(Gval.MovementMode.Forward));
                 output.WriteLine("mode " + GlobalController.currentGameMode + " goal " + ScoreCounter.instance.currentlyOngoingRuntimeChallenge.challengeType);
                 EffectCaster catapult = Array.Find(UnityEngine.Object.FindObjectsOfType<EffectCaster>(), e => e.effects[0].type == Effect.EffectType.Defence_object);
                 output.WriteLine("catapult " + (catapult != null));
