@@ -72,6 +72,12 @@ public class LevelController : MonoBehaviour
 			playerStage = (Transform)Object.Instantiate(GlobalController.selectedCharacter.myPrefab, transform.position, transform.rotation);
 		}
 
+		// a defence stage: the catapult to defend stands at its point
+		if (GlobalController.currentGameMode == GlobalController.GAMEMODE.GAMEMODE_DEFENCE && defenceObjectPoint != null)
+		{
+			Instantiate(ResLoad.instance.getEffectCasterPrefab(Gval.EffectCasters.DefenceObject), defenceObjectPoint.position, defenceObjectPoint.rotation);
+		}
+
 		if (prefabMainCont == null)
 		{
 			prefabMainCont = Resources.Load<Transform>("Prefabs/GeneralPrefabs/MainController");
@@ -141,12 +147,6 @@ public class LevelController : MonoBehaviour
 		}
 
 		updateQuality();
-
-		// a defence stage: the catapult to defend stands at its point
-		if (GlobalController.currentGameMode == GlobalController.GAMEMODE.GAMEMODE_DEFENCE && defenceObjectPoint != null)
-		{
-			Instantiate(ResLoad.instance.getEffectCasterPrefab(Gval.EffectCasters.DefenceObject), defenceObjectPoint.position, defenceObjectPoint.rotation);
-		}
 
 		if (!GloFu.isMenuScene)
 		{

@@ -11,18 +11,6 @@ namespace Tests
     // Boss fights, each from the level's start to the boss's defeat.
     public class BossTests : GameTest
     {
-        // The rows of the game's database (read once the game has quit).
-        List<object[]> Rows(string sql, params object[] values)
-        {
-            SQLite db = new SQLite();
-            Assert.True(db.open(Directory.GetFiles(dataPath, "*.sqlite")[0]));
-            List<object> binds = new List<object>(values);
-            List<object[]> rows = new List<object[]>();
-            Assert.True(db.executeSelect(sql, ref binds, ref rows));
-            db.close();
-            return rows;
-        }
-
         // Plays the boss level of that scene from the map (opened, with its theme's character, as the
         // player would have it): the start-up cinematic holds the fight, then the fox guide's attack
         // starts it.

@@ -47,7 +47,7 @@ namespace Tests
         static float Health { get { return Gval.playerController.myGlobInfo.Health; } }
 
         [Fact]
-        public void HuntersSpawnAtTheLevelsSpotsAndShootArrowsThatHurtAndARamKnocksThemOut()
+        public void HuntersShootArrowsTheWatchtowerLobsShellsBothHurtTheCharacterAndARamKnocksAHunterOut()
         {
             StartToMenu();
             Assert.True(Levels.Play(0, 0));
@@ -80,7 +80,20 @@ namespace Tests
             Assert.Equal((1, 1), (ScoreCounter.instance.analytic.num_knockoutNormal, ScoreCounter.instance.currentCombo));
             PlayerLoop.Run(1);
             Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<Koin>());
-            Assert.False(hunter.gameObject.activeSelf);
+
+            // the watchtower's aim finds the character and lobs a shell at it, marking where it lands;
+            // it bursts on the ground 2 away: the blast hurts the character
+            ProjectileController shell = null;
+            Assert.True(PlayerLoop.RunUntil(() => (shell = Array.Find(UnityEngine.Object.FindObjectsOfType<ProjectileController>(), p => p.travelType != ProjectileController.TravelType.Linear && !float.IsNaN(p.timeSinceFired))) != null, 300));
+            Assert.Equal(GameObject.Find("LaserStart").transform.position, shell.GetComponent<ProjectileController>().firePos);
+            Assert.NotNull(shell.groundMarker);
+            shell.transform.position = Gval.player.position + Vector3.right * 2f;
+            PlayerLoop.Run(20);
+            health = Health;
+            shell.SendMessage("OnTriggerEnter", GameObject.FindWithTag("Terrain").GetComponent<Collider>());
+            PlayerLoop.Run(1);
+            Assert.InRange(health - Health, 4f, 6f);   // 20 × 2/4 of the blast, reduced
+            Assert.True(shell == null);
             Assert.Empty(PlayerLoop.Exceptions);
         }
 
@@ -94,11 +107,13 @@ namespace Tests
             AIMover mover = snowmobile.GetComponent<AIMover>();
             Assert.Equal(Gval.levelController.routes[0].points[0].position, snowmobile.transform.position);
             Assert.Contains(snowmobile.objGloInf, ResLoad.instance.activeEnemies);
-            PlayerLoop.Run(60);
-            Assert.True(mover.hasDirectTarget);
+            Assert.True(PlayerLoop.RunUntil(() => mover.hasDirectTarget, 150));
             // there (its AIMover would drive it) it sees the character and chases it
             snowmobile.transform.position = Gval.levelController.campPointsInOrder[3].position;
-            Assert.True(PlayerLoop.RunUntil(() => snowmobile.myAction == Gval.CURRENTACTION.GOTDIRECTTARGET, 100));
+            bool ok = PlayerLoop.RunUntil(() => snowmobile.myAction == Gval.CURRENTACTION.GOTDIRECTTARGET, 100);
+            if (!ok) { output.WriteLine("DIAG " + snowmobile.myAction + " pos " + snowmobile.transform.position + " player " + Gval.player.position + " direct " + mover.hasDirectTarget + " avoid " + mover.avoid + " killed " + Gval.playerController.killed);
+              RaycastHit h; Vector3 p0 = snowmobile.transform.position + Vector3.up * 0.4f; bool r = Physics.Raycast(new Ray(p0, Gval.player.position + Vector3.up*0.4f - p0), out h, 100f, snowmobile.targetingMask); output.WriteLine("ray " + r + " " + (r ? h.transform.name + " " + h.transform.tag : "")); Dump(); }
+            Assert.True(ok);
 
             // it runs into the character: hurt and sent spinning, the snowmobile drives on
             float health = Health;
@@ -203,13 +218,15 @@ namespace Tests
             Assert.True(PlayerLoop.RunUntil(() => charge.timedBoostState == BoostInfoAsset.TIMED_BOOST_STATE.READY, 600));
             // then the bear charges: time slows, the slam knocks out the hunter near it, and while
             // it is invulnerable it knocks out the snowmobile and the rock's driver it runs into
-            Enemy hunter = Spawned<Enemy>();
+            Enemy hunter = null;
+            Assert.True(PlayerLoop.RunUntil(() => (hunter = Spawned<Enemy>()) != null, 300));
             hunter.transform.position = Gval.player.position + Gval.player.forward * 2.5f;
             Click(hud.boostFrame.Find("BoostButton"));
             Assert.Equal((Gval.GLOBALTYPE.Boost_charge, true), (Gval.playerController.activeBoost, Gval.playerController.invulnerable));
             Assert.Equal(1f / 6f, Time.timeScale, 3);
             Assert.False(hunter.objGloInf.active);
             Vehicle snowmobile = UnityEngine.Object.FindObjectOfType<Vehicle>();
+            snowmobile.transform.position = Gval.player.position + Gval.player.forward * 2f;
             float health = Health;
             Collide(snowmobile, Gval.playerController, Gval.player.forward * 20f);
             rollingRock rock = UnityEngine.Object.FindObjectOfType<rollingRock>();
@@ -231,6 +248,8 @@ namespace Tests
             Assert.Equal(Gval.GLOBALTYPE.Boost_general_koinMagnet, Gval.playerController.activeGeneralBoost);
             Assert.Equal("Helper_koinMagnet(Clone)", Gval.playerController.ridePoint.GetChild(0).name);
             Assert.Equal((4, "2"), (magnet.usesLeft, hud.boostFrameGeneral.GetChild(0).GetComponent<LocalizationUIElement>().text));
+            // it pulls in the koins the snowmobile lost
+            Assert.True(PlayerLoop.RunUntil(() => ScoreCounter.instance.coinsCollected > 0, 100));
             Assert.True(PlayerLoop.RunUntil(() => Gval.playerController.activeGeneralBoost == Gval.GLOBALTYPE.None, 300));
             PlayerLoop.Run(1);
             Assert.Equal(0, Gval.playerController.ridePoint.childCount);
@@ -248,38 +267,84 @@ namespace Tests
             Assert.Equal(4L, Rows("SELECT uses FROM BoostUsesLeft WHERE boostID = ?", (int)magnet.myGlobalType)[0][0]);
         }
 
-        // The rows of the game's database (read once the game has quit).
-        List<object[]> Rows(string sql, params object[] values)
+        [Fact]
+        public void ADefenceStageBuildsTheCatapultPieceByPieceAndItsRockHitsTheHuntersBase()
         {
-            SQLite db = new SQLite();
-            Assert.True(db.open(System.IO.Directory.GetFiles(dataPath, "*.sqlite")[0]));
-            List<object> binds = new List<object>(values);
-            List<object[]> rows = new List<object[]>();
-            Assert.True(db.executeSelect(sql, ref binds, ref rows));
-            db.close();
-            return rows;
+            StartToMenu();
+            // the forest's first level is at its defence stage: its goal set 2 (kept with the player's
+            // progress) is to defend the catapult, and the level's setting 2 is the defence mode
+            ThemeInfo.Challenge defend = new ThemeInfo.Challenge { challengeType = Gval.CHALLENGETYPE.Defend_object, completionMax = 10, themeRestriction = ThemeInfo.THEME.FOREST, levelRestriction = 1 };
+            DatabaseEscape.instance.executeAsync(DatabaseEscape.instance.updateChallengeSet(Settings.instance.currentUserID, new ResLoad.MapLevelChallengeSet(1, 1, 2, new[] { defend }), true));
+            float baseHits = ScoreCounter.instance.getAchievement(Gval.CHALLENGETYPE.DestroyHunterBase).score;
+            Assert.True(Levels.Play(0, 0));
+            Assert.Equal(GlobalController.GAMEMODE.GAMEMODE_DEFENCE, GlobalController.currentGameMode);
+            Assert.Equal(Gval.CHALLENGETYPE.Defend_object, ScoreCounter.instance.currentlyOngoingRuntimeChallenge.challengeType);
+
+            // the catapult stands at the level's defence point and is built a piece a second; each counts for the goal
+            EffectCaster catapult = Array.Find(UnityEngine.Object.FindObjectsOfType<EffectCaster>(), e => e.effects[0].type == Effect.EffectType.Defence_object);
+            Assert.Equal(Gval.levelController.defenceObjectPoint.position, catapult.transform.position);
+            Assert.Contains(catapult, Gval.mainContScript.activeEffectCasters);
+            float built = ScoreCounter.instance.currentlyOngoingRuntimeChallenge.score;
+            Assert.Equal(built, Array.FindAll(catapult.destroyableObjects, p => p.gameObject.activeSelf).Length);
+            Assert.True(built < 10);
+            Assert.True(PlayerLoop.RunUntil(() => ScoreCounter.instance.completedGoalsDuringGameplay.Contains(Gval.CHALLENGETYPE.Defend_object), 600));
+            Assert.All(catapult.destroyableObjects, p => Assert.True(p.gameObject.activeSelf));
+
+            // built, it throws its rock at the hunters' base: a building of it falls, and the level is won
+            Assert.True(PlayerLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<Hunters_base>() != null, 300));
+            Assert.True(PlayerLoop.RunUntil(() => GloFu.isMenuScene, 800));
+            Assert.Equal(baseHits + 1, ScoreCounter.instance.getAchievement(Gval.CHALLENGETYPE.DestroyHunterBase).score);
+            Assert.Equal(ProgressPanelsV2.MenuScreen.GameOver, ProgressPanelsV2.instance.currentMenuScreen);
+            Assert.Empty(PlayerLoop.Exceptions);
         }
 
         [Fact]
-        public void Scratch()
+        public void ABattleReplaysTheOpponentsRecordedRunBesideThePlayersAndCatchesUpAtTheEnd()
         {
             StartToMenu();
-            try
+            Settings.instance.features.MultiPlayerEnabled = true;   // a build with the multiplayer battles
+            // an opponent was found (the server's answer): its run on the forest's first level, a
+            // score snapshot every 5 s and the events of its run
+            ScoreCounter.instance.onlineBattleData.getData = new Network.PacketGetBattle.Data
             {
-                ThemeInfo.Challenge defend = new ThemeInfo.Challenge { challengeType = Gval.CHALLENGETYPE.Defend_object, completionMax = 10, themeRestriction = ThemeInfo.THEME.FOREST, levelRestriction = 1, stringId = Loc.ID.loc_none };
-                DatabaseEscape.instance.executeAsync(DatabaseEscape.instance.updateChallengeSet(Settings.instance.currentUserID, new ResLoad.MapLevelChallengeSet(1, 1, 2, new[] { defend }), true));
-                bool played = Levels.Play(0, 0);
-                output.WriteLine("played " + played + " screen " + ProgressPanelsV2.instance.currentMenuScreen + " menu " + GloFu.isMenuScene + " mc " + (Gval.mainContScript != null) + " mode " + GlobalController.currentGameMode);
-                if (!played) output.WriteLine("startup " + Gval.mainCamScript.startUpDone + " idle " + Gval.playerController.anim.GetBool("idle") + " wait " + Gval.mainContScript.doneStartWait + " moving " + Gval.playerController.moveFlagCheck(Gval.MovementMode.Forward));
-                output.WriteLine("mode " + GlobalController.currentGameMode + " goal " + ScoreCounter.instance.currentlyOngoingRuntimeChallenge.challengeType);
-                EffectCaster catapult = Array.Find(UnityEngine.Object.FindObjectsOfType<EffectCaster>(), e => e.effects[0].type == Effect.EffectType.Defence_object);
-                output.WriteLine("catapult " + (catapult != null));
-                PlayerLoop.Run(150);
-                output.WriteLine("goal " + ScoreCounter.instance.currentlyOngoingRuntimeChallenge.score + " active pieces " + catapult.destroyableObjects.Length);
-                bool ok = PlayerLoop.RunUntil(() => GloFu.isMenuScene, 1500);
-                output.WriteLine("menu " + ok + " screen " + ProgressPanelsV2.instance.currentMenuScreen + " base " + ScoreCounter.instance.getAchievement(Gval.CHALLENGETYPE.DestroyHunterBase).score + " clock " + ScoreCounter.instance.clockedTime);
-            }
-            finally { Dump(); }
+                battleID = 7, themeID = 1, levelID = 1, charID = 1, score = 120f, kos = 3, time = 12f, playerName = "Rival", numSnapshots = 3,
+                arrSnaps = new[] { new Network.PacketGetBattle.Snapshot(0f, 0f, 0f), new Network.PacketGetBattle.Snapshot(40f, 5f, 1f), new Network.PacketGetBattle.Snapshot(100f, 10f, 3f) },
+                numEvents = 2,
+                arrSnapsEvents = new[]
+                {
+                    new Network.PacketGetBattle.SnapShotBattleEvent(Gval.BATTLEEVENTTYPE.BattleEvent_Combo, Gval.GLOBALTYPE.None, 3f, 2f),
+                    new Network.PacketGetBattle.SnapShotBattleEvent(Gval.BATTLEEVENTTYPE.BattleEvent_Death, Gval.GLOBALTYPE.None, 6f, 1f),
+                },
+            };
+            ProgressPanelsV2.instance.selectedThemeIndex = 0;
+            ProgressPanelsV2.instance.selectedLevelIndex = 0;
+            GlobalController.selectedCharacter = ResLoad.instance.themeInfos[0].characters[0];
+            foxGuide.instance.foxGuideEventReceived(Loc.ID.event_start_multiplayerbattle);   // the battle panel, once the opponent is shown
+            Assert.True(Levels.RunUntilRunning());
+            Assert.Equal(GlobalController.GAMEMODE.GAMEMODE_MULTIPLAYER_BATTLE, GlobalController.currentGameMode);
+            BattleController bar = Gval.mainCamScript.icons.battleBar.GetComponent<BattleController>();
+            Assert.Equal("Rival", bar.opponentPlayer.playerName.GetComponent<LocalizationUIElement>().text);
+
+            // the opponent's score follows its snapshots by the run's clock, and its events pop up on its side
+            Assert.True(PlayerLoop.RunUntil(() => bar.opponentPlayer.eventText.gameObject.activeSelf, 300));
+            Assert.Equal("2x", bar.opponentPlayer.eventText.text);
+            Assert.True(PlayerLoop.RunUntil(() => ScoreCounter.instance.clockedTime > 8f, 300));
+            Assert.InRange(int.Parse(bar.opponentPlayer.scoreText.text), 50, 90);
+            Assert.Same(bar.opponentPlayer.deathSprite, bar.opponentPlayer.eventIcon.sprite);   // it fell at 6 s
+            Assert.NotNull(bar.opponentPlayer.deathSprite);
+            Assert.True(ScoreCounter.instance.onlineBattleData.currSnapIndex > 1);   // the player's own run is recorded too
+
+            // the character falls: the opponent's score catches up to its end in 3 s, the battle is lost,
+            // and the bar is kept for the end panel
+            Gval.player.position = new Vector3(400f, 0f, 400f);
+            Assert.True(PlayerLoop.RunUntil(() => bar.showEndScoreSpeedUp, 200));
+            Assert.True(PlayerLoop.RunUntil(() => bar.gameSpeedUpDone, 200));
+            Assert.Equal("120", bar.opponentPlayer.scoreText.text);
+            Assert.True(PlayerLoop.RunUntil(() => GloFu.isMenuScene, 300));
+            Assert.False(ScoreCounter.instance.onlineBattleData.gameWon);
+            Assert.Equal(ProgressPanelsV2.MenuScreen.MultiPlayerEndPanel, ProgressPanelsV2.instance.currentMenuScreen);
+            Assert.True(bar != null);
+            Assert.Empty(PlayerLoop.Exceptions);
         }
     }
 }

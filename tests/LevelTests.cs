@@ -11,19 +11,6 @@ namespace Tests
     // Playing a level: from the map's level select into the level, the run, and back to the menu.
     public class LevelTests : GameTest
     {
-        // The rows of the game's database (read once the game has quit).
-        List<object[]> Rows(string sql, params object[] values)
-        {
-            SQLite db = new SQLite();
-            Assert.True(db.open(Directory.GetFiles(dataPath, "*.sqlite")[0]));
-            List<object> binds = new List<object>(values);
-            List<object[]> rows = new List<object[]>();
-            bool ok = db.executeSelect(sql, ref binds, ref rows);
-            Assert.True(ok, sql + ": " + System.Runtime.InteropServices.Marshal.PtrToStringAnsi(SQLite.sqlite3_errmsg(db._conn)));
-            db.close();
-            return rows;
-        }
-
         static void Click(Transform button) { button.GetComponent<MouseDownMethodCall>().OnPointerClick(null); }
 
         [Fact]

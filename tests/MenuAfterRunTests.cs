@@ -63,13 +63,7 @@ namespace Tests
         List<object[]> Select(string sql, params object[] values)
         {
             Game.Quit();
-            SQLite db = new SQLite();
-            Assert.True(db.open(Directory.GetFiles(dataPath, "*.sqlite")[0]));
-            List<object> binds = new List<object>(values);
-            List<object[]> rows = new List<object[]>();
-            Assert.True(db.executeSelect(sql, ref binds, ref rows));
-            db.close();
-            return rows;
+            return Rows(sql, values);
         }
 
         [Fact]

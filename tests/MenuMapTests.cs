@@ -37,17 +37,6 @@ namespace Tests
             return null;
         }
 
-        List<object[]> Select(string sql, params object[] args)
-        {
-            SQLite db = new SQLite();
-            Assert.True(db.open(Directory.GetFiles(dataPath, "*.sqlite")[0]));
-            List<object> binds = new List<object>(args);
-            List<object[]> rows = new List<object[]>();
-            Assert.True(db.executeSelect(sql, ref binds, ref rows));
-            db.close();
-            return rows;
-        }
-
         [Fact]
         public void TappingALevelOnTheMapOpensItsThemeAndLevelAndAChestTapOpensTheChest()
         {
@@ -102,7 +91,7 @@ namespace Tests
             PlayerLoop.RunUntil(() => DatabaseEscape.instance.allJobsDone, 200);
             Game.Quit();
 
-            List<object[]> rows = Select("SELECT key, value FROM KeyValueDevice WHERE key IN ('quality', 'lang', 'musicVol', 'effectVol', 'screenShake') ORDER BY key");
+            List<object[]> rows = Rows("SELECT key, value FROM KeyValueDevice WHERE key IN ('quality', 'lang', 'musicVol', 'effectVol', 'screenShake') ORDER BY key");
             Dictionary<string, string> kept = new Dictionary<string, string>();
             foreach (object[] r in rows) kept[(string)r[0]] = (string)r[1];
             Assert.Equal("2", kept["quality"]);
@@ -210,7 +199,7 @@ namespace Tests
             Game.Quit();
 
             Dictionary<string, string> kept = new Dictionary<string, string>();
-            foreach (object[] r in Select("SELECT key, value FROM KeyValueUser WHERE key IN ('koins', 'diamonds')")) kept[(string)r[0]] = (string)r[1];
+            foreach (object[] r in Rows("SELECT key, value FROM KeyValueUser WHERE key IN ('koins', 'diamonds')")) kept[(string)r[0]] = (string)r[1];
             Assert.Equal(sc.playerCoins.ToString(), kept["koins"]);
             Assert.Equal(sc.playerDiamonds.ToString(), kept["diamonds"]);
         }

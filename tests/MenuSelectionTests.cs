@@ -40,18 +40,6 @@ namespace Tests
         static string Arg(SelectionItemTemplate item) { return item.GetComponent<MouseDownMethodCall>().arg1; }
         static Transform Displayed() { return MainMenu.instance.characterholder.GetChild(0); }
 
-        // the rows of the game's database, read once the game has quit (the account is user 1)
-        List<object[]> Query(string sql, params object[] values)
-        {
-            SQLite db = new SQLite();
-            Assert.True(db.open(Directory.GetFiles(dataPath, "*.sqlite")[0]));
-            List<object> binds = new List<object>(values);
-            List<object[]> rows = new List<object[]>();
-            Assert.True(db.executeSelect(sql, ref binds, ref rows));
-            db.close();
-            return rows;
-        }
-
         [Fact]
         public void ChoosingCharacterHelperAndHatChangesTheLoadoutAndASleepingCharacterCannotStart()
         {
@@ -108,7 +96,7 @@ namespace Tests
             PlayerLoop.Run(70); // the menu saves the theme's character now and then
             Game.Quit();
             Assert.Empty(PlayerLoop.Exceptions);
-            List<object[]> rows = Query("SELECT characterID FROM SelectedCharacters WHERE userID = 1 AND themeID = ?", (int)ThemeInfo.THEME.FOREST);
+            List<object[]> rows = Rows("SELECT characterID FROM SelectedCharacters WHERE userID = 1 AND themeID = ?", (int)ThemeInfo.THEME.FOREST);
             Assert.Equal((long)Gval.GLOBALTYPE.Character_Moose, Convert.ToInt64(Assert.Single(rows)[0]));
         }
 
@@ -178,11 +166,11 @@ namespace Tests
             PlayerLoop.Run(10);
             Game.Quit();
             Assert.Empty(PlayerLoop.Exceptions);
-            Assert.Equal(1L, Convert.ToInt64(Assert.Single(Query("SELECT level FROM UnlockedCharacters WHERE userID = 1 AND characterID = ?", (int)Gval.GLOBALTYPE.Character_Fox))[0]));
-            Assert.Equal(0L, Convert.ToInt64(Assert.Single(Query("SELECT boostLevel FROM UnlockedBoosts WHERE userID = 1 AND characterID = 0 AND boostID = ?", (int)Gval.GLOBALTYPE.Boost_general_slomo))[0]));
-            Assert.Single(Query("SELECT 1 FROM Accessorys WHERE userID = 1 AND accessoryID = ?", (int)Loc.ID.hat_cube2));
-            Assert.Equal("100", Query("SELECT value FROM KeyValueUser WHERE userID = 1 AND key = ?", "koins")[0][0]);
-            Assert.Equal("10", Query("SELECT value FROM KeyValueUser WHERE userID = 1 AND key = ?", "diamonds")[0][0]);
+            Assert.Equal(1L, Convert.ToInt64(Assert.Single(Rows("SELECT level FROM UnlockedCharacters WHERE userID = 1 AND characterID = ?", (int)Gval.GLOBALTYPE.Character_Fox))[0]));
+            Assert.Equal(0L, Convert.ToInt64(Assert.Single(Rows("SELECT boostLevel FROM UnlockedBoosts WHERE userID = 1 AND characterID = 0 AND boostID = ?", (int)Gval.GLOBALTYPE.Boost_general_slomo))[0]));
+            Assert.Single(Rows("SELECT 1 FROM Accessorys WHERE userID = 1 AND accessoryID = ?", (int)Loc.ID.hat_cube2));
+            Assert.Equal("100", Rows("SELECT value FROM KeyValueUser WHERE userID = 1 AND key = ?", "koins")[0][0]);
+            Assert.Equal("10", Rows("SELECT value FROM KeyValueUser WHERE userID = 1 AND key = ?", "diamonds")[0][0]);
         }
 
         [Fact]

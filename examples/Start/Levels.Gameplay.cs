@@ -19,6 +19,35 @@ namespace Start
             Resources.RegisterPrefab("Prefabs/GeneralPrefabs/GiftIngame", Gift);
         }
 
+        /// <summary>
+        /// The HUD's bar of a multiplayer battle (BattleController): the local player's side and the
+        /// opponent's, each with its name, score, fill and the icon and text of its latest event. It
+        /// removes itself in the other game modes.
+        /// </summary>
+        public static Transform BattleBar(Transform hud)
+        {
+            GameObject go = Obj("BattleBar", hud);
+            BattleController bar = go.AddComponent<BattleController>();
+            bar.localPlayer = BattleSide("Local", go.transform);
+            bar.opponentPlayer = BattleSide("Opponent", go.transform);
+            return go.transform;
+        }
+
+        static BattleBarPlayer BattleSide(string name, Transform bar)
+        {
+            BattleBarPlayer side = Add<BattleBarPlayer>(name, bar);
+            side.playerName = Text("Name", side.transform).transform;
+            side.scoreText = Text("Score", side.transform);
+            side.scoreFill = Rendered<MeshRenderer>("Fill", side.transform).transform;
+            side.eventIcon = Add<SpriteRenderer>("EventIcon", side.transform);
+            side.eventText = Text("EventText", side.transform);
+            side.deathSprite = Asset<Sprite>("Sprites/Battle/BattleEvent_Death");
+            side.punchedSprite = Asset<Sprite>("Sprites/Battle/BattleEvent_Punched");
+            side.eventIcon.gameObject.SetActive(false);
+            side.eventText.gameObject.SetActive(false);
+            return side;
+        }
+
         // A see-through copy of the character that shoots ahead of the charge and fades.
         static GameObject ChargeGhost()
         {

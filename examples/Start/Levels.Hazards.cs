@@ -60,6 +60,7 @@ namespace Start
             spawner.spawnDelay = 20f;
 
             RollingRock(r);
+            Watchtower(r);
 
             // the totems, each within its own area
             Totem(r, "TotemSpeedBuff", Gval.GLOBALTYPE.TotemSpeedBuff, new Vector3(-12f, 0f, -12f), 2f,
@@ -111,6 +112,25 @@ namespace Start
             rock.defaultRotationSpeed = 1.5f;
         }
 
+        // A watchtower: its aim point patrols the lookout points and, with the player in sight,
+        // follows it and lobs a shell at it from the top of the tower.
+        static void Watchtower(Transform r)
+        {
+            GameObject go = Obj("Watchtower", r);
+            go.transform.position = new Vector3(25f, 0f, -25f);
+            WatchtowerLaser tower = go.AddComponent<WatchtowerLaser>();
+            tower.laserStart = Obj("LaserStart", go.transform).transform;
+            tower.laserStart.localPosition = new Vector3(0f, 10f, 0f);
+            tower.lookoutPoints = Obj("LookoutPoints", r).transform;
+            for (int i = 0; i < 3; i++)
+                Obj("Lookout" + i, tower.lookoutPoints).transform.position = new Vector3(4f * i - 4f, 0f, 6f);
+            tower.PrefabProjectile = Asset<Transform>("Prefabs/Projectiles/Shell");
+            tower.maskHit = 1 << TerrainLayer;
+            tower.playerMask = 1 << Prefabs.PlayerLayer;
+            tower.minRange = 5f;
+            tower.playerSpotRange = 12f;
+        }
+
         // A totem: an EffectCaster over its area (rangedPosition), with the holder its tank model is
         // put under (child 0), and a trigger the player breaks its pickups with.
         static void Totem(Transform r, string name, Gval.GLOBALTYPE type, Vector3 position, float interval, string effect)
@@ -135,6 +155,7 @@ namespace Start
         internal static void RegisterHazardPrefabs()
         {
             Resources.RegisterPrefab("Prefabs/Projectiles/Arrow", Arrow);
+            Resources.RegisterPrefab("Prefabs/Projectiles/Shell", Shell);
             Resources.RegisterPrefab("Prefabs/Enemies/Hunter", Hunter);
             Resources.RegisterPrefab("Prefabs/Enemies/Caveman", Caveman);
             Resources.RegisterPrefab("Prefabs/Vehicles/Snowmobile", Snowmobile);
@@ -221,6 +242,23 @@ namespace Start
             p.speed = 25f;
             p.damage = 15;
             p.offset = 0.5f;
+            return go;
+        }
+
+        // The watchtower's shell: lobbed in an arc, it bursts where it lands and hurts the player
+        // within its blast.
+        static GameObject Shell()
+        {
+            GameObject go = Body("Shell", ProjectileLayer, new Vector3(0.4f, 0.4f, 0.4f));
+            go.GetComponent<BoxCollider>().isTrigger = true;
+            Info(go, Gval.GLOBALTYPE.Cannonball, null);
+            Rendered<MeshRenderer>("Model", go.transform);
+            ProjectileController p = go.AddComponent<ProjectileController>();
+            p.travelType = ProjectileController.TravelType.Arc_fixedSpeed;
+            p.damageType = ProjectileController.DamageType.Explosion;
+            p.speed = 20f;
+            p.damage = 20;
+            p.explosionRadius = 4f;
             return go;
         }
 
@@ -356,7 +394,7 @@ namespace Start
             caster.effects = new[] { JsonUtility.FromJson<Effect>("{\"type\": 4, \"value\": 1, \"duration\": 0, \"modelPrefabs\": []}") };
             caster.destroyableObjects = new Transform[0];
             caster.triggerObjects = new Transform[0];
-            caster.checkEffectInterval = 0.5f;
+            caster.checkEffectInterval = 1f;
             return go;
         }
 

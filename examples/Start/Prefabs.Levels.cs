@@ -186,7 +186,7 @@ namespace Start
             icons.giveupButton.gameObject.SetActive(false);
             icons.continueButton.gameObject.SetActive(false);
             icons.continueTimerSprite = Rendered<MeshRenderer>("ContinueTimer", icons.continueButton);
-            icons.battleBar = Obj("BattleBar", t).transform;
+            icons.battleBar = Levels.BattleBar(t);   // (Levels.Gameplay.cs)
 
             SpriteRenderer boostFrame = Rendered<SpriteRenderer>("BoostFrame", t);
             icons.boostFrame = HudButton("BoostButton", boostFrame.transform, Loc.ID.goal_useCharacterBoost_char).parent;

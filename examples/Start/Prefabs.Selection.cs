@@ -17,6 +17,7 @@ namespace Start
                 {
                     GameObject go = Obj(n, null, typeof(MeshFilter), typeof(MeshRenderer));
                     go.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Mobile/VertexLit"));
+                    if (n == "Helper_koinMagnet") go.AddComponent<magnet>();   // in a level it pulls the koins in (Levels.Gameplay.cs)
                     return go;
                 });
             }
