@@ -110,10 +110,7 @@ namespace Tests
             Assert.True(PlayerLoop.RunUntil(() => mover.hasDirectTarget, 150));
             // there (its AIMover would drive it) it sees the character and chases it
             snowmobile.transform.position = Gval.levelController.campPointsInOrder[3].position;
-            bool ok = PlayerLoop.RunUntil(() => snowmobile.myAction == Gval.CURRENTACTION.GOTDIRECTTARGET, 100);
-            if (!ok) { output.WriteLine("DIAG " + snowmobile.myAction + " pos " + snowmobile.transform.position + " player " + Gval.player.position + " direct " + mover.hasDirectTarget + " avoid " + mover.avoid + " killed " + Gval.playerController.killed);
-              RaycastHit h; Vector3 p0 = snowmobile.transform.position + Vector3.up * 0.4f; bool r = Physics.Raycast(new Ray(p0, Gval.player.position + Vector3.up*0.4f - p0), out h, 100f, snowmobile.targetingMask); output.WriteLine("ray " + r + " " + (r ? h.transform.name + " " + h.transform.tag : "")); Dump(); }
-            Assert.True(ok);
+            Assert.True(PlayerLoop.RunUntil(() => snowmobile.myAction == Gval.CURRENTACTION.GOTDIRECTTARGET, 100));
 
             // it runs into the character: hurt and sent spinning, the snowmobile drives on
             float health = Health;
