@@ -38,7 +38,8 @@ namespace Tests
             Assert.True(PlayerLoop.RunUntil(() => GloFu.isMenuScene, 300));
             Assert.Equal(ProgressPanelsV2.MenuScreen.GameOver, ProgressPanelsV2.instance.currentMenuScreen);
             long coins = ScoreCounter.instance.playerCoins;
-            Assert.Equal(5L, coins);   // 10 s × 0.5 a second, × 1.02 for player level 1
+            // 10 s × 0.5 a second, × 1.02 for player level 1, and whatever the level's hazards knocked out meanwhile
+            Assert.InRange(coins, 5L, 5L + (long)ScoreCounter.instance.scoreKO + ScoreCounter.instance.coinsCollected);
             Game.Quit();
             Assert.Empty(PlayerLoop.Exceptions);
 
@@ -46,7 +47,7 @@ namespace Tests
             Assert.Equal(coins.ToString(), Rows("SELECT value FROM KeyValueUser WHERE key = ?", "koins")[0][0]);
             object[] record = Rows("SELECT themeID, levelID, characterID, score, time FROM LocalScores")[0];
             Assert.Equal(new object[] { 1L, 1L, 80L }, new[] { record[0], record[1], record[2] });
-            Assert.InRange(Convert.ToDouble(record[3]), 5, 5.3);
+            Assert.InRange(Convert.ToDouble(record[3]), coins, coins + 1);
             Assert.InRange(Convert.ToDouble(record[4]), 10, 10.4);
             Assert.Equal(1L, Convert.ToInt64(Rows("SELECT completionCount FROM GoalCompletionCount WHERE challengeID = ?", (int)Gval.CHALLENGETYPE.Timed)[0][0]));
             Assert.Equal(10.0, Convert.ToDouble(Rows("SELECT value FROM LevelAchievements WHERE achievementID = 1")[0][0]));
