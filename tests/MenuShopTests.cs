@@ -48,14 +48,8 @@ namespace Tests
         Dictionary<string, string> SavedUserSettings()
         {
             Game.Quit();
-            SQLite db = new SQLite();
-            Assert.True(db.open(Directory.GetFiles(dataPath, "*.sqlite")[0]));
-            List<object> binds = new List<object> { 1L };
-            List<object[]> rows = new List<object[]>();
-            Assert.True(db.executeSelect("SELECT key, value FROM KeyValueUser WHERE userID = ?", ref binds, ref rows));
-            db.close();
             Dictionary<string, string> saved = new Dictionary<string, string>();
-            foreach (object[] row in rows) saved[(string)row[0]] = (string)row[1];
+            foreach (object[] row in Rows("SELECT key, value FROM KeyValueUser WHERE userID = ?", 1L)) saved[(string)row[0]] = (string)row[1];
             return saved;
         }
 

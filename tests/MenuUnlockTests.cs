@@ -31,14 +31,13 @@ namespace Tests
         // the game's database (the account is user 1): the value of the one row selected, or a change
         object Sql(string sql, params object[] values)
         {
+            if (sql.StartsWith("SELECT")) return Assert.Single(Rows(sql, values))[0];
             SQLite db = new SQLite();
             Assert.True(db.open(Directory.GetFiles(dataPath, "*.sqlite")[0]));
             List<object> binds = new List<object>(values);
-            List<object[]> rows = new List<object[]>();
-            bool select = sql.StartsWith("SELECT");
-            Assert.True(select ? db.executeSelect(sql, ref binds, ref rows) : db.executeNonSelect(sql, ref binds));
+            Assert.True(db.executeNonSelect(sql, ref binds));
             db.close();
-            return select ? Assert.Single(rows)[0] : null;
+            return null;
         }
 
         [Fact]

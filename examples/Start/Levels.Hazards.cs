@@ -262,15 +262,23 @@ namespace Start
             return go;
         }
 
+        // A body of the hunters' kind, with its skinned model and skeleton.
+        static ObjectGlobalInfo Walker(string name, Gval.GLOBALTYPE type)
+        {
+            GameObject go = Body(name, EnemyLayer, new Vector3(0.8f, 2f, 0.8f));
+            go.tag = "Hunter";
+            ObjectGlobalInfo info = Info(go, type, name);
+            info.myModel = Rendered<SkinnedMeshRenderer>("Model", go.transform);
+            Skeleton(info);
+            return info;
+        }
+
         // A hunter: walks with its AIMover and, within reach, draws an arrow into its hand; the
         // "shoot" clip throws it (the animation event throwProjectile of its WeaponAimer).
         static GameObject Hunter()
         {
-            GameObject go = Body("Hunter", EnemyLayer, new Vector3(0.8f, 2f, 0.8f));
-            go.tag = "Hunter";
-            ObjectGlobalInfo info = Info(go, Gval.GLOBALTYPE.Hunter, "Hunter");
-            info.myModel = Rendered<SkinnedMeshRenderer>("Model", go.transform);
-            Skeleton(info);
+            ObjectGlobalInfo info = Walker("Hunter", Gval.GLOBALTYPE.Hunter);
+            GameObject go = info.gameObject;
             go.AddComponent<AIMover>();
             Animated(go, ("shoot", 0.5f, "throwProjectile", 0.3f));
             WeaponAimer aimer = go.AddComponent<WeaponAimer>();
@@ -292,11 +300,8 @@ namespace Start
         // hurts) and swings ("shoot").
         static GameObject Caveman()
         {
-            GameObject go = Body("Caveman", EnemyLayer, new Vector3(0.8f, 2f, 0.8f));
-            go.tag = "Hunter";
-            ObjectGlobalInfo info = Info(go, Gval.GLOBALTYPE.Caveman, "Caveman");
-            info.myModel = Rendered<SkinnedMeshRenderer>("Model", go.transform);
-            Skeleton(info);
+            ObjectGlobalInfo info = Walker("Caveman", Gval.GLOBALTYPE.Caveman);
+            GameObject go = info.gameObject;
             info.extraTransforms = new[] { Add<ParticleSystem>("ChargeDust", go.transform).transform };
             go.AddComponent<AIMover>();
             Animated(go, ("shoot", 0.5f, null, 0f));
