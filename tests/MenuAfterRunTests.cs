@@ -206,7 +206,7 @@ namespace Tests
         [Fact]
         public void TheCartoonTurnsItsPagesByItsNextButtonThenTheFoxGuidesANewPlayerThroughTheMenuTutorial()
         {
-            Scenes.LoadFirstScene();
+            Game.Load();
             Assert.True(PlayerLoop.RunUntil(() => MainMenu.instance != null && MainMenu.instance.cartoonInstance != null, 3000));
             CartoonPage cartoon = MainMenu.instance.cartoonInstance;
             PlayerLoop.Run(2);

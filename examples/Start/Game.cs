@@ -16,16 +16,7 @@ namespace Start
         /// <summary>Loads the first scene and runs frames until the main menu is shown (false if it is not within a minute).</summary>
         public static bool Start(Action<Init.LoadProgress> onProgress = null)
         {
-            FreshStatics();
-            // what a game started before in this process left behind ends with it, as at the end of a process:
-            // a database job's finalizer runs it on the open database, and none is open yet (twice: what a
-            // finalizer held, a connection's jobs, is only freed by the next collection)
-            for (int i = 0; i < 2; i++)
-            {
-                GC.Collect();
-                GC.WaitForPendingFinalizers();
-            }
-            Scenes.LoadFirstScene();
+            Load();
             Init.LoadProgress last = (Init.LoadProgress)(-1);
             CartoonShown = false;
             return PlayerLoop.RunUntil(() =>
@@ -38,6 +29,22 @@ namespace Start
                 }
                 return MenuShown();
             }, 3000);
+        }
+
+        /// <summary>Loads the first scene as a new process of the game would: the game's static fields at their first values,
+        /// and nothing left of a game started before.</summary>
+        public static Init Load()
+        {
+            FreshStatics();
+            // what a game started before in this process left behind ends with it, as at the end of a process:
+            // a database job's finalizer runs it on the open database, and none is open yet (twice: what a
+            // finalizer held, a connection's jobs, is only freed by the next collection)
+            for (int i = 0; i < 2; i++)
+            {
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+            }
+            return Scenes.LoadFirstScene();
         }
 
         /// <summary>The start is over: Init is gone, the database is loaded and a menu screen other than the cartoon is shown.</summary>
