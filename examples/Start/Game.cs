@@ -37,13 +37,9 @@ namespace Start
         {
             FreshStatics();
             // what a game started before in this process left behind ends with it, as at the end of a process:
-            // a database job's finalizer runs it on the open database, and none is open yet (twice: what a
-            // finalizer held, a connection's jobs, is only freed by the next collection)
-            for (int i = 0; i < 2; i++)
-            {
-                GC.Collect();
-                GC.WaitForPendingFinalizers();
-            }
+            // a database job's finalizer runs it on the open database, and none is open yet
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             return Scenes.LoadFirstScene();
         }
 
