@@ -20,16 +20,14 @@ namespace Tests
             if (!Game.Start()) throw new InvalidOperationException("the main menu was not reached");
         }
 
-        /// <summary>The rows of the game's database, read as another program would; a write the game is
-        /// still finishing holds it for a moment.</summary>
+        /// <summary>The rows of the game's database, read as another program would once the game has quit.</summary>
         protected List<object[]> Rows(string sql, params object[] values)
         {
             SQLite db = new SQLite();
             Assert.True(db.open(Directory.GetFiles(dataPath, "*.sqlite")[0]));
             List<object> binds = new List<object>(values);
             List<object[]> rows = new List<object[]>();
-            bool ok = false;
-            for (int i = 0; i < 50 && !(ok = db.executeSelect(sql, ref binds, ref rows)); i++) System.Threading.Thread.Sleep(100);
+            bool ok = db.executeSelect(sql, ref binds, ref rows);
             string error = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(SQLite.sqlite3_errmsg(db._conn));
             db.close();
             Assert.True(ok, sql + ": " + error);
