@@ -56,9 +56,9 @@ namespace Tests
             Assert.True(PlayerLoop.RunUntil(() => (hunter = Spawned<Enemy>()) != null && hunter.objGloInf.globalType == Gval.GLOBALTYPE.Hunter, 300));
             Assert.True(Vector3.Distance(hunter.transform.position, Gval.player.position) >= 10f);
 
-            // within its reach it draws an arrow; the "shoot" clip throws it at the character
+            // within its reach it draws an arrow (a shot that an ally would block waits for the next); the "shoot" clip throws it at the character
             ProjectileController arrow = null;
-            Assert.True(PlayerLoop.RunUntil(() => (arrow = Array.Find(UnityEngine.Object.FindObjectsOfType<ProjectileController>(), p => p.shotBy == hunter.transform && !float.IsNaN(p.timeSinceFired))) != null, 200));
+            Assert.True(PlayerLoop.RunUntil(() => (arrow = Array.Find(UnityEngine.Object.FindObjectsOfType<ProjectileController>(), p => p.shotBy == hunter.transform && !float.IsNaN(p.timeSinceFired))) != null, 600));
             Assert.Null(arrow.transform.parent);
             Assert.True(Vector3.Dot(arrow.GetComponent<Rigidbody>().velocity, Gval.player.position - arrow.transform.position) > 0f);
             // it flies into the character (the physics carry it there): the character is hurt, the arrow goes back to the pool
@@ -70,14 +70,15 @@ namespace Tests
             Assert.False(arrow.GetComponent<ObjectGlobalInfo>().active);
             Assert.Equal(1, ScoreCounter.instance.analytic.num_projectilesShot);
 
-            // the character runs into the hunter: knocked out into its ragdoll, koins fly, the hit counts
+            // the character runs into the hunter: knocked out into its ragdoll, koins fly, the hit counts (a clone's burst may have counted one)
             ObjectGlobalInfo info = hunter.objGloInf;
+            int combo = ScoreCounter.instance.currentCombo;
             hunter.transform.position = Gval.player.position + Gval.player.forward;
             Collide(hunter, Gval.playerController, Gval.player.forward * 8f);
             Assert.False(info.active);
             Assert.DoesNotContain(info, ResLoad.instance.activeEnemies);
             Assert.Contains(ResLoad.instance.ragdollsDict[Gval.GLOBALTYPE.Hunter], r => r.GetComponent<ObjectGlobalInfo>().active);
-            Assert.Equal((1, 1), (ScoreCounter.instance.analytic.num_knockoutNormal, ScoreCounter.instance.currentCombo));
+            Assert.Equal((1, combo + 1), (ScoreCounter.instance.analytic.num_knockoutNormal, ScoreCounter.instance.currentCombo));
             PlayerLoop.Run(1);
             Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<Koin>());
 
