@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using Start;
 using UnityEngine;
 using UnityEngine.EventSystems;
