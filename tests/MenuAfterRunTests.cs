@@ -193,7 +193,11 @@ namespace Tests
             Assert.Equal(diamonds + 15, ScoreCounter.instance.playerDiamonds);
             Assert.Equal(0, ScoreCounter.instance.countUnclaimedAchievements);
             Assert.Equal((diamonds + 15).ToString(), ProgressPanelsV2.instance.MainHeaderIndicator.GetChild(2).GetChild(2).GetComponent<LocalizationUIElement>().text);
+            // its close leads back to the map
+            Click(profile.transform.Find("Close"));
+            Assert.Equal(ProgressPanelsV2.MenuScreen.LevelSelect, ProgressPanelsV2.instance.currentMenuScreen);
             PlayerLoop.Run(5);
+            Assert.Null(Open<ProfilePanel>(Gval.MENUPANEL.ProfilePanel));
             Assert.Empty(PlayerLoop.Exceptions);
 
             object[] saved = Select("SELECT value, claimed FROM Achievements WHERE userID = ? AND achievementID = ?", 1L, 1)[0];

@@ -127,7 +127,6 @@ namespace Tests
 
             // the phone: a "come back" notification is scheduled when the game goes to the background,
             // and cancelled when it comes back
-            Settings.instance.features.notifications = true;
             UTNotifications.Manager.Instance.CancelAllNotifications();
             PlayerLoop.SendToAll("OnApplicationPause", true);
             UTNotifications.Manager.ScheduledNotification n = Assert.Single(UTNotifications.Manager.Instance.Scheduled);

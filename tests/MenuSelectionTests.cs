@@ -93,6 +93,9 @@ namespace Tests
             Click(sop.infoButton);
             Assert.False(info.gameObject.activeSelf);
 
+            // the header's map button leads back to the map
+            Click(ProgressPanelsV2.instance.MainHeaderIndicator.Find("ButtonMap"));
+            Assert.Equal(ProgressPanelsV2.MenuScreen.LevelSelect, ProgressPanelsV2.instance.currentMenuScreen);
             PlayerLoop.Run(70); // the menu saves the theme's character now and then
             Game.Quit();
             Assert.Empty(PlayerLoop.Exceptions);

@@ -216,6 +216,7 @@ namespace Start
             p.spriteClaimed1 = Resources.Load<Sprite>("Sprites/Menu/CURRENCY_Koin");
             p.spriteClaimed2 = p.spriteClaimed1;
             p.spriteClaimed3 = p.spriteClaimed1;
+            Clickable("Close", t, Loc.ID.button_back);
         }
     }
 }

@@ -182,6 +182,9 @@ namespace Start
             }
             Text("LevelText", pp.MainHeaderIndicator.GetChild(5).GetChild(0));
             Text("HeaderText", pp.MainHeaderIndicator);
+            // the header's buttons back to the map and to the screen before
+            Clickable("ButtonMap", pp.MainHeaderIndicator, Loc.ID.button_map);
+            Clickable("ButtonBack", pp.MainHeaderIndicator, Loc.ID.button_back);
             pp.betaText = Text("BetaText", canvas);
             pp.challengeStarCountHeader = Text("StarCount", Ui("StarHeader", canvas));
             pp.levelUnlockCostText = Text("LevelUnlockCost", canvas);

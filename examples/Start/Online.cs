@@ -1,7 +1,8 @@
 // The online start's setting. The menu scene's "Network" object holds NetworkClient, its packet handler
 // and SendDataWaiter, with the server's address as the scene would hold it; the host takes that address
 // and the network feature from the environment, so that no address is named in code:
-//   GAME_NETWORK=1         switches the feature "network" on (Data/FeatureOnOff has it off: the offline start)
+//   GAME_NETWORK=1         switches the feature "network" on (Data/FeatureOnOff has it off: the offline start), and
+//                          with it "MultiPlayerEnabled" (the ghost battles), as FeatureOnOff.setFeatures_network does
 //   GAME_SERVER_HOST=ip    NetworkClient.hostDNS (the load balancer is asked at the game port + 1)
 //   GAME_SERVER_PORT=port  NetworkClient.hostGamePort (the client's default is 9051)
 using System;
@@ -21,7 +22,7 @@ namespace Start
             // without a setting: the production host's placeholder, which MainMenu.isDNSResolved recognises
             client.hostDNS = Environment.GetEnvironmentVariable("GAME_SERVER_HOST") ?? "gameserver.example";
             if (ushort.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT"), out ushort port)) client.hostGamePort = port;
-            if (Environment.GetEnvironmentVariable("GAME_NETWORK") == "1") settings.features.network = true;
+            if (Environment.GetEnvironmentVariable("GAME_NETWORK") == "1") settings.features.network = settings.features.MultiPlayerEnabled = true;
         }
 
         /// <summary>With the network feature on: runs frames until the account is logged in on the server (at most 15 s) and prints it.</summary>
