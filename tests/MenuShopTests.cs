@@ -148,13 +148,13 @@ namespace Tests
             Transform bob = accounts.AccountList.GetChild(1);
             Assert.Equal(("Bob", accounts.imageFacebook), (Text(bob.GetChild(1)), bob.GetChild(0).GetComponent<Image>().sprite));
             AccountManagerRow row = bob.GetComponent<AccountManagerRow>();
-            row.mouseDown();
+            ExecuteEvents.Execute(bob.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
             PlayerLoop.Run(40);
             Assert.False(row.deleteImage.enabled); // not yet a second
             PlayerLoop.Run(15);
             Assert.True(row.deleteImage.enabled);
-            row.mouseUp();
-            row.deleteClicked();
+            ExecuteEvents.Execute(bob.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerUpHandler);
+            Click(row.deleteImage);
             PlayerLoop.Run(1);
             Assert.Equal("Ann", Text(accounts.AccountList.GetChild(0).GetChild(1)));
             Assert.Equal(1, accounts.AccountList.childCount);

@@ -2,7 +2,9 @@
 // koin and diamond counters that open the shop, the shop panel with its item template, the popup,
 // the start screen with its social buttons, the credits and loading panels, the settings screen's
 // credits button and account list, the social services and the Twitter panel.
+using UnityEditor.Events;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static Start.Build;
 
@@ -118,7 +120,13 @@ namespace Start
             Text("Name", am.AccountRow);
             Image delete = Ui("Delete", am.AccountRow, typeof(Image), typeof(Button)).GetComponent<Image>();
             delete.enabled = false;
-            am.AccountRow.GetComponent<AccountManagerRow>().deleteImage = delete;
+            AccountManagerRow row = am.AccountRow.GetComponent<AccountManagerRow>();
+            row.deleteImage = delete;
+            // the row's persistent calls: pressed and released on the row, and the delete button's click
+            EventTrigger press = am.AccountRow.gameObject.AddComponent<EventTrigger>();
+            press.triggers.Add(Trigger(EventTriggerType.PointerDown, row.mouseDown));
+            press.triggers.Add(Trigger(EventTriggerType.PointerUp, row.mouseUp));
+            UnityEventTools.AddPersistentListener(delete.GetComponent<Button>().onClick, row.deleteClicked);
             using (PlayerLoop.Assets())
             {
                 am.imageKoukoi = AccountIcon("Account");
@@ -126,6 +134,13 @@ namespace Start
                 am.imageTwitter = AccountIcon("Twitter");
                 am.imageGoogle = AccountIcon("Google");
             }
+        }
+
+        static EventTrigger.Entry Trigger(EventTriggerType type, UnityEngine.Events.UnityAction call)
+        {
+            EventTrigger.Entry entry = new EventTrigger.Entry { eventID = type };
+            UnityEventTools.AddVoidPersistentListener(entry.callback, call);
+            return entry;
         }
 
         static Sprite AccountIcon(string name)

@@ -210,6 +210,8 @@ namespace UnityEngine
             if (v == null) return null;
             if (v is Object uo) return map.TryGetValue(uo, out object mapped) ? mapped : uo;
             Type t = v.GetType();
+            // a persistent call of an event: the same method on the copy of its target
+            if (v is Delegate d) return d.Target is Object target && map.TryGetValue(target, out object copy) ? Delegate.CreateDelegate(t, copy, d.Method) : v;
             if (t.IsPrimitive || t.IsEnum || v is string || depth > 8) return v;
             if (v is Array arr)
             {
