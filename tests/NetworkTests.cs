@@ -247,5 +247,48 @@ namespace Tests
             Assert.Equal(0, ScoreCounter.instance.heatmapSenderClicks.count);
             Assert.Empty(PlayerLoop.Exceptions);
         }
+
+        // The map's multiplayer button: the panel shows the server's medal ranking; its start searches an opponent,
+        // finds another player's ghost and starts the battle against it (the online start enables the battles).
+        [Fact]
+        public void TheMapsMultiplayerButtonShowsTheMedalRankingAndStartsABattleAgainstAnotherPlayersGhost()
+        {
+            User rival;
+            lock (server.Store.Lock)
+            {
+                rival = new User { Id = server.Store.Data.NextUserId++, Nick = "RIVAL", Token = "t", Medals = 50 };
+                server.Store.Data.Users.Add(rival);
+            }
+            StartToMenu();
+            Assert.True(RunUntil(() => PacketHandlerEscape.instance.canSendPackets()));
+            // the rival's ghost on each level the search may pick
+            lock (server.Store.Lock)
+                foreach (KeyValuePair<ThemeInfo.THEME, short> level in DatabaseEscape.instance.listUnlockedLevels)
+                    server.Store.Data.Battles.Add(new Battle
+                    {
+                        Id = server.Store.Data.NextBattleId++, UserId = rival.Id, Theme = (byte)level.Key, Level = (byte)level.Value, CharId = 1, Score = 120f, Kos = 3f, Time = 12f,
+                        Snaps = new[] { new Snap { Score = 0f, T = 0f }, new Snap { Score = 40f, T = 5f, Knockouts = 1f }, new Snap { Score = 100f, T = 10f, Knockouts = 3f } },
+                        Events = new[] { new BattleEvent { Type = (byte)Gval.BATTLEEVENTTYPE.BattleEvent_Combo, Time = 3f, Value = 2f } },
+                    });
+            Action<Component> click = c => UnityEngine.EventSystems.ExecuteEvents.Execute(c.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current), UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+
+            click(ProgressPanelsV2.instance.ButtonMap_Multiplayer);
+            Assert.True(RunUntil(() => MenuPanels.instance.getInstance(Gval.MENUPANEL.MultiPlayerPanel) != null));
+            MultiPlayerBattlePanel panel = (MultiPlayerBattlePanel)MenuPanels.instance.getInstance(Gval.MENUPANEL.MultiPlayerPanel);
+            Assert.True(RunUntil(() => panel.leaderboardLayouter.childCount == 2));
+            Func<int, string> rankAndName = i => panel.leaderboardLayouter.GetChild(i).GetChild(0).GetComponent<UnityEngine.UI.Text>().text;
+            Assert.Equal(new[] { "1. RIVAL", "2. " + Account.name }, new[] { rankAndName(0), rankAndName(1) });
+            Assert.True(panel.startButton.gameObject.activeSelf);
+
+            // start: the opponent found is shown, then its ghost runs beside the player
+            click(panel.startButton);
+            Assert.True(RunUntil(() => panel.opponentFoundRect.gameObject.activeSelf));
+            Assert.Equal("RIVAL", panel.opponentName.text);
+            Assert.True(Levels.RunUntilRunning());
+            Assert.Equal(GlobalController.GAMEMODE.GAMEMODE_MULTIPLAYER_BATTLE, GlobalController.currentGameMode);
+            BattleController bar = Gval.mainCamScript.icons.battleBar.GetComponent<BattleController>();
+            Assert.Equal("RIVAL", bar.opponentPlayer.playerName.GetComponent<LocalizationUIElement>().text);
+            Assert.Empty(PlayerLoop.Exceptions);
+        }
     }
 }

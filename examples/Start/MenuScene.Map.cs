@@ -27,6 +27,8 @@ namespace Start
             BuildHuntersBase(c);
             BuildSettingsScreen(c);
             BuildNotifications(c);
+            // the map's multiplayer button opens the ghost battles' panel (Prefabs.cs)
+            Clickable(c.panels.ButtonMap_Multiplayer.gameObject, Loc.ID.ui_text_multiplayer).gameObject.AddComponent<Image>();
         }
 
         // Theme t's level l (0-based) on the map: at the end of the theme's path, one row a level.

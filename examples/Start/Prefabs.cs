@@ -2,6 +2,7 @@
 // in code as Unity would load them from the prefab files (which are not written). Each is built the
 // first time it is loaded, as an asset: in no scene, with no messages until it is instantiated.
 using UnityEngine;
+using UnityEngine.UI;
 using static Start.Build;
 
 namespace Start
@@ -21,6 +22,7 @@ namespace Start
             RegisterSelectionPrefabs();
             RegisterLevelPrefabs();
             RegisterLevelPlayPrefabs();
+            Resources.RegisterPrefab("Prefabs/Menu/Panels/" + Gval.MENUPANEL.MultiPlayerPanel, MultiPlayerPanel);
         }
 
         // The prefabs of the levels (Prefabs.Levels.cs).
@@ -57,6 +59,48 @@ namespace Start
             // the Animator after the page: CartoonPage.Awake finds it bound
             go.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController(clips.ToArray(), null, null);
             return go;
+        }
+
+        // The ghost battles' panel, its own canvas: the darkening (child 0), the player's name and medals,
+        // the battle view (its picture, the start button that searches an opponent, the gift text), the
+        // search with its spinner, the opponent found, the pay-to-skip-the-wait view (text, pay button with
+        // its price, ad icon), the medal ranking with its row (rank and name, medals), and the close button.
+        static GameObject MultiPlayerPanel()
+        {
+            RectTransform t = Ui("MultiPlayerPanel", null, typeof(Canvas), typeof(AnimatedMenuElement));
+            t.GetComponent<AnimatedMenuElement>().canvas = t;
+            MultiPlayerBattlePanel p = t.gameObject.AddComponent<MultiPlayerBattlePanel>();
+            p.myPanel = Gval.MENUPANEL.MultiPlayerPanel;
+            Ui("Darken", t, typeof(Image));
+            p.playerName = Text("PlayerName", t);
+            p.playerMedals = Text("PlayerMedals", t);
+            p.battleView = Ui("BattleView", t);
+            Ui("Picture", p.battleView, typeof(Image));
+            p.startButton = Click("Start", p.battleView, Loc.ID.event_search_multiplayer_opponent).gameObject.AddComponent<Button>();
+            p.giftText = Text("GiftText", p.battleView);
+            p.searchingOpponentRect = Ui("Searching", t);
+            p.loadingImage = Ui("Loading", p.searchingOpponentRect, typeof(Image)).GetComponent<Image>();
+            p.opponentFoundRect = Ui("OpponentFound", t);
+            p.characterImage = Ui("Character", p.opponentFoundRect, typeof(Image)).GetComponent<Image>();
+            p.opponentName = Text("OpponentName", p.opponentFoundRect);
+            p.getMPEnergyRect = Ui("GetMPEnergy", t);
+            Text("Text", p.getMPEnergyRect);
+            Text("Amount", Ui("Price", Click("Pay", p.getMPEnergyRect, Loc.ID.button_pay_for_battle)));
+            Ui("Ad", p.getMPEnergyRect, typeof(Image));
+            p.leaderboardLayouter = Ui("Ranking", Ui("Viewport", Ui("ScrollView", t, typeof(ScrollRect))), typeof(GridLayoutGroup));
+            p.leaderboardTemplate = Ui("RankingRow", t);
+            Ui("RankAndName", p.leaderboardTemplate, typeof(Text));
+            Ui("Medals", p.leaderboardTemplate, typeof(Text));
+            foreach (RectTransform hidden in new[] { p.searchingOpponentRect, p.opponentFoundRect, p.getMPEnergyRect, p.leaderboardTemplate }) hidden.gameObject.SetActive(false);
+            Click("Close", t, Loc.ID.event_close_mulplayerbattleui);
+            return t.gameObject;
+        }
+
+        static RectTransform Click(string name, Transform parent, Loc.ID ev)
+        {
+            RectTransform b = Ui(name, parent, typeof(Image), typeof(MouseDownMethodCall));
+            b.GetComponent<MouseDownMethodCall>().arg2 = ev;
+            return b;
         }
     }
 }
