@@ -159,7 +159,6 @@ namespace Tests
             Assert.Equal("Ann", Text(accounts.AccountList.GetChild(0).GetChild(1)));
             Assert.Equal(1, accounts.AccountList.childCount);
             Click(accounts.randomPassword);
-            accounts.toggleOnlyThis();
             Assert.False(accounts.inputPassword.interactable);
             Assert.Empty(PlayerLoop.Exceptions);
         }

@@ -110,6 +110,7 @@ namespace Start
             am.offlineOnly = Ui("OfflineOnly", t, typeof(Toggle)).GetComponent<Toggle>();
             am.randomPassword = Ui("RandomPassword", t, typeof(Toggle)).GetComponent<Toggle>();
             am.randomPassword.isOn = false;
+            UnityEventTools.AddVoidPersistentListener(am.randomPassword.onValueChanged, am.toggleOnlyThis);
             ButtonWithText("Create", t, am.createAccount);
             ButtonWithText("Facebook", t, am.loginFacebook);
             ButtonWithText("Twitter", t, am.loginTwitter);

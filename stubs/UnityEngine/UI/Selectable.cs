@@ -52,7 +52,17 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable, IPointerClickHandler
     {
-        [field: SerializeField] public bool isOn { get; set; } = true;
+        [System.Serializable] public class ToggleEvent : UnityEvent<bool> { }
+
+        [SerializeField] bool isOnValue = true;
+        [field: SerializeField] public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+
+        // a change is reported to onValueChanged
+        public bool isOn
+        {
+            get { return isOnValue; }
+            set { if (isOnValue == value) return; isOnValue = value; onValueChanged.Invoke(value); }
+        }
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
