@@ -373,12 +373,12 @@ public class PacketHandlerEscape : Network.NetworkPacketHandler
 	void Update()
 	{
 		// Per-frame order: take in connection messages, dispatch packets, then advance the login
-		// machine. Sending queued packets and announcing configs waits until the game state is
-		// Game.
+		// machine. Sending queued packets and announcing configs waits until the game is done
+		// loading.
 		this.checkMessages();
 		this.checkUnhandledPackets();
 		this.checkLoginStatus();
-		if( GloFu.gameState == GlobalController.CAMERASETTING.GAME ) // if not done loading yet, table doesn't exist and send requests will fail and spam
+		if( DatabaseEscape.instance != null && DatabaseEscape.instance.databaseIsLoaded ) // if not done loading yet, table doesn't exist and send requests will fail and spam
 		{
 			this.checkUnsentPackets();
 			this.checkNotifyClientSettingsChanged();
@@ -2800,7 +2800,7 @@ public class PacketHandlerEscape : Network.NetworkPacketHandler
 	
 	private void checkNotifyClientSettingsChanged()
 	{
-		if ( ProgressPanelsV2.instance.currentMenuScreen == ProgressPanelsV2.MenuScreen.LevelSelect )
+		if ( ProgressPanelsV2.instance == null )
 		{
 			// not initialized still
 			return;

@@ -206,7 +206,7 @@ namespace Tests
         }
 
         [Fact]
-        public void FetchesTheServersConfigsAfterLoginAndAgainWhenOneChanges()
+        public void AppliesTheServersConfigsInTheMenuAfterLoginAndAgainWhenOneChanges()
         {
             string configs = Path.Combine(serverPath, "configs");
             File.WriteAllText(Path.Combine(configs, "DailyEvent.json"), "{\"events\":[]}");
@@ -220,11 +220,17 @@ namespace Tests
             DateTime day = PacketHandlerEscape.instance.dateTimeServer;
             Assert.Equal(new[] { day.ToString("yyyy-MM-dd"), day.AddDays(3).ToString("yyyy-MM-dd") }, new[] { ev.timestamp1, ev.timestamp2 });
 
-            // edited on the server: a new revision, fetched at the next login
-            File.WriteAllText(Path.Combine(configs, "DailyEvent.json"), "{\"events\":[{\"eventId\":9,\"eventType\":1}]}");
+            // applied in the menu: the special event runs
+            Func<int[]> events = () => ClientSideEvents.instance.registeredEvents.ConvertAll(e => e.eventId).ToArray();
+            Assert.True(RunUntil(() => Array.IndexOf(events(), 7) >= 0));
+
+            // edited on the server: a new revision, fetched at the next login and applied in the menu
+            File.WriteAllText(Path.Combine(configs, "SpecialEvent.json"), "{\"events\":[{\"eventId\":9,\"eventType\":3}]}");
             Network.NetworkClient.instance.shutdownSocket(Network.NetworkClient.State.Disconnected);
-            Assert.True(RunUntil(() => DatabaseEscape.instance.getConfig("DailyEvent").data.Contains("\"eventId\":9")));
-            Assert.Equal(server.LoadConfigs().Find(c => c.Name == "DailyEvent").Id, DatabaseEscape.instance.getConfig("DailyEvent").id);
+            Assert.True(RunUntil(() => Array.IndexOf(events(), 9) >= 0));
+            Assert.DoesNotContain(7, events());
+            Assert.Equal(server.LoadConfigs().Find(c => c.Name == "SpecialEvent").Id, DatabaseEscape.instance.getConfig("SpecialEvent").id);
+            Assert.True(GloFu.isMenuScene);
             Assert.Empty(PlayerLoop.Exceptions);
         }
 
