@@ -682,10 +682,11 @@ public class PacketHandlerEscape : Network.NetworkPacketHandler
 	{
 		Network.PacketListHighscores cp = (Network.PacketListHighscores) packet;
 		
-		// Online scores are stored asynchronously, so a HighscoreList shows them only after the
-		// job has run and generateList is called again.
+		// The online scores are kept at once (the job stores them in the database) and the level's
+		// HighscoreList is generated anew from them.
 		Database.Job job = DatabaseEscape.instance.addOnlineScores( cp.data );
 		DatabaseEscape.instance.executeAsync( job );
+		this.getHighscoreList( (ThemeInfo.THEME) cp.data.themeID, cp.data.levelID ).generateList( true, true );
 	}
 	
 	private void handleVersion( Network.Packet packet )

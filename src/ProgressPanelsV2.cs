@@ -452,6 +452,7 @@ public class ProgressPanelsV2 : MonoBehaviour
 			if(index == (int)MenuScreen.Highscore)
 			{
 				allHideableElements.hideAllImmediate();
+				PacketHandlerEscape.instance.sendGetHighscores((ThemeInfo.THEME)(selectedThemeIndex + 1), (short)(selectedLevelIndex + 1), 0);
     		    
 			} else if(index == (int)MenuScreen.ShowSettings) {
 				settingsPanel.refresh();

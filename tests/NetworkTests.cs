@@ -4,6 +4,7 @@ using System.IO;
 using GameServer;
 using Start;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Tests
@@ -126,8 +127,14 @@ namespace Tests
             Assert.True(PlayerLoop.RunUntil(() => GloFu.isMenuScene, 300));
         }
 
+        static void Tap(Component c)
+        {
+            Assert.True(c.gameObject.activeInHierarchy, c.name);
+            ExecuteEvents.Execute(c.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        }
+
         [Fact]
-        public void ARunsHighscoreGoesUpDuringTheNextRunAndComesBackInTheOnlineList()
+        public void ARunsHighscoreGoesUpBackInTheMenuAndTheHighscoresButtonBringsBackTheOnlineList()
         {
             User other;
             lock (server.Store.Lock)
@@ -142,18 +149,23 @@ namespace Tests
             DatabaseEscape.LocalScore record = DatabaseEscape.instance.dictLocalScores[new KeyValuePair<ThemeInfo.THEME, short>(ThemeInfo.THEME.FOREST, 1)][0];
             Assert.True(record.score > 0f);
 
-            // queued, the record goes up while a run is played, once the connection shows life (the next ping)
-            Assert.True(Levels.Play(0, 0));
+            // queued, the record goes up while the player is back in the menu, once the connection shows life (the next ping)
             Func<Score> mine = () => { lock (server.Store.Lock) return server.Store.Data.Scores.Find(x => x.UserId == Account.userID); };
             Assert.True(RunUntil(() => mine() != null, 40));
+            Assert.True(GloFu.isMenuScene);
             Assert.Equal(record.score, mine().Points);
             Assert.Equal((short)Gval.GLOBALTYPE.Character_Bear, mine().CharacterId);
 
-            // the online list: the rival's better score, then the player's own (its local copy merged into the uploaded one)
-            PacketHandlerEscape.instance.sendGetHighscores(ThemeInfo.THEME.FOREST, 1, 0);
-            Assert.True(RunUntil(() => DatabaseEscape.instance.dictOnlineScores.ContainsKey(new KeyValuePair<ThemeInfo.THEME, short>(ThemeInfo.THEME.FOREST, 1))));
+            // from the results to the map, where the highscores button asks for the selected level's online list:
+            // the rival's better score, then the player's own (its local copy merged into the uploaded one)
+            Assert.True(RunUntil(() => MenuPanels.instance.getInstance(Gval.MENUPANEL.GameOverPanel) != null));
+            Tap(((GameOverPanel)MenuPanels.instance.getInstance(Gval.MENUPANEL.GameOverPanel)).infoView.continueButton);
+            Assert.True(RunUntil(() => ProgressPanelsV2.instance.currentMenuScreen == ProgressPanelsV2.MenuScreen.LevelSelect));
+            PlayerLoop.Run(5);
+            Tap(Array.Find(UnityEngine.Object.FindObjectsOfType<MouseDownMethodCall>(), b => b.arg2 == Loc.ID.button_highscores));
+            Assert.Equal(ProgressPanelsV2.MenuScreen.Highscore, ProgressPanelsV2.instance.currentMenuScreen);
             PacketHandlerEscape.HighscoreList list = PacketHandlerEscape.instance.getHighscoreList(ThemeInfo.THEME.FOREST, 1);
-            list.generateList(true, true);
+            Assert.True(RunUntil(() => list.listHighscores.Count == 2));
             Assert.Equal(new[] { "RIVAL", Account.name }, list.listHighscores.ConvertAll(h => h.name).ToArray());
             Assert.Equal(new[] { 500f, record.score }, list.listHighscores.ConvertAll(h => h.score).ToArray());
             Assert.Empty(PlayerLoop.Exceptions);

@@ -34,9 +34,10 @@ namespace Start
                 counter.AddComponent<LocalizationUIElement>();
             }
 
-            // the profile button of the map screen
+            // the profile and highscores buttons of the map screen
             Transform map = c.screenPanels[(int)ProgressPanelsV2.MenuScreen.LevelSelect].transform;
             Clickable("ProfileButton", map, Loc.ID.ui_profile);
+            Clickable("HighscoresButton", map, Loc.ID.button_highscores).GetComponent<Image>().sprite = GloFu.getMenuImage(ResLoad.EMenuImages.UI_BUTTON_Highscores);
 
             // the fox: a click on it hides its bubble; its show and hide clips end with the animation
             // events that itemHolder passes on to the guide
