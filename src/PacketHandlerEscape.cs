@@ -682,11 +682,10 @@ public class PacketHandlerEscape : Network.NetworkPacketHandler
 	{
 		Network.PacketListHighscores cp = (Network.PacketListHighscores) packet;
 		
-		// The online scores are kept at once (the job stores them in the database) and the level's
-		// HighscoreList is generated anew from them.
+		// Online scores are stored asynchronously, so a HighscoreList shows them only after the
+		// job has run and generateList is called again.
 		Database.Job job = DatabaseEscape.instance.addOnlineScores( cp.data );
 		DatabaseEscape.instance.executeAsync( job );
-		this.getHighscoreList( (ThemeInfo.THEME) cp.data.themeID, cp.data.levelID ).generateList( true, true );
 	}
 	
 	private void handleVersion( Network.Packet packet )

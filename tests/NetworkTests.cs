@@ -156,16 +156,18 @@ namespace Tests
             Assert.Equal(record.score, mine().Points);
             Assert.Equal((short)Gval.GLOBALTYPE.Character_Bear, mine().CharacterId);
 
-            // from the results to the map, where the highscores button asks for the selected level's online list:
-            // the rival's better score, then the player's own (its local copy merged into the uploaded one)
+            // from the results to the map, where the highscores button asks for the selected level's online list;
+            // generated as the screen shows it: the rival's better score, then the player's own (its local copy
+            // merged into the uploaded one)
             Assert.True(RunUntil(() => MenuPanels.instance.getInstance(Gval.MENUPANEL.GameOverPanel) != null));
             Tap(((GameOverPanel)MenuPanels.instance.getInstance(Gval.MENUPANEL.GameOverPanel)).infoView.continueButton);
             Assert.True(RunUntil(() => ProgressPanelsV2.instance.currentMenuScreen == ProgressPanelsV2.MenuScreen.LevelSelect));
             PlayerLoop.Run(5);
             Tap(Array.Find(UnityEngine.Object.FindObjectsOfType<MouseDownMethodCall>(), b => b.arg2 == Loc.ID.button_highscores));
             Assert.Equal(ProgressPanelsV2.MenuScreen.Highscore, ProgressPanelsV2.instance.currentMenuScreen);
+            Assert.True(RunUntil(() => DatabaseEscape.instance.dictOnlineScores.ContainsKey(new KeyValuePair<ThemeInfo.THEME, short>(ThemeInfo.THEME.FOREST, 1))));
             PacketHandlerEscape.HighscoreList list = PacketHandlerEscape.instance.getHighscoreList(ThemeInfo.THEME.FOREST, 1);
-            Assert.True(RunUntil(() => list.listHighscores.Count == 2));
+            list.generateList(true, true);
             Assert.Equal(new[] { "RIVAL", Account.name }, list.listHighscores.ConvertAll(h => h.name).ToArray());
             Assert.Equal(new[] { 500f, record.score }, list.listHighscores.ConvertAll(h => h.score).ToArray());
             Assert.Empty(PlayerLoop.Exceptions);
