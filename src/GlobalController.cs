@@ -190,7 +190,7 @@ public class GlobalController : MonoBehaviour {
 
         JoysticManager joyManager = this.gameObject.AddComponent<JoysticManager>();
 
-        goEventSystem = MainMenu.instance.transform.FindChild("Hide/EventSystem").gameObject;
+        goEventSystem = MainMenu.instance.transform.FindChild(Settings.instance.features.automaticTesting ? "EventSystem" : "Hide/EventSystem").gameObject;
         goEventSystem.transform.SetParent(MainMenu.instance.transform);
 
         if (Settings.instance.features.notifications)

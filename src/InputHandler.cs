@@ -61,11 +61,13 @@ public class InputHandler: MonoBehaviour
         switch (GloFu.gameState) {
             case GlobalController.CAMERASETTING.GAME:
                 this.checkGameInput_joystic();
-                this.checkGameInput_touch();
+                if (Settings.instance.features.automaticTesting) this.checkGameInput_fakemousescript();
+                else this.checkGameInput_touch();
                 break;
             case GlobalController.CAMERASETTING.MAINMENU:
                 this.checkMenuInput_joystic();
-                this.checkMenuInput_touch();
+                if (Settings.instance.features.automaticTesting) this.checkMenuInput_fakemousescript();
+                else this.checkMenuInput_touch();
                 break;
             case GlobalController.CAMERASETTING.CINEMATIC:
                 this.checkCinematicInput_touch();

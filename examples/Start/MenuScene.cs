@@ -56,7 +56,7 @@ namespace Start
             // the UI: Hide holds the event system and the menu canvas
             GameObject hide = Obj("Hide", r);
             mainMenu.hide = hide;
-            Obj("EventSystem", hide.transform, typeof(EventSystem), typeof(StandaloneInputModule));
+            Obj("EventSystem", hide.transform, typeof(EventSystem), typeof(StandaloneInputModule), typeof(MouseRandomizer));
             RectTransform canvas = Ui("MenuCanvas", hide.transform, typeof(Canvas));
             mainMenu.menuCanvas = canvas;
             mainMenu.imageDarken = Ui("Darken", canvas, typeof(RawImage)).GetComponent<RawImage>();
