@@ -327,6 +327,36 @@ namespace Tests
         }
 
         [Fact]
+        public void AutomaticTestingClicksTheMenuWithTheWanderingPointer()
+        {
+            StartToMenu();   // a first run's intro cartoon plays out
+            Start.Game.Quit();
+            // the developer ticks the feature on the FeatureOnOff asset before the menu scene is loaded
+            Assert.True(Start.Game.Start(p => { if (p == Init.LoadProgress.Start) Resources.Load<FeatureOnOff>("Data/FeatureOnOff").automaticTesting = true; }));
+            MouseRandomizer mr = GameObject.Find("EventSystem").GetComponent<MouseRandomizer>();
+            Assert.Equal(MainMenu.instance.transform, mr.transform.parent);
+            // the pointer wanders and is drawn where it is (its y from the top)
+            Vector2 before = mr.pointerPos;
+            GUI.Drawn.Clear();
+            PlayerLoop.Run(1);
+            Assert.NotEqual(before, mr.pointerPos);
+            Assert.Contains(GUI.Drawn, d => d.position.center == new Vector2(mr.pointerPos.x * Screen.width, mr.pointerPos.y * Screen.height));
+
+            // held on a level of the map (a few pixels wide, which the wandering pointer crosses in a frame or two,
+            // and the map may still glide from a flick), its clicks leave the map that the start shows: the level
+            // tapped opens its character select
+            mr.enabled = false;
+            Assert.True(PlayerLoop.RunUntil(() =>
+            {
+                Vector3 level = GlobalController.activeCamera.GetComponent<Camera>().WorldToScreenPoint(Start.MenuScene.LevelButtonPosition(1, 0));
+                mr.pointerPos = new Vector2(level.x / Screen.width, 1f - level.y / Screen.height);
+                return ProgressPanelsV2.instance.currentMenuScreen != ProgressPanelsV2.MenuScreen.LevelSelect;
+            }, 50));
+            Assert.Equal(ProgressPanelsV2.MenuScreen.CharacterSelect, ProgressPanelsV2.instance.currentMenuScreen);
+            Assert.Empty(PlayerLoop.Exceptions);
+        }
+
+        [Fact]
         public void AutomaticPerformanceTestMeasuresTheFrameRateAndKeepsTheQualityItChooses()
         {
             StartToMenu();
