@@ -28,7 +28,8 @@ public class ChallengeUpdater
         instance = this;
     }
 
-    // the user's goal sets were (re)loaded: every unlocked level gets its set
+    // the user's goal sets were (re)loaded: every level gets its set, locked ones too (their map
+    // nodes show the stars that open them, mapPathController.updateAllLevelsStarCount)
     public void init()
     {
         ThemeInfo[] themes = ResLoad.instance.themeInfos;
@@ -36,10 +37,7 @@ public class ChallengeUpdater
         {
             for (int l = 0; l < themes[t].levels.Length; l++)
             {
-                if (ProgressPanelsV2.isLevelUnlocked((int)themes[t].theme, themes[t].levels[l].levelID))
-                {
-                    returnChallengeSet(t, l);
-                }
+                returnChallengeSet(t, l);
             }
         }
     }

@@ -38,13 +38,20 @@ namespace Tests
         }
 
         [Fact]
-        public void TappingALevelOnTheMapOpensItsThemeAndLevelAndAChestTapOpensTheChest()
+        public void TappingALevelOnTheMapOpensItsThemeAndLevelALockedOneShowsWhatOpensItAndAChestTapOpensTheChest()
         {
             StartToMenu();
             ProgressPanelsV2 pp = ProgressPanelsV2.instance;
             TableMap map = pp.tableMap;
             // the themes are open: no road block stands before them
             Assert.All(ResLoad.instance.currentRoadBlocksInPlace, b => Assert.True(b == null));
+
+            // the forest's second level is locked: its node's badge tells the goals that open it, a tap bumps it
+            Transform badge = mapPathController.instance.starIndications[0].GetChild(1).GetComponent<ChallengeStarsOnMapHolder>().openStarCountHolder;
+            Assert.Equal("3", badge.GetChild(1).GetComponent<LocalizationUIElement>().text);
+            Tap(MenuScene.LevelButtonPosition(0, 1));
+            Assert.True(badge.localScale.x > 1f);
+            Assert.Equal(ProgressPanelsV2.MenuScreen.LevelSelect, pp.currentMenuScreen);
 
             Tap(MenuScene.LevelButtonPosition(1, 0));
             Assert.Equal(ProgressPanelsV2.MenuScreen.CharacterSelect, pp.currentMenuScreen);

@@ -57,9 +57,8 @@ namespace Start
                     GameObject button = MapButton("level" + (l + 1), map.themeLevelAreas[t], LevelButtonPosition(t, l), "MapLevelModel");
                     button.AddComponent<ObjectGlobalInfo>().stringData = t + "," + l;
                     map.themeRouteControllers[t].levels[l] = button.transform;
-                    // the level's stars (MenuScene holds the first level's holder)
-                    Transform holder = l < stars.childCount ? stars.GetChild(l) : StarHolder(stars);
-                    holder.position = LevelButtonPosition(t, l);
+                    // the level's stars (MenuScene holds the holders)
+                    stars.GetChild(l).position = LevelButtonPosition(t, l);
                 }
                 // the road block before the theme's first level (none before the first theme)
                 if (t > 0) BuildRoadBlock(res, map, t);

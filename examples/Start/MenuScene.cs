@@ -245,8 +245,9 @@ namespace Start
             go.SetActive(false);
             mapPathController paths = go.AddComponent<mapPathController>();
             Transform[] prefabs = new Transform[4];
+            ThemeInfo[] themes = r.GetComponentInChildren<ResLoad>(true).themeInfos;
             using (PlayerLoop.Assets())
-                for (int t = 0; t < 4; t++) prefabs[t] = MapPath(t);
+                for (int t = 0; t < 4; t++) prefabs[t] = MapPath(t, themes[t].levels.Length);
             paths.ForestMapPathPrefab = prefabs[0];
             paths.wildWestMapPathPrefab = prefabs[1];
             paths.ArcticMapPathPrefab = prefabs[2];
@@ -257,27 +258,27 @@ namespace Start
             {
                 paths.ThemeMapPath[t] = Object.Instantiate(prefabs[t], go.transform);
                 paths.starIndications[t] = Obj("Stars" + t, r).transform;
-                // the stars of the theme's level on the map
-                GameObject holder = Obj("StarHolder", paths.starIndications[t], typeof(ChallengeStarsOnMapHolder));
-                for (int i = 0; i < 6; i++) Obj("Star" + i, holder.transform).SetActive(false);
+                // the stars of each of the theme's levels on the map
+                for (int l = 0; l < themes[t].levels.Length; l++) StarHolder(paths.starIndications[t]);
             }
             go.SetActive(true);
             return paths;
         }
 
-        static Transform MapPath(int t)
+        // three dots a level: each level's node is the dot at its button (LevelButtonPosition)
+        static Transform MapPath(int t, int levels)
         {
             GameObject p = Obj("MapPath" + t, null, typeof(combineMeshesDynamically));
             mapPath path = p.AddComponent<mapPath>();
             path.myTheme = (ThemeInfo.THEME)(t + 1);
             path.pathNodes = new System.Collections.Generic.List<Transform>();
-            for (int n = 0; n < 3; n++)
+            for (int n = 0; n < 3 * levels; n++)
             {
                 GameObject dot = Obj("Dot" + n, p.transform, typeof(MeshFilter), typeof(MeshRenderer));
                 dot.transform.localPosition = new Vector3(t * 20f, 0f, n * 2f);
                 path.pathNodes.Add(dot.transform);
+                if (n % 3 == 2) path.pathLevelNodePoints.Add(new mapPath.LevelNodeInfo(n, n / 3 + 1, dot.transform, dot.transform.position, dot.transform.position));
             }
-            path.pathLevelNodePoints.Add(new mapPath.LevelNodeInfo(2, 1, path.pathNodes[2], path.pathNodes[2].position, path.pathNodes[2].position));
             return p.transform;
         }
     }
