@@ -7,15 +7,28 @@ using Xunit;
 
 namespace Tests
 {
-    // The start as examples/Start runs it: Init → scene "init" → database → main menu.
+    // The start as examples/Start runs it: Init → scene "init" → database → (the intro cartoon) → main menu.
     public class StartTests : GameTest
     {
         [Fact]
         public void FirstStartCreatesTheAccountAndShowsTheCartoonTheSecondFindsBoth()
         {
             List<Init.LoadProgress> steps = new List<Init.LoadProgress>();
-            Assert.True(Game.Start(s => { steps.Add(s); }));
-            Assert.True(Game.CartoonShown);
+            bool Until(Func<bool> done) { return PlayerLoop.RunUntil(() => { if (Init.instance != null) steps.Add(Init.instance.currentProgress); return done(); }, 3000); }
+            Game.Load();
+            // the intro cartoon: each page stays until the player taps the screen; the last tap ends it
+            Assert.True(Until(() => MainMenu.instance != null && MainMenu.instance.cartoonInstance != null));
+            CartoonPage cartoon = MainMenu.instance.cartoonInstance;
+            foreach (Transform page in cartoon.pages)
+            {
+                PlayerLoop.Run(200);
+                Assert.True(page.GetComponentInChildren<MeshRenderer>().enabled);
+                Input.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Began });
+                PlayerLoop.Run(1);
+                Input.SetTouches();
+            }
+            Assert.True(Until(Game.MenuShown));
+            Assert.True(cartoon == null);
             Assert.Contains(Init.LoadProgress.DatabaseLoaded, steps);
             Assert.Equal(ProgressPanelsV2.MenuScreen.LevelSelect, ProgressPanelsV2.instance.currentMenuScreen);
             Assert.Equal(1L, Settings.instance.currentUserID);

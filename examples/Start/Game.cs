@@ -19,9 +19,15 @@ namespace Start
             Load();
             Init.LoadProgress last = (Init.LoadProgress)(-1);
             CartoonShown = false;
+            int frames = 0;
             return PlayerLoop.RunUntil(() =>
             {
-                if (MainMenu.instance != null && MainMenu.instance.cartoonInstance != null) CartoonShown = true;
+                if (MainMenu.instance != null && MainMenu.instance.cartoonInstance != null)
+                {
+                    CartoonShown = true;
+                    // the player reads each page for two seconds, then taps the screen to turn it
+                    Input.SetTouches(++frames % 100 == 0 ? new[] { new Touch { fingerId = 0, phase = TouchPhase.Began } } : null);
+                }
                 if (Init.instance != null && Init.instance.currentProgress != last)
                 {
                     last = Init.instance.currentProgress;

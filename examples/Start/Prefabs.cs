@@ -30,8 +30,8 @@ namespace Start
         // The enemies, hazards, boosts and helpers that the level data names (Levels.Hazards.cs, Levels.Gameplay.cs).
         static partial void RegisterLevelPlayPrefabs();
 
-        // The intro cartoon: pages of one part each, an Animator whose clips "pageN_on" and
-        // "pageN_off" end with the page's animationEnd event, and the next button.
+        // The intro cartoon: pages of one part each, an Animator with the clips "pageN_on" and
+        // "pageN_off" (played after a tap, it ends with the page's animationEnd event), and the next button.
         static GameObject Cartoon(int pages)
         {
             GameObject go = new GameObject("Cartoon1");
@@ -48,7 +48,7 @@ namespace Start
                 foreach (string state in new[] { "_on", "_off" })
                 {
                     AnimationClip clip = new AnimationClip { name = "page" + (i + 1) + state, length = 1.5f };
-                    clip.events = new[] { new AnimationEvent { functionName = "animationEnd", time = 1.5f, intParameter = i + 1 } };
+                    if (state == "_off") clip.events = new[] { new AnimationEvent { functionName = "animationEnd", time = 1.5f, intParameter = i + 1 } };
                     clips.Add(clip);
                 }
             }
