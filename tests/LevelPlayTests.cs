@@ -344,5 +344,38 @@ namespace Tests
             Assert.True(bar != null);
             Assert.Empty(PlayerLoop.Exceptions);
         }
+    
+
+        [Fact]
+        public void WildWestsHuntersServeItsGoalOfHitsAndTheSlowMoHelperSlowsTheRunAndItsMusicUntilItEnds()
+        {
+            StartToMenu();
+            Assert.True(Levels.Play(1, 0));   // WildWest_1: 10 s, then three hunters hit
+            ScoreCounter score = ScoreCounter.instance;
+            Assert.True(PlayerLoop.RunUntil(() => score.currentlyOngoingRuntimeChallenge.challengeType == Gval.CHALLENGETYPE.HitEnemies, 1000));
+            // the level's hunters come: the character runs into three of them, the goal is done
+            for (int i = 0; i < 3 && !score.completedGoalsDuringGameplay.Contains(Gval.CHALLENGETYPE.HitEnemies); i++)
+            {
+                Enemy hunter = null;
+                Assert.True(PlayerLoop.RunUntil(() => (hunter = Spawned<Enemy>()) != null, 300));
+                hunter.transform.position = Gval.player.position + Gval.player.forward;
+                Collide(hunter, Gval.playerController, Gval.player.forward * 8f);
+            }
+            Assert.Contains(Gval.CHALLENGETYPE.HitEnemies, score.completedGoalsDuringGameplay);
+
+            // the slow-mo helper, a gift dropped in the level: the run at a third of its speed, the music
+            // quieter and slower, until it ends
+            GiftIngame gift = UnityEngine.Object.Instantiate(Resources.Load<GiftIngame>("Prefabs/GeneralPrefabs/GiftIngame"), Gval.player.position, Quaternion.identity);
+            gift.myGiftType = Gval.GLOBALTYPE.Boost_general_slomo;
+            PlayerLoop.Run(1);
+            gift.SendMessage("OnTriggerEnter", Gval.player.GetComponent<Collider>());
+            PlayerLoop.Run(1);
+            Assert.Equal(1f / 3f, Time.timeScale, 3);
+            Assert.True(AudioLoading.instance.musicMixer.GetFloat("musicPitch", out float pitch) && pitch == 0.8f);
+            Assert.True(PlayerLoop.RunUntil(() => Gval.playerController.activeGeneralBoost == Gval.GLOBALTYPE.None, 1500));
+            Assert.Equal(1f, Time.timeScale);
+            Assert.True(AudioLoading.instance.musicMixer.GetFloat("musicPitch", out pitch) && pitch == 1f);
+            Assert.Empty(PlayerLoop.Exceptions);
+        }
     }
 }

@@ -81,6 +81,9 @@ namespace Tests
             Assert.Equal(ProgressPanelsV2.MenuScreen.ShowSettings, ProgressPanelsV2.instance.currentMenuScreen);
             Settings s = Settings.instance;
             Assert.Equal("Low", s.qualitySelect.GetComponentInChildren<LocalizationUIElement>().text);
+            // the menu's music plays until the music is switched off
+            AudioSource music = AudioLoading.instance.transform.GetChild(0).GetComponent<AudioSource>();
+            Assert.True(music.isPlaying && music.clip == AudioLoading.instance.menuMusic);
 
             Click(s.qualitySelect);
             Click(s.languageSelect);
@@ -90,7 +93,8 @@ namespace Tests
             Assert.Equal("Med", s.qualitySelect.GetComponentInChildren<LocalizationUIElement>().text);
             Assert.Equal((int)Gval.Quality.Med, s.qualitySetting);
             Assert.Equal(Loc.getString(Loc.ID.ui_off), s.musicSelect.GetComponentInChildren<LocalizationUIElement>().text);
-            Assert.False(AudioLoading.instance.transform.GetChild(0).GetComponent<AudioSource>().isPlaying);
+            Assert.False(music.isPlaying);
+            Assert.True(AudioLoading.instance.musicMixer.GetFloat("musicVol", out float musicVol) && musicVol < -79f);
             Assert.True(AudioLoading.instance.effectVol < -79f);
             Assert.False(s.cameraShakeEnabled);
             Assert.Equal("English", s.languageSelect.GetComponentInChildren<LocalizationUIElement>().text);

@@ -136,7 +136,10 @@ namespace Start
             GameObject audio = Obj("AudioLoading", r);
             audio.SetActive(false);
             for (int i = 0; i < 3; i++) Obj("Audio" + i, audio.transform, typeof(AudioSource));
-            audio.AddComponent<AudioLoading>();
+            AudioLoading loading = audio.AddComponent<AudioLoading>();
+            // the music mixer asset with the volumes and the pitch that it exposes, and the menu's music
+            loading.musicMixer = new UnityEngine.Audio.AudioMixer("musicVol", "effectVol", "musicPitch");
+            loading.menuMusic = Asset<AudioClip>("Sounds/Music/Menu");
             audio.SetActive(true);
         }
 

@@ -62,13 +62,15 @@ namespace UnityEngine
 
 namespace UnityEngine.Audio
 {
-    // Keeps the exposed parameters that were set; unset ones are not known here.
+    // Keeps the values of the parameters that its asset exposes; a name it does not expose is not set (false).
     public class AudioMixer : Object
     {
         readonly Dictionary<string, float> exposed = new Dictionary<string, float>();
-        AudioMixer() { }
 
-        public bool SetFloat(string name, float value) { exposed[name] = value; return true; }
+        /// <summary>Stand-in only: a mixer asset that exposes these parameters (each at 0 until it is set).</summary>
+        public AudioMixer(params string[] exposedParameters) { foreach (string name in exposedParameters) exposed[name] = 0f; }
+
+        public bool SetFloat(string name, float value) { if (!exposed.ContainsKey(name)) return false; exposed[name] = value; return true; }
         public bool GetFloat(string name, out float value) { return exposed.TryGetValue(name, out value); }
     }
 }
