@@ -233,6 +233,7 @@ namespace Tests
         {
             StartToMenu();
             Assert.True(RunUntil(() => PacketHandlerEscape.instance.canSendPackets()));
+            int taps = ScoreCounter.instance.heatmapSenderClicks.count;   // the intro cartoon's
             for (int i = 0; i < 25; i++)
             {
                 Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(10f + i, 20f), phase = TouchPhase.Began });
@@ -240,10 +241,10 @@ namespace Tests
                 Input.SetTouches();
                 PlayerLoop.Run(1);
             }
-            Assert.Equal(25, ScoreCounter.instance.heatmapSenderClicks.count);
+            Assert.Equal(taps + 25, ScoreCounter.instance.heatmapSenderClicks.count);
             foxGuide.instance.foxGuideEventReceived(Loc.ID.button_select_level, "0,0"); // the player taps the first level
             Assert.True(RunUntil(() => { lock (server.Store.Lock) return server.Store.Data.HeatmapPackets == 1; }));
-            lock (server.Store.Lock) Assert.Equal(25L, server.Store.Data.HeatmapSnapshots[1]); // scene 1: the menu
+            lock (server.Store.Lock) Assert.Equal(taps + 25L, server.Store.Data.HeatmapSnapshots[1]); // scene 1: the menu
             Assert.Equal(0, ScoreCounter.instance.heatmapSenderClicks.count);
             Assert.Empty(PlayerLoop.Exceptions);
         }

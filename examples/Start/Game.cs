@@ -19,14 +19,17 @@ namespace Start
             Load();
             Init.LoadProgress last = (Init.LoadProgress)(-1);
             CartoonShown = false;
-            int frames = 0;
+            int frames = 0, tapped = 0;
             return PlayerLoop.RunUntil(() =>
             {
                 if (MainMenu.instance != null && MainMenu.instance.cartoonInstance != null)
                 {
                     CartoonShown = true;
-                    // the player reads each page for two seconds, then taps the screen to turn it
-                    Input.SetTouches(++frames % 100 == 0 ? new[] { new Touch { fingerId = 0, phase = TouchPhase.Began } } : null);
+                    // the player taps the screen once on each page, as soon as it is shown (the first once it plays)
+                    Transform[] pages = MainMenu.instance.cartoonInstance.pages;
+                    bool tap = frames++ > 0 && tapped < pages.Length && Shown(pages[tapped]) && (tapped == 0 || !Shown(pages[tapped - 1]));
+                    if (tap) tapped++;
+                    Input.SetTouches(tap ? new[] { new Touch { fingerId = 0, phase = TouchPhase.Began } } : null);
                 }
                 if (Init.instance != null && Init.instance.currentProgress != last)
                 {
@@ -36,6 +39,8 @@ namespace Start
                 return MenuShown();
             }, 3000);
         }
+
+        static bool Shown(Transform page) { return page.GetComponentInChildren<MeshRenderer>().enabled; }
 
         /// <summary>Loads the first scene as a new process of the game would: the game's static fields at their first values,
         /// and nothing left of a game started before.</summary>
