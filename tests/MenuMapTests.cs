@@ -38,13 +38,20 @@ namespace Tests
         }
 
         [Fact]
-        public void TappingALevelOnTheMapOpensItsThemeAndLevelAndAChestTapOpensTheChest()
+        public void TappingALevelOnTheMapOpensItsThemeAndLevelALockedOneShowsWhatOpensItAndAChestTapOpensTheChest()
         {
             StartToMenu();
             ProgressPanelsV2 pp = ProgressPanelsV2.instance;
             TableMap map = pp.tableMap;
             // the themes are open: no road block stands before them
             Assert.All(ResLoad.instance.currentRoadBlocksInPlace, b => Assert.True(b == null));
+
+            // the forest's second level is locked: its node's badge tells the goals that open it, a tap bumps it
+            Transform badge = mapPathController.instance.starIndications[0].GetChild(1).GetComponent<ChallengeStarsOnMapHolder>().openStarCountHolder;
+            Assert.Equal("3", badge.GetChild(1).GetComponent<LocalizationUIElement>().text);
+            Tap(MenuScene.LevelButtonPosition(0, 1));
+            Assert.True(badge.localScale.x > 1f);
+            Assert.Equal(ProgressPanelsV2.MenuScreen.LevelSelect, pp.currentMenuScreen);
 
             Tap(MenuScene.LevelButtonPosition(1, 0));
             Assert.Equal(ProgressPanelsV2.MenuScreen.CharacterSelect, pp.currentMenuScreen);
@@ -74,6 +81,9 @@ namespace Tests
             Assert.Equal(ProgressPanelsV2.MenuScreen.ShowSettings, ProgressPanelsV2.instance.currentMenuScreen);
             Settings s = Settings.instance;
             Assert.Equal("Low", s.qualitySelect.GetComponentInChildren<LocalizationUIElement>().text);
+            // the menu's music plays until the music is switched off
+            AudioSource music = AudioLoading.instance.transform.GetChild(0).GetComponent<AudioSource>();
+            Assert.True(music.isPlaying && music.clip == AudioLoading.instance.menuMusic);
 
             Click(s.qualitySelect);
             Click(s.languageSelect);
@@ -83,7 +93,8 @@ namespace Tests
             Assert.Equal("Med", s.qualitySelect.GetComponentInChildren<LocalizationUIElement>().text);
             Assert.Equal((int)Gval.Quality.Med, s.qualitySetting);
             Assert.Equal(Loc.getString(Loc.ID.ui_off), s.musicSelect.GetComponentInChildren<LocalizationUIElement>().text);
-            Assert.False(AudioLoading.instance.transform.GetChild(0).GetComponent<AudioSource>().isPlaying);
+            Assert.False(music.isPlaying);
+            Assert.True(AudioLoading.instance.musicMixer.GetFloat("musicVol", out float musicVol) && musicVol < -79f);
             Assert.True(AudioLoading.instance.effectVol < -79f);
             Assert.False(s.cameraShakeEnabled);
             Assert.Equal("English", s.languageSelect.GetComponentInChildren<LocalizationUIElement>().text);
