@@ -329,8 +329,6 @@ namespace Tests
         [Fact]
         public void AutomaticTestingClicksTheMenuWithTheWanderingPointer()
         {
-            StartToMenu();   // a first run's intro cartoon plays out
-            Start.Game.Quit();
             // the developer ticks the feature on the FeatureOnOff asset before the menu scene is loaded
             Assert.True(Start.Game.Start(p => { if (p == Init.LoadProgress.Start) Resources.Load<FeatureOnOff>("Data/FeatureOnOff").automaticTesting = true; }));
             MouseRandomizer mr = GameObject.Find("EventSystem").GetComponent<MouseRandomizer>();

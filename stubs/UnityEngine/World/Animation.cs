@@ -195,8 +195,9 @@ namespace UnityEngine
         public void SetBool(int id, bool value) { SetBool(NameOf(id), value); }
         public bool GetBool(string name) { return Get(name) != 0f; }
         public bool GetBool(int id) { return GetBool(NameOf(id)); }
-        // A trigger stays set until a transition uses it (there are none here).
-        public void SetTrigger(string name) { Set(name, AnimatorControllerParameterType.Trigger, 1f); StartClip(name); }
+        // A trigger stays set until a transition uses it (there are none here); it starts the clip of its name
+        // unless that clip is playing already (a state has no transition to itself).
+        public void SetTrigger(string name) { Set(name, AnimatorControllerParameterType.Trigger, 1f); if (playing == null || playing.name != name) StartClip(name); }
         public void SetTrigger(int id) { SetTrigger(NameOf(id)); }
 
         LayerState Layer(int index)
