@@ -55,16 +55,8 @@ namespace Tests
 
         static void Touch(float x, TouchPhase phase) { Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(x, 300f), phase = phase }); }
 
-        // Moves the character on as the physics would carry it: dist units a frame, turning by turn degrees a frame.
-        static void RunAlong(int frames, float dist, float turn)
-        {
-            for (int i = 0; i < frames; i++)
-            {
-                Gval.player.rotation *= Quaternion.Euler(0f, turn, 0f);
-                Gval.player.position += Gval.player.forward * dist;
-                PlayerLoop.Run(1);
-            }
-        }
+        // The character's turn since an earlier heading, in degrees (negative: to the left).
+        static float TurnSince(Vector3 forward) { return Vector3.SignedAngle(forward, Gval.player.forward, Vector3.up); }
 
         [Fact]
         public void TouchesOnEitherHalfOfTheScreenSteerTheCharacterAndThePredictorFollowsItsPath()
@@ -73,9 +65,23 @@ namespace Tests
             Assert.True(Levels.Play(0, 0));
             MainCharacterController bear = Gval.playerController;
             Assert.Equal((0, 0.5f), (bear.turnDir, bear.anim.GetFloat("turning")));
-            Assert.True(Vector3.Dot(bear.myRigidbody.velocity, Gval.player.forward) > 0f);   // driven forward
+
+            // untouched, it runs straight on by itself and is soon at about its speed (8 a second)
+            Vector3 start = Gval.player.position, heading = Gval.player.forward;
+            PlayerLoop.Run(150);
+            Vector3 lastSecond = Gval.player.position;
+            PlayerLoop.Run(50);
+            Vector3 run = Gval.player.position - start;
+            Assert.InRange((Gval.player.position - lastSecond).magnitude, 7f, 8.2f);
+            Assert.True(Vector3.Angle(heading, run) < 1f && Mathf.Abs(TurnSince(heading)) < 0.5f, run + " " + Gval.player.forward);
+            // the camera sampled the run: straight on at its speed, the predictor puts it that far ahead in a second
+            PlayerPosPredictor predictor = Gval.mainCamScript.posPredictor;
+            Vector3 velocity = bear.myRigidbody.velocity;
+            Vector3 ahead = predictor.calcPosAvg(Gval.player.position, velocity, 1f, predictor.calcAvg(1f)) - Gval.player.position;
+            Assert.True(Vector3.Distance(velocity, ahead) < 1f, ahead + " " + velocity);
 
             // a finger held on the left half turns it left; lifted, it runs straight on
+            heading = Gval.player.forward;
             Touch(200f, TouchPhase.Began);
             PlayerLoop.Run(1);
             Touch(200f, TouchPhase.Stationary);
@@ -83,29 +89,29 @@ namespace Tests
             Assert.Equal(-1, bear.turnDir);
             Assert.InRange(bear.anim.GetFloat("turning"), 0f, 0.2f);
             Assert.True(bear.rotationTime > 0.5f);
+            float left = TurnSince(heading);
+            Assert.True(left < -10f, left.ToString());
+            // on the left curve the predictor's path bends left of straight ahead
+            velocity = bear.myRigidbody.velocity;
+            ahead = predictor.calcPosAvg(Gval.player.position, velocity, 1f, predictor.calcAvg(1f)) - Gval.player.position;
+            Assert.True(Vector3.Cross(velocity, ahead).y < -1f, ahead + " " + velocity);
             Input.SetTouches();
             PlayerLoop.Run(50);
             Assert.Equal(0, bear.turnDir);
             Assert.InRange(bear.anim.GetFloat("turning"), 0.45f, 0.5f);
             Assert.Equal(0f, bear.rotationTime);
+            // a finger held on the right half turns it right
+            heading = Gval.player.forward;
             Touch(1000f, TouchPhase.Began);
             PlayerLoop.Run(1);
             Touch(1000f, TouchPhase.Stationary);
             PlayerLoop.Run(50);
             Assert.Equal(1, bear.turnDir);
             Assert.InRange(bear.anim.GetFloat("turning"), 0.8f, 1f);
+            float right = TurnSince(heading);
+            Assert.True(right > 10f, right.ToString());
             Input.SetTouches();
             Assert.Equal((1, 1), (ScoreCounter.instance.analytic.num_pressLeft, ScoreCounter.instance.analytic.num_pressRight));
-
-            // the camera samples the run: straight on at 8 a second, the predictor puts it 8 ahead in
-            // a second; on a left curve its prediction bends left of straight ahead
-            PlayerPosPredictor predictor = Gval.mainCamScript.posPredictor;
-            RunAlong(50, 0.16f, 0f);
-            Vector3 ahead = predictor.calcPosAvg(Gval.player.position, Gval.player.forward * 8f, 1f, predictor.calcAvg(1f)) - Gval.player.position;
-            Assert.True(Vector3.Distance(Gval.player.forward * 8f, ahead) < 1f, ahead.ToString());
-            RunAlong(50, 0.16f, -0.6f);
-            ahead = predictor.calcPosAvg(Gval.player.position, Gval.player.forward * 8f, 1f, predictor.calcAvg(1f)) - Gval.player.position;
-            Assert.True(Vector3.Cross(Gval.player.forward, ahead).y < -1f, ahead + " " + Gval.player.forward);
             Assert.Empty(PlayerLoop.Exceptions);
         }
 

@@ -72,7 +72,9 @@ namespace Start
                 new AnimatorControllerParameter { name = "turning", type = AnimatorControllerParameterType.Float },
                 new AnimatorControllerParameter { name = "skipsidle", type = AnimatorControllerParameterType.Trigger },
             });
-            go.AddComponent<Rigidbody>().drag = 1f;
+            Rigidbody body = go.AddComponent<Rigidbody>();
+            body.drag = 1f;
+            body.mass = 300f;   // the forward force, speed × drag × 300 (MainCharacterController), gives the character its speed
             go.AddComponent<BoxCollider>().center = new Vector3(0f, 1f, 0f);
             MainCharacterController controller = go.AddComponent<MainCharacterController>();
             controller.terrainMask = 1 << Levels.TerrainLayer;

@@ -1,6 +1,6 @@
 // Stand-in for Unity's player loop (the engine's own frame loop, not a Unity API class): it runs the
 // messages by name as Unity does (Awake/OnEnable when added or activated, Start before the first Update,
-// FixedUpdate/Update/LateUpdate, OnDisable/OnDestroy), coroutines, Invoke, deferred Destroy and scene loads.
+// FixedUpdate (then the physics step)/Update/LateUpdate, OnDisable/OnDestroy), coroutines, Invoke, deferred Destroy and scene loads.
 // The host (examples/Start, the tests) calls Frame/Run/RunUntil. Frames keep pace with real time.
 using System;
 using System.Collections;
@@ -76,6 +76,7 @@ namespace UnityEngine
             {
                 Time.BeginFixedStep();
                 Broadcast("FixedUpdate");
+                Physics.Simulate();
                 ResumeCoroutines(Phase.Fixed);
                 Time.EndFixedStep();
             }

@@ -1,8 +1,11 @@
 // Stand-in for Unity's 3D physics types: Rigidbody, Collider, BoxCollider, HingeJoint, Collision, ContactPoint,
 // RaycastHit, Physics and their enums, and PolygonCollider2D. Written from Unity's
-// documented behaviour. There is no simulation: bodies hold their values (a force changes the velocity, as one
-// physics step would, but nothing moves by itself). Physics queries test the world bounds of the enabled
-// colliders of the active scene objects. Collision and trigger messages are sent by the host or a test.
+// documented behaviour. One plain physics step runs right after the FixedUpdate messages (PlayerLoop): the forces
+// and torques added since the last step act (by their ForceMode, the mass and the drag; kinematic bodies and the
+// constraints respected), then each non-kinematic body's velocity and angular velocity move it for the step. There
+// is no gravity and no collision response (no ground to stand on): contacts, collision and trigger messages are
+// sent by the host or a test. Physics queries test the world bounds of the enabled colliders of the active scene
+// objects.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -33,6 +36,9 @@ namespace UnityEngine
         [field: SerializeField] public RigidbodyConstraints constraints { get; set; }
         [field: SerializeField] public CollisionDetectionMode collisionDetectionMode { get; set; }
 
+        // The velocity changes of the forces and torques added since the last physics step.
+        Vector3 addedVelocity, addedAngularVelocity;
+
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
         public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
@@ -40,7 +46,7 @@ namespace UnityEngine
         public void MovePosition(Vector3 position) { transform.position = position; }
         public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
 
-        // The change one physics step would make to the velocity (Force and Acceleration act over fixedDeltaTime).
+        // The change a step makes to the velocity (Force and Acceleration act over fixedDeltaTime).
         static Vector3 Change(Vector3 amount, ForceMode mode, float mass)
         {
             switch (mode)
@@ -53,20 +59,35 @@ namespace UnityEngine
         }
 
         public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-        public void AddForce(Vector3 force, ForceMode mode) { if (!isKinematic) velocity += Change(force, mode, mass); }
+        public void AddForce(Vector3 force, ForceMode mode) { if (!isKinematic) addedVelocity += Change(force, mode, mass); }
         public void AddRelativeForce(Vector3 force) { AddRelativeForce(force, ForceMode.Force); }
         public void AddRelativeForce(Vector3 force, ForceMode mode) { AddForce(transform.TransformDirection(force), mode); }
         public void AddRelativeForce(float x, float y, float z, ForceMode mode) { AddRelativeForce(new Vector3(x, y, z), mode); }
         // The inertia tensor is taken as the mass (a unit body), so a torque changes the angular velocity like a force.
         public void AddTorque(Vector3 torque) { AddTorque(torque, ForceMode.Force); }
-        public void AddTorque(Vector3 torque, ForceMode mode)
-        {
-            if (isKinematic) return;
-            Vector3 w = angularVelocity + Change(torque, mode, mass);
-            angularVelocity = w.magnitude > maxAngularVelocity ? w.normalized * maxAngularVelocity : w;
-        }
+        public void AddTorque(Vector3 torque, ForceMode mode) { if (!isKinematic) addedAngularVelocity += Change(torque, mode, mass); }
         public void AddRelativeTorque(Vector3 torque) { AddRelativeTorque(torque, ForceMode.Force); }
         public void AddRelativeTorque(Vector3 torque, ForceMode mode) { AddTorque(transform.TransformDirection(torque), mode); }
+
+        // One physics step of dt: the added forces and torques act, the drags damp, the constraints hold the frozen
+        // world axes; returns where the velocities carry the body (a kinematic body stays where it is).
+        internal (Vector3, Quaternion) Step(float dt)
+        {
+            Vector3 v = velocity + addedVelocity, w = angularVelocity + addedAngularVelocity;
+            addedVelocity = addedAngularVelocity = Vector3.zero;
+            if (isKinematic) return (position, rotation);
+            v *= Mathf.Clamp01(1f - drag * dt);
+            w *= Mathf.Clamp01(1f - angularDrag * dt);
+            if (w.magnitude > maxAngularVelocity) w = w.normalized * maxAngularVelocity;
+            for (int axis = 0; axis < 3; axis++)
+            {
+                if ((constraints & (RigidbodyConstraints)(2 << axis)) != 0) v[axis] = 0f;
+                if ((constraints & (RigidbodyConstraints)(16 << axis)) != 0) w[axis] = 0f;
+            }
+            velocity = v;
+            angularVelocity = w;
+            return (position + v * dt, Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w) * rotation);
+        }
     }
 
     public class Collider : Component
@@ -163,6 +184,20 @@ namespace UnityEngine
         static readonly HashSet<(Collider, Collider)> ignoredPairs = new HashSet<(Collider, Collider)>();
 
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+
+        /// <summary>Stand-in only: the physics step (PlayerLoop runs it after the FixedUpdate messages). Every body's new
+        /// place is found first and set parents first, so that a body under another ends where its own velocity takes it.</summary>
+        internal static void Simulate()
+        {
+            List<Rigidbody> bodies = new List<Rigidbody>(Object.FindObjectsOfType<Rigidbody>());
+            bodies.Sort((a, b) => Depth(a.transform).CompareTo(Depth(b.transform)));
+            var places = new List<(Vector3, Quaternion)>(bodies.Count);
+            foreach (Rigidbody body in bodies) places.Add(body.Step(Time.fixedDeltaTime));
+            for (int i = 0; i < bodies.Count; i++)
+                if (!bodies[i].isKinematic) { bodies[i].position = places[i].Item1; bodies[i].rotation = places[i].Item2; }
+        }
+
+        static int Depth(Transform t) { int d = 0; for (; t.parent != null; t = t.parent) d++; return d; }
 
         // Kept for the host, which sends no collision messages between such a pair.
         public static void IgnoreCollision(Collider collider1, Collider collider2) { ignoredPairs.Add((collider1, collider2)); ignoredPairs.Add((collider2, collider1)); }
