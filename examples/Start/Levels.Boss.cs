@@ -177,6 +177,7 @@ namespace Start
             pond.GetComponent<BoxCollider>().size = new Vector3(10f, 1f, 10f);
             GameObject beaver = At("Beaver", r, new Vector3(-12f, 0f, 10f), typeof(Rigidbody), typeof(BoxCollider));
             beaver.GetComponent<Rigidbody>().useGravity = false;
+            beaver.GetComponent<Rigidbody>().drag = 1f;   // its AIMover's force, its speed, keeps it at its speed
             Character(beaver, "Beaver", null);
             Animated(beaver, 1, new AnimationClip[0], "jw");
             beaver.AddComponent<AIMover>();
@@ -224,6 +225,8 @@ namespace Start
             lj.layer = BossEnemyLayer;
             lj.GetComponent<Rigidbody>().isKinematic = true;
             lj.GetComponent<Rigidbody>().useGravity = false;
+            lj.GetComponent<Rigidbody>().mass = 10f;   // his force (his speed, 40) walks him at 4 a second, 12 in a charge
+            lj.GetComponent<Rigidbody>().drag = 1f;
             lj.GetComponent<BoxCollider>().enabled = false;
             ObjectGlobalInfo info = Character(lj, "Boss_Lumberjack", Obj("Head", lj.transform).transform);
             info.enabled = false;
@@ -239,7 +242,12 @@ namespace Start
             GameObject hat = Obj("Hat", info.head, typeof(Rigidbody), typeof(BoxCollider));
             hat.GetComponent<Rigidbody>().isKinematic = true;
             boss.ragdollItems = new[] { hat.transform };
-            BossLevel(c, LevelController.BOSSLEVEL.EXCAVATOR, lj.transform, lj.transform, null);
+            // the forest's boss type: ObjectToRagdoll hands the player's ragdoll to the fight's
+            // excavatorMainControl (here with no minions to hang), which keeps it for the throw back
+            excavatorMainControl control = At("LumberjackLevelControl", r, new Vector3(0f, 0f, 25f), typeof(excavatorMainControl)).GetComponent<excavatorMainControl>();
+            control.ragdollAimPoint = middle.transform;
+            control.playerRagdollThrowPoint = At("RagdollThrowPoint", r, new Vector3(0f, 8f, 25f)).transform;
+            BossLevel(c, LevelController.BOSSLEVEL.EXCAVATOR, lj.transform, control.transform, null);
         }
 
         // ---- Madam: she jumps onto her altar and sweeps the arena with the gatling gun, jumps down to
