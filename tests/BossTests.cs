@@ -35,15 +35,14 @@ namespace Tests
 
         static void Click(Transform button) { button.GetComponent<MouseDownMethodCall>().OnPointerClick(null); }
 
-        // Lets a body fly as the physics would (its velocity, gravity) while the frames run, until the
-        // condition holds.
+        // Lets a body fly while the frames run, until the condition holds: the physics step moves it by
+        // its velocity, the test adds the gravity that the stand-in leaves out.
         static bool Fly(Rigidbody body, Func<bool> until, int maxFrames)
         {
             for (int i = 0; i < maxFrames; i++)
             {
                 if (until()) return true;
                 if (body.useGravity) body.velocity += Physics.gravity * Time.fixedDeltaTime;
-                body.position += body.velocity * Time.fixedDeltaTime;
                 PlayerLoop.Run(1);
             }
             return until();
@@ -89,7 +88,7 @@ namespace Tests
             Assert.True(PlayerLoop.RunUntil(() => beaver.myJumpStatus == Helper_beaver.JUMPINGSTATUS.JUMPINGONWATER, 100));
             Assert.True(beaver.GetComponent<Animator>().GetBool("jw"));
             beaver.SendMessage("beaverJumpEvent");
-            PlayerLoop.Run(1);
+            PlayerLoop.Run(2);   // the push comes in an Update and acts at the next physics step
             Assert.True(beaver.myRigidbody.velocity.y > 0f);
             Carry(beaver, beaver.ammoLoadPoints[1].position);
             beaver.SendMessage("OnTriggerEnter", GameObject.Find("Pond").GetComponent<Collider>());
@@ -115,6 +114,7 @@ namespace Tests
             Assert.True(PlayerLoop.RunUntil(() => GlobalController.currentCharacterBoost.cameraValueInc >= 1f, 1000));
             Click(Gval.mainCamScript.icons.boostFrame.Find("BoostButton"));
             Assert.True(Gval.playerController.invulnerable);
+            Gval.player.position = excavator.transform.position + excavator.transform.forward * 3f;   // where it meets it
             Hit(excavator, Gval.player, Vector3.forward * 8f);
             Assert.True(excavator.killed);
             Assert.Equal(Excavator_Boss.EXCAVATORBOSSBEHAVIOURS.FALLBACK, excavator.myBehaviour);
@@ -211,9 +211,25 @@ namespace Tests
             Assert.True(Gval.playerController.myGlobInfo.Health < hp);
             Hit(lumberjack, Gval.player, Vector3.forward * 8f);
             Assert.Equal(20f, lumberjack.objGloInf.Health);
-            // close in front of him he charges, then he has to rest: a hit now puts him down
-            Gval.player.position = lumberjack.transform.position + lumberjack.transform.forward * 8f;
-            Assert.True(PlayerLoop.RunUntil(() => lumberjack.myBehaviour == Lumberjack.LUMBERJACKBOSSBEHAVIOURS.REST, 1000));
+            // the saw cuts the bear down: the fight's control keeps its ragdoll and the run stops at
+            // the continue offer, as in the other boss fights; paid for, the bear fights on
+            Assert.True(PlayerLoop.RunUntil(() =>
+            {
+                Hit(lumberjack, Gval.player, Vector3.forward * 8f, lumberjack.chainsaw.GetComponent<Collider>());
+                return Gval.playerController.killed;
+            }, 30));
+            Assert.True(PlayerLoop.RunUntil(() => Gval.levelController.extraTransforms[1].GetComponent<excavatorMainControl>().ragdollReady, 10));
+            MainCameraIcons hud = Gval.mainCamScript.icons;
+            Assert.True(PlayerLoop.RunUntil(() => hud.continueButton.gameObject.activeInHierarchy && hud.giveupButton.gameObject.activeInHierarchy, 100));
+            ScoreCounter.instance.playerDiamonds = 10;
+            Click(hud.continueButton);
+            Assert.True(PlayerLoop.RunUntil(() => !Gval.playerController.killed, 100));
+            // kept close in front of him (as the player steers to stay), he charges, then he has to rest: a hit now puts him down
+            Assert.True(PlayerLoop.RunUntil(() =>
+            {
+                Gval.player.position = lumberjack.transform.position + lumberjack.transform.forward * 8f;
+                return lumberjack.myBehaviour == Lumberjack.LUMBERJACKBOSSBEHAVIOURS.REST;
+            }, 1000));
             Hit(lumberjack, Gval.player, Vector3.forward * 8f);
             Assert.Equal(0f, lumberjack.objGloInf.Health);
             Assert.NotEqual(lumberjack.transform, Gval.levelController.theBoss);   // his ragdoll

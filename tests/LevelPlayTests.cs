@@ -51,6 +51,10 @@ namespace Tests
         {
             StartToMenu();
             Assert.True(Levels.Play(0, 0));
+            // a finger held on the left half: the character runs in circles near its start, by the watchtower's lookout
+            Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(200f, 300f), phase = TouchPhase.Began });
+            PlayerLoop.Run(1);
+            Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(200f, 300f), phase = TouchPhase.Stationary });
             // the level's enemy config spawns a pooled hunter at a spot away from the character
             Enemy hunter = null;
             Assert.True(PlayerLoop.RunUntil(() => (hunter = Spawned<Enemy>()) != null && hunter.objGloInf.globalType == Gval.GLOBALTYPE.Hunter, 300));
@@ -60,10 +64,8 @@ namespace Tests
             ProjectileController arrow = null;
             Assert.True(PlayerLoop.RunUntil(() => (arrow = Array.Find(UnityEngine.Object.FindObjectsOfType<ProjectileController>(), p => p.shotBy == hunter.transform && !float.IsNaN(p.timeSinceFired))) != null, 600));
             Assert.Null(arrow.transform.parent);
-            Assert.True(Vector3.Dot(arrow.GetComponent<Rigidbody>().velocity, Gval.player.position - arrow.transform.position) > 0f);
-            // it flies into the character (the physics carry it there): the character is hurt, the arrow goes back to the pool
-            arrow.transform.position = Gval.playerController.shootTarget.bounds.center;
-            PlayerLoop.Run(20);
+            // it flies into the character: the character is hurt, the arrow goes back to the pool
+            Assert.True(PlayerLoop.RunUntil(() => Vector3.Distance(arrow.transform.position, Gval.playerController.shootTarget.bounds.center) < 1.5f, 100));
             float health = Health;
             arrow.SendMessage("OnTriggerEnter", Gval.player.Find("KillCheck").GetComponent<Collider>());
             Assert.InRange(health - Health, 7f, 9f);   // 15 × the damage reduction of the first seconds
@@ -88,8 +90,8 @@ namespace Tests
             Assert.True(PlayerLoop.RunUntil(() => (shell = Array.Find(UnityEngine.Object.FindObjectsOfType<ProjectileController>(), p => p.travelType != ProjectileController.TravelType.Linear && !float.IsNaN(p.timeSinceFired))) != null, 300));
             Assert.Equal(GameObject.Find("LaserStart").transform.position, shell.GetComponent<ProjectileController>().firePos);
             Assert.NotNull(shell.groundMarker);
-            shell.transform.position = Gval.player.position + Vector3.right * 2f;
             PlayerLoop.Run(20);
+            shell.transform.position = Gval.player.position + Vector3.right * 2f;
             health = Health;
             shell.SendMessage("OnTriggerEnter", GameObject.FindWithTag("Terrain").GetComponent<Collider>());
             PlayerLoop.Run(1);
@@ -161,7 +163,7 @@ namespace Tests
             Slime_entity slime = null;
             Assert.True(PlayerLoop.RunUntil(() => (slime = UnityEngine.Object.FindObjectOfType<Slime_entity>()) != null, 300));
             Assert.True(PlayerLoop.RunUntil(() => slime._state == SlimeController.State.Patrolling, 200));
-            Gval.player.position = slime.transform.position + Vector3.forward * 3f;
+            Gval.player.position = slime.transform.position - Gval.player.forward * 8f;   // running at it
             Assert.True(PlayerLoop.RunUntil(() => slime._state == SlimeController.State.Attacking, 100));
             float health = Health;
             Collide(slime, Gval.playerController, Vector3.forward * 10f);
@@ -176,12 +178,16 @@ namespace Tests
             Assert.DoesNotContain(slimeTotem, Gval.mainContScript.activeEffectCasters);
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<ExplodeObject>());
 
-            // the spawn totem's clones swell and charge; one that stops beside the character bursts and hurts it
+            // the spawn totem's clones swell and charge (their hunter's own steering off); one that runs into the character bursts and hurts it
             Enemy_Totem_Clone clone = null;
             Assert.True(PlayerLoop.RunUntil(() => (clone = UnityEngine.Object.FindObjectOfType<Enemy_Totem_Clone>()) != null, 300));
-            clone.transform.position = Gval.player.position + Vector3.right * 2f;
+            Assert.True(PlayerLoop.RunUntil(() => !clone.GetComponent<Enemy>().enabled, 300));
+            clone.transform.position = Gval.player.position + Gval.player.forward * 2f;
             health = Health;
-            Assert.True(PlayerLoop.RunUntil(() => clone == null, 300));
+            Collider bear = Gval.player.GetComponent<Collider>();
+            clone.SendMessage("OnCollisionEnter", new Collision(bear, Gval.player.forward * 8f, new[] { new ContactPoint(Gval.player.position, Vector3.up, clone.GetComponent<Collider>(), bear) }));
+            PlayerLoop.Run(1);
+            Assert.True(clone == null);
             Assert.True(Health < health);
             Assert.Empty(PlayerLoop.Exceptions);
         }
@@ -246,7 +252,12 @@ namespace Tests
             Assert.Equal(Gval.GLOBALTYPE.Boost_general_koinMagnet, Gval.playerController.activeGeneralBoost);
             Assert.Equal("Helper_koinMagnet(Clone)", Gval.playerController.ridePoint.GetChild(0).name);
             Assert.Equal((4, "2"), (magnet.usesLeft, hud.boostFrameGeneral.GetChild(0).GetComponent<LocalizationUIElement>().text));
-            // it pulls in the koins the snowmobile lost
+            // it pulls in the koins the snowmobile lost (the stand-in has no ground to stop them: they are set down on the bear's way)
+            foreach (Koin koin in UnityEngine.Object.FindObjectsOfType<Koin>())
+            {
+                koin.GetComponent<Rigidbody>().velocity = Vector3.zero;
+                koin.transform.position = Gval.player.position + Gval.player.forward * 3f;
+            }
             Assert.True(PlayerLoop.RunUntil(() => ScoreCounter.instance.coinsCollected > 0, 100));
             Assert.True(PlayerLoop.RunUntil(() => Gval.playerController.activeGeneralBoost == Gval.GLOBALTYPE.None, 300));
             PlayerLoop.Run(1);

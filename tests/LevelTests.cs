@@ -206,7 +206,7 @@ namespace Tests
             Assert.False(Gval.playerController.killed);
             Assert.False(hud.continueButton.gameObject.activeSelf);
             Assert.Equal((0, 2), (score.playerDiamonds, Gval.mainContScript.continueAfterDeathCount_value));
-            Assert.Equal(Gval.levelController.transform.position, Gval.player.position);
+            Assert.True(Vector3.Distance(Gval.levelController.transform.position, Gval.player.position) < 1f);   // back at the start, running
             clock = score.clockedTime;
             PlayerLoop.Run(150);
             Assert.True(score.clockedTime > clock + 2.9f);
@@ -264,11 +264,11 @@ namespace Tests
             Assert.True(PlayerLoop.RunUntil(() => cam.transform.localPosition.magnitude > 0.1f, 10));
             Assert.True(PlayerLoop.RunUntil(() => cam.transform.localPosition.magnitude < 0.01f, 250));
 
-            // the camera follows the character: carried 20 on, the rig moves 20 on
-            float z = cam.transform.parent.position.z;
-            Gval.player.position += new Vector3(0f, 0f, 20f);
+            // the camera follows the character: as it runs on, the rig moves on with it
+            Vector3 rig = cam.transform.parent.position, player = Gval.player.position;
             PlayerLoop.Run(100);
-            Assert.InRange(cam.transform.parent.position.z - z, 18f, 22f);
+            Vector3 ran = Gval.player.position - player, moved = cam.transform.parent.position - rig;
+            Assert.True(ran.magnitude > 5f && Vector3.Distance(new Vector3(ran.x, 0f, ran.z), new Vector3(moved.x, 0f, moved.z)) < 2.5f, ran + " " + moved);
             Assert.Empty(PlayerLoop.Exceptions);
         }
     }
