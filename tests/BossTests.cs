@@ -48,6 +48,17 @@ namespace Tests
             return until();
         }
 
+        // The arena's walls turn the player back (the stand-in has no collision response): run 60 from the
+        // level's start, it is set back there while the frames run until the condition holds.
+        static Func<bool> Fenced(Func<bool> until)
+        {
+            return () =>
+            {
+                if (Vector3.Distance(Gval.player.position, Gval.levelController.transform.position) > 60f) Gval.player.position = Gval.levelController.transform.position;
+                return until();
+            };
+        }
+
         // Moves a body where the physics would have carried it.
         static void Carry(Component body, Vector3 to) { body.transform.position = to; PlayerLoop.Run(1); }
 
@@ -147,13 +158,13 @@ namespace Tests
             MadamMainControl madam = Gval.levelController.theBoss.GetComponent<MadamMainControl>();
             GatlingGun gatling = madam.gatlingGun.GetComponent<GatlingGun>();
             // she jumped for her altar during the cinematic; she lands on it and fires the gatling gun
-            Assert.True(Fly(madam._rigidbody, () => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.FIRE_GATLING_GUN, 500));
+            Assert.True(Fly(madam._rigidbody, Fenced(() => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.FIRE_GATLING_GUN), 500));
             Assert.Equal(GatlingGun.FIRINGMODE.SPINNINGHELL, gatling.myFiringMode);   // above half her health
             Assert.True(PlayerLoop.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ProjectileController>().Length > 5, 100));
             // out of ammo, she jumps down towards the player and chases them
-            Assert.True(PlayerLoop.RunUntil(() => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.JUMPOFFPLATFORM, 700));
+            Assert.True(PlayerLoop.RunUntil(Fenced(() => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.JUMPOFFPLATFORM), 700));
             PlayerLoop.Run(20);
-            Assert.True(Fly(madam._rigidbody, () => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.CHASE, 500));
+            Assert.True(Fly(madam._rigidbody, Fenced(() => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.CHASE), 500));
             ObjectGlobalInfo info = madam.objGloInf;
             Assert.True(PlayerLoop.RunUntil(() => madam._aiMover.hasDirectTarget, 50));   // she goes for the player
             // the bison runs into her: she takes the hit (-10), gets up and jumps for her altar again
@@ -164,17 +175,17 @@ namespace Tests
             madam.SendMessage("standingAgain");   // the get-up animation's event
             Assert.Equal(MadamMainControl.MADAMBEHAVIOURTYPE.JUMPONPLATFORM, madam.currentBehaviour);
             PlayerLoop.Run(20);
-            Assert.True(Fly(madam._rigidbody, () => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.FIRE_GATLING_GUN, 500));
-            Assert.True(PlayerLoop.RunUntil(() => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.JUMPOFFPLATFORM, 1500));
+            Assert.True(Fly(madam._rigidbody, Fenced(() => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.FIRE_GATLING_GUN), 500));
+            Assert.True(PlayerLoop.RunUntil(Fenced(() => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.JUMPOFFPLATFORM), 1500));
             PlayerLoop.Run(20);
             // down at half her health she spins at the player: running into her hurts the bison
-            Assert.True(Fly(madam._rigidbody, () => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.SPIN, 500));
+            Assert.True(Fly(madam._rigidbody, Fenced(() => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.SPIN), 500));
             float hp = Gval.playerController.myGlobInfo.Health;
             Hit(madam, Gval.player, Vector3.forward * 8f);
             Assert.Equal(10f, info.Health);
             Assert.True(Gval.playerController.myGlobInfo.Health < hp);
             // until she tires: then the hit puts her down
-            Assert.True(PlayerLoop.RunUntil(() => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.FATIGUE, 700));
+            Assert.True(PlayerLoop.RunUntil(Fenced(() => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.FATIGUE), 700));
             Hit(madam, Gval.player, Vector3.forward * 8f);
             Assert.Equal(0f, info.Health);
             Assert.NotEqual(madam.transform, Gval.levelController.theBoss);   // her ragdoll
