@@ -35,18 +35,28 @@ namespace Tests
 
         static void Click(Transform button) { button.GetComponent<MouseDownMethodCall>().OnPointerClick(null); }
 
-        // Lets a body fly as the physics would (its velocity, gravity) while the frames run, until the
-        // condition holds.
+        // Lets a body fly while the frames run, until the condition holds: the physics step moves it by
+        // its velocity, the test adds the gravity that the stand-in leaves out.
         static bool Fly(Rigidbody body, Func<bool> until, int maxFrames)
         {
             for (int i = 0; i < maxFrames; i++)
             {
                 if (until()) return true;
                 if (body.useGravity) body.velocity += Physics.gravity * Time.fixedDeltaTime;
-                body.position += body.velocity * Time.fixedDeltaTime;
                 PlayerLoop.Run(1);
             }
             return until();
+        }
+
+        // The arena's walls turn the player back (the stand-in has no collision response): run 60 from the
+        // level's start, it is set back there while the frames run until the condition holds.
+        static Func<bool> Fenced(Func<bool> until)
+        {
+            return () =>
+            {
+                if (Vector3.Distance(Gval.player.position, Gval.levelController.transform.position) > 60f) Gval.player.position = Gval.levelController.transform.position;
+                return until();
+            };
         }
 
         // Moves a body where the physics would have carried it.
@@ -89,7 +99,7 @@ namespace Tests
             Assert.True(PlayerLoop.RunUntil(() => beaver.myJumpStatus == Helper_beaver.JUMPINGSTATUS.JUMPINGONWATER, 100));
             Assert.True(beaver.GetComponent<Animator>().GetBool("jw"));
             beaver.SendMessage("beaverJumpEvent");
-            PlayerLoop.Run(1);
+            PlayerLoop.Run(2);   // the push comes in an Update and acts at the next physics step
             Assert.True(beaver.myRigidbody.velocity.y > 0f);
             Carry(beaver, beaver.ammoLoadPoints[1].position);
             beaver.SendMessage("OnTriggerEnter", GameObject.Find("Pond").GetComponent<Collider>());
@@ -115,6 +125,7 @@ namespace Tests
             Assert.True(PlayerLoop.RunUntil(() => GlobalController.currentCharacterBoost.cameraValueInc >= 1f, 1000));
             Click(Gval.mainCamScript.icons.boostFrame.Find("BoostButton"));
             Assert.True(Gval.playerController.invulnerable);
+            Gval.player.position = excavator.transform.position + excavator.transform.forward * 3f;   // where it meets it
             Hit(excavator, Gval.player, Vector3.forward * 8f);
             Assert.True(excavator.killed);
             Assert.Equal(Excavator_Boss.EXCAVATORBOSSBEHAVIOURS.FALLBACK, excavator.myBehaviour);
@@ -147,13 +158,13 @@ namespace Tests
             MadamMainControl madam = Gval.levelController.theBoss.GetComponent<MadamMainControl>();
             GatlingGun gatling = madam.gatlingGun.GetComponent<GatlingGun>();
             // she jumped for her altar during the cinematic; she lands on it and fires the gatling gun
-            Assert.True(Fly(madam._rigidbody, () => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.FIRE_GATLING_GUN, 500));
+            Assert.True(Fly(madam._rigidbody, Fenced(() => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.FIRE_GATLING_GUN), 500));
             Assert.Equal(GatlingGun.FIRINGMODE.SPINNINGHELL, gatling.myFiringMode);   // above half her health
             Assert.True(PlayerLoop.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ProjectileController>().Length > 5, 100));
             // out of ammo, she jumps down towards the player and chases them
-            Assert.True(PlayerLoop.RunUntil(() => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.JUMPOFFPLATFORM, 700));
+            Assert.True(PlayerLoop.RunUntil(Fenced(() => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.JUMPOFFPLATFORM), 700));
             PlayerLoop.Run(20);
-            Assert.True(Fly(madam._rigidbody, () => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.CHASE, 500));
+            Assert.True(Fly(madam._rigidbody, Fenced(() => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.CHASE), 500));
             ObjectGlobalInfo info = madam.objGloInf;
             Assert.True(PlayerLoop.RunUntil(() => madam._aiMover.hasDirectTarget, 50));   // she goes for the player
             // the bison runs into her: she takes the hit (-10), gets up and jumps for her altar again
@@ -164,17 +175,17 @@ namespace Tests
             madam.SendMessage("standingAgain");   // the get-up animation's event
             Assert.Equal(MadamMainControl.MADAMBEHAVIOURTYPE.JUMPONPLATFORM, madam.currentBehaviour);
             PlayerLoop.Run(20);
-            Assert.True(Fly(madam._rigidbody, () => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.FIRE_GATLING_GUN, 500));
-            Assert.True(PlayerLoop.RunUntil(() => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.JUMPOFFPLATFORM, 1500));
+            Assert.True(Fly(madam._rigidbody, Fenced(() => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.FIRE_GATLING_GUN), 500));
+            Assert.True(PlayerLoop.RunUntil(Fenced(() => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.JUMPOFFPLATFORM), 1500));
             PlayerLoop.Run(20);
             // down at half her health she spins at the player: running into her hurts the bison
-            Assert.True(Fly(madam._rigidbody, () => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.SPIN, 500));
+            Assert.True(Fly(madam._rigidbody, Fenced(() => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.SPIN), 500));
             float hp = Gval.playerController.myGlobInfo.Health;
             Hit(madam, Gval.player, Vector3.forward * 8f);
             Assert.Equal(10f, info.Health);
             Assert.True(Gval.playerController.myGlobInfo.Health < hp);
             // until she tires: then the hit puts her down
-            Assert.True(PlayerLoop.RunUntil(() => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.FATIGUE, 700));
+            Assert.True(PlayerLoop.RunUntil(Fenced(() => madam.currentBehaviour == MadamMainControl.MADAMBEHAVIOURTYPE.FATIGUE), 700));
             Hit(madam, Gval.player, Vector3.forward * 8f);
             Assert.Equal(0f, info.Health);
             Assert.NotEqual(madam.transform, Gval.levelController.theBoss);   // her ragdoll
@@ -211,9 +222,25 @@ namespace Tests
             Assert.True(Gval.playerController.myGlobInfo.Health < hp);
             Hit(lumberjack, Gval.player, Vector3.forward * 8f);
             Assert.Equal(20f, lumberjack.objGloInf.Health);
-            // close in front of him he charges, then he has to rest: a hit now puts him down
-            Gval.player.position = lumberjack.transform.position + lumberjack.transform.forward * 8f;
-            Assert.True(PlayerLoop.RunUntil(() => lumberjack.myBehaviour == Lumberjack.LUMBERJACKBOSSBEHAVIOURS.REST, 1000));
+            // the saw cuts the bear down: the fight's control keeps its ragdoll and the run stops at
+            // the continue offer, as in the other boss fights; paid for, the bear fights on
+            Assert.True(PlayerLoop.RunUntil(() =>
+            {
+                Hit(lumberjack, Gval.player, Vector3.forward * 8f, lumberjack.chainsaw.GetComponent<Collider>());
+                return Gval.playerController.killed;
+            }, 30));
+            Assert.True(PlayerLoop.RunUntil(() => Gval.levelController.extraTransforms[1].GetComponent<excavatorMainControl>().ragdollReady, 10));
+            MainCameraIcons hud = Gval.mainCamScript.icons;
+            Assert.True(PlayerLoop.RunUntil(() => hud.continueButton.gameObject.activeInHierarchy && hud.giveupButton.gameObject.activeInHierarchy, 100));
+            ScoreCounter.instance.playerDiamonds = 10;
+            Click(hud.continueButton);
+            Assert.True(PlayerLoop.RunUntil(() => !Gval.playerController.killed, 100));
+            // kept close in front of him (as the player steers to stay), he charges, then he has to rest: a hit now puts him down
+            Assert.True(PlayerLoop.RunUntil(() =>
+            {
+                Gval.player.position = lumberjack.transform.position + lumberjack.transform.forward * 8f;
+                return lumberjack.myBehaviour == Lumberjack.LUMBERJACKBOSSBEHAVIOURS.REST;
+            }, 1000));
             Hit(lumberjack, Gval.player, Vector3.forward * 8f);
             Assert.Equal(0f, lumberjack.objGloInf.Health);
             Assert.NotEqual(lumberjack.transform, Gval.levelController.theBoss);   // his ragdoll
