@@ -8,6 +8,7 @@
 // the objects of their jobs through the hooks below, each in its own file (Levels.<part>.cs).
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using static Start.Build;
 
@@ -143,17 +144,24 @@ namespace Start
         }
 
         /// <summary>
-        /// Plays a level as the player does from the map: the level's button sends button_select_level
-        /// (the character select screen opens), the Play button sends button_start, the level loads and
-        /// its countdown and the camera's start pan run; when the character's animator would leave its
-        /// start idle for the run state, the host plays that state, and the frames run until the clock
-        /// runs (MainController.doneStartWait). False if the level does not get there.
+        /// Plays a level as the player does from the map: a finger taps the level's node where the map's
+        /// camera shows it (the character select screen opens), a click on its start button sends
+        /// button_start, the level loads and its countdown and the camera's start pan run; when the
+        /// character's animator would leave its start idle for the run state, the host plays that state,
+        /// and the frames run until the clock runs (MainController.doneStartWait). False if the level
+        /// does not get there.
         /// </summary>
         public static bool Play(int themeIndex, int levelIndex)
         {
-            foxGuide.instance.foxGuideEventReceived(Loc.ID.button_select_level, themeIndex + "," + levelIndex);
+            Vector2 p = GlobalController.activeCamera.GetComponent<Camera>().WorldToScreenPoint(MenuScene.LevelButtonPosition(themeIndex, levelIndex));
+            foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Ended })
+            {
+                Input.SetTouches(new Touch { fingerId = 0, position = p, phase = phase });
+                PlayerLoop.Run(1);
+            }
+            Input.SetTouches();
             if (!PlayerLoop.RunUntil(() => ProgressPanelsV2.instance.currentMenuScreen == ProgressPanelsV2.MenuScreen.CharacterSelect, 100)) return false;
-            foxGuide.instance.foxGuideEventReceived(Loc.ID.button_start);
+            ExecuteEvents.Execute(ProgressPanelsV2.instance.infoView.continueButton.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
             return RunUntilRunning();
         }
 
