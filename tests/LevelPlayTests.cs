@@ -205,12 +205,11 @@ namespace Tests
             // the koin magnet was unlocked in the helpers' panel (5 uses) and is chosen in the loadout
             BoostInfoAsset.Boost magnet = ResLoad.instance.returnHelperAsset(Gval.GLOBALTYPE.Boost_general_koinMagnet);
             ResLoad.instance.unlock_helper(magnet);
-            foxGuide.instance.foxGuideEventReceived(Loc.ID.button_select_level, "0,0");
-            Assert.True(PlayerLoop.RunUntil(() => ProgressPanelsV2.instance.currentMenuScreen == ProgressPanelsV2.MenuScreen.CharacterSelect, 100));
+            Assert.True(Levels.Select(0, 0));
             SelectObjectsPanel loadout = ProgressPanelsV2.instance.SelectObjectsPanel;
             Tap(loadout.helperSelect);
             Tap(Array.Find(loadout.items.GetComponentsInChildren<SelectionItemTemplate>(), item => item.globalType == magnet.myGlobalType));
-            foxGuide.instance.foxGuideEventReceived(Loc.ID.button_start);
+            Levels.ClickStart();
             Assert.True(Levels.RunUntilRunning());
             MainCameraIcons hud = Gval.mainCamScript.icons;
             BoostInfoAsset.Boost charge = GlobalController.currentCharacterBoost;

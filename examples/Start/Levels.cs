@@ -153,6 +153,14 @@ namespace Start
         /// </summary>
         public static bool Play(int themeIndex, int levelIndex)
         {
+            if (!Select(themeIndex, levelIndex)) return false;
+            ClickStart();
+            return RunUntilRunning();
+        }
+
+        /// <summary>Taps the level's node on the map; false if its character select screen does not open.</summary>
+        public static bool Select(int themeIndex, int levelIndex)
+        {
             Vector2 p = GlobalController.activeCamera.GetComponent<Camera>().WorldToScreenPoint(MenuScene.LevelButtonPosition(themeIndex, levelIndex));
             foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Ended })
             {
@@ -160,9 +168,13 @@ namespace Start
                 PlayerLoop.Run(1);
             }
             Input.SetTouches();
-            if (!PlayerLoop.RunUntil(() => ProgressPanelsV2.instance.currentMenuScreen == ProgressPanelsV2.MenuScreen.CharacterSelect, 100)) return false;
+            return PlayerLoop.RunUntil(() => ProgressPanelsV2.instance.currentMenuScreen == ProgressPanelsV2.MenuScreen.CharacterSelect, 100);
+        }
+
+        /// <summary>Clicks the character select screen's start button (it sends button_start).</summary>
+        public static void ClickStart()
+        {
             ExecuteEvents.Execute(ProgressPanelsV2.instance.infoView.continueButton.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-            return RunUntilRunning();
         }
 
         /// <summary>Runs the frames of a level that is loading or counting down until the clock runs.</summary>
