@@ -291,9 +291,8 @@ namespace Tests
                         Snaps = new[] { new Snap { Score = 0f, T = 0f }, new Snap { Score = 40f, T = 5f, Knockouts = 1f }, new Snap { Score = 100f, T = 10f, Knockouts = 3f } },
                         Events = new[] { new BattleEvent { Type = (byte)Gval.BATTLEEVENTTYPE.BattleEvent_Combo, Time = 3f, Value = 2f } },
                     });
-            Action<Component> click = c => UnityEngine.EventSystems.ExecuteEvents.Execute(c.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current), UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
 
-            click(ProgressPanelsV2.instance.ButtonMap_Multiplayer);
+            Tap(ProgressPanelsV2.instance.ButtonMap_Multiplayer);
             Assert.True(RunUntil(() => MenuPanels.instance.getInstance(Gval.MENUPANEL.MultiPlayerPanel) != null));
             MultiPlayerBattlePanel panel = (MultiPlayerBattlePanel)MenuPanels.instance.getInstance(Gval.MENUPANEL.MultiPlayerPanel);
             Assert.True(RunUntil(() => panel.leaderboardLayouter.childCount == 2));
@@ -302,7 +301,7 @@ namespace Tests
             Assert.True(panel.startButton.gameObject.activeSelf);
 
             // start: the opponent found is shown, then its ghost runs beside the player
-            click(panel.startButton);
+            Tap(panel.startButton);
             Assert.True(RunUntil(() => panel.opponentFoundRect.gameObject.activeSelf));
             Assert.Equal("RIVAL", panel.opponentName.text);
             Assert.True(Levels.RunUntilRunning());

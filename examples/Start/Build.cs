@@ -40,6 +40,20 @@ namespace Start
             for (int i = 0; i < count; i++) Ui(parent.name + "_" + i, parent, components);
         }
 
+        /// <summary>A button: its click sends the event to the fox guide.</summary>
+        public static MouseDownMethodCall Clickable(string name, Transform parent, Loc.ID ev, string arg = "")
+        {
+            return Clickable(Ui(name, parent, typeof(Image)).gameObject, ev, arg);
+        }
+
+        public static MouseDownMethodCall Clickable(GameObject go, Loc.ID ev, string arg = "")
+        {
+            MouseDownMethodCall b = go.AddComponent<MouseDownMethodCall>();
+            b.arg2 = ev;
+            b.arg1 = arg;
+            return b;
+        }
+
         public static T Asset<T>(string path) where T : UnityEngine.Object
         {
             T asset = Resources.Load<T>(path);

@@ -61,20 +61,6 @@ namespace Start
             return clip;
         }
 
-        /// <summary>A button: its click sends the event to the fox guide.</summary>
-        static MouseDownMethodCall Clickable(string name, Transform parent, Loc.ID ev, string arg = "")
-        {
-            return Clickable(Ui(name, parent, typeof(Image)).gameObject, ev, arg);
-        }
-
-        static MouseDownMethodCall Clickable(GameObject go, Loc.ID ev, string arg = "")
-        {
-            MouseDownMethodCall b = go.AddComponent<MouseDownMethodCall>();
-            b.arg2 = ev;
-            b.arg1 = arg;
-            return b;
-        }
-
         // a panel prefab's root (MenuScene.Shop.cs builds its panels with it too)
         static T Panel<T>(Gval.MENUPANEL panel) where T : MenuPanelBase
         {

@@ -67,10 +67,7 @@ namespace Start
 
         static RectTransform ClickTo(GameObject go, Loc.ID ev, string arg = "")
         {
-            MouseDownMethodCall click = go.AddComponent<MouseDownMethodCall>();
-            click.arg2 = ev;
-            click.arg1 = arg;
-            return (RectTransform)go.transform;
+            return (RectTransform)Clickable(go, ev, arg).transform;
         }
 
         static RectTransform Hidden(RectTransform t)

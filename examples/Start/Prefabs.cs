@@ -76,7 +76,7 @@ namespace Start
             p.playerMedals = Text("PlayerMedals", t);
             p.battleView = Ui("BattleView", t);
             Ui("Picture", p.battleView, typeof(Image));
-            p.startButton = Click("Start", p.battleView, Loc.ID.event_search_multiplayer_opponent).gameObject.AddComponent<Button>();
+            p.startButton = Clickable("Start", p.battleView, Loc.ID.event_search_multiplayer_opponent).gameObject.AddComponent<Button>();
             p.giftText = Text("GiftText", p.battleView);
             p.searchingOpponentRect = Ui("Searching", t);
             p.loadingImage = Ui("Loading", p.searchingOpponentRect, typeof(Image)).GetComponent<Image>();
@@ -85,22 +85,15 @@ namespace Start
             p.opponentName = Text("OpponentName", p.opponentFoundRect);
             p.getMPEnergyRect = Ui("GetMPEnergy", t);
             Text("Text", p.getMPEnergyRect);
-            Text("Amount", Ui("Price", Click("Pay", p.getMPEnergyRect, Loc.ID.button_pay_for_battle)));
+            Text("Amount", Ui("Price", Clickable("Pay", p.getMPEnergyRect, Loc.ID.button_pay_for_battle).transform));
             Ui("Ad", p.getMPEnergyRect, typeof(Image));
             p.leaderboardLayouter = Ui("Ranking", Ui("Viewport", Ui("ScrollView", t, typeof(ScrollRect))), typeof(GridLayoutGroup));
             p.leaderboardTemplate = Ui("RankingRow", t);
             Ui("RankAndName", p.leaderboardTemplate, typeof(Text));
             Ui("Medals", p.leaderboardTemplate, typeof(Text));
             foreach (RectTransform hidden in new[] { p.searchingOpponentRect, p.opponentFoundRect, p.getMPEnergyRect, p.leaderboardTemplate }) hidden.gameObject.SetActive(false);
-            Click("Close", t, Loc.ID.event_close_mulplayerbattleui);
+            Clickable("Close", t, Loc.ID.event_close_mulplayerbattleui);
             return t.gameObject;
-        }
-
-        static RectTransform Click(string name, Transform parent, Loc.ID ev)
-        {
-            RectTransform b = Ui(name, parent, typeof(Image), typeof(MouseDownMethodCall));
-            b.GetComponent<MouseDownMethodCall>().arg2 = ev;
-            return b;
         }
     }
 }
