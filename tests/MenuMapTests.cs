@@ -12,19 +12,6 @@ namespace Tests
     // The world map, the settings screen and the notifications, from the main menu.
     public class MenuMapTests : GameTest
     {
-        // a finger's tap on a point of the world, as the active camera shows it
-        static void Tap(Vector3 world)
-        {
-            Vector2 p = GlobalController.activeCamera.GetComponent<Camera>().WorldToScreenPoint(world);
-            foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Ended })
-            {
-                Input.SetTouches(new Touch { fingerId = 0, position = p, phase = phase });
-                PlayerLoop.Run(1);
-            }
-            Input.SetTouches();
-            PlayerLoop.Run(1);
-        }
-
         static void Click(Component button)
         {
             ExecuteEvents.Execute(button.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
@@ -49,11 +36,11 @@ namespace Tests
             // the forest's second level is locked: its node's badge tells the goals that open it, a tap bumps it
             Transform badge = mapPathController.instance.starIndications[0].GetChild(1).GetComponent<ChallengeStarsOnMapHolder>().openStarCountHolder;
             Assert.Equal("3", badge.GetChild(1).GetComponent<LocalizationUIElement>().text);
-            Tap(MenuScene.LevelButtonPosition(0, 1));
+            Levels.Tap(MenuScene.LevelButtonPosition(0, 1));
             Assert.True(badge.localScale.x > 1f);
             Assert.Equal(ProgressPanelsV2.MenuScreen.LevelSelect, pp.currentMenuScreen);
 
-            Tap(MenuScene.LevelButtonPosition(1, 0));
+            Levels.Tap(MenuScene.LevelButtonPosition(1, 0));
             Assert.Equal(ProgressPanelsV2.MenuScreen.CharacterSelect, pp.currentMenuScreen);
             Assert.Equal(1, pp.selectedThemeIndex);
             Assert.Equal(0, pp.selectedLevelIndex);
@@ -67,7 +54,7 @@ namespace Tests
             map.updateAll();
             MouseDownMethodCall chest = Find<MouseDownMethodCall>("Chest(Clone)");
             Assert.NotNull(chest);
-            Tap(chest.transform.position);
+            Levels.Tap(chest.transform.position);
             Assert.True(chest == null);
             Assert.Equal(ProgressPanelsV2.MenuScreen.LevelSelect, pp.currentMenuScreen);
             Assert.Empty(PlayerLoop.Exceptions);
@@ -167,7 +154,7 @@ namespace Tests
             Assert.True(Vector3.Distance(walker.position, next) < before - 0.5f);
 
             long koins = ScoreCounter.instance.playerCoins;
-            Tap(walker.position + Vector3.up);
+            Levels.Tap(walker.position + Vector3.up);
             Assert.True(walker == null);
             Assert.NotNull(GameObject.Find("Hunter_ragdoll(Clone)"));
             Assert.Equal(koins + 1, ScoreCounter.instance.playerCoins);

@@ -161,14 +161,21 @@ namespace Start
         /// <summary>Taps the level's node on the map; false if its character select screen does not open.</summary>
         public static bool Select(int themeIndex, int levelIndex)
         {
-            Vector2 p = GlobalController.activeCamera.GetComponent<Camera>().WorldToScreenPoint(MenuScene.LevelButtonPosition(themeIndex, levelIndex));
+            Tap(MenuScene.LevelButtonPosition(themeIndex, levelIndex));
+            return PlayerLoop.RunUntil(() => ProgressPanelsV2.instance.currentMenuScreen == ProgressPanelsV2.MenuScreen.CharacterSelect, 100);
+        }
+
+        /// <summary>A finger's tap on a point of the world, as the active camera shows it.</summary>
+        public static void Tap(Vector3 world)
+        {
+            Vector2 p = GlobalController.activeCamera.GetComponent<Camera>().WorldToScreenPoint(world);
             foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Ended })
             {
                 Input.SetTouches(new Touch { fingerId = 0, position = p, phase = phase });
                 PlayerLoop.Run(1);
             }
             Input.SetTouches();
-            return PlayerLoop.RunUntil(() => ProgressPanelsV2.instance.currentMenuScreen == ProgressPanelsV2.MenuScreen.CharacterSelect, 100);
+            PlayerLoop.Run(1);
         }
 
         /// <summary>Clicks the character select screen's start button (it sends button_start).</summary>
