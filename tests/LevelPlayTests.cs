@@ -90,6 +90,7 @@ namespace Tests
             Assert.True(PlayerLoop.RunUntil(() => (shell = Array.Find(UnityEngine.Object.FindObjectsOfType<ProjectileController>(), p => p.travelType != ProjectileController.TravelType.Linear && !float.IsNaN(p.timeSinceFired))) != null, 300));
             Assert.Equal(GameObject.Find("LaserStart").transform.position, shell.GetComponent<ProjectileController>().firePos);
             Assert.NotNull(shell.groundMarker);
+            shell.GetComponent<Rigidbody>().velocity = Vector3.zero;   // no gravity brings it down: held, it does not fly off out of range
             PlayerLoop.Run(20);
             shell.transform.position = Gval.player.position + Vector3.right * 2f;
             health = Health;
