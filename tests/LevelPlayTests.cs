@@ -193,6 +193,77 @@ namespace Tests
             Assert.Empty(PlayerLoop.Exceptions);
         }
 
+        // A finger on the half of the screen the character should turn to (none to run straight on), as the last
+        // frame's finger goes: one that moves to the other half is lifted first.
+        static int Steer(int side, int want)
+        {
+            Vector2 at(int s) { return new Vector2(s < 0 ? 200f : Screen.width - 200f, 300f); }
+            if (side != want && side != 0)
+            {
+                Input.SetTouches(new Touch { fingerId = 0, position = at(side), phase = TouchPhase.Ended });
+                PlayerLoop.Run(1);
+            }
+            if (want == 0) Input.SetTouches();
+            else Input.SetTouches(new Touch { fingerId = 0, position = at(want), phase = side == want ? TouchPhase.Stationary : TouchPhase.Began });
+            return want;
+        }
+
+        [Fact]
+        public void TheWalkersKeepToTheirSpeedsAndTheCharacterSteeredAtTheHuntersRunsThreeDownPassingItsGoalsToTheLevelUp()
+        {
+            StartToMenu();
+            Assert.True(Levels.Play(0, 0));
+            // the arena's walls (the stand-in has no collision response): a charging clone runs into one 60 from the start
+            Vector3 start = Gval.levelController.transform.position;
+            Collider wall = new GameObject("ArenaWall", typeof(BoxCollider)).GetComponent<Collider>();
+            Dictionary<Rigidbody, float> limits = new Dictionary<Rigidbody, float>();
+            int side = 0, knockedOut = 0; string ended = "";
+            Assert.True(PlayerLoop.RunUntil(() =>
+            {
+                if (GloFu.isMenuScene) return true;
+                ended = " at " + ScoreCounter.instance.clockedTime + " s, health " + Gval.playerController.myGlobInfo.Health;
+                ObjectGlobalInfo hunter = null;
+                foreach (ObjectGlobalInfo e in ResLoad.instance.activeEnemies.ToArray())
+                {
+                    AIMover mover = e.GetComponent<AIMover>();
+                    Rigidbody body = e.GetComponent<Rigidbody>();
+                    if (mover == null || body.isKinematic) continue;
+                    // a walker goes no faster than its move speed (a speed totem's 1.5 times, a clone's charge), twice that
+                    // more in a caveman's charge; after a faster push it slows down as its mover's force against a drag of 1 would
+                    EnemyBoost boost = e.GetComponent<EnemyBoost>();
+                    float push = mover.getMoveSpeed() * (boost != null && (boost.activeBoost == Gval.ATTACKTYPE.CHARGE || boost.activeBoost == Gval.ATTACKTYPE.BERSERK) ? 3f : 1f);
+                    if (!limits.TryGetValue(body, out float limit)) limit = push;
+                    limits[body] = limit = Mathf.Max(push, (limit + push * Time.fixedDeltaTime) * (1f - Time.fixedDeltaTime));
+                    Assert.True(body.velocity.magnitude <= limit * 1.05f + 0.2f, e.name + " at " + body.velocity.magnitude + " pushed at " + push);
+                    if (Vector3.Distance(e.transform.position, start) > 60f)
+                    {
+                        Assert.True(e.GetComponent<Enemy_Totem_Clone>() != null && !e.GetComponent<Enemy>().enabled, e.name + " off the level at " + e.transform.position);
+                        e.SendMessage("OnCollisionEnter", new Collision(wall, body.velocity, new[] { new ContactPoint(e.transform.position, -body.velocity.normalized, e.GetComponent<Collider>(), wall) }));
+                    }
+                    if (e.globalType == Gval.GLOBALTYPE.Hunter && (hunter == null || Vector3.Distance(e.transform.position, Gval.player.position) < Vector3.Distance(hunter.transform.position, Gval.player.position)))
+                        hunter = e;
+                }
+                if (hunter == null || Gval.playerController.killed) { side = Steer(side, 0); return false; }
+                // the character runs into the nearest hunter where their bodies meet
+                Vector3 to = hunter.transform.position - Gval.player.position;
+                to.y = 0f;
+                if (to.magnitude < 1.5f)
+                {
+                    Collide(hunter, Gval.playerController, Gval.playerController.myRigidbody.velocity);
+                    knockedOut++;
+                }
+                float angle = Vector3.SignedAngle(Gval.player.forward, to, Vector3.up);
+                side = Steer(side, angle < -10f ? -1 : angle > 10f ? 1 : 0);
+                return false;
+            }, 6000));
+            Input.SetTouches();
+            // the clock's 10 s, then three hunters knocked out: the run ends by itself, passed, with the level up
+            Assert.True(knockedOut >= 3, knockedOut + " knocked out, the run left" + ended);
+            Assert.True(PlayerLoop.RunUntil(() => MenuPanels.instance.getInstance(Gval.MENUPANEL.LevelUpPanel) != null, 500));
+            Assert.Equal(2, ScoreCounter.instance.playerLevel.level);
+            Assert.Empty(PlayerLoop.Exceptions);
+        }
+
         static void Tap(Component c)
         {
             ExecuteEvents.Execute(c.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);

@@ -372,6 +372,8 @@ namespace Start
             gent.layer = BossEnemyLayer;
             gent.GetComponent<Rigidbody>().isKinematic = true;
             gent.GetComponent<Rigidbody>().useGravity = false;
+            gent.GetComponent<Rigidbody>().mass = 10f;   // his force (his speed, 40) runs him at 4 a second
+            gent.GetComponent<Rigidbody>().drag = 1f;
             gent.GetComponent<PathFinding>().enabled = false;
             gent.GetComponent<AIMover>().enabled = false;
             Character(gent, "Boss_Arctic", null);

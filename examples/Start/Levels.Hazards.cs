@@ -65,7 +65,7 @@ namespace Start
             // the totems, each within its own area
             Totem(r, "TotemSpeedBuff", Gval.GLOBALTYPE.TotemSpeedBuff, new Vector3(-12f, 0f, -12f), 2f,
                 "{\"type\": 2, \"value\": 1.5, \"duration\": 1.5, \"canActivateWithoutTarget\": false, \"modelPrefabs\": []}");
-            Totem(r, "TotemSlime", Gval.GLOBALTYPE.TotemSlime, new Vector3(12f, 0f, -12f), 6f,
+            Totem(r, "TotemSlime", Gval.GLOBALTYPE.TotemSlime, new Vector3(12f, 0f, -12f), 20f,
                 "{\"type\": 6, \"value\": 1, \"duration\": 0, \"canActivateWithoutTarget\": true, \"modelPrefabs\": [\"Prefabs/Enemies/SlimeGroup\"]}");
             Totem(r, "TotemSpawn", Gval.GLOBALTYPE.Totem_spawn, new Vector3(-12f, 0f, 12f), 5f,
                 "{\"type\": 5, \"value\": 1, \"duration\": 0, \"canActivateWithoutTarget\": true, \"modelPrefabs\": [\"Prefabs/Enemies/Caveman\"]}");
@@ -92,6 +92,7 @@ namespace Start
             spawn.position = new Vector3(0f, 0f, -40f);
             GameObject go = Body("Forestrock", EnemyLayer, new Vector3(2f, 2f, 2f));
             go.tag = "Vehicle";
+            go.GetComponent<Rigidbody>().drag = 4.5f;   // its push of 0.3 a step rolls it at 3 a second
             go.transform.SetParent(r, false);
             go.transform.position = spawn.position;
             Rendered<MeshRenderer>("Roller", go.transform);
@@ -267,6 +268,7 @@ namespace Start
         {
             GameObject go = Body(name, EnemyLayer, new Vector3(0.8f, 2f, 0.8f));
             go.tag = "Hunter";
+            go.GetComponent<Rigidbody>().drag = 1f;   // its mover's force, its speed, keeps it at its speed
             ObjectGlobalInfo info = Info(go, type, name);
             info.myModel = Rendered<SkinnedMeshRenderer>("Model", go.transform);
             Skeleton(info);
@@ -319,6 +321,7 @@ namespace Start
         {
             GameObject go = Body("Snowmobile", VehicleLayer, new Vector3(1.5f, 1.2f, 3f));
             go.tag = "Vehicle";
+            go.GetComponent<Rigidbody>().drag = 1f;
             ObjectGlobalInfo info = Info(go, Gval.GLOBALTYPE.Snowmobile, "Snowmobile");
             info.myModel = Rendered<MeshRenderer>("Model", go.transform);
             Transform parts = Obj("Parts", go.transform).transform;
