@@ -641,6 +641,9 @@ public class DatabaseEscape : Database
 
         job = LoadGoalCompletionCounts(userID);
         executeAsync(job);
+
+        job = LoadChallenges(userID);
+        executeAsync(job);
         
         job = loadCompletedTutorials(userID);
         execute(job);
@@ -1965,6 +1968,18 @@ public class DatabaseEscape : Database
         return job;
     }
 
+    public Job LoadChallenges(long userID)
+    {
+        Job job = new Job();
+        job.results = new List<object[]>(5);
+        job.statement = "SELECT themeID, levelID, characterID, challengeID FROM CompletedChallenges WHERE userID = ?;";
+        job.id = (int)EJobID.LoadChallenges;
+        job.binds = new List<object>(1);
+        job.binds.Add(userID);
+
+        return job;
+    }
+
     public Job LoadClientConfig()
     {
         Job job = new Job();
@@ -2134,6 +2149,10 @@ public class DatabaseEscape : Database
 
             case EJobID.LoadCompletedClientEvents:
                 named_LoadCompletedClientEvents(job);
+                break;
+
+            case EJobID.LoadChallenges:
+                named_LoadChallenges(job);
                 break;
 
             default:
@@ -2777,6 +2796,36 @@ public class DatabaseEscape : Database
             }
 
             ti.selectedThemeCharacter = cia;
+        }
+    }
+
+    private void named_LoadChallenges(Job job)
+    {
+        CharacterInfoAsset[] cias = ResLoad.instance.CharacterAssets.characters;
+        for (int i = 0; i < cias.Length; i++)
+        {
+            for (int j = 0; j < cias[i].challenges.Length; j++)
+            {
+                cias[i].challenges[j].completed = false;
+            }
+        }
+
+        for (int i = 0, max = job.results.Count; i < max; i++)
+        {
+            System.Object[] o = job.results[i];
+            CharacterInfoAsset cia = ResLoad.instance.findCharacterInfoAsset_all((GLOBALTYPE)(Int64)o[2]);
+            if (cia == null)
+            {
+                continue;
+            }
+
+            for (int j = 0; j < cia.challenges.Length; j++)
+            {
+                if (cia.challenges[j].id == (short)(Int64)o[3])
+                {
+                    cia.challenges[j].completed = true;
+                }
+            }
         }
     }
 

@@ -317,6 +317,11 @@ public class ScoreCounter : MonoBehaviour
 
 		lc = GameObject.FindGameObjectWithTag("LC").GetComponent<LevelController>();
 
+		ThemeInfo.Challenge[] characterChals = GlobalController.selectedCharacter.challenges;
+		for (int i = 0; i < characterChals.Length; i++) {
+			characterChals[i].score = 0; // a character's challenge is scored in one run
+		}
+
 		if(ResLoad.instance.levelAchievements == null){
 			return;
 		}
@@ -698,6 +703,43 @@ public class ScoreCounter : MonoBehaviour
 
 	public void updateChallenge(Gval.CHALLENGETYPE challengeType, Gval.GLOBALTYPE characterID, float change, bool direct, Gval.GLOBALTYPE targetID, Gval.GLOBALTYPE sourceID){
 		updateAchievement(challengeType, change, direct, targetID, sourceID);
+		updateCharacterChallenges(challengeType, change, direct, targetID, sourceID);
+	}
+
+	// the selected character's challenges on the run's level: one that reaches its completionMax is
+	// completed once, saved, and shown and paid after the run (ChallengeDonePanel)
+	public void updateCharacterChallenges(Gval.CHALLENGETYPE challengeType, float change, bool direct, Gval.GLOBALTYPE targetID, Gval.GLOBALTYPE sourceID){
+		if(GloFu.inMenu || lc == null || Gval.playerController.killed){
+			return;
+		}
+
+		ThemeInfo.Challenge[] chals = GlobalController.selectedCharacter.challenges;
+		for(int i = 0; i < chals.Length; i++){
+			if(chals[i].challengeType != challengeType || chals[i].completed){
+				continue;
+			}
+			if(chals[i].targetID != Gval.GLOBALTYPE.None && chals[i].targetID != targetID){
+				continue;
+			}
+			if(chals[i].sourceID != Gval.GLOBALTYPE.None && chals[i].sourceID != sourceID){
+				continue;
+			}
+			if(chals[i].themeRestriction != lc.myThemInfo.theme || chals[i].levelRestriction != lc.LevelID){
+				continue;
+			}
+
+			if(direct){
+				chals[i].score = Mathf.Max(change, 0f);
+			} else {
+				chals[i].score += change;
+			}
+
+			if(chals[i].score >= chals[i].completionMax){
+				chals[i].completed = true;
+				ProgressPanelsV2.instance.latestCompletedChallenges.Add(chals[i]);
+				DatabaseEscape.instance.executeAsync(DatabaseEscape.instance.markChallengeDone(Settings.instance.currentUserID, lc.myThemInfo.theme, lc.LevelID, (int)GlobalController.selectedCharacter.myType, chals[i].id));
+			}
+		}
 	}
 
 	public void updateAchievement(Gval.CHALLENGETYPE challengeType, float change, bool direct){
