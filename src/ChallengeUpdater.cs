@@ -76,6 +76,69 @@ public class ChallengeUpdater
         return set;
     }
 
+    // a run passed the level's set: the level gets its next set, with the goals of the template of
+    // the set's type (the level's own templates where it has them, else the general ones), saved, and
+    // its map node shows one star more; a boss fight keeps its set
+    public void setNextChallengeSet(int themeIndex, int levelIndex)
+    {
+        ResLoad.MapLevelChallengeSet set = returnChallengeSet(themeIndex, levelIndex);
+        if (set == null || set.challengeId >= 999998)
+            return;
+        ThemeInfo.LevelID level = ResLoad.instance.themeInfos[themeIndex].levels[levelIndex];
+        int next = set.challengeId + 1;
+        Gval.GOALSSETTYPE type = next == 2 ? Gval.GOALSSETTYPE.SECONDGOALSET
+            : next == 3 ? Gval.GOALSSETTYPE.THIRDGOALSSET : Gval.GOALSSETTYPE.INFINITEGOALSET;
+        GlobalController.GAMEMODE mode = level.challengeBasedLevelSettings == null ? GlobalController.GAMEMODE.GAMEMODE_NORMAL
+            : level.getCorrectChallengeBasedLevelSetting(next).gameMode;
+        if (mode == GlobalController.GAMEMODE.GAMEMODE_DEFENCE)
+            type = Gval.GOALSSETTYPE.DEFENCEGOALSET;
+        else if (mode == GlobalController.GAMEMODE.GAMEMODE_NIGHT)
+            type = Gval.GOALSSETTYPE.NIGHTGOALSET;
+
+        List<ThemeInfo.Challenge> goals = goalsOfSetType(level.randomChallengeSets, type);
+        if (goals.Count == 0)
+            goals = goalsOfSetType(ResLoad.instance.generalConfigsAsset.randomChallengeSets, type);
+        for (int i = 0; i < goals.Count; i++)
+        {
+            ThemeInfo.Challenge goal = goals[i];
+            goal.themeRestriction = (ThemeInfo.THEME)set.themeId;
+            goal.levelRestriction = set.levelId;
+            goals[i] = goal;
+        }
+        ThemeInfo.Challenge[] challengeSet = goals.ToArray();
+        if (type == Gval.GOALSSETTYPE.DEFENCEGOALSET)
+            defendFirst(challengeSet);
+        DatabaseEscape.instance.executeAsync(DatabaseEscape.instance.updateChallengeSet(Settings.instance.currentUserID,
+            new ResLoad.MapLevelChallengeSet(set.themeId, set.levelId, next, challengeSet), true));
+        mapPathController.instance.updateStarCount((ThemeInfo.THEME)set.themeId, set.levelId, next - 1);
+    }
+
+    static List<ThemeInfo.Challenge> goalsOfSetType(GeneralConfigsAsset.RandomChallengeSet[] templates, Gval.GOALSSETTYPE type)
+    {
+        List<ThemeInfo.Challenge> goals = new List<ThemeInfo.Challenge>();
+        for (int i = 0; templates != null && i < templates.Length; i++)
+        {
+            if (templates[i].goalSetType != type || templates[i].randomGoal == null)
+                continue;
+            for (int j = 0; j < templates[i].randomGoal.Length; j++)
+                goals.Add(templates[i].randomGoal[j].challenge);
+        }
+        return goals;
+    }
+
+    // a defence stage starts with its Defend_object goal (MainController drops to single run otherwise);
+    // false when that goal is already first or missing
+    static bool defendFirst(ThemeInfo.Challenge[] goals)
+    {
+        int defend = Array.FindIndex(goals, c => c.challengeType == Gval.CHALLENGETYPE.Defend_object);
+        if (defend <= 0)
+            return false;
+        ThemeInfo.Challenge goal = goals[defend];
+        Array.Copy(goals, 0, goals, 1, defend);
+        goals[0] = goal;
+        return true;
+    }
+
     // the goals of the selected level become the goals of the next run, and the goal view shows them
     public void initChallengeData(RectTransform goalView)
     {
@@ -186,8 +249,7 @@ public class ChallengeUpdater
         }
     }
 
-    // a defence stage starts with its Defend_object goal (MainController drops to single run otherwise):
-    // stored sets from older versions get that goal moved to the front
+    // stored sets from older versions get a defence stage's Defend_object goal moved to the front
     public void LEGACY_checkDefenceModeCatapultStatus()
     {
         List<ResLoad.MapLevelChallengeSet> sets = DatabaseEscape.instance.listChallengeSets;
@@ -204,12 +266,8 @@ public class ChallengeUpdater
             if (level.challengeBasedLevelSettings == null
                 || level.getCorrectChallengeBasedLevelSetting(set.challengeId).gameMode != GlobalController.GAMEMODE.GAMEMODE_DEFENCE)
                 continue;
-            int defend = Array.FindIndex(set.challengeSet, c => c.challengeType == Gval.CHALLENGETYPE.Defend_object);
-            if (defend <= 0)
+            if (!defendFirst(set.challengeSet))
                 continue;
-            ThemeInfo.Challenge goal = set.challengeSet[defend];
-            Array.Copy(set.challengeSet, 0, set.challengeSet, 1, defend);
-            set.challengeSet[0] = goal;
             DatabaseEscape.instance.executeAsync(DatabaseEscape.instance.updateChallengeSet(Settings.instance.currentUserID, set, true));
         }
     }

@@ -563,6 +563,8 @@ public class GlobalController : MonoBehaviour {
             else if (currentGameMode == GAMEMODE.GAMEMODE_NORMAL || currentGameMode == GAMEMODE.GAMEMODE_CHALLENGE_SINGLERUN
                 || currentGameMode == GAMEMODE.GAMEMODE_BOSS_FIGHT || currentGameMode == GAMEMODE.GAMEMODE_DEFENCE)  
             {
+                if (Gval.levelController.levelPassedByGoals)
+                    challengeUpdater.setNextChallengeSet(currentThemeIndexValue, currentLevelIndexValue);
                 if (Settings.instance.features.network)
                 {
                     if(!Gval.levelController.levelPassedByGoals)

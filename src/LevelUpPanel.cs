@@ -27,6 +27,7 @@ public class LevelUpPanel : MenuPanelBase {
 		checkAndUnlockLevels ();
 		unlockCharacterDataSave (GlobalController.currentThemeIndexValue, GlobalController.currentLevelIndexValue);
 		unlockHelperDataSave ();
+		checkAvailableItems ();
 		addAlwaysShownItem ();
 		animatedMenuElement.showAnimated ();
 
