@@ -88,42 +88,31 @@ public class ChallengeUpdater
         int next = set.challengeId + 1;
         Gval.GOALSSETTYPE type = next == 2 ? Gval.GOALSSETTYPE.SECONDGOALSET
             : next == 3 ? Gval.GOALSSETTYPE.THIRDGOALSSET : Gval.GOALSSETTYPE.INFINITEGOALSET;
-        GlobalController.GAMEMODE mode = level.challengeBasedLevelSettings == null ? GlobalController.GAMEMODE.GAMEMODE_NORMAL
-            : level.getCorrectChallengeBasedLevelSetting(next).gameMode;
+        GlobalController.GAMEMODE mode = level.getCorrectChallengeBasedLevelSetting(next).gameMode;
         if (mode == GlobalController.GAMEMODE.GAMEMODE_DEFENCE)
             type = Gval.GOALSSETTYPE.DEFENCEGOALSET;
         else if (mode == GlobalController.GAMEMODE.GAMEMODE_NIGHT)
             type = Gval.GOALSSETTYPE.NIGHTGOALSET;
 
-        List<ThemeInfo.Challenge> goals = goalsOfSetType(level.randomChallengeSets, type);
-        if (goals.Count == 0)
+        ThemeInfo.Challenge[] goals = goalsOfSetType(level.randomChallengeSets, type);
+        if (goals.Length == 0)
             goals = goalsOfSetType(ResLoad.instance.generalConfigsAsset.randomChallengeSets, type);
-        for (int i = 0; i < goals.Count; i++)
-        {
-            ThemeInfo.Challenge goal = goals[i];
-            goal.themeRestriction = (ThemeInfo.THEME)set.themeId;
-            goal.levelRestriction = set.levelId;
-            goals[i] = goal;
-        }
-        ThemeInfo.Challenge[] challengeSet = goals.ToArray();
         if (type == Gval.GOALSSETTYPE.DEFENCEGOALSET)
-            defendFirst(challengeSet);
+            defendFirst(goals);
         DatabaseEscape.instance.executeAsync(DatabaseEscape.instance.updateChallengeSet(Settings.instance.currentUserID,
-            new ResLoad.MapLevelChallengeSet(set.themeId, set.levelId, next, challengeSet), true));
+            new ResLoad.MapLevelChallengeSet(set.themeId, set.levelId, next, goals), true));
         mapPathController.instance.updateStarCount((ThemeInfo.THEME)set.themeId, set.levelId, next - 1);
     }
 
-    static List<ThemeInfo.Challenge> goalsOfSetType(GeneralConfigsAsset.RandomChallengeSet[] templates, Gval.GOALSSETTYPE type)
+    // the goals of the first template of that type, copied
+    static ThemeInfo.Challenge[] goalsOfSetType(GeneralConfigsAsset.RandomChallengeSet[] templates, Gval.GOALSSETTYPE type)
     {
-        List<ThemeInfo.Challenge> goals = new List<ThemeInfo.Challenge>();
-        for (int i = 0; templates != null && i < templates.Length; i++)
+        for (int i = 0; i < templates.Length; i++)
         {
-            if (templates[i].goalSetType != type || templates[i].randomGoal == null)
-                continue;
-            for (int j = 0; j < templates[i].randomGoal.Length; j++)
-                goals.Add(templates[i].randomGoal[j].challenge);
+            if (templates[i].goalSetType == type)
+                return Array.ConvertAll(templates[i].randomGoal, g => g.challenge);
         }
-        return goals;
+        return new ThemeInfo.Challenge[0];
     }
 
     // a defence stage starts with its Defend_object goal (MainController drops to single run otherwise);
