@@ -16,6 +16,8 @@ namespace Start
             // the bear's charge: the ghosts of the dash and the burst of its slam
             Resources.RegisterPrefab("Prefabs/Boosts/ChargeGhost", ChargeGhost);
             Resources.RegisterPrefab("Prefabs/Boosts/SlamBuff", () => Obj("SlamBuff", null, typeof(ParticleSystem)));
+            // the bison's fear: the mark on the ground under it
+            Resources.RegisterPrefab("Prefabs/Boosts/FearEffect", () => Obj("FearEffect", null, typeof(ParticleSystem)));
             Resources.RegisterPrefab("Prefabs/GeneralPrefabs/GiftIngame", Gift);
         }
 

@@ -65,7 +65,7 @@ namespace Start
             go.layer = PlayerLayer;
             ObjectGlobalInfo info = go.AddComponent<ObjectGlobalInfo>();
             info.myModel = Rendered<SkinnedMeshRenderer>("Model", go.transform);
-            go.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController(null, null, new[]
+            go.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController(BoostClips(go), null, new[]
             {
                 new AnimatorControllerParameter { name = "idle", type = AnimatorControllerParameterType.Bool },
                 new AnimatorControllerParameter { name = "walkspeed", type = AnimatorControllerParameterType.Float },
