@@ -130,7 +130,7 @@ public class MultiPlayerEndPanel : MenuPanelBase
 			fireWorksInstance = Instantiate(fireWorks, medalsIcon.position - Vector3.forward * 5f, Quaternion.Euler(-90f, 0f, 0f)) as Transform;
 			GloFu.playAudioClipByType(playerStand.position, playerStand.GetChild(3).GetComponent<ObjectGlobalInfo>().myCharacterInfo.startSound, 1f);
 		}
-		else GloFu.playAudioClipByType(enemyStand.position, playerStand.GetChild(3).GetComponent<ObjectGlobalInfo>().myCharacterInfo.startSound, 1f);
+		else GloFu.playAudioClipByType(enemyStand.position, enemyStand.GetChild(3).GetComponent<ObjectGlobalInfo>().myCharacterInfo.startSound, 1f);
 
 		moveCharacterStand = true;
 		Animator playerAnim = playerStand.GetChild(3).GetComponent<Animator>();

@@ -472,6 +472,9 @@ public class ProgressPanelsV2 : MonoBehaviour
 				backgroundImages[activeBackgroundImageIndex].GetComponent<MeshRenderer>().material.mainTexture = ResLoad.instance.themeInfos[instance.selectedThemeIndex].returnMainBackgroundImage();
 		    }
 		    
+		} else if (index == (int)MenuScreen.MultiPlayerEndPanel) { // the battle's result
+			selectedMenuScreenIndex = index;
+			MenuPanels.instance.showPanelAsync(Gval.MENUPANEL.MultiPlayerEndPanel);
 		} else {
 	        selectedMenuScreenIndex = index;
 	    }

@@ -316,7 +316,7 @@ namespace Tests
             // score snapshot every 5 s and the events of its run
             ScoreCounter.instance.onlineBattleData.getData = new Network.PacketGetBattle.Data
             {
-                battleID = 7, themeID = 1, levelID = 1, charID = 1, score = 120f, kos = 3, time = 12f, playerName = "Rival", numSnapshots = 3,
+                battleID = 7, themeID = 1, levelID = 1, charID = (int)Gval.GLOBALTYPE.Character_Moose, score = 120f, kos = 3, time = 12f, playerName = "Rival", numSnapshots = 3,
                 arrSnaps = new[] { new Network.PacketGetBattle.Snapshot(0f, 0f, 0f), new Network.PacketGetBattle.Snapshot(40f, 5f, 1f), new Network.PacketGetBattle.Snapshot(100f, 10f, 3f) },
                 numEvents = 2,
                 arrSnapsEvents = new[]
@@ -353,6 +353,18 @@ namespace Tests
             Assert.False(ScoreCounter.instance.onlineBattleData.gameWon);
             Assert.Equal(ProgressPanelsV2.MenuScreen.MultiPlayerEndPanel, ProgressPanelsV2.instance.currentMenuScreen);
             Assert.True(bar != null);
+            // the end panel: the winner (the opponent's moose) and the loser's ragdoll on their stands, which
+            // its clip brings in; the bar moves onto it; its close goes back to the battles' panel
+            MultiPlayerEndPanel end = null;
+            Assert.True(PlayerLoop.RunUntil(() => (end = (MultiPlayerEndPanel)MenuPanels.instance.getInstance(Gval.MENUPANEL.MultiPlayerEndPanel)) != null, 50));
+            Assert.Equal("Character_Moose(Clone)", end.enemyStand.GetChild(3).name);
+            Vector3 stand = end.playerStand.position;
+            Assert.True(PlayerLoop.RunUntil(() => end.enemyStand.GetChild(3).GetComponent<Animator>().enabled, 100));
+            PlayerLoop.Run(5);
+            Assert.NotEqual(stand, end.playerStand.position);
+            Assert.Same(bar.transform, end.battleBar);
+            Click(end.buttonClose.GetChild(0));
+            Assert.True(PlayerLoop.RunUntil(() => MenuPanels.instance.getInstance(Gval.MENUPANEL.MultiPlayerPanel) != null, 100));
             Assert.Empty(PlayerLoop.Exceptions);
         }
     

@@ -23,6 +23,7 @@ namespace Start
             RegisterLevelPrefabs();
             RegisterLevelPlayPrefabs();
             Resources.RegisterPrefab("Prefabs/Menu/Panels/" + Gval.MENUPANEL.MultiPlayerPanel, MultiPlayerPanel);
+            Resources.RegisterPrefab("Prefabs/Menu/Panels/" + Gval.MENUPANEL.MultiPlayerEndPanel, MultiPlayerEndPanel);   // (Prefabs.Events.cs)
         }
 
         // The prefabs of the levels (Prefabs.Levels.cs).
