@@ -1,5 +1,7 @@
+using System;
 using Start;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Tests
@@ -8,6 +10,12 @@ namespace Tests
     public class HostEventsTests : GameTest
     {
         static void Click(Transform button) { button.GetComponent<MouseDownMethodCall>().OnPointerClick(null); }
+
+        static void Tap(Component c)
+        {
+            ExecuteEvents.Execute(c.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            PlayerLoop.Run(5);
+        }
 
         [Fact]
         public void TheBisonsFearRoarsOnceItsMeterIsFullAndTheHuntersNearByFlee()
@@ -18,7 +26,7 @@ namespace Tests
             Assert.Equal(Gval.GLOBALTYPE.Boost_fear, fear.myGlobalType);
             Enemy hunter = null;
             Assert.True(PlayerLoop.RunUntil(() => fear.timedBoostState == BoostInfoAsset.TIMED_BOOST_STATE.READY, 700));
-            Assert.True(PlayerLoop.RunUntil(() => (hunter = Object.FindObjectOfType<Enemy>()) != null, 300));
+            Assert.True(PlayerLoop.RunUntil(() => (hunter = UnityEngine.Object.FindObjectOfType<Enemy>()) != null, 300));
 
             // the boost button: its clip's roar marks the ground under the bison and sends the hunters fleeing
             Click(Gval.mainCamScript.icons.boostFrame.Find("BoostButton"));
@@ -28,6 +36,29 @@ namespace Tests
             Assert.Equal(Gval.GLOBALTYPE.Boost_fear, ((ObjectGlobalInfo.IBoostEffectEnemy)hunter).getActiveBoostEffect());
             Assert.True(PlayerLoop.RunUntil(() => fear.timedBoostState == BoostInfoAsset.TIMED_BOOST_STATE.NOT_READY, 300));
             Assert.Empty(PlayerLoop.Exceptions);
+        }
+
+        [Fact]
+        public void TheLoadoutsRechargeButtonBuysFiveUsesOfTheHelperForItsKoinsOnlyWhenTheyAreThere()
+        {
+            StartToMenu();
+            BoostInfoAsset.Boost magnet = ResLoad.instance.returnHelperAsset(Gval.GLOBALTYPE.Boost_general_koinMagnet);
+            ResLoad.instance.unlock_helper(magnet);
+            Assert.True(Levels.Select(0, 0));
+            SelectObjectsPanel loadout = ProgressPanelsV2.instance.SelectObjectsPanel;
+            Transform recharge = loadout.transform.Find("RechargeButton");
+            ScoreCounter.instance.playerCoins = 15;
+            Tap(recharge);   // no helper chosen: nothing to recharge
+            Assert.Equal((15L, 5), (ScoreCounter.instance.playerCoins, magnet.usesLeft));
+            Tap(loadout.helperSelect);
+            Tap(Array.Find(loadout.items.GetComponentsInChildren<SelectionItemTemplate>(), item => item.globalType == magnet.myGlobalType));
+            Tap(recharge);
+            Assert.Equal((5L, 10), (ScoreCounter.instance.playerCoins, magnet.usesLeft));
+            Tap(recharge);   // 5 koins are not its price of 10
+            Assert.Equal((5L, 10), (ScoreCounter.instance.playerCoins, magnet.usesLeft));
+            Game.Quit();
+            Assert.Empty(PlayerLoop.Exceptions);
+            Assert.Equal(10L, Rows("SELECT uses FROM BoostUsesLeft WHERE boostID = ?", (int)magnet.myGlobalType)[0][0]);
         }
     }
 }

@@ -56,6 +56,8 @@ namespace Start
             sop.rest_timer = Text("RestTimer", s);
 
             BuildInfoView(pp.infoView);
+            // the helper's recharge (its koin price for five more uses): the button's click, a persistent call
+            UnityEditor.Events.UnityEventTools.AddPersistentListener(Ui("RechargeButton", s, typeof(Image), typeof(Button)).GetComponent<Button>().onClick, pp.boostRechargeClicked);
 
             // the map's buttons to the lists of characters (1), helpers (2) and hats (3); "m": closing the list goes back to the map
             Transform[] lists = { pp.ButtonMap_UpgradeCharacter, pp.ButtonMap_secondaryboostbutton, pp.ButtonMap_AccessorysButton };
