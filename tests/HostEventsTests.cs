@@ -1,7 +1,5 @@
-using System;
 using Start;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Tests
@@ -10,12 +8,6 @@ namespace Tests
     public class HostEventsTests : GameTest
     {
         static void Click(Transform button) { button.GetComponent<MouseDownMethodCall>().OnPointerClick(null); }
-
-        static void Tap(Component c)
-        {
-            ExecuteEvents.Execute(c.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-            PlayerLoop.Run(5);
-        }
 
         [Fact]
         public void TheBisonsFearRoarsOnceItsMeterIsFullAndTheHuntersNearByFlee()
@@ -42,19 +34,17 @@ namespace Tests
         public void TheLoadoutsRechargeButtonBuysFiveUsesOfTheHelperForItsKoinsOnlyWhenTheyAreThere()
         {
             StartToMenu();
+            ScoreCounter.instance.playerCoins = 15;
             BoostInfoAsset.Boost magnet = ResLoad.instance.returnHelperAsset(Gval.GLOBALTYPE.Boost_general_koinMagnet);
             ResLoad.instance.unlock_helper(magnet);
             Assert.True(Levels.Select(0, 0));
-            SelectObjectsPanel loadout = ProgressPanelsV2.instance.SelectObjectsPanel;
-            Transform recharge = loadout.transform.Find("RechargeButton");
-            ScoreCounter.instance.playerCoins = 15;
-            Tap(recharge);   // no helper chosen: nothing to recharge
+            Transform recharge = ProgressPanelsV2.instance.SelectObjectsPanel.transform.Find("RechargeButton");
+            Levels.Click(recharge);   // no helper chosen: nothing to recharge
             Assert.Equal((15L, 5), (ScoreCounter.instance.playerCoins, magnet.usesLeft));
-            Tap(loadout.helperSelect);
-            Tap(Array.Find(loadout.items.GetComponentsInChildren<SelectionItemTemplate>(), item => item.globalType == magnet.myGlobalType));
-            Tap(recharge);
+            Levels.ChooseHelper(magnet.myGlobalType);
+            Levels.Click(recharge);
             Assert.Equal((5L, 10), (ScoreCounter.instance.playerCoins, magnet.usesLeft));
-            Tap(recharge);   // 5 koins are not its price of 10
+            Levels.Click(recharge);   // 5 koins are not its price of 10
             Assert.Equal((5L, 10), (ScoreCounter.instance.playerCoins, magnet.usesLeft));
             Game.Quit();
             Assert.Empty(PlayerLoop.Exceptions);

@@ -193,12 +193,6 @@ namespace Tests
             Assert.Empty(PlayerLoop.Exceptions);
         }
 
-        static void Tap(Component c)
-        {
-            ExecuteEvents.Execute(c.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-            PlayerLoop.Run(5);
-        }
-
         [Fact]
         public void TheBoostButtonChargesThroughEnemiesAndTheHelperButtonSpendsAHelperUseAndAGiftOneFree()
         {
@@ -207,9 +201,7 @@ namespace Tests
             BoostInfoAsset.Boost magnet = ResLoad.instance.returnHelperAsset(Gval.GLOBALTYPE.Boost_general_koinMagnet);
             ResLoad.instance.unlock_helper(magnet);
             Assert.True(Levels.Select(0, 0));
-            SelectObjectsPanel loadout = ProgressPanelsV2.instance.SelectObjectsPanel;
-            Tap(loadout.helperSelect);
-            Tap(Array.Find(loadout.items.GetComponentsInChildren<SelectionItemTemplate>(), item => item.globalType == magnet.myGlobalType));
+            Levels.ChooseHelper(magnet.myGlobalType);
             Levels.ClickStart();
             Assert.True(Levels.RunUntilRunning());
             MainCameraIcons hud = Gval.mainCamScript.icons;

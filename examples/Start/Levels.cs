@@ -165,6 +165,21 @@ namespace Start
             return PlayerLoop.RunUntil(() => ProgressPanelsV2.instance.currentMenuScreen == ProgressPanelsV2.MenuScreen.CharacterSelect, 100);
         }
 
+        /// <summary>In the loadout, taps the helpers' button, then the helper in their list.</summary>
+        public static void ChooseHelper(Gval.GLOBALTYPE helper)
+        {
+            SelectObjectsPanel loadout = ProgressPanelsV2.instance.SelectObjectsPanel;
+            Click(loadout.helperSelect);
+            Click(System.Array.Find(loadout.items.GetComponentsInChildren<SelectionItemTemplate>(), item => item.globalType == helper));
+        }
+
+        /// <summary>A click on a UI element, as the EventSystem sends it, and the frames that follow.</summary>
+        public static void Click(Component c)
+        {
+            ExecuteEvents.Execute(c.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            PlayerLoop.Run(5);
+        }
+
         /// <summary>A finger's tap on a point of the world, as the active camera shows it.</summary>
         public static void Tap(Vector3 world)
         {
