@@ -83,6 +83,7 @@ namespace Tests
             Assert.True(goals.goalView.gameObject.activeInHierarchy);
             Assert.False(goals.skipButton.gameObject.activeSelf);
             Assert.Equal(Loc.ID.ui_text_continue, goals.continueButton.GetChild(0).GetComponent<LocalizationUIElement>().id);
+            Assert.False(gameOver.TVButton.gameObject.activeSelf);   // no ad offer (multiplyEarnedKoins): the ad service never has an ad
 
             // over it the level up: the next player level, what it unlocked, and the free gift
             LevelUpPanel levelUp = Open<LevelUpPanel>(Gval.MENUPANEL.LevelUpPanel);
