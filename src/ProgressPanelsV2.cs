@@ -899,6 +899,10 @@ public class ProgressPanelsV2 : MonoBehaviour
 				foxGuide.instance.saveMenuCompletedTutorialsList();
 			}
         }
+        else
+        {
+            StartCoroutine(outOfEnergy());
+        }
     }
     
     private void saveUserPlayCounts()

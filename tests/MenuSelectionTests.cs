@@ -96,6 +96,17 @@ namespace Tests
             // the header's map button leads back to the map
             Click(ProgressPanelsV2.instance.MainHeaderIndicator.Find("ButtonMap"));
             Assert.Equal(ProgressPanelsV2.MenuScreen.LevelSelect, ProgressPanelsV2.instance.currentMenuScreen);
+            // the moose uses up its energy too; the loadout opens on the hats, which leave the start as it was: it tells of the lack and leads to the shop's energy
+            CharacterInfoAsset moose = GlobalController.selectedCharacter;
+            moose.staminaUsed = (int)moose.characterLevelValues[moose.currLevelIndex].Stamina;
+            moose.timestampLastStaminaRegen = GloFu.getTicks();
+            OpenLoadout();
+            Click(start);
+            PopupPanel popup = ProgressPanelsV2.instance.popupPanel.GetComponent<PopupPanel>();
+            Assert.Equal(Loc.getString(Loc.ID.ui_text_outofenergy), popup.popupText.text);
+            Click(popup.yesButton);
+            Assert.Equal((ProgressPanelsV2.MenuScreen.Shop, 2), (ProgressPanelsV2.instance.currentMenuScreen, ShopPanel.startType));
+            Assert.Null(ProgressPanelsV2.instance.popupPanel);
             PlayerLoop.Run(70); // the menu saves the theme's character now and then
             Game.Quit();
             Assert.Empty(PlayerLoop.Exceptions);
