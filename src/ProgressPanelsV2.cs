@@ -1442,6 +1442,7 @@ public class ProgressPanelsV2 : MonoBehaviour
 		Settings.saveSettingsUserAsync();
 
 		GlobalController.currentGeneralBoost.usesLeft += 5;
+		SelectObjectsPanel.updateChargeCountOnSelectObjectsPanel(GlobalController.currentGeneralBoost.usesLeft);
 
 		int lvl = 0;
 		Database.Job job = DatabaseEscape.instance.updateBoostUsesLeft(Settings.instance.currentUserID, lvl, GlobalController.currentGeneralBoost.myGlobalType, GlobalController.currentGeneralBoost.usesLeft);

@@ -44,6 +44,7 @@ namespace Tests
             Levels.ChooseHelper(magnet.myGlobalType);
             Levels.Click(recharge);
             Assert.Equal((5L, 10), (ScoreCounter.instance.playerCoins, magnet.usesLeft));
+            Assert.Equal("10", ProgressPanelsV2.instance.SelectObjectsPanel.helperSelect.Find("Count").GetChild(0).GetComponent<LocalizationUIElement>().text);
             Levels.Click(recharge);   // 5 koins are not its price of 10
             Assert.Equal((5L, 10), (ScoreCounter.instance.playerCoins, magnet.usesLeft));
             Game.Quit();
