@@ -258,8 +258,17 @@ namespace Tests
             }, 6000));
             Input.SetTouches();
             // the clock's 10 s, then three hunters knocked out: the run ends by itself, passed, with the level up
+            // (after the challenge panel, accepted once its rows are paid, where the run completed one of the bear's)
             Assert.True(knockedOut >= 3, knockedOut + " knocked out, the run left" + ended);
-            Assert.True(PlayerLoop.RunUntil(() => MenuPanels.instance.getInstance(Gval.MENUPANEL.LevelUpPanel) != null, 500));
+            ChallengeDonePanel done = null;
+            Assert.True(PlayerLoop.RunUntil(() => MenuPanels.instance.getInstance(Gval.MENUPANEL.LevelUpPanel) != null
+                || (done = (ChallengeDonePanel)MenuPanels.instance.getInstance(Gval.MENUPANEL.ChallengeCompleted)) != null, 500));
+            if (done != null)
+            {
+                Assert.True(PlayerLoop.RunUntil(() => done.challengeLayouter.childCount > 0 && ProgressPanelsV2.instance.latestCompletedChallenges.Count == 0, 300));
+                Tap(done.transform.Find("Accept"));
+                Assert.True(PlayerLoop.RunUntil(() => MenuPanels.instance.getInstance(Gval.MENUPANEL.LevelUpPanel) != null, 500));
+            }
             Assert.Equal(2, ScoreCounter.instance.playerLevel.level);
             Assert.Empty(PlayerLoop.Exceptions);
         }
