@@ -300,6 +300,12 @@ namespace Tests
             // at 100 stage three: the second gate blows, a last volley, and it sinks: the gentleman is the boss
             Assert.Null(lc.GetComponent<StageHandler_ArcticBoss_StageTwo>());
             Assert.True(GameObject.Find("IceGate2").GetComponent<ExplodingGate>().setToExplode);
+            // beaten, its bar stays where it was: a rock on the sinking hull no longer moves it
+            Assert.True(sub.killed);
+            Material bar = Gval.mainCamScript.icons.hpBarBoss.material;
+            float fill = bar.GetFloat("_fillAmount");
+            Kick(sub);
+            Assert.Equal(fill, bar.GetFloat("_fillAmount"));
             Assert.True(PlayerLoop.RunUntil(() => sub == null, 500));
             Assert.Equal("Gentleman", lc.theBoss.name);
             Assert.Empty(PlayerLoop.Exceptions);

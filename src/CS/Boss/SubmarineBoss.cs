@@ -210,6 +210,7 @@ namespace CS.Boss
                 if (stageTwoScript == null)
                     return false;
                 stageTwoScript.done();
+                killed = true;   // its last stage: it fires a last volley and sinks
                 StageHandler_ArcticBoss_StageThree stageThreeScript = Gval.levelController.GetComponent<StageHandler_ArcticBoss_StageThree>();
                 if (stageThreeScript != null)
                 {
