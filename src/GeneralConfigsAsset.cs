@@ -266,7 +266,7 @@ public class GeneralConfigsAsset : ScriptableObject
 	public float returnCurrentBoostChance( int playTimes )
 	{
 		for( int i = 0, len = boostDropValues.Length; i < len; i++ )
-			if( boostDropValues[i].playTimes >= playTimes && boostDropValues[i].maxPlayTimes > playTimes )
+			if( boostDropValues[i].playTimes <= playTimes && boostDropValues[i].maxPlayTimes > playTimes )
 				return boostDropValues[i].percentageIncreasePerPlay;
 		
 		return 0f;

@@ -65,6 +65,7 @@ public class GiftIngame : MonoBehaviour {
 				continue;
 			
 			Gval.mainContScript.currentGeneralBoostFreebie = 1;
+			Gval.mainContScript.receivedFreeBoostDrop = true;
 			Gval.mainContScript.gamePlayGeneralBoostCount = 1;
 			GlobalController.currentGeneralBoost = boosts[i];
 			GlobalController.instance.SetBoostStartUpValues( Gval.BOOSTTYPE.GENERALBOOST, true );

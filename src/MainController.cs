@@ -240,6 +240,9 @@ public class MainController : MonoBehaviour
 
 		StartCoroutine(GloFu.StartWatch(Gval.mainCamScript.icons.textClock));
 		doneStartWait = true;
+
+		if (GlobalController.currentGeneralBoost == null && Random.value < ResLoad.instance.generalConfigsAsset.returnCurrentBoostChance(ScoreCounter.instance.numPlays))
+			dropGift();
 		
 		InputHandler.instance.timeLastInput = Time.time;
 
@@ -250,6 +253,14 @@ public class MainController : MonoBehaviour
 
 	}
 	
+
+	// a gift with one of the helpers falls in front of a player who took none (GiftIngame gives it for this run)
+	void dropGift()
+	{
+		BoostInfoAsset.Boost[] boosts = ResLoad.instance.generalBoostInfo.boosts;
+		GiftIngame gift = Instantiate(Resources.Load<GiftIngame>("Prefabs/GeneralPrefabs/GiftIngame"), Gval.player.position + Gval.player.forward * 10f + Vector3.up * 10f, Quaternion.identity);
+		gift.myGiftType = boosts[Random.Range(0, boosts.Length)].myGlobalType;
+	}
 
 	float earlierModifier;
 	void Update ()

@@ -469,5 +469,27 @@ namespace Tests
             Assert.True(AudioLoading.instance.musicMixer.GetFloat("musicPitch", out pitch) && pitch == 1f);
             Assert.Empty(PlayerLoop.Exceptions);
         }
+
+        [Fact]
+        public void AGiftFallsBeforeAPlayerWithNoHelperAndItsHelperIsTheirsForThatRunOnly()
+        {
+            StartToMenu();
+            ResLoad.instance.generalConfigsAsset.boostDropValues[0].percentageIncreasePerPlay = 1f;   // a new player's drop chance, made sure
+            Assert.True(Levels.Play(0, 0));   // no helper chosen
+            // as the run starts a gift with one of the helpers falls in front of the character
+            GiftIngame gift = UnityEngine.Object.FindObjectOfType<GiftIngame>();
+            Assert.Contains(gift.myGiftType, Array.ConvertAll(ResLoad.instance.generalBoostInfo.boosts, b => b.myGlobalType));
+            Assert.True(Vector3.Dot(gift.transform.position - Gval.player.position, Gval.player.forward) > 0f);
+            // the character runs into it: its helper at once
+            gift.SendMessage("OnTriggerEnter", Gval.player.GetComponent<Collider>());
+            Assert.Equal(gift.myGiftType, Gval.playerController.activeGeneralBoost);
+            // the run ends: the helper was only the run's
+            Gval.player.position = new Vector3(400f, 0f, 400f);
+            Assert.True(PlayerLoop.RunUntil(() => Gval.mainCamScript.icons.giveupButton.gameObject.activeInHierarchy, 300));
+            Click(Gval.mainCamScript.icons.giveupButton);
+            Assert.True(PlayerLoop.RunUntil(() => GloFu.isMenuScene, 600));
+            Assert.Null(GlobalController.currentGeneralBoost);
+            Assert.Empty(PlayerLoop.Exceptions);
+        }
     }
 }
