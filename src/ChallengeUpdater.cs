@@ -133,6 +133,7 @@ public class ChallengeUpdater
     {
         ScoreCounter sc = ScoreCounter.instance;
         ResLoad.MapLevelChallengeSet set = returnChallengeSet(GlobalController.currentThemeIndexValue, GlobalController.currentLevelIndexValue);
+        bool passed = sc.isChallengeCompleted();   // the run's goals, before the level's are taken again
 
         sc.currentRuntimeChallenges.Clear();
         if (set != null && set.challengeSet != null)
@@ -153,8 +154,13 @@ public class ChallengeUpdater
         InfoView view = goalView.GetComponentInParent<InfoView>();
         if (view == null)
             return;
-        if (set != null && set.challengeId > 6)
+        bool results = ProgressPanelsV2.instance.currentMenuScreen == ProgressPanelsV2.MenuScreen.GameOver;
+        if (results && sc.bossDefeated)
+            view.updateProgressLayout(4);   // a boss level's run
+        else if (set != null && set.challengeId > 6)
             view.showAllGoalsDone();
+        else if (results)
+            view.updateProgressLayout(passed ? 1 : 0);   // the run's goals completed, or still to do
         else if (count > 0)
             view.updateChallengeStatus(count, sc.currentlyOngoingRuntimeChallenge.getDescription_goal(), false);
     }

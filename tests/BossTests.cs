@@ -138,6 +138,10 @@ namespace Tests
             Assert.Empty(UnityEngine.Object.FindObjectsOfType<turkeyShooter>());
             Assert.True(PlayerLoop.RunUntil(() => GloFu.isMenuScene, 600));
             Assert.Equal(ProgressPanelsV2.MenuScreen.GameOver, ProgressPanelsV2.instance.currentMenuScreen);
+            // the results' goal view tells the boss is defeated
+            GameOverPanel results = null;
+            Assert.True(PlayerLoop.RunUntil(() => (results = (GameOverPanel)MenuPanels.instance.getInstance(Gval.MENUPANEL.GameOverPanel)) != null && results.infoView.progressLayout.gameObject.activeSelf, 100));
+            Assert.Equal(Loc.getString(Loc.ID.ui_text_boss_defeated), results.infoView.progressLayout.GetChild(1).GetComponent<LocalizationUIElement>().text);
             long koins = ScoreCounter.instance.playerCoins;
             Game.Quit();
             Assert.Empty(PlayerLoop.Exceptions);

@@ -82,6 +82,7 @@ namespace Tests
             InfoView goals = gameOver.infoView;
             Assert.True(goals.goalView.gameObject.activeInHierarchy);
             Assert.False(goals.skipButton.gameObject.activeSelf);
+            Assert.Equal(Loc.getString(Loc.ID.ui_text_completed), goals.progressText.text);   // its goals passed
             Assert.Equal(Loc.ID.ui_text_continue, goals.continueButton.GetChild(0).GetComponent<LocalizationUIElement>().id);
             Assert.False(gameOver.TVButton.gameObject.activeSelf);   // no ad offer (multiplyEarnedKoins): the ad service never has an ad
 
@@ -151,8 +152,10 @@ namespace Tests
             Assert.Null(Open<LevelUpPanel>(Gval.MENUPANEL.LevelUpPanel));
             Assert.Equal(1, ScoreCounter.instance.playerLevel.level);
 
-            // the goal view's continue goes back to the map
-            Click(Open<GameOverPanel>(Gval.MENUPANEL.GameOverPanel).infoView.continueButton);
+            // the goal view tells the level's goals are still to do; its continue goes back to the map
+            InfoView goals = Open<GameOverPanel>(Gval.MENUPANEL.GameOverPanel).infoView;
+            Assert.Equal(Loc.getString(Loc.ID.ui_text_in_progress), goals.progressText.text);
+            Click(goals.continueButton);
             Assert.Equal(ProgressPanelsV2.MenuScreen.LevelSelect, ProgressPanelsV2.instance.currentMenuScreen);
             PlayerLoop.Run(5);
             Assert.False(MenuPanels.instance.isPanelActive(Gval.MENUPANEL.GameOverPanel));
