@@ -61,7 +61,7 @@ namespace Start
         }
 
         // A gift dropped in the level: it lands on the ground and gives the player who runs into it
-        // the helper of its type (GiftIngame.myGiftType, set by whoever drops it).
+        // the helper of its type (GiftIngame.myGiftType, set by MainController.dropGift).
         static GameObject Gift()
         {
             GameObject go = Obj("GiftIngame", null, typeof(Rigidbody), typeof(BoxCollider));
