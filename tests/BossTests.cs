@@ -138,6 +138,10 @@ namespace Tests
             Assert.Empty(UnityEngine.Object.FindObjectsOfType<turkeyShooter>());
             Assert.True(PlayerLoop.RunUntil(() => GloFu.isMenuScene, 600));
             Assert.Equal(ProgressPanelsV2.MenuScreen.GameOver, ProgressPanelsV2.instance.currentMenuScreen);
+            // the results' goal view tells the boss is defeated
+            GameOverPanel results = null;
+            Assert.True(PlayerLoop.RunUntil(() => (results = (GameOverPanel)MenuPanels.instance.getInstance(Gval.MENUPANEL.GameOverPanel)) != null && results.infoView.progressLayout.gameObject.activeSelf, 100));
+            Assert.Equal(Loc.getString(Loc.ID.ui_text_boss_defeated), results.infoView.progressLayout.GetChild(1).GetComponent<LocalizationUIElement>().text);
             long koins = ScoreCounter.instance.playerCoins;
             Game.Quit();
             Assert.Empty(PlayerLoop.Exceptions);
@@ -300,6 +304,12 @@ namespace Tests
             // at 100 stage three: the second gate blows, a last volley, and it sinks: the gentleman is the boss
             Assert.Null(lc.GetComponent<StageHandler_ArcticBoss_StageTwo>());
             Assert.True(GameObject.Find("IceGate2").GetComponent<ExplodingGate>().setToExplode);
+            // beaten, its bar stays where it was: a rock on the sinking hull no longer moves it
+            Assert.True(sub.killed);
+            Material bar = Gval.mainCamScript.icons.hpBarBoss.material;
+            float fill = bar.GetFloat("_fillAmount");
+            Kick(sub);
+            Assert.Equal(fill, bar.GetFloat("_fillAmount"));
             Assert.True(PlayerLoop.RunUntil(() => sub == null, 500));
             Assert.Equal("Gentleman", lc.theBoss.name);
             Assert.Empty(PlayerLoop.Exceptions);
