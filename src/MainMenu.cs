@@ -196,6 +196,7 @@ public class MainMenu : MonoBehaviour
 				{
 					Database.Job jobLoadScore = DatabaseEscape.instance.loadLocalScores(theme.theme, theme.levels[l].levelID);
 					DatabaseEscape.instance.executeAsync(jobLoadScore);
+					DatabaseEscape.instance.executeAsync(DatabaseEscape.instance.loadOnlineScores(theme.theme, theme.levels[l].levelID));
 						
 					// search for last level database operation
 					if (l == (theme.levels.Length - 1))

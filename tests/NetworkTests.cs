@@ -146,7 +146,8 @@ namespace Tests
             StartToMenu();
             Assert.True(RunUntil(() => PacketHandlerEscape.instance.canSendPackets()));
             PlayAndEndRun(4f);
-            DatabaseEscape.LocalScore record = DatabaseEscape.instance.dictLocalScores[new KeyValuePair<ThemeInfo.THEME, short>(ThemeInfo.THEME.FOREST, 1)][0];
+            var level = new KeyValuePair<ThemeInfo.THEME, short>(ThemeInfo.THEME.FOREST, 1);
+            DatabaseEscape.LocalScore record = DatabaseEscape.instance.dictLocalScores[level][0];
             Assert.True(record.score > 0f);
 
             // queued, the record goes up while the player is back in the menu, once the connection shows life (the next ping)
@@ -165,11 +166,20 @@ namespace Tests
             PlayerLoop.Run(5);
             Tap(Array.Find(UnityEngine.Object.FindObjectsOfType<MouseDownMethodCall>(), b => b.arg2 == Loc.ID.button_highscores));
             Assert.Equal(ProgressPanelsV2.MenuScreen.Highscore, ProgressPanelsV2.instance.currentMenuScreen);
-            Assert.True(RunUntil(() => DatabaseEscape.instance.dictOnlineScores.ContainsKey(new KeyValuePair<ThemeInfo.THEME, short>(ThemeInfo.THEME.FOREST, 1))));
+            Assert.True(RunUntil(() => DatabaseEscape.instance.dictOnlineScores.TryGetValue(level, out var online) && online.numScores == 2));
             PacketHandlerEscape.HighscoreList list = PacketHandlerEscape.instance.getHighscoreList(ThemeInfo.THEME.FOREST, 1);
             list.generateList(true, true);
             Assert.Equal(new[] { "RIVAL", Account.name }, list.listHighscores.ConvertAll(h => h.name).ToArray());
             Assert.Equal(new[] { 500f, record.score }, list.listHighscores.ConvertAll(h => h.score).ToArray());
+            Assert.Empty(PlayerLoop.Exceptions);
+            Quit();
+
+            // the next start loads the saved online list back with the local scores, before any request
+            StartToMenu();
+            Assert.True(RunUntil(() => DatabaseEscape.instance.dictOnlineScores.TryGetValue(level, out var online) && online.numScores == 2));
+            list = PacketHandlerEscape.instance.getHighscoreList(ThemeInfo.THEME.FOREST, 1);
+            list.generateList(true, true);
+            Assert.Equal(new[] { "RIVAL", Account.name }, list.listHighscores.ConvertAll(h => h.name).ToArray());
             Assert.Empty(PlayerLoop.Exceptions);
         }
 
