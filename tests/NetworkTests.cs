@@ -172,6 +172,7 @@ namespace Tests
             Assert.Equal(new[] { "RIVAL", Account.name }, list.listHighscores.ConvertAll(h => h.name).ToArray());
             Assert.Equal(new[] { 500f, record.score }, list.listHighscores.ConvertAll(h => h.score).ToArray());
             Assert.Empty(PlayerLoop.Exceptions);
+            Assert.True(RunUntil(() => DatabaseEscape.instance.allWritesDone));
             Quit();
 
             // the next start loads the saved online list back with the local scores, before any request
