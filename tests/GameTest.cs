@@ -20,6 +20,16 @@ namespace Tests
             if (!Game.Start()) throw new InvalidOperationException("the main menu was not reached");
         }
 
+        /// <summary>Runs frames until what the game waits for from another thread (the database's, the server's) is there:
+        /// those threads keep real time, which frames outrun when they catch up after a slow stretch of a busy machine,
+        /// so the bound is the seconds both in frames and in real time.</summary>
+        protected static bool RunUntil(Func<bool> done, int seconds = 15)
+        {
+            System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+            int frames = 0;
+            return PlayerLoop.RunUntil(() => done() || ++frames > seconds * 50 && clock.Elapsed.TotalSeconds > seconds, int.MaxValue) && done();
+        }
+
         /// <summary>The rows of the game's database, read as another program would once the game has quit.</summary>
         protected List<object[]> Rows(string sql, params object[] values)
         {

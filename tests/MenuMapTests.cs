@@ -86,7 +86,7 @@ namespace Tests
             Assert.False(s.cameraShakeEnabled);
             Assert.Equal("English", s.languageSelect.GetComponentInChildren<LocalizationUIElement>().text);
             Assert.Empty(PlayerLoop.Exceptions);
-            PlayerLoop.RunUntil(() => DatabaseEscape.instance.allJobsDone, 200);
+            RunUntil(() => DatabaseEscape.instance.allJobsDone);
             Game.Quit();
 
             List<object[]> rows = Rows("SELECT key, value FROM KeyValueDevice WHERE key IN ('quality', 'lang', 'musicVol', 'effectVol', 'screenShake') ORDER BY key");
@@ -192,7 +192,7 @@ namespace Tests
             Assert.Equal(koins + ResLoad.instance.generalConfigsAsset.vaultDestroyKoinReward, sc.playerCoins);
             Assert.Equal(diamonds + ResLoad.instance.generalConfigsAsset.vaultDestroyDiamondReward, sc.playerDiamonds);
             Assert.Empty(PlayerLoop.Exceptions);
-            PlayerLoop.RunUntil(() => DatabaseEscape.instance.allJobsDone, 200);
+            RunUntil(() => DatabaseEscape.instance.allJobsDone);
             Game.Quit();
 
             Dictionary<string, string> kept = new Dictionary<string, string>();

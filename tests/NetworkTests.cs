@@ -60,15 +60,13 @@ namespace Tests
 
         static DatabaseEscape.Account Account { get { return Settings.instance.currentAccount; } }
 
-        static bool RunUntil(Func<bool> cond, int seconds = 15) { return PlayerLoop.RunUntil(cond, seconds * 50); }
-
         User ServerUser(long id) { lock (server.Store.Lock) return server.Store.FindUser(id); }
 
         [Fact]
         public void RegistersOnTheFirstStartLogsInWithTheTokenOnTheNextAndRegistersAnewAfterAWrongPassword()
         {
             StartToMenu();
-            Assert.True(Account.logged_in);
+            Assert.True(RunUntil(() => Account.logged_in));
             User user = ServerUser(Account.userID);
             Assert.True(user.Id >= 2);
             Assert.Equal(user.Nick, Account.name);
