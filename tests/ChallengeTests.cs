@@ -11,24 +11,13 @@ namespace Tests
     {
         static MenuPanelBase Panel(Gval.MENUPANEL panel) { return MenuPanels.instance.getInstance(panel); }
 
-        // The forest's first level played from the map with the bear until the clock passes the seconds, then
-        // the character falls off the level and the continue offer is declined: the results show.
-        static void PlayAndFall(float seconds)
-        {
-            Assert.True(Levels.Play(0, 0));
-            Assert.True(PlayerLoop.RunUntil(() => ScoreCounter.instance.clockedTime >= seconds, (int)(seconds * 50) + 500));
-            Gval.player.position = new Vector3(400f, 0f, 400f);
-            Assert.True(PlayerLoop.RunUntil(() => Gval.mainCamScript.icons.giveupButton.gameObject.activeInHierarchy, 100));
-            Gval.mainCamScript.icons.giveupButton.GetComponent<MouseDownMethodCall>().OnPointerClick(null);
-            Assert.True(PlayerLoop.RunUntil(() => GloFu.isMenuScene && Panel(Gval.MENUPANEL.GameOverPanel) != null, 300));
-            PlayerLoop.Run(5);
-        }
-
         [Fact]
         public void AChallengeCompletedInARunIsShownAfterTheGameOverPaidOnceAndKeptAfterARestart()
         {
             StartToMenu();
             PlayAndFall(16f);   // the bear's challenge 1 on Forest 1: 15 s of the clock; its challenge 2, 5 hits, stays open
+            Assert.True(PlayerLoop.RunUntil(() => Panel(Gval.MENUPANEL.GameOverPanel) != null, 300));
+            PlayerLoop.Run(5);
             ChallengeDonePanel done = (ChallengeDonePanel)Panel(Gval.MENUPANEL.ChallengeCompleted);
             Assert.NotNull(done);
             Assert.NotNull(Panel(Gval.MENUPANEL.GameOverPanel));
@@ -47,6 +36,8 @@ namespace Tests
             StartToMenu();
             Assert.Equal(koins + 50, ScoreCounter.instance.playerCoins);
             PlayAndFall(16f);
+            Assert.True(PlayerLoop.RunUntil(() => Panel(Gval.MENUPANEL.GameOverPanel) != null, 300));
+            PlayerLoop.Run(5);
             Assert.Null(Panel(Gval.MENUPANEL.ChallengeCompleted));
             Assert.Empty(ProgressPanelsV2.instance.latestCompletedChallenges);
             Game.Quit();

@@ -30,6 +30,18 @@ namespace Tests
             return PlayerLoop.RunUntil(() => done() || ++frames > seconds * 50 && clock.Elapsed.TotalSeconds > seconds, int.MaxValue) && done();
         }
 
+        /// <summary>Plays the forest's first level from the map until the clock passes the seconds, then the character
+        /// falls off the level and the continue offer is declined: GlobalController.gameEnded banks the run.</summary>
+        protected static void PlayAndFall(float seconds)
+        {
+            Assert.True(Levels.Play(0, 0));
+            Assert.True(PlayerLoop.RunUntil(() => ScoreCounter.instance.clockedTime >= seconds, (int)(seconds * 50) + 500));
+            Gval.player.position = new Vector3(400f, 0f, 400f);
+            Assert.True(PlayerLoop.RunUntil(() => Gval.mainCamScript.icons.giveupButton.gameObject.activeInHierarchy, 100));
+            Gval.mainCamScript.icons.giveupButton.GetComponent<MouseDownMethodCall>().OnPointerClick(null);
+            Assert.True(PlayerLoop.RunUntil(() => GloFu.isMenuScene, 300));
+        }
+
         /// <summary>The rows of the game's database, read as another program would once the game has quit.</summary>
         protected List<object[]> Rows(string sql, params object[] values)
         {
