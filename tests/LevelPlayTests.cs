@@ -65,8 +65,10 @@ namespace Tests
             Assert.True(PlayerLoop.RunUntil(() => (arrow = Array.Find(UnityEngine.Object.FindObjectsOfType<ProjectileController>(), p => p.shotBy == hunter.transform && !float.IsNaN(p.timeSinceFired))) != null, 600));
             Assert.Null(arrow.transform.parent);
             Assert.Equal(1, ScoreCounter.instance.analytic.num_projectilesShot);
-            // it flies into the character: the character is hurt, the arrow goes back to the pool
-            Assert.True(PlayerLoop.RunUntil(() => Vector3.Distance(arrow.transform.position, Gval.playerController.shootTarget.bounds.center) < 1.5f, 100));
+            // it flies into the character (or, where its aim's dispersion made it miss, one of the hunter's next arrows):
+            // the character is hurt, the arrow goes back to the pool
+            Assert.True(PlayerLoop.RunUntil(() => (arrow = Array.Find(UnityEngine.Object.FindObjectsOfType<ProjectileController>(), p => p.shotBy == hunter.transform && !float.IsNaN(p.timeSinceFired)
+                && Vector3.Distance(p.transform.position, Gval.playerController.shootTarget.bounds.center) < 1.5f)) != null, 500));
             float health = Health;
             arrow.SendMessage("OnTriggerEnter", Gval.player.Find("KillCheck").GetComponent<Collider>());
             Assert.InRange(health - Health, 7f, 9f);   // 15 × the damage reduction of the first seconds
