@@ -37,21 +37,8 @@ namespace Tests
             Environment.SetEnvironmentVariable("GAME_SERVER_PORT", server.TcpPort.ToString());
         }
 
-        // The game marks its database jobs done when the menu collects them (DatabaseEscape.Update); a job left undone
-        // runs again from its finalizer on whatever database is open then (Database.Job.~Job). A test's game has its
-        // last jobs collected once it has quit, so that none lands in the next start's database.
-        static void Quit()
-        {
-            DatabaseEscape db = DatabaseEscape.instance;
-            Game.Quit();
-            List<Database.Job> done = new List<Database.Job>();
-            if (db != null) db.getFinishedJobs(ref done);
-            foreach (Database.Job job in done) job.done = 1;
-        }
-
         public override void Dispose()
         {
-            Quit();
             base.Dispose();
             server.Stop();
             foreach (string v in new[] { "GAME_NETWORK", "GAME_SERVER_HOST", "GAME_SERVER_PORT" }) Environment.SetEnvironmentVariable(v, null);
@@ -71,7 +58,7 @@ namespace Tests
             Assert.True(user.Id >= 2);
             Assert.Equal(user.Nick, Account.name);
             Assert.Equal(user.Token, Account.loginToken);
-            Quit();
+            Game.Quit();
 
             StartToMenu();
             Assert.Equal(user.Id, Settings.instance.currentUserID);
@@ -159,12 +146,12 @@ namespace Tests
             Assert.Equal(new[] { 500f, record.score }, list.listHighscores.ConvertAll(h => h.score).ToArray());
             Assert.Empty(PlayerLoop.Exceptions);
             Assert.True(RunUntil(() => DatabaseEscape.instance.allWritesDone));
-            Quit();
+            Game.Quit();
 
-            // the next start loads the saved online list back with the local scores, before any request (at times
-            // the saved rows are gone by then, which is not understood yet: the test checks the load, not its rows)
+            // the next start loads the saved online list back with the local scores, before any request
             StartToMenu();
             Assert.True(RunUntil(() => DatabaseEscape.instance.dictOnlineScores.ContainsKey(level)));
+            Assert.Equal(2, DatabaseEscape.instance.dictOnlineScores[level].numScores);
             Assert.Empty(PlayerLoop.Exceptions);
         }
 
@@ -179,7 +166,7 @@ namespace Tests
             Assert.True(RunUntil(() => ghost() != null));
             Assert.Equal(new byte[] { 1, 1 }, new[] { ghost().Theme, ghost().Level });
             Assert.True(ghost().Snaps.Length >= 7 && ghost().Events.Length >= 1); // a snapshot every 5 s; the fall
-            Quit();
+            Game.Quit();
 
             // another player, on another device, searches an opponent as the multiplayer panel does
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath + "-second");
@@ -209,7 +196,7 @@ namespace Tests
             }
             finally
             {
-                Quit();
+                Game.Quit();
                 try { Directory.Delete(dataPath + "-second", true); } catch (IOException) { }
             }
         }

@@ -48,7 +48,9 @@ namespace Start
         {
             FreshStatics();
             // what a game started before in this process left behind ends with it, as at the end of a process:
-            // a database job's finalizer runs it on the open database, and none is open yet
+            // a database job's finalizer runs it on the open database, and none is open yet (the engine's loop
+            // lets go of the old game's objects first, so that none keeps its jobs for a later collection)
+            PlayerLoop.Reset();
             GC.Collect();
             GC.WaitForPendingFinalizers();
             return Scenes.LoadFirstScene();
