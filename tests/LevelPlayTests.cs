@@ -71,7 +71,7 @@ namespace Tests
                 && Vector3.Distance(p.transform.position, Gval.playerController.shootTarget.bounds.center) < 1.5f)) != null, 500));
             float health = Health;
             arrow.SendMessage("OnTriggerEnter", Gval.player.Find("KillCheck").GetComponent<Collider>());
-            Assert.InRange(health - Health, 7f, 9f);   // 15 × the damage reduction of the first seconds
+            Assert.Equal((float)(int)(15f * Gval.mainContScript.dmgReceiveReduce), health - Health);   // 15 × the damage reduction, which grows with the run's time
             Assert.False(arrow.GetComponent<ObjectGlobalInfo>().active);
 
             // the character runs into the hunter: knocked out into its ragdoll, koins fly, the hit counts (a clone's burst may have counted one)
