@@ -13,10 +13,9 @@ namespace Start
     {
         public const string Boot = "Boot", Menu = "init";
 
-        /// <summary>Resets the engine stand-in, lists the scenes and prefabs, and builds the first scene.</summary>
+        /// <summary>Lists the scenes and prefabs, and builds the first scene (on an engine stand-in that Game.Load has reset).</summary>
         public static Init LoadFirstScene()
         {
-            PlayerLoop.Reset();
             // the project's layers (Unity keeps them in the project settings)
             string[] layers = { "Terrain", "Enemy", "Projectile", "Water", "Player", "Ragdoll", "Consumable", "damobj", "Part", "VehicleBody" };
             int[] numbers = { 8, 9, 10, 4, 12, 13, 14, 15, 16, 17 };
