@@ -24,22 +24,23 @@ public class ApplicationReloader : MonoBehaviour
 
         if (DatabaseEscape.instance != null)
             DatabaseEscape.instance.OnApplicationQuit();
-        if (ResLoad.instance != null)
-            ResLoad.instance.clearInstance();
-        if (ScoreCounter.instance != null)
-            ScoreCounter.instance.clearInstance();
+        // the singletons are cleared once the menu is torn down: its objects' OnDisable/OnDestroy, run at the
+        // end of this frame, still read them (the map's star holders apply a reveal under way)
+        ResLoad resLoad = ResLoad.instance;
+        ScoreCounter scoreCounter = ScoreCounter.instance;
         if (MainMenu.instance != null)
-        {
             Destroy(MainMenu.instance.gameObject);
-            MainMenu.instance = null;
-        }
         if (GlobalController.instance != null)
-        {
             Destroy(GlobalController.instance.gameObject);
-            GlobalController.instance = null;
-        }
         yield return null;
 
+        // destroyed by now, which Unity's == counts as null: the references themselves are checked
+        if ((object)resLoad != null)
+            resLoad.clearInstance();
+        if ((object)scoreCounter != null)
+            scoreCounter.clearInstance();
+        MainMenu.instance = null;
+        GlobalController.instance = null;
         SceneManager.LoadScene(0);
 
         while (Init.instance == null)

@@ -89,9 +89,12 @@ namespace Tests
             Assert.Equal(4, save.Unlocks.Split('|').Length);
             Assert.Equal(save.TimeStamp.ToString(), Settings.getSettingUser(DatabaseEscape.KeyValueUser.saveTimeStamp));
 
-            // another device saved later: the client's next login gets that save, restores it and reloads
+            Game.Quit();
+
+            // another device saved later: the next start's login gets that save, restores it and reloads while the
+            // map's nodes still reveal their stars
             lock (server.Store.Lock) { save.Koins = 98765; save.Diamonds = 55; save.TimeStamp = DateTime.UtcNow.Ticks; }
-            PlayerLoop.SendToAll("OnApplicationPause", false);
+            Game.Load();
             Assert.True(RunUntil(() => ApplicationReloader.instance != null));
             Assert.True(RunUntil(() => ApplicationReloader.instance == null && Game.MenuShown(), 60));
             Assert.Equal(98765, ScoreCounter.instance.playerCoins);
