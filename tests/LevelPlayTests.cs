@@ -219,10 +219,11 @@ namespace Tests
             Vector3 start = Gval.levelController.transform.position;
             Collider wall = new GameObject("ArenaWall", typeof(BoxCollider)).GetComponent<Collider>();
             Dictionary<Rigidbody, float> limits = new Dictionary<Rigidbody, float>();
-            int side = 0, knockedOut = 0; string ended = "";
+            int side = 0, knockedOut = 0; bool hitGoalPassed = false; string ended = "";
             Assert.True(PlayerLoop.RunUntil(() =>
             {
                 if (GloFu.isMenuScene) return true;
+                hitGoalPassed |= ScoreCounter.instance.completedGoalsDuringGameplay.Contains(Gval.CHALLENGETYPE.HitEnemies);
                 ended = " at " + ScoreCounter.instance.clockedTime + " s, health " + Gval.playerController.myGlobInfo.Health;
                 ObjectGlobalInfo hunter = null;
                 foreach (ObjectGlobalInfo e in ResLoad.instance.activeEnemies.ToArray())
@@ -246,22 +247,23 @@ namespace Tests
                         hunter = e;
                 }
                 if (hunter == null || Gval.playerController.killed) { side = Steer(side, 0); return false; }
-                // the character runs into the nearest hunter where their bodies meet
+                // the character runs into the nearest hunter where their bodies meet, which knocks it out
                 Vector3 to = hunter.transform.position - Gval.player.position;
                 to.y = 0f;
                 if (to.magnitude < 1.5f)
                 {
                     Collide(hunter, Gval.playerController, Gval.playerController.myRigidbody.velocity);
-                    knockedOut++;
+                    if (!hunter.active) knockedOut++;
                 }
                 float angle = Vector3.SignedAngle(Gval.player.forward, to, Vector3.up);
                 side = Steer(side, angle < -10f ? -1 : angle > 10f ? 1 : 0);
                 return false;
             }, 6000));
             Input.SetTouches();
-            // the clock's 10 s, then three hunters knocked out: the run ends by itself, passed, with the level up
+            // the clock's 10 s, then the hit goal passed by the game's knockouts, the character's contacts among them
+            // (others count too: a clone's burst, a projectile): the run ends by itself, passed, with the level up
             // (after the challenge panel, accepted once its rows are paid, where the run completed one of the bear's)
-            Assert.True(knockedOut >= 3, knockedOut + " knocked out, the run left" + ended);
+            Assert.True(hitGoalPassed && knockedOut > 0, knockedOut + " knocked out by the character, the hit goal passed: " + hitGoalPassed + ", the run left" + ended);
             ChallengeDonePanel done = null;
             Assert.True(PlayerLoop.RunUntil(() => MenuPanels.instance.getInstance(Gval.MENUPANEL.LevelUpPanel) != null
                 || (done = (ChallengeDonePanel)MenuPanels.instance.getInstance(Gval.MENUPANEL.ChallengeCompleted)) != null, 500));
