@@ -163,9 +163,10 @@ namespace Tests
             Assert.True(PlayerLoop.RunUntil(() => hunter.aiMover.speed == 6f, 100));
 
             // the slime totem puts out groups of slimes; one that jumps at the character hurts it and bursts
+            // (one that has not jumped yet: the stand-in has no gravity or ground, so a slime that jumped flies on)
             Slime_entity slime = null;
-            Assert.True(PlayerLoop.RunUntil(() => (slime = UnityEngine.Object.FindObjectOfType<Slime_entity>()) != null, 300));
-            Assert.True(PlayerLoop.RunUntil(() => slime._state == SlimeController.State.Patrolling, 200));
+            Assert.True(PlayerLoop.RunUntil(() => (slime = Array.Find(UnityEngine.Object.FindObjectsOfType<Slime_entity>(),
+                s => s._state == SlimeController.State.Patrolling && s.GetComponent<Rigidbody>().velocity == Vector3.zero)) != null, 600));
             Gval.player.position = slime.transform.position - Gval.player.forward * 8f;   // running at it
             Assert.True(PlayerLoop.RunUntil(() => slime._state == SlimeController.State.Attacking, 100));
             float health = Health;
@@ -182,9 +183,9 @@ namespace Tests
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<ExplodeObject>());
 
             // the spawn totem's clones swell and charge (their hunter's own steering off); one that runs into the character bursts and hurts it
+            // (the first that charges: another's burst or the character may knock one out before it does)
             Enemy_Totem_Clone clone = null;
-            Assert.True(PlayerLoop.RunUntil(() => (clone = UnityEngine.Object.FindObjectOfType<Enemy_Totem_Clone>()) != null, 300));
-            Assert.True(PlayerLoop.RunUntil(() => !clone.GetComponent<Enemy>().enabled, 300));
+            Assert.True(PlayerLoop.RunUntil(() => (clone = Array.Find(UnityEngine.Object.FindObjectsOfType<Enemy_Totem_Clone>(), c => !c.GetComponent<Enemy>().enabled)) != null, 600));
             clone.transform.position = Gval.player.position + Gval.player.forward * 2f;
             health = Health;
             Collider bear = Gval.player.GetComponent<Collider>();
