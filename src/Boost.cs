@@ -577,7 +577,7 @@ public class Boost : MonoBehaviour
             if (boostModel == null)
             {
                 boostModel = (Transform)Object.Instantiate(boost.boostModel, myTransform.position, Quaternion.identity);
-                Destroy(boostModel.gameObject, generalEndTime - Time.time);
+                Destroy(boostModel.gameObject, generalEndTime);
 
             }
             boostModel.position = new Vector3(myTransform.position.x, myTransform.position.y + 0.3f, myTransform.position.z);
@@ -592,7 +592,8 @@ public class Boost : MonoBehaviour
             yield return null;
         }
         // delete the instance after the charge has ended.
-        Destroy(boostModel.gameObject);
+        if (boostModel != null)
+            Destroy(boostModel.gameObject);
 
         Gval.playerController.rotationSpeed = origRot;
         Gval.playerController.rotationSpeedMax = origMaxRot;
@@ -892,7 +893,7 @@ public class Boost : MonoBehaviour
             {
                 // The model is recreated if it disappears before the countdown ends.
                 boostModel = (Transform)Instantiate(boost.boostModel, myTransform.position, Quaternion.identity);
-                Destroy(boostModel.gameObject, generalEndTime - Time.time);
+                Destroy(boostModel.gameObject, generalEndTime);
             }
             yield return null;
         }
