@@ -226,12 +226,12 @@ public class BoostInfoAsset : ScriptableObject
 
 		/// <summary>
 		/// The icon name is boostName, an underscore and a number: currLevel 0 in range gives "_1",
-		/// while an out-of-range currLevel uses Length - 1.
+		/// while an out-of-range currLevel uses Length, the top level's number.
 		/// </summary>
 		public Sprite getBoostIcon()
 		{
 			if (currLevel > boostLevels.Length - 1)
-				return GloFu.getCharacterBoostImage (boostName.ToString () + "_" + (boostLevels.Length - 1));
+				return GloFu.getCharacterBoostImage (boostName.ToString () + "_" + boostLevels.Length);
 			return GloFu.getCharacterBoostImage(boostName.ToString() + "_" + (currLevel + 1));
 		}
 
