@@ -21,6 +21,8 @@ public class Boost_throwobject : MonoBehaviour {
 
 	void OnTriggerEnter(Collider other)
 	{
+		if (!moveObject)
+			return;
 		if (other.gameObject.layer == LayerMask.NameToLayer ("Part")) {
 			if (other.CompareTag ("Vehicle")) {
 				Vehicle v = null;
@@ -41,6 +43,8 @@ public class Boost_throwobject : MonoBehaviour {
 	}
 	void OnCollisionEnter(Collision collision)
 	{
+		if (!moveObject)
+			return;
 		Transform other = collision.transform;
 		if (other.gameObject.layer == LayerMask.NameToLayer ("Part") || other.gameObject.layer == LayerMask.NameToLayer ("VehicleBody")) {
 			if (other.CompareTag ("Vehicle")) {
