@@ -151,7 +151,8 @@ namespace CS.Boss
 
         void FixedUpdate() {
             actualSpeed = ((myTransform.position - previousSpot).magnitude / (Time.fixedDeltaTime * GlobalController.timeScale));
-            myAudioSource.volume = 0.3f + actualSpeed / 10f;
+            if (myAudioSource != null)
+                myAudioSource.volume = 0.3f + actualSpeed / 10f;
             //clamp these
             if (actualSpeed > 11f)
                 actualSpeed = 11f;
@@ -326,6 +327,7 @@ namespace CS.Boss
                 else {
                     //boss fight on hold
                     StopCoroutine("chargeRoutine");
+                    chargeSpeedEnabled = false;
                     speedInc = 1.5f;
                     if (myBehaviour != EXCAVATORBOSSBEHAVIOURS.STARTPOSITION) {
                         reset();
@@ -419,6 +421,8 @@ namespace CS.Boss
             }
             myBehaviour = EXCAVATORBOSSBEHAVIOURS.REST;
             stamina = 0f;
+            chargeSpeedEnabled = false;
+            chargeSpeed = 1f;
             exhaust.Stop();
         }
 
