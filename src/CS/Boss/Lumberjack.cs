@@ -178,6 +178,10 @@ namespace CS.Boss
                     camppointIndex = 0;
                 }
                 myTransform.rotation = Quaternion.Slerp(myTransform.rotation, Quaternion.LookRotation(camppoints[camppointIndex].position - myTransform.position), Time.deltaTime * turnspeed * 0.8f);
+                if (sweatEffect != null)
+                {
+                    Destroy(sweatEffect.gameObject);
+                }
                 myBehaviourProperty = LUMBERJACKBOSSBEHAVIOURS.IDLE;
                 stamina = 5f;
                 if (takingDmg)
