@@ -355,6 +355,10 @@ public class MadamMainControl : MonoBehaviour {
                 currentBehaviour != MADAMBEHAVIOURTYPE.FIRE_GATLING_GUN && 
                 currentBehaviour != MADAMBEHAVIOURTYPE.RELOADING) 
             {
+                if (sweatEffect != null)
+                {
+                    Destroy(sweatEffect.gameObject);
+                }
                 currentBehaviourProperty = MADAMBEHAVIOURTYPE.JUMPONPLATFORM;
 
             }
@@ -1073,15 +1077,15 @@ public class MadamMainControl : MonoBehaviour {
 			
 			//REPEAT ORIGINAL CALCULATION BUT CHANGING FROM LOW TO HIGH
             Vector3 slightLeadPosition = target + targetVelocity * distance * 4;
-            float slightAngle = arcFixedSpeed_angleHigh(jumpSpeed , _transform.position , targetLeadPosition );
+            float slightAngle = arcFixedSpeed_angleHigh(jumpSpeed , _transform.position , slightLeadPosition );
             float slightFlightTime = arcTravelTime(jumpSpeed , slightAngle , _transform.position , target );
             if( targetVelocity != Vector3.zero )
 	        {
 		        for( int i = 0 ; i < 5 ; i ++ )
 		        {
-			        slightLeadPosition = target + targetVelocity * flighttime;
-			        slightAngle = arcFixedSpeed_angleHigh(jumpSpeed , _transform.position , targetLeadPosition );
-			        slightFlightTime = arcTravelTime(jumpSpeed , angle , _transform.position , target );
+			        slightLeadPosition = target + targetVelocity * slightFlightTime;
+			        slightAngle = arcFixedSpeed_angleHigh(jumpSpeed , _transform.position , slightLeadPosition );
+			        slightFlightTime = arcTravelTime(jumpSpeed , slightAngle , _transform.position , target );
 		        }
 	        }
 
