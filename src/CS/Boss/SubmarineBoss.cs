@@ -129,7 +129,7 @@ namespace CS.Boss
                 rotationDir = Random.Range(-20f, 20f);
                 changeRotDirTime = Random.Range(2f, 6f);
             }
-            targetrotationDir = Mathf.Lerp(rotationDir, targetrotationDir, Time.deltaTime * 2f);
+            targetrotationDir = Mathf.Lerp(targetrotationDir, rotationDir, Time.deltaTime * 2f);
             myRigidbody.rotation = myRigidbody.rotation * Quaternion.Euler(0,targetrotationDir* Time.deltaTime,0f);
         }
 
