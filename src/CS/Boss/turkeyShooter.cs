@@ -210,9 +210,9 @@ namespace CS.Boss
 					Ray ray = new Ray(new Vector3(myTransform.position.x, targetPos.y, myTransform.position.z), dir);
 					RaycastHit hit;
 					
-					// Any hit on targetingMask within seeDistance means blocked. No hit means
-					// seen.
-					if (Physics.Raycast (ray, out hit, seeDistance, targetingMask)) {
+					// Any hit on targetingMask short of the player (and within seeDistance) means
+					// blocked. No hit means seen.
+					if (Physics.Raycast (ray, out hit, Mathf.Min(seeDistance, dir.magnitude), targetingMask)) {
 							seeTarget = false;
 					} else {
 						seeTarget = true;
@@ -310,7 +310,9 @@ namespace CS.Boss
 				if (isPlayerShot) {
 					ScoreCounter.instance.updateTimePool(ScoreCounter.TimeAddition.KnockoutNoBoost, 0f);
 					ScoreCounter.instance.updateChallengeScores(Gval.CHALLENGETYPE.HitEnemies, Gval.playerController.myGlobInfo.globalType, objGloInf.globalType, projectileHitBy);
-					ScoreCounter.instance.analytic.num_knockoutBoost++;
+					if (GlobalController.activeBoost != Gval.GLOBALTYPE.None) {
+						ScoreCounter.instance.analytic.num_knockoutBoost++;
+					}
 				}
 				
 				// The friendly-fire challenge is updated for every hit on this layer, whether or
