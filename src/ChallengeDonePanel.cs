@@ -107,9 +107,8 @@ public class ChallengeDonePanel : MenuPanelBase
                     {
                     if (cloth.offsetMin.y < 368)
                         {
-                        // The step equals Time.unscaledTime, for example 10 units per frame ten
-                        // seconds after startup; at 368 the cloth is destroyed.
-                        float newY = cloth.offsetMin.y + (20f * Time.unscaledTime) * 0.05f;
+                        // The step is 20 units each 0.05 s of real time; at 368 the cloth is destroyed.
+                        float newY = cloth.offsetMin.y + (20f * Time.unscaledDeltaTime) / 0.05f;
                         cloth.offsetMin = new Vector2(cloth.offsetMin.x, newY);
                         if (cloth.offsetMin.y >= 368)
                             {
@@ -128,7 +127,7 @@ public class ChallengeDonePanel : MenuPanelBase
                     {
                     // Uses the same step as the cloth; reaching 350 sets destroyPanel, which ends
                     // waitAcceptListenerPressed.
-                    float newY = ribbon.transform.localPosition.y + (20f * Time.unscaledTime) * 0.05f;
+                    float newY = ribbon.transform.localPosition.y + (20f * Time.unscaledDeltaTime) / 0.05f;
                     ribbon.transform.localPosition = new Vector2(ribbon.transform.localPosition.x, newY);
                     if (ribbon.transform.localPosition.y >= 350)
                         {
@@ -147,7 +146,7 @@ public class ChallengeDonePanel : MenuPanelBase
                 // when it lands and builds the list.
                 if (cloth.offsetMin.y > 0)
                     {
-                    float newY = cloth.offsetMin.y - (20f * Time.unscaledTime) * 0.05f;
+                    float newY = cloth.offsetMin.y - (20f * Time.unscaledDeltaTime) / 0.05f;
                     if (newY < 0)
                         {
                         newY = 0;
@@ -265,6 +264,11 @@ public class ChallengeDonePanel : MenuPanelBase
         private void showChallenges()
             {
             clothDown = true;
+
+            if (challengeLayouter == null)
+                {
+                return;
+                }
 
             int count = challengeLayouter.childCount;
             // The count is read once before the loop, and Destroy takes effect only at the end of
