@@ -11,8 +11,8 @@ using UnityEngine;
 public class ChallengeObject : MonoBehaviour {
 
     /// <summary>
-    /// Shared by all instances and never reset here, so each new object waits one frame longer than
-    /// the one before. The first checks every 51 frames and the third every 53.
+    /// Shared by all instances and never reset here. It sets each new object's starting frame count,
+    /// so every object checks every 50 frames but at a different offset.
     /// </summary>
     public static int instanceNum = 0;
 
@@ -49,7 +49,7 @@ public class ChallengeObject : MonoBehaviour {
         }
         instanceNum++;
 
-        framesUntilCheck += instanceNum;
+        frames = instanceNum % framesUntilCheck;
     }
 
     // Update is called once per frame
