@@ -1,8 +1,8 @@
 /*
  * Restarts the game in place (after a cloud save was restored): instantiated from
- * Resources/Prefabs/Menu/ApplicationReloader, it closes the database, tears down the persistent
- * menu hierarchy and the singletons, loads the boot scene again and stays alive (instance set, so
- * Init skips its logo wait) until Init has run the startup load once more.
+ * Resources/Prefabs/Menu/ApplicationReloader, it tears down the persistent menu hierarchy, then
+ * closes the database and clears the singletons, loads the boot scene again and stays alive
+ * (instance set, so Init skips its logo wait) until Init has run the startup load once more.
  */
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -22,10 +22,10 @@ public class ApplicationReloader : MonoBehaviour
     {
         yield return null;
 
-        if (DatabaseEscape.instance != null)
-            DatabaseEscape.instance.OnApplicationQuit();
-        // the singletons are cleared once the menu is torn down: its objects' OnDisable/OnDestroy, run at the
-        // end of this frame, still read them (the map's star holders apply a reveal under way)
+        // the database is closed and the singletons are cleared once the menu is torn down: its objects'
+        // OnDisable/OnDestroy, run at the end of this frame, still read them (the map's star holders apply a
+        // reveal under way and check which levels are unlocked)
+        DatabaseEscape database = DatabaseEscape.instance;
         ResLoad resLoad = ResLoad.instance;
         ScoreCounter scoreCounter = ScoreCounter.instance;
         if (MainMenu.instance != null)
@@ -35,6 +35,8 @@ public class ApplicationReloader : MonoBehaviour
         yield return null;
 
         // destroyed by now, which Unity's == counts as null: the references themselves are checked
+        if ((object)database != null)
+            database.OnApplicationQuit();
         if ((object)resLoad != null)
             resLoad.clearInstance();
         if ((object)scoreCounter != null)

@@ -80,6 +80,7 @@ public class ChallengeStarsOnMapHolder : MonoBehaviour
             stars[i].gameObject.SetActive(true);
         }
         targetedStarCount = count;
+        currentStarCount = count;
         if (challengeId == 999999 || challengeId == 999998)
         {
             checkAndUpdateBossLevelNodeGraphics(holderthemeInfo);
@@ -127,8 +128,8 @@ public class ChallengeStarsOnMapHolder : MonoBehaviour
         {
             return;
         }
-        // A badge is created only once, for a locked level; when a badge already exists, its
-        // object is destroyed instead.
+        // A badge is created only once, for a locked level; once the level is unlocked, an
+        // existing badge's object is destroyed instead.
         if (openStarCountHolder == null && !ProgressPanelsV2.isLevelUnlocked((int)themeInfo, levelId))
         {
             Transform transform = UnityEngine.Object.Instantiate(mapPathController.instance.levelOpenStarCount_prefab, base.transform.position, Quaternion.identity);
@@ -146,7 +147,7 @@ public class ChallengeStarsOnMapHolder : MonoBehaviour
             }
             openStarCountHolder = transform;
         }
-        else if (openStarCountHolder != null)
+        else if (openStarCountHolder != null && ProgressPanelsV2.isLevelUnlocked((int)themeInfo, levelId))
         {
             UnityEngine.Object.Destroy(openStarCountHolder.gameObject);
         }
@@ -219,6 +220,10 @@ public class ChallengeStarsOnMapHolder : MonoBehaviour
 
     private void checkAndUpdateBossLevelNodeGraphics(ThemeInfo.THEME themeInfo)
     {
+        if (goldenCompletionObj != null)
+        {
+            return;
+        }
         if (themeInfo == ThemeInfo.THEME.FOREST)
         {
             int num = ChallengeUpdater.instance.LEGACY_getCorrectLevelAchievementId(Gval.CHALLENGETYPE.DefeatForestBoss);
