@@ -138,6 +138,14 @@ public class CharacterUpgradePanel : MenuPanelBase
     /// </summary>
     private void setUnlockButton(bool isUnlocked)
     {
+        if (!upgradeButton.GetChild(1).gameObject.activeSelf)
+        {
+            upgradeButton.GetComponent<RectTransform>().localScale = upgradeButton.GetComponent<RectTransform>().localScale / 1.5f;
+        }
+        upgradeButton.GetChild(0).gameObject.SetActive(true);
+        upgradeButton.GetChild(1).gameObject.SetActive(true);
+        upgradeButton.gameObject.SetActive(true);
+
         if (!isUnlocked)
         {
             // A locked character's button sends ui_restricted_clicked with "player_char_locked";
@@ -524,7 +532,7 @@ public class CharacterUpgradePanel : MenuPanelBase
                  string[] nextBoostInfo = boost.getEffectInfo(boost.currLevel + 1);
 
                  float nextValueNum = -1;
-                 float.TryParse(nextBoostInfo[1], out nextValueNum);
+                 if (!float.TryParse(nextBoostInfo[1], out nextValueNum)) nextValueNum = -1;
 
                  if (nextValueNum != -1 && boost.hasNextLvl)
                  {
