@@ -73,6 +73,7 @@ public class DNSLookup {
           }
         }
       } catch (System.Exception) {
+        this.ticksEnd = DateTime.UtcNow.Ticks;
       }
       this.m_done = true;
     }
