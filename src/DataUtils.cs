@@ -84,14 +84,18 @@ public static class DataUtils {
   public static string intToString(int num) {
     int offset = 0;
     int pos = 0;
+    if (num < 0) {
+      buff[pos++] = '-';
+      offset = 1;
+    }
     if (num == 0) {
       buff[pos++] = '0';
     }
-    while (num > 0) {
-      buff[pos++] = (char)((num % 10) + 48);
+    while (num != 0) {
+      buff[pos++] = (char)(Math.Abs(num % 10) + 48);
       num /= 10;
     }
-    DataUtils.reverse<char>(ref DataUtils.buff, offset, pos);
+    DataUtils.reverse<char>(ref DataUtils.buff, offset, pos - offset);
     return new string(buff, 0, pos);
   }
 
