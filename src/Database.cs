@@ -196,6 +196,7 @@ public abstract class Database : MonoBehaviour {
 
     if (normalJobsCount != 0) {
       lock (this.listJobsWaiting) {
+        normalJobsCount = this.listJobsWaiting.Count;
         this.listCheckJobs.AddRange(this.listJobsWaiting);
         this.listJobsWaiting.Clear();
       }
@@ -203,6 +204,7 @@ public abstract class Database : MonoBehaviour {
 
     if (transactionJobsCount != 0) {
       lock (this.listJobsWaiting_transaction) {
+        transactionJobsCount = this.listJobsWaiting_transaction.Count;
         this.listCheckJobs_transaction.AddRange(this.listJobsWaiting_transaction);
         this.listJobsWaiting_transaction.Clear();
       }
@@ -234,6 +236,7 @@ public abstract class Database : MonoBehaviour {
             else {
               executeMultistage(subJob);
             }
+            subJob.done = 1;
           }
         }
         lock (this.listJobsDone) {
@@ -263,6 +266,7 @@ public abstract class Database : MonoBehaviour {
           this.executeMultistage(job);
         }
       }
+      job.done = 1;
       lock (this.listJobsDone) {
         this.listJobsDone.Add(job);
       }
