@@ -648,7 +648,7 @@ public class EffectCaster : MonoBehaviour
 				rockRigidBody.useGravity = false;
 				
 				rock.position = Gval.mainCamScript.transform.position;
-				rock.position = rock.position + Gval.mainCamScript.transform.TransformPoint (Vector3.right * 5);
+				rock.position = Gval.mainCamScript.transform.TransformPoint (Vector3.right * 5);
 				rock.localScale = rock.localScale * 0.75f;
 				rock.LookAt (instanceHuntersBase.position + Vector3.up * 2);
 								
