@@ -136,7 +136,7 @@ public class EffectHandler : MonoBehaviour
 					}
 					else
 					{
-						c.firingInterval = c.objGloInf.myCharacterInfo.firingInterval;
+						c.firingInterval *= effect.value;
 					}
 				}
 				break;
@@ -151,7 +151,7 @@ public class EffectHandler : MonoBehaviour
 					}
 					else
 					{
-						d.aiMover.speed = d.objGloInf.myCharacterInfo.speed;
+						d.aiMover.speed /= effect.value;
 					}
 				}
 				break;
