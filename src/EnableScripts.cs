@@ -15,7 +15,9 @@ public class EnableScripts : MonoBehaviour {
 	}
 
     void OnCollisionEnter(Collision collision) {
-        enableScripts();
+        if (enableTime <= 0f) {
+            enableScripts();
+        }
     }
 
     void enableScripts() {
