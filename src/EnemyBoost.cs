@@ -37,7 +37,7 @@ public class EnemyBoost : MonoBehaviour {
 			enemyScript.myRigidbody.AddRelativeForce(Vector3.forward *  enemyScript.aiMover.getMoveSpeed()*2, ForceMode.Force);
 		}
 		
-		if(enemyScript.targetDistance < 4.0f && hittingPlayerTime < 0)
+		if(activeBoost != Gval.ATTACKTYPE.UNDEFINED && enemyScript.targetDistance < 4.0f && hittingPlayerTime < 0)
 		{
 			if(enemyScript.anim.GetBool("charge"))
             {
@@ -124,7 +124,7 @@ public class EnemyBoost : MonoBehaviour {
     {
 		enemyScript.enabled = true;
 		enemyScript.aiMover.enabled = true;
-		enemyScript.objGloInf.extraTransforms[0].GetComponent<ParticleSystem>().Pause();
+		enemyScript.objGloInf.extraTransforms[0].GetComponent<ParticleSystem>().Stop();
 		activeBoost = Gval.ATTACKTYPE.UNDEFINED;
 		StopAllCoroutines();
 	}
