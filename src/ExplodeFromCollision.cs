@@ -7,6 +7,7 @@ public class ExplodeFromCollision : MonoBehaviour {
 	Transform myTransform;
 	[System.NonSerialized]
 	ObjectGlobalInfo objGloInf; 
+	bool hasExploded = false;
 
     void Start ()
     {
@@ -47,6 +48,11 @@ public class ExplodeFromCollision : MonoBehaviour {
 	
 	void explodeObject ()
     {
+		if(hasExploded)
+        {
+			return;
+		}
+		hasExploded = true;
 		if(explosionEffectLevel == 1)
         {
 			GloFu.PlayEffectAsset(myTransform.position, ResLoad.instance.effAssets.boomEffect);
