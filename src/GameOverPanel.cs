@@ -35,6 +35,7 @@ public class GameOverPanel : MenuPanelBase {
 	public bool firstTimeAchievementDone;
 	
 	Animation koinBagAnim;
+	Material resultShareMat;
 
 	public override void init () {
 		Transform prefab = Resources.Load<Transform>("Prefabs/Menu/InfoView");
@@ -210,9 +211,9 @@ public class GameOverPanel : MenuPanelBase {
 	public void watchAdToDoubleEarnedKoins(){
 		updateKoinText = false;
 		TVButton.GetComponent<Animation>().Stop();
-		TVButton.GetComponent<Image>().material.color = new Color32(255, 255, 255, 128);
+		TVButton.GetComponent<Image>().color = new Color32(255, 255, 255, 128);
 		Bubble.GetComponent<Animation>().Stop();
-		Bubble.GetComponent<Image>().material.color = new Color32(255, 255, 255, 128);
+		Bubble.GetComponent<Image>().color = new Color32(255, 255, 255, 128);
 		TVButton.GetComponent<MouseDownMethodCall>().enabled = false;
 
 		ProgressPanelsV2.instance.watchAd("Game_Over");
@@ -279,7 +280,10 @@ public class GameOverPanel : MenuPanelBase {
 		resultPic.gameObject.SetActive(true);
 		facebookShareRect.gameObject.SetActive(true);
 		if(!Settings.instance.currentAccount.logged_in){
-			Material mat = new Material(ProgressPanelsV2.instance.grayscaleMaterial);
+			if(resultShareMat == null){
+				resultShareMat = new Material(ProgressPanelsV2.instance.grayscaleMaterial);
+			}
+			Material mat = resultShareMat;
 			mat.SetInt("_StencilComp", 0);
 			mat.SetInt("_StencilWriteMask", 0);
 			mat.SetFloat("_grayscale", 1f);
