@@ -40,7 +40,7 @@ public class rotateTowardsTarget: MonoBehaviour
 			// InverseTransformPoint puts the target in local space, so x is its sideways offset; a
 			// target at local (2, 0, 10) gives 2 < 3, so it is cleared and the same frame already
 			// turns toward the player.
-			float xDiff = Mathf.Abs(myTransform.InverseTransformPoint(target.position).x);
+			float xDiff = target != null ? Mathf.Abs(myTransform.InverseTransformPoint(target.position).x) : 0f;
 			if(xDiff < 3)
 			{
 				target = null;
@@ -322,7 +322,6 @@ public class spawnarea : MonoBehaviour
 		if(collider.transform.CompareTag("killcheck") && collapsable)
 		{
 			collapse(Gval.playerController.myGlobInfo.globalType);
-			GloFu.playAudioInSpot(myTransform.position,ResLoad.instance.returnAudioFile(ResLoad.SOUNDEFFCLIPS.game_effect_tentdown),2f);
 		}
 		if(collider.transform.CompareTag("ThrowRock") && collapsable)
 		{
