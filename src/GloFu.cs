@@ -460,7 +460,8 @@ public class GloFu : MonoBehaviour
 
 		var currentUserID = Settings.instance.currentUserID;
 
-		name = DatabaseEscape.instance.accountIdToName(currentUserID);
+		if (DatabaseEscape.instance != null)
+			name = DatabaseEscape.instance.accountIdToName(currentUserID);
 
 		if (DatabaseEscape.instance != null)
 		{
@@ -911,7 +912,7 @@ public class GloFu : MonoBehaviour
 				}
                 if (instances != null)
                 {
-					instances[i] = tempT;
+					instances.Add(tempT);
                 }
 			}
 		}
@@ -1622,7 +1623,7 @@ public class GloFu : MonoBehaviour
         Vector2 size = gridGroupRect.sizeDelta;
         size.y = totalHeight;
         gridGroupRect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, size.y);
-        scrollRectRect.horizontalNormalizedPosition = 0f;
+        scrollRectRect.verticalNormalizedPosition = 0f;
     }
 
     public static string parsePrice(string stringToParse)
@@ -1664,7 +1665,7 @@ public class GloFu : MonoBehaviour
     {
         TimeSpan t = TimeSpan.FromSeconds(seconds);
 
-        int totalMinutes = t.Minutes + t.Hours * 60;
+        int totalMinutes = (int)t.TotalMinutes;
         if (totalMinutes > 999)
             totalMinutes = 999;
 
