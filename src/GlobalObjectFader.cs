@@ -56,6 +56,14 @@ public class GlobalObjectFader : MonoBehaviour
         {
             FadeJob task = listJobs[i];
 
+            if (task.Target == null)
+            {
+                for (int j = 0; j < task.materials.Length; j++) Destroy(task.materials[j]);
+                listJobs.RemoveAt(i);
+                numJobs--;
+                continue;
+            }
+
             //process
             task.currFade -= 1.0f * (dt / task.FadeTime);
 
@@ -80,6 +88,10 @@ public class GlobalObjectFader : MonoBehaviour
 
                 //remove
                 task.OnDone(task.Target);
+                if (task.OnDone == (DelegateOnDone)defaultOnDone)
+                {
+                    for (int j = 0; j < task.materials.Length; j++) Destroy(task.materials[j]);
+                }
                 listJobs.RemoveAt(i);
                 numJobs--;
             }
