@@ -458,10 +458,7 @@ public class Gval : MonoBehaviour
         GameObject[] spppObj = GameObject.FindGameObjectsWithTag("SPPlaObj");
         for (int i = 0; i < spppObj.Length; i++)
         {
-            for (int j = 0; j < spppObj.Length; j++)
-            {
-                Gval.plainObjectsSpawnPoints.Add(spppObj[j].transform);
-            }
+            Gval.plainObjectsSpawnPoints.Add(spppObj[i].transform);
         }
 
         ResLoad.instance.stars.Stop();
@@ -488,8 +485,8 @@ public class Gval : MonoBehaviour
 
     void OnDestroy()
     {
-        mainController = transform;
-        mainContScript = mainController.GetComponent<MainController>();
+        mainController = null;
+        mainContScript = null;
 
         Gval.plainObjectsSpawnPoints.Clear();
     }
