@@ -50,6 +50,7 @@ public class HelperUpgradePanel : MenuPanelBase {
     }
 
     private void setUnlockButton(bool isUnlocked) {
+        upgradeButton.gameObject.SetActive(true);
         if (isUnlocked == false) {
             upgradeButton.GetChild(1).GetComponent<MouseDownMethodCall>().arg2 = Loc.ID.ui_restricted_clicked;
             upgradeButton.GetChild(1).GetComponent<MouseDownMethodCall>().arg1 = "player_char_locked";
@@ -234,8 +235,8 @@ public class HelperUpgradePanel : MenuPanelBase {
             //set text info of the sliders
             float desiredValue = -1;
             float maxValue = -1;
-            float.TryParse(currEffectInfo[1], out desiredValue);
-            float.TryParse(maxEffectInfo[1], out maxValue);
+            if (!float.TryParse(currEffectInfo[1], out desiredValue)) desiredValue = -1;
+            if (!float.TryParse(maxEffectInfo[1], out maxValue)) maxValue = -1;
 
             if (upgrade == false && maxValue != -1 && desiredValue != -1) {
                 effect_Slider.GetChild(1).GetComponent<Slider>().maxValue = maxValue;
@@ -249,7 +250,7 @@ public class HelperUpgradePanel : MenuPanelBase {
             } else if (maxValue != -1 && desiredValue != -1) {
                 var nextLevelInfo = GlobalController.currentGeneralUpgradeBoost.getEffectInfo(GlobalController.currentGeneralUpgradeBoost.currLevel + 1);
                 float nextDesiredValue = -1;
-                float.TryParse(nextLevelInfo[1], out nextDesiredValue);
+                if (!float.TryParse(nextLevelInfo[1], out nextDesiredValue)) nextDesiredValue = -1;
 
                 if (nextDesiredValue != -1) {
                     effect_Slider.GetChild(1).GetComponent<Slider>().maxValue = maxValue;
