@@ -180,7 +180,7 @@ public class HospitalMainCamera : MonoBehaviour
 			if (fogTexture != null) {
 				icons.fogMaterial.mainTexture = fogTexture;
 			}
-			yPosition = yPosition * 1.25f;
+			yPosition = yPosition / 0.85f;
 		}
 		nightPlayMode = !nightPlayMode;
 	}
