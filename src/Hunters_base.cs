@@ -47,6 +47,9 @@ public class Hunters_base : MonoBehaviour {
 		if (tChallenge.challengeType == Gval.CHALLENGETYPE.DestroyHunterBase) {
 			int tCount = targets.Length;
 			for (int test = 0; test < tCount; test++) {
+				if (targets [test] == null) {
+					continue;
+				}
 				if (test > tCurrent) {
 					targets [test].gameObject.SetActive (true);
 				} else {
