@@ -150,7 +150,7 @@ public class InputHandler: MonoBehaviour
                 for (int u = 0; u < numTouches; u++)
                 {
                     Touch utouch = Input.GetTouch(u);
-                    if (utouch.phase != TouchPhase.Ended)
+                    if (utouch.phase != TouchPhase.Ended && utouch.phase != TouchPhase.Canceled)
                     {
                         otherFinger = utouch.position;
                         break;
