@@ -8,6 +8,7 @@ public class LevelAvalancheBlockade : MonoBehaviour
 {
 	public Rigidbody collapseChild;
 	private Rigidbody myRigidbody;
+	private bool knockedDown;
 
 	void Awake()
 	{
@@ -27,8 +28,9 @@ public class LevelAvalancheBlockade : MonoBehaviour
 
 	void OnCollisionEnter( Collision collision )
 	{
-		// Every matching collision repeats the push and the challenge update.
-		if( collision.transform.name == "Avab(Clone)" ) {
+		// Only the first matching collision pushes the wall and updates the challenge.
+		if( !knockedDown && collision.transform.name == "Avab(Clone)" ) {
+			knockedDown = true;
 			KnockDownObject();
 		}
 	}
