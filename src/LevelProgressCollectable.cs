@@ -60,6 +60,14 @@ public class LevelProgressCollectable : MonoBehaviour
 
 	}
 
+	void OnDestroy()
+	{
+		if (myMaterial != null)
+		{
+			Destroy(myMaterial);
+		}
+	}
+
 	void Update()
 	{
 		if (collected)
@@ -69,7 +77,7 @@ public class LevelProgressCollectable : MonoBehaviour
 
 			myTransform.localScale = Vector3.Lerp(myTransform.localScale, targetScale, Time.deltaTime * 6);
 
-			if (Mathf.Abs(localPos.x - targetLocalPos.x) < 0.01f)
+			if (Vector3.Distance(localPos, targetLocalPos) < 0.01f)
 			{
 				GloFu.scaleHeartBump(target);
 				Destroy(gameObject);
