@@ -925,7 +925,7 @@ public class Loc
         // header give four rows, indexes 0 to 3.
         int arrayLen = 1;
         int allTranslationsLen = allTranslations.Length;
-        for (int strPos = langNativeNamesDelimIndex + 1; strPos < allTranslationsLen; strPos++)
+        for (int strPos = langNativeNamesDelimIndex + 1; strPos < allTranslationsLen - 1; strPos++)
         {
             if (allTranslations[strPos] == '\n')
             {
