@@ -296,6 +296,8 @@ public class LocalizationUIElement : MonoBehaviour {
             }//end of change from text to textmeshpro
         }//end of typeto textmeshpro type
         else if (typeTo == TEXT_COMPONENT_TYPE.TEXT) {
+            if (textMeshProUIComponent != null)
+                DestroyImmediate (textMeshProUIComponent);
             textComponent = transform.gameObject.AddComponent<UnityEngine.UI.Text>();
             if (!Application.isPlaying) {
                 ResLoad resLoad = GameObject.Find ("GlobalController").GetComponent<ResLoad>();
@@ -335,16 +337,16 @@ public class LocalizationUIElement : MonoBehaviour {
             
             switch (alignment) {
                 case (int)TextAnchor.UpperLeft:
-                    aligmentOptions = TextAlignmentOptions.Left;
-                    containerAnchors = TextContainerAnchors.Left;
+                    aligmentOptions = TextAlignmentOptions.TopLeft;
+                    containerAnchors = TextContainerAnchors.TopLeft;
                 break;
                 case (int)TextAnchor.UpperCenter:
                     aligmentOptions = TextAlignmentOptions.Top;
                     containerAnchors = TextContainerAnchors.Top;
                 break;
                 case (int)TextAnchor.UpperRight:
-                    aligmentOptions = TextAlignmentOptions.Right;
-                    containerAnchors = TextContainerAnchors.Right;
+                    aligmentOptions = TextAlignmentOptions.TopRight;
+                    containerAnchors = TextContainerAnchors.TopRight;
                 break;
                 case (int)TextAnchor.MiddleLeft:
                     aligmentOptions = TextAlignmentOptions.MidlineLeft;
