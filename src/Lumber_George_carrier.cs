@@ -72,7 +72,7 @@ public class Lumber_George_carrier : MonoBehaviour
 
 		} else if (collision.transform.CompareTag ("Player")) {
 			if (knockOutByPlayer) {
-				knockOutObject (true, objGloInf.myCharacterInfo.RagdollExtraForce, collision.contacts [0].point - collision.transform.position, collision.transform.GetComponent<Rigidbody> ().velocity.magnitude, Gval.DEATHEFFECTTYPE.THROWROCK);
+				knockOutObject (true, objGloInf.myCharacterInfo.RagdollExtraForce, collision.contacts [0].point - collision.transform.position, collision.transform.GetComponent<Rigidbody> ().velocity.magnitude, Gval.DEATHEFFECTTYPE.PLAYERHIT);
 			}
 		}
 	}
