@@ -178,11 +178,11 @@ public class MainController : MonoBehaviour
 	{
 		float spamt = 1.5f;
 		Gval.playerController.rotationSpeed 			= Gval.playerController.myGlobInfo.myCharacterInfo.rotationSpeed *spamt;
-		Gval.playerController.rotationSpeedDefault 		= Gval.playerController.rotationSpeed *spamt;
+		Gval.playerController.rotationSpeedDefault 		= Gval.playerController.rotationSpeed;
 		Gval.playerController.rotationSpeedMax 			= Gval.playerController.myGlobInfo.myCharacterInfo.maxRotation *spamt;
 		Gval.playerController.maxSpeed 					= Gval.playerController.myGlobInfo.myCharacterInfo.speed*spamt;
 		Gval.playerController.forwardForce 				= (Gval.playerController.myGlobInfo.myCharacterInfo.speed * Gval.playerController.defaultDrag * 300)*spamt;
-		Gval.playerController.force 					= Gval.playerController.forwardForce *spamt;
+		Gval.playerController.force 					= Gval.playerController.forwardForce;
 	}
 
 	public void resetCharacterSpeedAndTurningValuesToDefault()
