@@ -303,6 +303,8 @@ public class MainMenu : MonoBehaviour
 		{
 			// add dns gw as first
 			bool gotDefault = false;
+			lock (DatabaseEscape.instance.listGateways)
+			{
 			for (int i = 0; i < DatabaseEscape.instance.listGateways.Count; i++)
 			{
 				PacketHandlerEscape.GatewayServerInfo gw = DatabaseEscape.instance.listGateways[i];
@@ -322,6 +324,7 @@ public class MainMenu : MonoBehaviour
                                                                                                     0,
                                                                                                     Network.NetworkClient.instance.hostDNS6);
 				DatabaseEscape.instance.listGateways.Insert(0, gw);
+			}
 			}
 		}
 		
@@ -1047,7 +1050,7 @@ public class MainMenu : MonoBehaviour
 			// use own material instance
 			if (doi.matBefore == null || doi.matBefore.shader != null)
 			{
-				doi.matBefore = createDefaultUIMat();
+				doi.matBefore = doi.matBefore == null ? createDefaultUIMat() : new Material(doi.matBefore);
 				dRaw.material = doi.matBefore;
 			}
 			
@@ -1061,7 +1064,7 @@ public class MainMenu : MonoBehaviour
 			// use own material instance
 			if (doi.matBefore == null || doi.matBefore.shader != null)
 			{
-				doi.matBefore = createDefaultUIMat();
+				doi.matBefore = doi.matBefore == null ? createDefaultUIMat() : new Material(doi.matBefore);
 				dImg.material = doi.matBefore;
 			}
 			
@@ -1139,6 +1142,7 @@ public class MainMenu : MonoBehaviour
             {
                 darkening = DarkeningStatus.NotDarkened;
                 checkAnimateDarken();
+                clearAllDarken();
                 imageDarken.enabled = false;
             }
 		}
