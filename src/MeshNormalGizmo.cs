@@ -14,6 +14,10 @@ public class MeshNormalGizmo : MonoBehaviour
             return;
         }
         MeshFilter meshFilter = transform.GetComponent<MeshFilter>();
+        if (meshFilter == null || meshFilter.sharedMesh == null)
+        {
+            return;
+        }
         Mesh mesh = meshFilter.sharedMesh;
 
         Vector3[] meshVertices = mesh.vertices;
@@ -27,7 +31,7 @@ public class MeshNormalGizmo : MonoBehaviour
             Vector3 norm = meshNormals[i];
             Vector3 vert = mat.MultiplyPoint(meshVertices[i]);
 
-            norm = transform.TransformVector(norm);
+            norm = transform.worldToLocalMatrix.transpose.MultiplyVector(norm);
             norm.Normalize();
 
             Gizmos.DrawLine(vert, vert + norm * lineLen);
