@@ -20,6 +20,7 @@ public class MultiPlayerBattlePanel : MenuPanelBase
     public RectTransform leaderboardLayouter;
     public RectTransform leaderboardTemplate;
     List<LeaderboardItem> leaderBoard = new List<LeaderboardItem>(20);
+    List<RectTransform> leaderboardRows = new List<RectTransform>();
     public LocalizationUIElement giftText;
 
     public Button startButton;
@@ -89,6 +90,9 @@ public class MultiPlayerBattlePanel : MenuPanelBase
             if (ScoreCounter.instance.secondsUntilEnergyRegen_multiplayer() <= 0)
             {
                 giftText.text = Loc.getString(Loc.ID.ui_text_timeuntilnextbattle) + GloFu.returnTimeInMinutesSecondsFormat(ScoreCounter.instance.secondsUntilEnergyRegen_multiplayer());
+                timerEnabled = false;
+                checkBattleAvailability();
+                giftText.refresh(true);
             }
         }
     }
@@ -137,6 +141,13 @@ public class MultiPlayerBattlePanel : MenuPanelBase
 
     private void loadLeaderboard()
     {
+        for (int i = 0; i < leaderboardRows.Count; i++)
+        {
+            if (leaderboardRows[i] != null)
+                Destroy(leaderboardRows[i].gameObject);
+        }
+        leaderboardRows.Clear();
+
         int num_names = leaderBoard.Count;
 
         if (num_names > 10)
@@ -147,6 +158,7 @@ public class MultiPlayerBattlePanel : MenuPanelBase
         for (int n = 0; n < num_names; n++)
         {
             RectTransform leaderboardUI = (RectTransform)Instantiate(leaderboardTemplate, leaderboardTemplate.position, leaderboardTemplate.rotation);
+            leaderboardRows.Add(leaderboardUI);
 
             leaderboardUI.SetParent(leaderboardLayouter, false);
 
@@ -168,6 +180,7 @@ public class MultiPlayerBattlePanel : MenuPanelBase
         if (indexInsertMyRank == -1)
         {
             RectTransform leaderboardUI = (RectTransform)Instantiate(leaderboardTemplate, leaderboardTemplate.position, leaderboardTemplate.rotation);
+            leaderboardRows.Add(leaderboardUI);
 
             leaderboardUI.SetParent(leaderboardLayouter, false);
 
@@ -205,7 +218,7 @@ public class MultiPlayerBattlePanel : MenuPanelBase
         ScoreCounter.instance.onlineBattleData.getData.battleID = 0; //clear battleID
 
         int tries = 5;
-        while (tries > 0)
+        while (tries > 0 && searchOpponent)
         {
             tries--;
             selectRandom_Char_Theme_Level();
@@ -408,6 +421,12 @@ public class MultiPlayerBattlePanel : MenuPanelBase
     public void topMedalListReceived(PacketTopMedalList packet)
     {
         topMedalListLoading++;
+        if (packet.data.pageIndex == 0)
+        {
+            indexInsertMyRank = -1;
+            changeAfterMyRank = 0;
+            leaderBoard.Clear();
+        }
         byte numNames = packet.data.numMedalNames;
         for (byte n = 0; n < numNames; n++)
         {
