@@ -78,7 +78,15 @@ namespace Network {
 					
 					IntPtr hndl = sock.Handle;
 					if(hndl.ToInt64() != -1)
-						sock.Shutdown(SocketShutdown.Both);
+					{
+						try
+						{
+							sock.Shutdown(SocketShutdown.Both);
+						}
+						catch(Exception)
+						{
+						}
+					}
 					
 					sock.Close();
 				}
@@ -154,6 +162,7 @@ namespace Network {
 			}
 			catch(Exception)
 			{
+				con.stop();
 			}
 			if(setSendState)
 			{
@@ -287,6 +296,7 @@ namespace Network {
 			lock(listWaiting)
 			{
 				listWaiting.Remove(con);
+				con.stop();
 			}
 		}
 		void thread_handleReply(Connection con)
