@@ -235,20 +235,25 @@ namespace Network
 
 		private void closeAllConnectionAttempts (State nextState)
 		{
-			int num = listConnectionAttempts.Count;
-			for (int i = num - 1; i > -1; i--) {
-				ServerConnection serverConnection = listConnectionAttempts [i];
-				serverConnection.close ();
-				serverConnection.setState (nextState);
+			lock (listConnectionAttempts) {
+				int num = listConnectionAttempts.Count;
+				for (int i = num - 1; i > -1; i--) {
+					ServerConnection serverConnection = listConnectionAttempts [i];
+					serverConnection.close ();
+					serverConnection.setState (nextState);
+				}
+				listConnectionAttempts.Clear ();
 			}
-			listConnectionAttempts.Clear ();
 		}
 
 		private void checkConnections ()
 		{
-			int num = listConnectionAttempts.Count;
-			for (int i = num - 1; i > -1; i--) {
-				checkConnection (listConnectionAttempts [i]);
+			ServerConnection[] attempts;
+			lock (listConnectionAttempts) {
+				attempts = listConnectionAttempts.ToArray ();
+			}
+			for (int i = attempts.Length - 1; i > -1; i--) {
+				checkConnection (attempts [i]);
 			}
 			if (con != null) {
 				checkConnection (con);
@@ -277,14 +282,14 @@ namespace Network
 			case State.Connecting:
 				if (num >= 10000) {
 					sc.close ();
-					listConnectionAttempts.Remove (sc);
+					lock (listConnectionAttempts) { listConnectionAttempts.Remove (sc); }
 				}
 				break;
 			case State.Handshake:
 				if (num >= 10000) {
 					sc.close ();
 					if (connected) {
-						listConnectionAttempts.Remove (sc);
+						lock (listConnectionAttempts) { listConnectionAttempts.Remove (sc); }
 						sc.setState (State.Stopped);
 					}
 				}
@@ -403,10 +408,11 @@ namespace Network
 				                                                    new AsyncCallback (OnConnectCallback), 
 				                                                    serverConnection);
 			} catch (Exception) {
+				socket.Close ();
 				return false;
 			}
 			serverConnection.setState (State.Connecting);
-			listConnectionAttempts.Add (serverConnection);
+			lock (listConnectionAttempts) { listConnectionAttempts.Add (serverConnection); }
 			return true;
 		}
 
@@ -429,7 +435,7 @@ namespace Network
 					lock (conLock) {
 						if (this.con != null && this.con.getState () == State.Encrypted) {
 							serverConnection.close ();
-							listConnectionAttempts.Remove (serverConnection);
+							lock (listConnectionAttempts) { listConnectionAttempts.Remove (serverConnection); }
 							return;
 						}
 					}
@@ -437,7 +443,7 @@ namespace Network
 
 				if (this.quitting) {
 					serverConnection.close ();
-					listConnectionAttempts.Remove (serverConnection);
+					lock (listConnectionAttempts) { listConnectionAttempts.Remove (serverConnection); }
 					return;
 				}
 				if (serverConnection.socket != null &&  serverConnection.socket.Connected) {
@@ -447,7 +453,7 @@ namespace Network
 						lock (conLock) {
 							if (this.con != null && this.con.getState () == State.Encrypted) {
 								serverConnection.close ();
-								listConnectionAttempts.Remove (serverConnection);
+								lock (listConnectionAttempts) { listConnectionAttempts.Remove (serverConnection); }
 								return;
 							}
 							connectingToNetwork = 0;
@@ -477,11 +483,11 @@ namespace Network
 					}
 				} else {
 					serverConnection.close ();
-					listConnectionAttempts.Remove (serverConnection);
+					lock (listConnectionAttempts) { listConnectionAttempts.Remove (serverConnection); }
 				}
 			} catch (Exception) {
 				serverConnection.close ();
-				listConnectionAttempts.Remove (serverConnection);
+				lock (listConnectionAttempts) { listConnectionAttempts.Remove (serverConnection); }
 			}
 		}
 
@@ -495,7 +501,7 @@ namespace Network
 				return;
 			}
 			serverConnection.resultAuthenticate = null;
-			listConnectionAttempts.Remove (serverConnection);
+			lock (listConnectionAttempts) { listConnectionAttempts.Remove (serverConnection); }
 			if (serverConnection.closing) {
 				return;
 			}
@@ -555,6 +561,7 @@ namespace Network
 						}
 					}
 				} catch (Exception) {
+					throw;
 				}
 			} catch (Exception) {
 				serverConnection.close ();
@@ -771,8 +778,15 @@ namespace Network
 			if (Tools.timeSince (ticksLastIPCheck) < 20000) {
 				return;
 			}
-			string hostName = Dns.GetHostName ();
-			IPHostEntry hostEntry = Dns.GetHostEntry (hostName);
+			string hostName;
+			IPHostEntry hostEntry;
+			try {
+				hostName = Dns.GetHostName ();
+				hostEntry = Dns.GetHostEntry (hostName);
+			} catch (Exception) {
+				ticksLastIPCheck = Tools.getTicks ();
+				return;
+			}
 			ticksLastIPCheck = Tools.getTicks ();
 			possiblyInternetIPv6Addresses = 0;
 			possiblyInternetIPv4Addresses = 0;
@@ -849,15 +863,15 @@ namespace Network
 					b4++;
 				}
 				if (b5 == 4) {
-					int num3 = 16 - (b3 + 4);
+					int num3 = 16 - b4;
 					networkIPv6Prefix = new byte[b3];
 					for (int l = 0; l < b3; l++) {
 						networkIPv6Prefix [l] = ipv6 [l];
 					}
 					networkIPv6Suffix = new byte[num3];
-                    for (int m = b3 + 4; m < 16; m++)
+                    for (int m = b4; m < 16; m++)
                     {
-                        networkIPv6Suffix[m - (b3 + 4)] = ipv6[m];
+                        networkIPv6Suffix[m - b4] = ipv6[m];
                     }
 					return true;
 				}
@@ -879,6 +893,9 @@ namespace Network
 			byte[] addressBytes = iPAddress.GetAddressBytes ();
 			int num2 = 4;
 			for (int j = 0; j < num2; j++) {
+				if (num == 8) {
+					array [num++] = 0;
+				}
 				array [num++] = addressBytes [j];
 			}
 			if (networkSuffix != null) {
