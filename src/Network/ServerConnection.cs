@@ -42,7 +42,11 @@ namespace Network {
           this.sslStream = null;
 
           sslClosed = true;
-          tempSocket.Shutdown(SocketShutdown.Both);
+          try {
+            tempSocket.Shutdown(SocketShutdown.Both);
+          }
+          catch (Exception) {
+          }
           tempSocket.Close(0);
           tempStream.Close();
         }
