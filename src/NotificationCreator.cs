@@ -296,7 +296,7 @@ public class NotificationCreator : MonoBehaviour, IPointerClickHandler
                     // icon stays gray with no gold tint.
                     noteObject.GetComponent<MouseDownMethodCall>().arg1 = string.Empty;
                     noteObject.GetComponent<MouseDownMethodCall>().arg2 = Loc.ID.ui_text_nointernetconnection;
-                    Material mat = Resources.Load<Material>("Materials/Grayscale");
+                    Material mat = new Material(Resources.Load<Material>("Materials/Grayscale"));
                     mat.SetFloat("_grayscale", 1); // 0,1
                     go.transform.GetChild(0).GetComponent<Image>().material = mat;
                 }
