@@ -129,8 +129,7 @@ public class NotificationEventDispatcher : MonoBehaviour
 
     public void TriggerInstantIndictionEffect(Transform t, NotificationIndicator.NOTIFICATION_INDICATION_TYPE indicationType)
     {
-        t.gameObject.AddComponent<NotificationIndicator>();
-        NotificationIndicator notificationIndicator = t.GetComponent<NotificationIndicator>();
+        NotificationIndicator notificationIndicator = t.gameObject.AddComponent<NotificationIndicator>();
         notificationIndicator.myNotificationType = indicationType;
         notificationIndicator.objects = new Transform[1];
         notificationIndicator.objects[0] = t;
