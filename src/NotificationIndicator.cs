@@ -34,7 +34,11 @@ public class NotificationIndicator : MonoBehaviour
         if (objects != null && objects.Length > 0 && objects[0] != null && objects[0].transform != null)
         {
             originalLocalScale = objects[0].transform.localScale;
-        }        
+        }
+        else
+        {
+            originalLocalScale = transform.localScale;
+        }
     }
 
     void OnDisable()
