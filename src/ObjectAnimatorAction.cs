@@ -260,7 +260,7 @@ public class ActionFade : ActionBase
                 m.color = c;
             }
         }
-        if (opacity == endOpacity)
+        if (opacity == endOpacity || timePassed >= time)
         {
             done = true;
             canClean = true;
