@@ -241,7 +241,7 @@ public class ObjectGlobalInfo : MonoBehaviour {
     }
 
     public bool handleBoostEffect(Gval.GLOBALTYPE boost,Transform sender,float effect,float extraValue){
-        if(ikillable == null){
+        if(ibooseffect == null){
             return false ;
         }
 		if(!active){
@@ -251,7 +251,7 @@ public class ObjectGlobalInfo : MonoBehaviour {
     }
 
 	public Gval.GLOBALTYPE getActiveBoostEffect(){
-		if(ikillable == null){
+		if(ibooseffect == null){
 			return Gval.GLOBALTYPE.None ;
 		}
 		return ibooseffect.getActiveBoostEffect();
