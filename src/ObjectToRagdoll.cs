@@ -30,6 +30,10 @@ public class ObjectToRagdoll : MonoBehaviour {
         if(!ResLoad.instance.useObjectPool)
         {
             GGval.ragdollsDict.TryGetValue(t.GetComponent<ObjectGlobalInfo>().globalType, out r);
+            if(r != null){
+                r = (Transform)Transform.Instantiate(r,t.position,t.rotation );
+                r.localScale = t.localScale ;
+            }
             newInstance = true ;
         }
         else if( (r = ResLoad.instance.returnUnusedRagdoll(t.GetComponent<ObjectGlobalInfo>().globalType)) != null){
