@@ -25,7 +25,7 @@ public class ObjectTrigger : MonoBehaviour {
 	
     void OnTriggerEnter(Collider other)
     {
-        if (1 << other.gameObject.layer == layerToReact.value)
+        if (((1 << other.gameObject.layer) & layerToReact.value) != 0)
         {
             theMethod.Invoke(component, null);
         }
