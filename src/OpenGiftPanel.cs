@@ -174,7 +174,8 @@ public class OpenGiftPanel : MenuPanelBase
                             float compare = ResLoad.instance.generalConfigsAsset.gifts[(int)giftType].rewardValues[i].amounts[ii].changeToGet;
                             if (ii > 0 && ii < ResLoad.instance.generalConfigsAsset.gifts[(int)giftType].rewardValues[i].amounts.Length - 1)
                             {
-                                compare += ResLoad.instance.generalConfigsAsset.gifts[(int)giftType].rewardValues[i].amounts[ii].changeToGet;
+                                for (int k = 0; k < ii; k++)
+                                    compare += ResLoad.instance.generalConfigsAsset.gifts[(int)giftType].rewardValues[i].amounts[k].changeToGet;
                             }
 
                             if (random <= compare)
