@@ -168,7 +168,7 @@ public class PathFinding : MonoBehaviour
                     // its own y.
                     finalPathList.Insert(0, new Vector3(pathNode.position.x, startPosition.y, pathNode.position.y));
                     pathNode = closedList[i];
-                    if (Vector2.Distance(pathNode.position, startPosition) < 0.2f)
+                    if (Vector2.Distance(pathNode.position, new Vector2(startPosition.x, startPosition.z)) < 0.2f)
                     {
                         break;
                     }
@@ -247,7 +247,7 @@ public class PathFinding : MonoBehaviour
 
 
                     // backwards!!! 
-                    for (int i = maxIndex; i > 0; i--)
+                    for (int i = maxIndex; i > -1; i--)
                     {
                         if (Vector2.Distance(closedList[i].position, node) < 0.2f)
                         {
@@ -259,7 +259,7 @@ public class PathFinding : MonoBehaviour
                     {
                         //not in CLosed list
                         maxIndex = openList.Count - 1;
-                        for (int i = maxIndex; i > 0; i--)
+                        for (int i = maxIndex; i > -1; i--)
                         {
                             if (Vector2.Distance(openList[i].position, node) < 0.2f)
                             {
@@ -323,10 +323,10 @@ public class PathFinding : MonoBehaviour
                     // HexVariables is a class, so changing exploreNode here also changes the entry
                     // just added to closedList, which the route rebuild later follows. Any
                     // adjacent closed node whose cost plus the step is lower becomes the
-                    // predecessor and hands over its costFactor.
+                    // predecessor, and that sum becomes the new costFactor.
                     if (explored.costFactor + costValueDiagonalOrNot(explored.position, exploreNode.position) < exploreNode.costFactor && (Vector3.Distance(explored.position, exploreNode.position) < (calcGridOffset)))
                     {
-                        exploreNode.costFactor = explored.costFactor;
+                        exploreNode.costFactor = explored.costFactor + costValueDiagonalOrNot(explored.position, exploreNode.position);
                         exploreNode.prevHex = explored.position;
                     }
                 }
@@ -582,7 +582,7 @@ public class PathFinding : MonoBehaviour
                     {
                         finalPathList.Insert(0, new Vector3(pathNode.position.x, startPosition.y, pathNode.position.y));
                         pathNode = closedList[i];
-                        if (Vector2.Distance(pathNode.position, startPosition) < 0.2f)
+                        if (Vector2.Distance(pathNode.position, new Vector2(startPosition.x, startPosition.z)) < 0.2f)
                         {
                             break;
                         }
@@ -654,7 +654,7 @@ public class PathFinding : MonoBehaviour
 
 
                     // backwards!!! 
-                    for (int i = maxIndex; i > 0; i--)
+                    for (int i = maxIndex; i > -1; i--)
                     {
                         if (Vector2.Distance(closedList[i].position, node) < 0.2f)
                         {
@@ -666,7 +666,7 @@ public class PathFinding : MonoBehaviour
                     {
                         //not in CLosed list
                         maxIndex = openList.Count - 1;
-                        for (int i = maxIndex; i > 0; i--)
+                        for (int i = maxIndex; i > -1; i--)
                         {
                             if (Vector2.Distance(openList[i].position, node) < 0.2f)
                             {
@@ -719,7 +719,7 @@ public class PathFinding : MonoBehaviour
                 {
                     if (explored.costFactor + costValueDiagonalOrNot(explored.position, exploreNode.position) < exploreNode.costFactor && (Vector3.Distance(explored.position, exploreNode.position) < (calcGridOffset)))
                     {
-                        exploreNode.costFactor = explored.costFactor;
+                        exploreNode.costFactor = explored.costFactor + costValueDiagonalOrNot(explored.position, exploreNode.position);
                         exploreNode.prevHex = explored.position;
                     }
                 }
