@@ -125,9 +125,9 @@ public class PlayerPosPredictor
 		float					dist = 0;
 		Snapshot				ps;
 		int						c = 0;
-		int						i = snapIndex;
+		int						i = snapIndex > 0 ? snapIndex - 1 : numSnaps - 1;
 
-		// Walks back from snapIndex, summing sample times until maxTime is reached or all samples
+		// Walks back from the newest sample, summing sample times until maxTime is reached or all samples
 		// are used; c counts the samples in the window.
 		for(time = 0; time < maxTime && c < numSnaps; )
 		{
@@ -139,7 +139,7 @@ public class PlayerPosPredictor
 				i = numSnaps-1;
 		}
 
-		i = snapIndex;
+		i = snapIndex > 0 ? snapIndex - 1 : numSnaps - 1;
 
 		float				timePercent;
 
