@@ -37,7 +37,7 @@ public class PolygonConstellation : MonoBehaviour
 		edgeHighlight = GetComponentInChildren<PolygonEdgeHighlight>();
 		// Showing only some corners draws one line fewer, leaving the outline open; for example, 3
 		// of 5 corners gives 2 lines.
-		edgeHighlight.maxLines = (maxPoints < arrPoints.Length)?(maxPoints-1):maxPoints;
+		edgeHighlight.maxLines = (maxPoints < arrPoints.Length)?Mathf.Max(maxPoints-1, 0):maxPoints;
 		edgeHighlight.generate();
 		edgeHighlight.GetComponent<MeshRenderer>().material.renderQueue = 1;
 		
