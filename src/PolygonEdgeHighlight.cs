@@ -23,6 +23,8 @@ public class PolygonEdgeHighlight : MonoBehaviour {
     Vector2[] polyPoints;
     Vector3[] meshPoints;
 
+    Mesh generatedMesh;
+
     // Use this for initialization
     void Awake () {
         myTransform = transform;
@@ -212,6 +214,9 @@ public class PolygonEdgeHighlight : MonoBehaviour {
         mesh.name = "Generated mesh";
 
         MeshFilter mf = GetComponent<MeshFilter>();
+        if (generatedMesh != null)
+            Destroy(generatedMesh);
+        generatedMesh = mesh;
         mf.mesh = mesh;
         if (!generateAtStart)
             setRendererActive(true);
