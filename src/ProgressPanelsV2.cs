@@ -403,7 +403,7 @@ public class ProgressPanelsV2 : MonoBehaviour
 			changeMenuHeaderText(string.Format(Loc.getString(ResLoad.instance.themeInfos[GlobalController.currentThemeIndexValue].themeName), (GlobalController.currentLevelIndexValue + 1)),
 				ResLoad.instance.generalConfigsAsset.returnThemeColor((ThemeInfo.THEME)(GlobalController.currentThemeIndexValue + 1)));
 
-			if(GlobalController.selectedCharacter != null && !DatabaseEscape.instance.listUnlockedCharacters.Contains(GlobalController.selectedCharacter.myType))
+			if(GlobalController.selectedCharacter == null || !DatabaseEscape.instance.listUnlockedCharacters.Contains(GlobalController.selectedCharacter.myType))
 			{
 				GlobalController.selectedCharacter = ResLoad.instance.themeInfos[instance.selectedThemeIndex].characters[0];
 			}
@@ -483,7 +483,7 @@ public class ProgressPanelsV2 : MonoBehaviour
 	        menuScreens[selectedMenuScreenIndex].showAllImmediate();
 
 		} else if (Time.timeScale < 0.1f) {
-	        menuScreens[index].showAllImmediate();
+	        menuScreens[selectedMenuScreenIndex].showAllImmediate();
 	    } else {
 		    menuScreens[selectedMenuScreenIndex].showAllAnimated();
 	    }
@@ -782,7 +782,7 @@ public class ProgressPanelsV2 : MonoBehaviour
 			pressedRestart = true;
 		}
 
-        if (!DatabaseEscape.instance.listUnlockedCharacters.Contains(GlobalController.selectedCharacter.myType))
+        if (GlobalController.selectedCharacter == null || !DatabaseEscape.instance.listUnlockedCharacters.Contains(GlobalController.selectedCharacter.myType))
         {
             return;
         }
@@ -1053,7 +1053,7 @@ public class ProgressPanelsV2 : MonoBehaviour
         int parsedResult = -1;
         string rawString = MainHeaderIndicator.GetChild(1).GetChild(2).GetComponent<LocalizationUIElement>().text;
         rawString = rawString.Replace(" ", string.Empty);
-        int.TryParse(rawString, out parsedResult);
+        if (!int.TryParse(rawString, out parsedResult)) { parsedResult = -1; }
 		if (parsedResult != -1)
 		{
 			int soundDelta = parsedResult;
@@ -1097,7 +1097,7 @@ public class ProgressPanelsV2 : MonoBehaviour
         int parsedResult = -1;
         string rawString = MainHeaderIndicator.GetChild(2).GetChild(2).GetComponent<LocalizationUIElement>().text;
         rawString = rawString.Replace(" ", string.Empty);
-        int.TryParse(rawString, out parsedResult);
+        if (!int.TryParse(rawString, out parsedResult)) { parsedResult = -1; }
 		if (parsedResult != -1)
 		{
 			int soundDelta = parsedResult;
@@ -1172,6 +1172,28 @@ public class ProgressPanelsV2 : MonoBehaviour
             renderTexture2.format = RenderTextureFormat.ARGB32;
             renderTexture2.name = "Generated RT 2";
             renderTexture2.Create();
+        }
+    }
+
+    void OnDestroy()
+    {
+        if (renderTexture1 != null)
+        {
+            renderTexture1.Release();
+            Destroy(renderTexture1);
+            renderTexture1 = null;
+        }
+        if (renderTexture2 != null)
+        {
+            renderTexture2.Release();
+            Destroy(renderTexture2);
+            renderTexture2 = null;
+        }
+        if (renderTextureResults != null)
+        {
+            renderTextureResults.Release();
+            Destroy(renderTextureResults);
+            renderTextureResults = null;
         }
     }
 
@@ -1607,18 +1629,19 @@ public class ProgressPanelsV2 : MonoBehaviour
     
     private void checkMainHeaderIndicator()
     {
-	    Transform energyIndicator = MainHeaderIndicator.GetChild(1).GetChild(3);
-	    AnimatedMenuElement koinIndicator = MainHeaderIndicator.GetChild(2).GetComponent<AnimatedMenuElement>();
-	    AnimatedMenuElement diamondIndicator = MainHeaderIndicator.GetChild(3).GetComponent<AnimatedMenuElement>();
+	    Transform energyIndicator = MainHeaderIndicator.GetChild(3);
+	    AnimatedMenuElement koinIndicator = MainHeaderIndicator.GetChild(1).GetComponent<AnimatedMenuElement>();
+	    AnimatedMenuElement diamondIndicator = MainHeaderIndicator.GetChild(2).GetComponent<AnimatedMenuElement>();
 	    if(currentMenuScreen == MenuScreen.GameOver)
 	    {
 		    energyIndicator.gameObject.SetActive(false);
-		    koinIndicator.hideImmediate();
 		    diamondIndicator.hideImmediate();
 	    } else {
-		    energyIndicator.gameObject.SetActive(true);
+		    energyIndicator.gameObject.SetActive(!Settings.instance.features.unlimitedEnergy);
 		    koinIndicator.gameObject.SetActive(true);
 		    koinIndicator.showAnimated();
+		    diamondIndicator.gameObject.SetActive(true);
+		    diamondIndicator.showAnimated();
 	    }
     }
 

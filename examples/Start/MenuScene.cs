@@ -174,7 +174,7 @@ namespace Start
             ProgressPanelsV2 pp = go.AddComponent<ProgressPanelsV2>();
             pp.tableMap = tableMap;
             pp.settingsPanel = settings;
-            // the main header: [1] energy (text at 2, indicator at 3), [2] koins, [3] diamonds, [5] level, [6] header text
+            // the main header: [1] koins, [2] diamonds, [3] energy (each with its text at 2), [5] level, [6] header text
             pp.MainHeaderIndicator = Ui("MainHeader", canvas);
             for (int i = 0; i < 6; i++)
             {

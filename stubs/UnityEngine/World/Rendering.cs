@@ -277,6 +277,7 @@ namespace UnityEngine
         /// <summary>There is nothing to allocate here.</summary>
         public bool Create() { return true; }
         public void DiscardContents() { }
+        public void Release() { }
     }
 
     public sealed class Sprite : Object
