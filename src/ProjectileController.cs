@@ -461,7 +461,7 @@ public class ProjectileController : MonoBehaviour
             // The angle is NaN when the speed cannot reach the point, so the solver is retried
             // with its other root (lowAngle false).
             Vector3 projTarget_backup = target + targetVelocity * travelTime * 4f;
-            float angle_crawl = CalculateArcAngle_fixedSpeed(speed, myTransform.position, projTarget, false);
+            float angle_crawl = CalculateArcAngle_fixedSpeed(speed, myTransform.position, projTarget_backup, false);
             float flightTime_crawl = arcTravelTime(speed, angle_crawl, myTransform.position, target);
 
             //prediction doesn't work well
@@ -469,9 +469,9 @@ public class ProjectileController : MonoBehaviour
             {
                 for (int i = 0; i < 5; i++)
                 {
-                    projTarget_backup = target + targetVelocity * flightTime_fixedSpeed;
-                    angle_crawl = CalculateArcAngle_fixedSpeed(speed, myTransform.position, projTarget, false);
-                    flightTime_crawl = arcTravelTime(speed, angle, myTransform.position, target);
+                    projTarget_backup = target + targetVelocity * flightTime_crawl;
+                    angle_crawl = CalculateArcAngle_fixedSpeed(speed, myTransform.position, projTarget_backup, false);
+                    flightTime_crawl = arcTravelTime(speed, angle_crawl, myTransform.position, target);
                 }
             }
 
@@ -623,7 +623,7 @@ public class ProjectileController : MonoBehaviour
             // Fallback after a NaN or out-of-range angle: the predicted point four straight-line
             // travel times ahead, with the solver switched to its other root.
             Vector3 projTarget_backup = Gval.mainCamScript.posPredictor.calcPosAvg(target, targetVelocity, travelTime * 4f, avgCast);
-            float angle_crawl = CalculateArcAngle_fixedSpeed(speed, myTransform.position, projTarget, false);
+            float angle_crawl = CalculateArcAngle_fixedSpeed(speed, myTransform.position, projTarget_backup, false);
             float flightTime_crawl = arcTravelTime(speed, angle_crawl, myTransform.position, target);
 
             //prediction doesn't work well
@@ -634,7 +634,7 @@ public class ProjectileController : MonoBehaviour
                     projTarget_backup = Gval.mainCamScript.posPredictor.calcPosAvg(target, targetVelocity, flightTime_crawl, avgCast);
 
                     angle_crawl = CalculateArcAngle_fixedSpeed(speed, myTransform.position, projTarget_backup, false);
-                    flightTime_crawl = arcTravelTime(speed, angle, myTransform.position, target);
+                    flightTime_crawl = arcTravelTime(speed, angle_crawl, myTransform.position, target);
                 }
             }
 
@@ -1157,10 +1157,10 @@ public class ProjectileController : MonoBehaviour
                 {
                     if (dealPlayerDamage)
                     {
-                        // The health change is -damage times distance/radius, truncated toward
-                        // zero; with damage 15 and radius 5 it is -6 at 2 units and 0 at the
+                        // The health change is -damage times (1 - distance/radius), truncated toward
+                        // zero; with damage 15 and radius 5 it is -9 at 2 units and -15 at the
                         // center.
-                        Gval.playerController.UpdateHealth((int)(damage * (-currDist / explosionRadius)), Gval.KILLTYPE.PROJECTILE);
+                        Gval.playerController.UpdateHealth((int)(-damage * (1f - currDist / explosionRadius)), Gval.KILLTYPE.PROJECTILE);
                     }
                 }
                 else if (damageType != DamageType.Fragment && dodged < 100 && currDist <= minDistanceToCountAsDodged)
