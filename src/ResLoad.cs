@@ -422,9 +422,9 @@ public class ResLoad : MonoBehaviour
 
                     ragdollsDict.Add(charType, new Transform[] { ragFlash });
                 }
-
-                resourceLoadAudioFiles(lc.sceneAudioFileAsset.sceneAudioClips, lc);
             }
+
+            resourceLoadAudioFiles(lc.sceneAudioFileAsset.sceneAudioClips, lc);
 
         } // SCENE LOADING IF
     } // ONLVLLOAD
@@ -1357,7 +1357,8 @@ public class ResLoad : MonoBehaviour
         }
 
         int priceNew = (int)boost.rechargePrice;
-        ScoreCounter.instance.payWithDiamonds(priceNew);
+        if (!ScoreCounter.instance.payWithDiamonds(priceNew))
+            return;
 
         boost.usesLeft++;
 
@@ -1402,6 +1403,8 @@ public class ResLoad : MonoBehaviour
 
     public void unlock_character(CharacterInfoAsset charInfo)
     {
+        if (DatabaseEscape.instance.listUnlockedCharacters.Contains(charInfo.myType))
+            return;
         if (returnCanPayAndConsumeResources(charInfo.restrictionValues.priceDiamonds, charInfo.restrictionValues.priceKoins))
         {
             if (!DatabaseEscape.instance.listUnlockedCharacters.Contains(charInfo.myType))
