@@ -62,6 +62,9 @@ public class SQLite
     public static extern int sqlite3_bind_text(System.IntPtr stmHandle, int index,
        [MarshalAs(UnmanagedType.LPStr)] string val, int valLen, System.IntPtr managed);
 
+    [DllImport("sqlite3", EntryPoint = "sqlite3_bind_text")]
+    private static extern int sqlite3_bind_text(System.IntPtr stmHandle, int index, byte[] val, int valLen, System.IntPtr managed);
+
     [DllImport("sqlite3", EntryPoint = "sqlite3_bind_int")]
     public static extern int sqlite3_bind_int(System.IntPtr stmHandle, int index, int val);
 
@@ -115,6 +118,7 @@ public class SQLite
 
         if (rc != SQLITE_OK)
         {
+            sqlite3_close(_conn);
             _conn = System.IntPtr.Zero;
             return false;
         }
@@ -311,9 +315,10 @@ public class SQLite
             }
             else if (valType == typeof(string))
             {
-                int byteCount = System.Text.Encoding.UTF8.GetByteCount((string)bind);
+                byte[] textBytes = System.Text.Encoding.UTF8.GetBytes((string)bind);
+                int byteCount = textBytes.Length;
 
-                if (sqlite3_bind_text(stmtHandle, i + 1, (string)bind, byteCount, (System.IntPtr)SQLITE_TRANSIENT) != SQLITE_OK)
+                if (sqlite3_bind_text(stmtHandle, i + 1, textBytes, byteCount, (System.IntPtr)SQLITE_TRANSIENT) != SQLITE_OK)
                 {
                     return false;
                 }
@@ -356,7 +361,8 @@ public class SQLite
                         int blobLen = sqlite3_column_bytes(stmtHandle, i);
 
                         byte[] blobVal = new byte[blobLen];
-                        Marshal.Copy(blob, blobVal, 0, blobLen);
+                        if (blob != System.IntPtr.Zero && blobLen > 0)
+                            Marshal.Copy(blob, blobVal, 0, blobLen);
 
                         row[i] = blobVal;
                         break;
