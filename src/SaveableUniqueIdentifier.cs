@@ -109,6 +109,10 @@ public class SaveableUniqueIdentifier : MonoBehaviour {
 			TransformData td = saveData.listPrefabs[i].transformData;
 
 			Transform loadedPrefab = Resources.Load<Transform>(saveData.listPrefabs[i].prefabPath);
+			if(loadedPrefab == null){
+				Debug.LogError("No prefab found at "+saveData.listPrefabs[i].prefabPath);
+				continue;
+			}
 			Transform obj = ((Transform)Instantiate(loadedPrefab));
 			obj.name = obj.name.Replace("(Clone)", string.Empty);
 
