@@ -49,7 +49,7 @@ public class SelectObjectsPanel : MonoBehaviour
 
 		//make sure we have right character for current theme
 		if(((int)GlobalController.selectedCharacter.restrictionValues.themeRestriction-1 != GlobalController.currentThemeIndexValue) || 
-		    (int)GlobalController.selectedCharacter.restrictionValues.themeRestriction != 0){
+		    (int)GlobalController.selectedCharacter.restrictionValues.themeRestriction == 0){
 			if(ResLoad.instance.themeInfos[GlobalController.currentThemeIndexValue].selectedThemeCharacter != null){
 				GlobalController.selectedCharacter = ResLoad.instance.themeInfos[GlobalController.currentThemeIndexValue].selectedThemeCharacter;
 			}else{
@@ -93,6 +93,8 @@ public class SelectObjectsPanel : MonoBehaviour
 				disableOrEnableContinueButton(true);
 				
 				sleepingEffect(false);
+				
+				ProgressPanelsV2.instance.characterHolder.GetChild(0).gameObject.SetActive(true);
 				
 				rest_timer.text = string.Empty;
 			}
