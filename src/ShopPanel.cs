@@ -93,7 +93,7 @@ public class ShopPanel : MenuPanelBase
 				}
 				continue;
 			}
-			if (ResLoad.instance.generalConfigsAsset.shopItems[i].itemType == GeneralConfigsAsset.SHOP_ITEM_TYPE.PACK)
+			if (ResLoad.instance.generalConfigsAsset.shopItems[i].itemType == GeneralConfigsAsset.SHOP_ITEM_TYPE.PACK || ResLoad.instance.generalConfigsAsset.shopItems[i].itemType == GeneralConfigsAsset.SHOP_ITEM_TYPE.ENERGY || ResLoad.instance.generalConfigsAsset.shopItems[i].itemType == GeneralConfigsAsset.SHOP_ITEM_TYPE.ENERGY_FILL || ResLoad.instance.generalConfigsAsset.shopItems[i].itemType == GeneralConfigsAsset.SHOP_ITEM_TYPE.ENERGY_FROM_AD)
 			{
 				continue;
 			}
@@ -210,7 +210,7 @@ public class ShopPanel : MenuPanelBase
 			}
 			else
 			{
-				ProgressPanelsV2.instance.showFloatingText(Loc.getString(Loc.ID.ui_text_not_enough_diamonds), shopItemsLayout.GetChild(itemIndex).transform);
+				ProgressPanelsV2.instance.showFloatingText(Loc.getString(Loc.ID.ui_text_not_enough_diamonds), getShopItemChild(itemIndex).transform);
 			}
 		}
 		else if (ResLoad.instance.generalConfigsAsset.shopItems[itemIndex].itemType == GeneralConfigsAsset.SHOP_ITEM_TYPE.PACK)
@@ -223,7 +223,7 @@ public class ShopPanel : MenuPanelBase
 		{
 			if (ScoreCounter.instance.playerEnergy >= 100f)
 			{
-				ProgressPanelsV2.instance.showFloatingText(Loc.getString(Loc.ID.ui_text_full_energy), shopItemsLayout.GetChild(itemIndex).transform);
+				ProgressPanelsV2.instance.showFloatingText(Loc.getString(Loc.ID.ui_text_full_energy), getShopItemChild(itemIndex).transform);
 			}
 			else
 			{
@@ -238,7 +238,7 @@ public class ShopPanel : MenuPanelBase
 				}
 				else
 				{
-					ProgressPanelsV2.instance.showFloatingText(Loc.getString(Loc.ID.ui_text_not_enough_diamonds), shopItemsLayout.GetChild(itemIndex).transform);
+					ProgressPanelsV2.instance.showFloatingText(Loc.getString(Loc.ID.ui_text_not_enough_diamonds), getShopItemChild(itemIndex).transform);
 				}
 			}
 		}
@@ -250,7 +250,7 @@ public class ShopPanel : MenuPanelBase
 			}
 			if (ScoreCounter.instance.playerEnergy >= 100f)
 			{
-				ProgressPanelsV2.instance.showFloatingText(Loc.getString(Loc.ID.ui_text_full_energy), shopItemsLayout.GetChild(itemIndex).transform);
+				ProgressPanelsV2.instance.showFloatingText(Loc.getString(Loc.ID.ui_text_full_energy), getShopItemChild(itemIndex).transform);
 			}
 			else
 			{
@@ -261,9 +261,9 @@ public class ShopPanel : MenuPanelBase
 					ScoreCounter.instance.playerEnergy += ResLoad.instance.generalConfigsAsset.shopItems[itemIndex].gainAmount * (float)energySteps;
 					Settings.setSettingUser(DatabaseEscape.KeyValueUser.energy, ScoreCounter.instance.playerEnergy.ToString("#.000"));
 					Settings.saveSettingsUserAsync();
-					shopItemsLayout.GetChild(itemIndex).GetChild(4).GetChild(0).GetComponent<LocalizationUIElement>()
+					getShopItemChild(itemIndex).GetChild(4).GetChild(0).GetComponent<LocalizationUIElement>()
 						.text = Loc.getString(Loc.ID.ui_max);
-					shopItemsLayout.GetChild(itemIndex).GetChild(5).GetChild(0)
+					getShopItemChild(itemIndex).GetChild(5).GetChild(0)
 						.GetChild(0)
 						.GetComponent<LocalizationUIElement>()
 						.text = 0.ToString();
@@ -271,10 +271,25 @@ public class ShopPanel : MenuPanelBase
 				}
 				else
 				{
-					ProgressPanelsV2.instance.showFloatingText(Loc.getString(Loc.ID.ui_text_not_enough_diamonds), shopItemsLayout.GetChild(itemIndex).transform);
+					ProgressPanelsV2.instance.showFloatingText(Loc.getString(Loc.ID.ui_text_not_enough_diamonds), getShopItemChild(itemIndex).transform);
 				}
 			}
 		}
+	}
+
+	private Transform getShopItemChild(int itemIndex)
+	{
+		int childIndex = 0;
+		for (int i = 0; i < itemIndex; i++)
+		{
+			GeneralConfigsAsset.SHOP_ITEM_TYPE itemType = ResLoad.instance.generalConfigsAsset.shopItems[i].itemType;
+			if (itemType == GeneralConfigsAsset.SHOP_ITEM_TYPE.PACK || itemType == GeneralConfigsAsset.SHOP_ITEM_TYPE.ENERGY_CAPACITY || itemType == GeneralConfigsAsset.SHOP_ITEM_TYPE.ENERGY || itemType == GeneralConfigsAsset.SHOP_ITEM_TYPE.ENERGY_FILL || itemType == GeneralConfigsAsset.SHOP_ITEM_TYPE.ENERGY_FROM_AD)
+			{
+				continue;
+			}
+			childIndex++;
+		}
+		return shopItemsLayout.GetChild(childIndex);
 	}
 
 	public void packItemBought(int eventID)
