@@ -47,6 +47,7 @@ public class SnowMonkeyBanana : MonoBehaviour
                 if (Gval.playerController.killed)
                 {
                     destroyBanana();
+                    return;
                 }
                 // swallow!
                 if (Vector3.Distance(Gval.player.position, myTransform.position) < 1f)
@@ -103,6 +104,7 @@ public class SnowMonkeyBanana : MonoBehaviour
     private void destroyBanana()
     {
         Gval.playerController.GetComponent<Boost>().bumerangReturnedEvent();
+        currentTarget = null;
         Destroy(gameObject);
     }
 
