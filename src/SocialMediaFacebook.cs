@@ -174,11 +174,11 @@ public sealed class SocialMediaFacebook : SocialBase{
 			}
 			yield return null;
 		}
-		if (string.IsNullOrEmpty(Settings.instance.currentAccount.facebookId)) {
-			myAuthProgress = SocialMediaManager.AuthenticateProgress.ErrorValidateFail;
-
-		} else {
+		if (myAuthProgress == SocialMediaManager.AuthenticateProgress.AuthenticatedGotToken && !string.IsNullOrEmpty(Settings.instance.currentAccount.facebookId)) {
 			myAuthProgress = SocialMediaManager.AuthenticateProgress.AuthenticatedTokenVerified;
+
+		} else if (myAuthProgress != SocialMediaManager.AuthenticateProgress.ErrorTimeoutValidating) {
+			myAuthProgress = SocialMediaManager.AuthenticateProgress.ErrorValidateFail;
 		}
 		ProgressPanelsV2.instance.showLoadingView(false);
 		if (myAuthProgress == SocialMediaManager.AuthenticateProgress.AuthenticatedTokenVerified) {
