@@ -101,7 +101,7 @@ public class Tools : MonoBehaviour
         Rigidbody rig = obj.GetComponent<Rigidbody>();
         Destroy(rig);
 
-        return null;
+        return obj;
     }
 
     public static bool returnColDmgBasedOnSpeedAndMass(Collision collision, float damageLimit)
@@ -489,7 +489,7 @@ public class Tools : MonoBehaviour
         Vector2 sizeDelta = gridGroupRect.sizeDelta;
         sizeDelta.y = newHeight;
         gridGroupRect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, sizeDelta.y);
-        scrollRectRect.horizontalNormalizedPosition = 0f;
+        scrollRectRect.verticalNormalizedPosition = 0f;
     }
 
     public static string parsePrice(string stringToParse)
@@ -517,7 +517,7 @@ public class Tools : MonoBehaviour
     public static string returnTimeInMinutesSecondsFormat(int seconds)
     {
         TimeSpan t = TimeSpan.FromSeconds(seconds);
-        int minutesPlusHoursAsMinutes = t.Minutes + t.Hours * 60;
+        int minutesPlusHoursAsMinutes = (int)t.TotalMinutes;
         if (minutesPlusHoursAsMinutes > 999)
         {
             minutesPlusHoursAsMinutes = 999;
@@ -568,7 +568,7 @@ public class Tools : MonoBehaviour
         int numChars = number.Length - 1;
         for (int i = numChars; i >= 0; i--)
         {
-            if (((numChars - i) % 3) == 0)
+            if (((numChars - i) % 3) == 0 && i != numChars)
             {
                 result = " " + result;
                 result = number[i] + result;
