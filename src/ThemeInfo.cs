@@ -3,6 +3,7 @@
 using UnityEngine;
 using System;
 using System.Text;
+using System.Globalization;
 using Object = UnityEngine.Object;
 
 [Serializable]
@@ -65,7 +66,7 @@ public class ThemeInfo : ScriptableObject
             intResult = 0;
         var type = (Gval.CHALLENGETYPE)intResult;
 
-        if (!float.TryParse(split[readIndex++], out floatResult))
+        if (!float.TryParse(split[readIndex++], NumberStyles.Float, CultureInfo.InvariantCulture, out floatResult))
             floatResult = 0f;
         var completionMax = floatResult;          
 
@@ -280,7 +281,7 @@ public class ThemeInfo : ScriptableObject
                 else
                 {
                     set.returnedAmbientColor = new Color(0.47f, 0.47f, 0.47f);
-                    set.returnedAmbientColor = new Color(1f, 1f, 1f, 1f);    
+                    set.returnedShadowColor = new Color(1f, 1f, 1f, 1f);    
                 }
                 return set;
             }
@@ -296,7 +297,7 @@ public class ThemeInfo : ScriptableObject
             else
             {
                 challengeBasedLevelSetting.returnedAmbientColor = new Color(0.47f, 0.47f, 0.47f);
-                challengeBasedLevelSetting.returnedAmbientColor = new Color(1f, 1f, 1f, 1f);
+                challengeBasedLevelSetting.returnedShadowColor = new Color(1f, 1f, 1f, 1f);
             }
             
             return challengeBasedLevelSetting;
@@ -606,6 +607,7 @@ public class ThemeInfo : ScriptableObject
         {
             this.prefab = prefab;
             this.sprite = sprite;
+            this.scaleMultilyer = scale;
         }
     }
 
