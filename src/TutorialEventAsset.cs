@@ -75,6 +75,12 @@ public class TutorialEventAsset : ScriptableObject {
             int.TryParse(splitStrArray[0], out val);
             enabled = val == 1 ? true : false;
 
+            // A list with no events is written as the flag and a lone separator.
+            if (numberOfSplitStr == 2 && splitStrArray[1].Length == 0)
+            {
+                numberOfSplitStr = 1;
+            }
+
             // The capacity is one less than the number of parts, because part 0 is the enabled
             // flag.
             events = new List<FoxEventBehaviour>(numberOfSplitStr - 1);
