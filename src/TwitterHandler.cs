@@ -157,8 +157,8 @@ public class TwitterHandler : MonoBehaviour
 
             loginButton.GetComponentInChildren<LocalizationUIElement>().text = "LOGGED";
             loginButton.interactable = false;
-            pinInput.interactable = false;
-            submitPinButton.interactable = false;
+            pinInput.interactable = true;
+            submitPinButton.interactable = true;
         }
     }
 
