@@ -27,6 +27,7 @@ public class UnlockPanel : MenuPanelBase
 	delegate void DelUnlock();
 	DelUnlock[] unlockHandlers = new DelUnlock[6];
 	int levelUnlockPrice = 0;//price modified based on accumulated achievement completion points.
+	Material shadeMaterial;
 
 	public enum SetupType
 	{
@@ -47,7 +48,11 @@ public class UnlockPanel : MenuPanelBase
 	public override void show()
 	{
 		Image shade = (Image)myTransform.GetChild(0).GetComponent<Image>();
-		shade.material = new Material(shade.material);
+		if (shadeMaterial == null)
+		{
+			shadeMaterial = new Material(shade.material);
+			shade.material = shadeMaterial;
+		}
 		shade.material.SetColor("_Color", shade.color);
 
 
@@ -78,6 +83,11 @@ public class UnlockPanel : MenuPanelBase
 	protected override void destroyed()
 	{
 		charInfo = null;
+		if (shadeMaterial != null)
+		{
+			Destroy(shadeMaterial);
+			shadeMaterial = null;
+		}
 	}
 
 	protected override void setupInfo(string arg)
