@@ -82,7 +82,7 @@ public class VaultExplosion : MonoBehaviour {
 						//Calculate and substract the awarded amounts
 						if(rewardKoinsCount > maxKReward/effectCount)
 						{
-							int koinsGiven = maxKReward/effectCount;
+							int koinsGiven = Mathf.Max(1, maxKReward/effectCount);
 							//Just give some coins away
 							ScoreCounter.instance.payWithKoins(-koinsGiven);
 							rewardKoinsCount-=koinsGiven;
@@ -107,7 +107,7 @@ public class VaultExplosion : MonoBehaviour {
 						//Calculate and substract the awarded amounts
 						if(rewardDiamondsCount > maxDReward/effectCount)
 						{
-							int diamondsGiven = maxDReward/effectCount;
+							int diamondsGiven = Mathf.Max(1, maxDReward/effectCount);
 							//Just give some diamonds away
 							ScoreCounter.instance.payWithDiamonds(-diamondsGiven);
 							rewardDiamondsCount -= diamondsGiven;
