@@ -107,6 +107,8 @@ public class Vehicle : MonoBehaviour, ObjectGlobalInfo.IKillableEnemy, ObjectGlo
 				else
 				{
 					charmTarget = GloFu.returnNearestTarget(myTransform, 1);
+					if (charmTarget != null)
+						aiMover.changeDirectTargetStatus(true, charmTarget, chaseTarget);
 				}
 				return true;
 		}
