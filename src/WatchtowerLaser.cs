@@ -314,7 +314,7 @@ public class WatchtowerLaser : MonoBehaviour
             {
                 targetPoint = obj.GetComponent<ProjectileController>().fireProjectile_arcFixedSpeed(
                     Gval.playerController.myRigidbody.position, Gval.playerController.myRigidbody.velocity,
-                    out travelTime, false);
+                    out travelTime, true);
             }
         }
         else if(travelType == ProjectileController.TravelType.Arc_fixedAngle)
@@ -379,7 +379,7 @@ public class WatchtowerLaser : MonoBehaviour
         setNextTarget();
 
         //move towards target
-        currentPoint = Vector3.MoveTowards(currentPoint, targetPoint, Time.deltaTime * lookoutMoveSpeed);
+        currentPoint = Vector3.MoveTowards(currentPoint, targetPoint, behaviourTime * lookoutMoveSpeed);
     }
 
     private enum State { Lookout, Chase }
