@@ -11,7 +11,6 @@ public class WaterBalloon : MonoBehaviour
     public Transform waterBalloonSplashEffect;
     private Transform childModel;
     private Vector3 pingPongScale = Vector3.one;
-    private Vector3 vectorOne = Vector3.one;
     private Vector3 originallocalScale;
     private bool  pingpongObjectScale = false;
     private bool  pingpongObjectScaleBack = false;
@@ -26,7 +25,7 @@ public class WaterBalloon : MonoBehaviour
         originallocalScale = childModel.localScale;
         childModel.localScale = Vector3.zero;
         // Both flags start true, which skips the squash phase, so the first animation is the grow
-        // from zero toward Vector3.one.
+        // from zero toward the authored scale.
         pingpongObjectScale = true;
         pingpongObjectScaleBack = true;
     }
@@ -47,14 +46,14 @@ public class WaterBalloon : MonoBehaviour
             }
             else
             {
-                // The recover phase targets Vector3.one rather than originallocalScale, so after
-                // any wobble the child ends at unit scale.
-                childModel.localScale = Vector3.Slerp(childModel.localScale, vectorOne, Time.deltaTime * 13f);
-                if (Vector3.Distance(childModel.localScale, vectorOne) < 0.02f)
+                // The recover phase targets originallocalScale, so after any wobble the child
+                // ends at its authored scale.
+                childModel.localScale = Vector3.Slerp(childModel.localScale, originallocalScale, Time.deltaTime * 13f);
+                if (Vector3.Distance(childModel.localScale, originallocalScale) < 0.02f)
                 {
                     pingpongObjectScaleBack = false;
                     pingpongObjectScale = false;
-                    childModel.localScale = vectorOne;
+                    childModel.localScale = originallocalScale;
                 }
             }
         }
