@@ -172,7 +172,7 @@ public class WeaponAimer : MonoBehaviour
 
         // When the shooter's instance ID matches the player's shootTarget, the friendly-fire ray
         // check below is skipped.
-        if (shooter.GetInstanceID() == Gval.playerController.shootTarget.GetInstanceID())
+        if (Gval.playerController.shootTarget != null && shooter.GetInstanceID() == Gval.playerController.shootTarget.GetInstanceID())
         {
             friendlyFirePossibleAndTargetsPlayer = true;
         }
