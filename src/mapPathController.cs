@@ -176,7 +176,7 @@ public class mapPathController : MonoBehaviour {
     void clearMapPaths(Transform themeMapPath)
     {
         //if we are handling showing map path points then remove the nodePath models ..
-        int pathSectionCount = themeMapPath.GetComponent<mapPath>().pathLevelNodePoints.Count;
+        int pathSectionCount = themeMapPath.GetComponent<mapPath>().pathNodes.Count;
         for (int i = 0; i < pathSectionCount; i++)
         {
             Transform pathSection = themeMapPath.GetComponent<mapPath>().pathNodes[i];
