@@ -33,7 +33,7 @@ public class objectThrower : MonoBehaviour {
             objectSpawnInterval -= Time.deltaTime;
             if (objectSpawnInterval < 0)
             {
-                int rand = UnityEngine.Random.Range(1, rangedPositions.Length);
+                int rand = UnityEngine.Random.Range(0, rangedPositions.Length);
                 weaponAimerScript.fireProjectile(rangedPositions[rand].getRandomPositionInsideArch(), Vector3.zero, myTransform, 0);
                 objectSpawnInterval = defaultObjectSpawnInteval;
             }
