@@ -25,7 +25,9 @@ public class MeshTriangleIndexGizmo : MonoBehaviour {
     // mesh's own edges (the index labels at fontSize are the editor's Handles, which the player has not).
     void OnDrawGizmos () {
         if (!drawGizmo) return;
-        Mesh mesh = GetComponent<MeshFilter>().sharedMesh;
+        MeshFilter meshFilter = GetComponent<MeshFilter>();
+        if (meshFilter == null || meshFilter.sharedMesh == null) return;
+        Mesh mesh = meshFilter.sharedMesh;
         int[] tris = mesh.triangles;
         if (highlightTri < 0 || highlightTri * 3 + 2 >= tris.Length) return;
         Vector3[] verts = mesh.vertices;
