@@ -12,9 +12,7 @@ public class reportTrigger : MonoBehaviour
 
 	void OnTriggerEnter( Collider other )
 	{
-		// The mask must equal exactly that one layer's bit; a mask with several layers never
-		// matches.
-		if( (1 << other.gameObject.layer) == layerToReact.value ) {
+		if( ((1 << other.gameObject.layer) & layerToReact.value) != 0 ) {
 			if( !closeBySpeedAndLength ) {
 				if( myParent != null ) {
 					myParent.GetComponent<opendoor>().openOrCloseDoor( closeOnlyByTrigger );
