@@ -153,10 +153,15 @@ namespace Tests
             float health = Gval.playerController.myGlobInfo.Health;
             GameObject shot = new GameObject("Shot", typeof(BoxCollider));
             shot.layer = Levels.ProjectileLayer;
-            Prop("Barrel").SendMessage("OnTriggerEnter", shot.GetComponent<Collider>());
+            GameObject barrel = Prop("Barrel");
+            barrel.SendMessage("OnTriggerEnter", shot.GetComponent<Collider>());
+            float hurt = Gval.playerController.myGlobInfo.Health;
+            // a second shot in the same step sets it off no more
+            barrel.SendMessage("OnTriggerEnter", shot.GetComponent<Collider>());
+            Assert.Equal(hurt, Gval.playerController.myGlobInfo.Health);
             PlayerLoop.Run(1);
             Assert.Null(Prop("Barrel"));
-            Assert.True(Gval.playerController.myGlobInfo.Health < health);
+            Assert.True(hurt < health);
             Assert.True(Gval.playerController.moveFlagCheck(Gval.MovementMode.UncontrolledSpin));
             Assert.Empty(PlayerLoop.Exceptions);
         }

@@ -155,9 +155,14 @@ namespace Tests
             // the goal view tells the level's goals are still to do; its continue goes back to the map
             InfoView goals = Open<GameOverPanel>(Gval.MENUPANEL.GameOverPanel).infoView;
             Assert.Equal(Loc.getString(Loc.ID.ui_text_in_progress), goals.progressText.text);
+            // the header keeps its koins over the results, and shows its diamonds and energy again on the map
+            Transform header = ProgressPanelsV2.instance.MainHeaderIndicator;
+            Assert.True(header.GetChild(1).gameObject.activeSelf);
+            Assert.False(header.GetChild(3).gameObject.activeSelf);
             Click(goals.continueButton);
             Assert.Equal(ProgressPanelsV2.MenuScreen.LevelSelect, ProgressPanelsV2.instance.currentMenuScreen);
             PlayerLoop.Run(5);
+            Assert.True(header.GetChild(2).gameObject.activeSelf && header.GetChild(3).gameObject.activeSelf);
             Assert.False(MenuPanels.instance.isPanelActive(Gval.MENUPANEL.GameOverPanel));
             Assert.Empty(PlayerLoop.Exceptions);
             Assert.Equal((koins + 50).ToString(), Select("SELECT value FROM KeyValueUser WHERE userID = ? AND key = ?", 1L, "koins")[0][0]);

@@ -85,6 +85,11 @@ namespace Tests
             Assert.True(AudioLoading.instance.effectVol < -79f);
             Assert.False(s.cameraShakeEnabled);
             Assert.Equal("English", s.languageSelect.GetComponentInChildren<LocalizationUIElement>().text);
+            // the translations read the same with a newline after their last row
+            string off = Loc.getString(Loc.ID.ui_off);
+            Loc.instantiate(Resources.Load<TextAsset>("XFiles/translations").text + "\n");
+            Loc.instance.loadLang(1);
+            Assert.Equal(off, Loc.getString(Loc.ID.ui_off));
             Assert.Empty(PlayerLoop.Exceptions);
             RunUntil(() => DatabaseEscape.instance.allJobsDone);
             Game.Quit();

@@ -171,6 +171,8 @@ namespace Tests
             AccessoryPanel hat = (AccessoryPanel)MenuPanels.instance.getInstance(Gval.MENUPANEL.AccessoryPanel);
             action = hat.upgradeButton.GetChild(1).GetComponent<MouseDownMethodCall>();
             Assert.Equal("20", action.transform.GetChild(0).GetChild(0).GetComponent<LocalizationUIElement>().text);
+            Transform headSlot = GloFu.findChildWithTag(Displayed(), "Accessory_HEAD");
+            Vector3 headScale = headSlot.localScale;
             Click(action);
             Click(action);
             Assert.True(GloFu.isAccessoryUnlocked(Loc.ID.hat_cube2));
@@ -178,6 +180,8 @@ namespace Tests
             Assert.False(hat.upgradeButton.gameObject.activeSelf);
 
             PlayerLoop.Run(10);
+            // the unlock's bump on the hat's slot ends at the slot's own size
+            Assert.Equal(headScale, headSlot.localScale);
             Game.Quit();
             Assert.Empty(PlayerLoop.Exceptions);
             Assert.Equal(1L, Convert.ToInt64(Assert.Single(Rows("SELECT level FROM UnlockedCharacters WHERE userID = 1 AND characterID = ?", (int)Gval.GLOBALTYPE.Character_Fox))[0]));
