@@ -18,7 +18,7 @@ public class AccessoryEquipper : MonoBehaviour
         if (attach == null)
             return;
 
-        Transform item = (Transform)Instantiate(currentAccessory.model, attach.position, attach.rotation);
+        Transform item = Instantiate(currentAccessory.model, attach.position, attach.rotation);
         item.SetParent(attach, true);
         Rigidbody rb = item.GetComponent<Rigidbody>();
         if (rb != null)

@@ -20,7 +20,7 @@ public class AccountManager : MonoBehaviour {
 	}
 
 	public void addToList(string name,Sprite image){
-		RectTransform tf = Instantiate(AccountRow) as RectTransform;
+		RectTransform tf = Instantiate(AccountRow);
 		tf.GetChild (0).GetComponent<Image> ().sprite = image;
 		tf.GetChild (1).GetComponent<LocalizationUIElement> ().text = name;
 		tf.SetParent (AccountList, false);

@@ -110,8 +110,8 @@ public class BattleController : MonoBehaviour
 			{
 				this.opponentTargetScore = this.opponentMaxScore;
 			}
-			this.localPlayer.UpdateScoreValues((float)currentScore, this.opponentTargetScore);
-			this.opponentPlayer.UpdateScoreValues(this.opponentTargetScore, (float)currentScore);
+			this.localPlayer.UpdateScoreValues(currentScore, this.opponentTargetScore);
+			this.opponentPlayer.UpdateScoreValues(this.opponentTargetScore, currentScore);
 			this.endTimer -= Time.deltaTime;
 			if (this.endTimer < 0f)
 			{
@@ -133,8 +133,8 @@ public class BattleController : MonoBehaviour
 			{
 				this.opponentTargetScore = this.opponentMaxScore;
 			}
-			this.localPlayer.UpdateScoreValues((float)currentScore2, this.opponentTargetScore);
-			this.opponentPlayer.UpdateScoreValues(this.opponentTargetScore, (float)currentScore2);
+			this.localPlayer.UpdateScoreValues(currentScore2, this.opponentTargetScore);
+			this.opponentPlayer.UpdateScoreValues(this.opponentTargetScore, currentScore2);
 		}
 	}
 

@@ -254,7 +254,7 @@ public class Boost : MonoBehaviour
             // forceStopBoost ends this general boost.
             case Gval.GLOBALTYPE.Boost_general_hammerMole:
                 generalBoostActivated();
-                Transform currentHammer = (Transform)Object.Instantiate(GlobalController.currentGeneralBoost.curr.boostModel, Gval.playerController.ridePoint.position, Gval.player.rotation);
+                Transform currentHammer = Object.Instantiate(GlobalController.currentGeneralBoost.curr.boostModel, Gval.playerController.ridePoint.position, Gval.player.rotation);
                 currentHammer.GetComponent<hammer>().duration = GlobalController.currentGeneralBoost.curr.duration;
                 currentHammer.GetComponent<hammer>().setTargetRider(Gval.playerController.ridePoint);
                 Gval.playerController.rider = currentHammer;
@@ -474,7 +474,7 @@ public class Boost : MonoBehaviour
 
             if (charBoostFlag)
             {
-                instance = (Transform)Object.Instantiate(effectPrefab, new Vector3(Gval.player.position.x, .1f, Gval.player.position.z), effectPrefab.rotation);
+                instance = Object.Instantiate(effectPrefab, new Vector3(Gval.player.position.x, .1f, Gval.player.position.z), effectPrefab.rotation);
                 Destroy(instance.gameObject, 5f);
                 charBoostFlag = false;
 
@@ -516,7 +516,7 @@ public class Boost : MonoBehaviour
         // restarts at 0.33, giving about three sounds per second.
         float fartSoundInterval = 0.33f;
         float endTime = boost.duration + Time.time;
-        boostInstance = (Transform)Object.Instantiate(boost.boostModel, myTransform.position, Quaternion.identity);
+        boostInstance = Object.Instantiate(boost.boostModel, myTransform.position, Quaternion.identity);
 
         while (endTime > Time.time)
         {
@@ -569,14 +569,14 @@ public class Boost : MonoBehaviour
         Gval.playerController.rotationSpeedMax = origMaxRot;
         Gval.playerController.rotationInc = origMaxRotInc;
         // instantiating the kick graphics.
-        Transform boostModel = (Transform)Object.Instantiate(boost.boostModel, myTransform.position, Quaternion.identity);
+        Transform boostModel = Object.Instantiate(boost.boostModel, myTransform.position, Quaternion.identity);
 
         while (generalEndTime > 0f)
         {
             // The kick graphics are recreated if they are destroyed before the time runs out.
             if (boostModel == null)
             {
-                boostModel = (Transform)Object.Instantiate(boost.boostModel, myTransform.position, Quaternion.identity);
+                boostModel = Object.Instantiate(boost.boostModel, myTransform.position, Quaternion.identity);
                 Destroy(boostModel.gameObject, generalEndTime);
 
             }
@@ -620,7 +620,7 @@ public class Boost : MonoBehaviour
         Gval.playerController.activeBoost = Gval.GLOBALTYPE.Boost_tailwhip;
 
         Transform tailT = Gval.playerController.myGlobInfo.extraTransforms[0];
-        Transform boostModel = (Transform)Object.Instantiate(GlobalController.currentCharacterBoost.curr.boostModel, tailT.position, tailT.rotation);
+        Transform boostModel = Object.Instantiate(GlobalController.currentCharacterBoost.curr.boostModel, tailT.position, tailT.rotation);
         // Turned 90 degrees about its own up axis and parented to the tail, so it moves with the
         // animation.
         boostModel.rotation *= Quaternion.Euler(0f, 90f, 0f);
@@ -719,7 +719,7 @@ public class Boost : MonoBehaviour
             {
                 if (Time.time > ghostEffectTriggerTime && ghostRotationValue < 11f)
                 {
-                    Transform t = (Transform)Object.Instantiate(boost.boostModel, myTransform.position, myTransform.rotation);
+                    Transform t = Object.Instantiate(boost.boostModel, myTransform.position, myTransform.rotation);
                     t.GetComponent<ghostEffect>().setBones(Gval.player, t, myTransform.rotation * Quaternion.Euler(0f, ghostRotationValue, 0f));
                     ghostRotationValue += 10;
                     ghostEffectTriggerTime += ghostInstantiationInterval;
@@ -813,7 +813,7 @@ public class Boost : MonoBehaviour
             {
                 if (Time.time > ghostEffInstTimeInterval)
                 {
-                    Transform t = (Transform)Object.Instantiate(boost.boostModel, myTransform.position, myTransform.rotation);
+                    Transform t = Object.Instantiate(boost.boostModel, myTransform.position, myTransform.rotation);
                     ghostEffect ge = t.GetComponent<ghostEffect>();
                     ge.setBones(Gval.player, t, myTransform.rotation);
                     boostModels[ghostCount - 1] = t;
@@ -875,7 +875,7 @@ public class Boost : MonoBehaviour
         float rotationAngle = 140f;
 
         Rigidbody myRigidbody = GetComponent<Rigidbody>();
-        Transform boostModel = (Transform)Object.Instantiate(boost.boostModel, myTransform.position, Quaternion.identity);
+        Transform boostModel = Object.Instantiate(boost.boostModel, myTransform.position, Quaternion.identity);
         Gval.playerController.anim.SetBool("boost", true);
         Destroy(boostModel.gameObject, boost.duration);
 
@@ -892,7 +892,7 @@ public class Boost : MonoBehaviour
             else
             {
                 // The model is recreated if it disappears before the countdown ends.
-                boostModel = (Transform)Instantiate(boost.boostModel, myTransform.position, Quaternion.identity);
+                boostModel = Instantiate(boost.boostModel, myTransform.position, Quaternion.identity);
                 Destroy(boostModel.gameObject, generalEndTime);
             }
             yield return null;
@@ -950,7 +950,7 @@ public class Boost : MonoBehaviour
             // Instantiate at kicking point
             Quaternion rot = Quaternion.LookRotation(listKill[numInstantiated].transform.position - Gval.player.position, Vector3.up);
 
-            Transform instance = (Transform)Object.Instantiate(boost.boostModel, Gval.player.position + Gval.player.forward * 0.5f + Gval.player.up, rot);
+            Transform instance = Object.Instantiate(boost.boostModel, Gval.player.position + Gval.player.forward * 0.5f + Gval.player.up, rot);
             TranslateProjectile TranslateProjectileComp = instance.GetComponent<TranslateProjectile>();
             // Speed is ten times the distance and destroy_time is speed/10/speed, which is 0.1
             // seconds for any target not at zero distance. So each projectile covers about the
@@ -1006,7 +1006,7 @@ public class Boost : MonoBehaviour
     {
         Gval.playerController.anim.SetTrigger("boost");
         Gval.playerController.activeBoost = Gval.GLOBALTYPE.boost_bumerang;
-        Transform instance = (Transform)Instantiate(boost.boostModel, myTransform.position + Vector3.up + Vector3.forward, Quaternion.identity);
+        Transform instance = Instantiate(boost.boostModel, myTransform.position + Vector3.up + Vector3.forward, Quaternion.identity);
         SnowMonkeyBanana smbScript = instance.GetComponent<SnowMonkeyBanana>();
         smbScript.targetMaxCount = (int)boost.effect;
         yield return null;
@@ -1134,7 +1134,7 @@ public class Boost : MonoBehaviour
         myPos.y = 0.8f;
 
 
-        Transform boostModel = (Transform)Object.Instantiate(boost.boostModel, myPos, Quaternion.identity);
+        Transform boostModel = Object.Instantiate(boost.boostModel, myPos, Quaternion.identity);
         TrailRenderer tr = boostModel.GetComponent<TrailRenderer>();
         Destroy(tr.GetComponent<TrailRenderer>());
         tr.time = tr.time / 4f;
@@ -1216,7 +1216,7 @@ public class Boost : MonoBehaviour
 
         // The ghost is a clone of the player with the tiger ghost material. Its ObjectGlobalInfo
         // and controller are removed, leaving only the model, which is enlarged 1.4 times.
-        Transform clawGhost = (Transform)Object.Instantiate(Gval.player, Gval.player.position, Gval.player.rotation);
+        Transform clawGhost = Object.Instantiate(Gval.player, Gval.player.position, Gval.player.rotation);
         MainCharacterController MainCharacterControllerScript = clawGhost.GetComponent<MainCharacterController>();
 				
         MainCharacterControllerScript.myGlobInfo.myModel.GetComponent<Renderer>().material = ResLoad.instance.effAssets.ghostMaterialTiger; 
@@ -1268,7 +1268,7 @@ public class Boost : MonoBehaviour
 						else
 							clawGhost.rotation = Quaternion.LookRotation(target.position - lastPos);
 						lastPos = target.position;
-                        ParticleSystem p = (ParticleSystem)Instantiate(particleSystem, target.position, Quaternion.identity);
+                        ParticleSystem p = Instantiate(particleSystem, target.position, Quaternion.identity);
                         ogi.killWithBoost(Gval.GLOBALTYPE.boost_tigerclaw, myTransform.position, 10f, false, Gval.DEATHEFFECTTYPE.NONE);
                         Destroy(p.gameObject, 2f);
                         // The particle system on the effect object is stepped by hand with
@@ -1329,7 +1329,7 @@ public class Boost : MonoBehaviour
         // if we have a boost image, instantiate it as flag on the spine ride
         if (GlobalController.currentGeneralBoost.curr.boostModel != null)
         {
-            tempT = (Transform)Object.Instantiate(GlobalController.currentGeneralBoost.curr.boostModel, Gval.playerController.ridePoint.position, Gval.player.rotation);
+            tempT = Object.Instantiate(GlobalController.currentGeneralBoost.curr.boostModel, Gval.playerController.ridePoint.position, Gval.player.rotation);
             tempT.SetParent(Gval.playerController.ridePoint);
             Gval.playerController.rider = tempT;
         }
@@ -1414,7 +1414,7 @@ public class Boost : MonoBehaviour
         myPos.y = 0.8f;
 
 
-        Transform boostModel = (Transform)Object.Instantiate(boost.boostModel, myPos, Quaternion.identity);
+        Transform boostModel = Object.Instantiate(boost.boostModel, myPos, Quaternion.identity);
         TrailRenderer tr = boostModel.GetComponent<TrailRenderer>();
         Destroy(tr.GetComponent<TrailRenderer>());
         tr.time = tr.time / 4f;
@@ -1484,7 +1484,7 @@ public class Boost : MonoBehaviour
         }
 
 
-        Transform clawGhost = (Transform)Object.Instantiate(Gval.player, Gval.player.position, Gval.player.rotation);
+        Transform clawGhost = Object.Instantiate(Gval.player, Gval.player.position, Gval.player.rotation);
         MainCharacterController MainCharacterControllerScript = clawGhost.GetComponent<MainCharacterController>();
         MainCharacterControllerScript.myGlobInfo.myModel.GetComponent<Renderer>().material = ResLoad.instance.effAssets.ghostMaterial;
         Object.Destroy(clawGhost.GetComponent<ObjectGlobalInfo>());
@@ -1521,7 +1521,7 @@ public class Boost : MonoBehaviour
                         clawGhost.position = target.position;
                         clawGhost.rotation = target.rotation * Quaternion.Euler(0f, -180f, 0f); // inverse rotation
 
-                        ParticleSystem p = (ParticleSystem)Instantiate(particleSystem, target.position, Quaternion.identity);
+                        ParticleSystem p = Instantiate(particleSystem, target.position, Quaternion.identity);
                         ogi.killWithBoost(Gval.GLOBALTYPE.Boost_ninjaClaw, myTransform.position, 10f, false, Gval.DEATHEFFECTTYPE.NINJACLAW);
                         Destroy(p.gameObject, 2f);
                         particleSystem.Simulate(Time.unscaledDeltaTime, true, true);
@@ -1581,7 +1581,7 @@ public class Boost : MonoBehaviour
             startSlomoTime -= Time.deltaTime;
             yield return null;
         }
-        Transform instance = (Transform)Object.Instantiate(boost.boostModel, Gval.player.position + Gval.player.forward * 2f, Gval.player.rotation);
+        Transform instance = Object.Instantiate(boost.boostModel, Gval.player.position + Gval.player.forward * 2f, Gval.player.rotation);
         GlobalController.timeScale = 1f;
         Time.timeScale = 1f;
         GlobalController.slomoEnabled = false;
@@ -1702,7 +1702,7 @@ public class Boost : MonoBehaviour
 
         //add shards around(as our object instantiation doesn't have nice rotation)
         // shadow because it is destroied after, but we need it for instantiation
-        Transform boostInstance = (Transform)Object.Instantiate(GlobalController.currentCharacterBoost.curr.boostModel, Gval.player.position + Gval.player.forward * 0.5f, Gval.player.rotation);
+        Transform boostInstance = Object.Instantiate(GlobalController.currentCharacterBoost.curr.boostModel, Gval.player.position + Gval.player.forward * 0.5f, Gval.player.rotation);
         // The template object supplies child 0 to clone for each shard and is destroyed after 2
         // seconds.
         Destroy(boostInstance.gameObject, 2f);
@@ -1715,7 +1715,7 @@ public class Boost : MonoBehaviour
                 instantiateDelay = 0.3f / numToInstante;
 
                 Quaternion rot = Quaternion.LookRotation(startDir, Vector3.up);
-                Transform instance = (Transform)Object.Instantiate(boostInstance.GetChild(0), startPos, rot);
+                Transform instance = Object.Instantiate(boostInstance.GetChild(0), startPos, rot);
                 instances[numInstantiated] = instance;
                 instance.gameObject.SetActive(true);
                 ++numInstantiated;
@@ -1811,7 +1811,7 @@ public class Boost : MonoBehaviour
         Physics.gravity = new Vector3(0f, 4f, 0f);
         float endTime = Time.time + boost.duration;
         Gval.playerController.anim.SetTrigger("boost");
-        Transform instance = (Transform)Object.Instantiate(boost.boostModel, Gval.player.position, Quaternion.Euler(90f, 0f, 0f));
+        Transform instance = Object.Instantiate(boost.boostModel, Gval.player.position, Quaternion.Euler(90f, 0f, 0f));
         instance.SetParent(Gval.player);
         Destroy(instance.gameObject, boost.duration);
         // A wave fires every quarter of the duration: duration 4 gives waves at 0, 1, 2 and 3
@@ -1855,7 +1855,7 @@ public class Boost : MonoBehaviour
         Gval.playerController.moveFlagSet(Gval.MovementMode.Right);
 
         float endTime = Time.time + boost.duration;
-        Transform instance = (Transform)Object.Instantiate(boost.boostModel, Gval.playerController.myGlobInfo.head.position, Gval.player.rotation);
+        Transform instance = Object.Instantiate(boost.boostModel, Gval.playerController.myGlobInfo.head.position, Gval.player.rotation);
         instance.SetParent(Gval.player);
 
         // Every 0.25 seconds the cone is recomputed from the player's current position and facing.
@@ -1988,7 +1988,7 @@ public class Boost : MonoBehaviour
     /// </summary>
     public void dropIceMine()
     {
-        boostInstance = (Transform)Object.Instantiate(GlobalController.currentCharacterBoost.curr.boostModel, new Vector3(Gval.player.position.x, 0.5f, Gval.player.position.z), Quaternion.Euler(-90f, 0f, 0f));
+        boostInstance = Object.Instantiate(GlobalController.currentCharacterBoost.curr.boostModel, new Vector3(Gval.player.position.x, 0.5f, Gval.player.position.z), Quaternion.Euler(-90f, 0f, 0f));
     }
 
     /// <summary>
@@ -1997,7 +1997,7 @@ public class Boost : MonoBehaviour
     /// </summary>
     public void dropTurdEvent()
     {
-        Transform pm = (Transform)Object.Instantiate(GlobalController.currentCharacterBoost.curr.boostModel, new Vector3(Gval.player.position.x, 0f, Gval.player.position.z), Quaternion.identity);
+        Transform pm = Object.Instantiate(GlobalController.currentCharacterBoost.curr.boostModel, new Vector3(Gval.player.position.x, 0f, Gval.player.position.z), Quaternion.identity);
         GloFu.playAudioInSpot(myTransform.position, ResLoad.instance.returnAudioFile(ResLoad.SOUNDEFFCLIPS.game_effect_fart), 1f);
         turdMine tMine = pm.GetComponent<turdMine>();
         tMine.rotationSpeedEnd = 1000f + GlobalController.currentCharacterBoost.curr.extraValue;
@@ -2024,7 +2024,7 @@ public class Boost : MonoBehaviour
         for (int i = 0; i < max; i++)
         {
             currentTarget = null;
-            Transform currentHorseShoe = (Transform)Object.Instantiate(GlobalController.currentCharacterBoost.curr.boostModel, Gval.playerController.myGlobInfo.extraTransforms[dirIndex].position, Quaternion.identity);
+            Transform currentHorseShoe = Object.Instantiate(GlobalController.currentCharacterBoost.curr.boostModel, Gval.playerController.myGlobInfo.extraTransforms[dirIndex].position, Quaternion.identity);
 
             minDist = 555f;
 
@@ -2150,7 +2150,7 @@ public class Boost : MonoBehaviour
     /// </summary>
     IEnumerator boost_general_koinmagnet(BoostInfoAsset.BoostSet boost)
     {
-        Transform tempT = (Transform)Object.Instantiate(GlobalController.currentGeneralBoost.curr.boostModel, Gval.playerController.ridePoint.position, Gval.player.rotation);
+        Transform tempT = Object.Instantiate(GlobalController.currentGeneralBoost.curr.boostModel, Gval.playerController.ridePoint.position, Gval.player.rotation);
         tempT.SetParent(Gval.playerController.ridePoint);
         Gval.playerController.rider = tempT;
         float endTime = Time.time + boost.duration;
@@ -2169,7 +2169,7 @@ public class Boost : MonoBehaviour
     /// </summary>
     IEnumerator boost_general_squirrelBat(BoostInfoAsset.BoostSet boost)
     {
-        Transform tempT = (Transform)Object.Instantiate(GlobalController.currentGeneralBoost.curr.boostModel, Gval.playerController.ridePoint.position, Gval.player.rotation);
+        Transform tempT = Object.Instantiate(GlobalController.currentGeneralBoost.curr.boostModel, Gval.playerController.ridePoint.position, Gval.player.rotation);
         tempT.GetComponent<HelperCharacter>().riderSkills[0].saveCount = 0;
         tempT.SetParent(Gval.playerController.ridePoint);
         Gval.playerController.rider = tempT;
@@ -2202,7 +2202,7 @@ public class Boost : MonoBehaviour
             {
                 // Shields appear 1 ÷ count seconds apart, so 4 shields take about a second.
                 instantiateDelay = 1f / count;
-                Transform instance = (Transform)Object.Instantiate(GlobalController.currentGeneralBoost.curr.boostModel, target.position, Quaternion.identity);
+                Transform instance = Object.Instantiate(GlobalController.currentGeneralBoost.curr.boostModel, target.position, Quaternion.identity);
                 instance.SetParent(target, false);
                 instance.localPosition = Vector3.zero;
                 instance.GetChild(0).localPosition = new Vector3(0f, 0f, zOffset);
@@ -2249,7 +2249,7 @@ public class Boost : MonoBehaviour
     IEnumerator boost_general_hedgehogSpikes()
     {
         float distance = GlobalController.currentGeneralBoost.curr.effect;
-        Transform instance = (Transform)Object.Instantiate(GlobalController.currentGeneralBoost.curr.boostModel, Gval.playerController.ridePoint.position, Gval.player.rotation);
+        Transform instance = Object.Instantiate(GlobalController.currentGeneralBoost.curr.boostModel, Gval.playerController.ridePoint.position, Gval.player.rotation);
         instance.SetParent(Gval.playerController.ridePoint);
         // extraValue sets how many rings are fired, with at least 1.
         int numRounds = (int)GlobalController.currentGeneralBoost.curr.extraValue;
@@ -2314,7 +2314,7 @@ public class Boost : MonoBehaviour
     {
         float duration = GlobalController.currentGeneralBoost.curr.duration;
         float distance = GlobalController.currentGeneralBoost.curr.effect;
-        Transform instance = (Transform)Object.Instantiate(GlobalController.currentGeneralBoost.curr.boostModel, Gval.playerController.ridePoint.position, Gval.player.rotation);
+        Transform instance = Object.Instantiate(GlobalController.currentGeneralBoost.curr.boostModel, Gval.playerController.ridePoint.position, Gval.player.rotation);
         instance.SetParent(Gval.playerController.ridePoint);
         float timeLastCheck = Time.time;
         float durationLeft = duration;
@@ -2347,7 +2347,7 @@ public class Boost : MonoBehaviour
         float duration = GlobalController.currentGeneralBoost.curr.duration;
         float distance = GlobalController.currentGeneralBoost.curr.extraValue;
         Transform prefab = GlobalController.currentGeneralBoost.curr.boostModel;
-        Transform instance = (Transform)Object.Instantiate(prefab, Gval.playerController.ridePoint.position, Gval.player.rotation);
+        Transform instance = Object.Instantiate(prefab, Gval.playerController.ridePoint.position, Gval.player.rotation);
         instance.SetParent(Gval.playerController.ridePoint);
         float timeLastCheck = Time.time;
         float durationLeft = duration;

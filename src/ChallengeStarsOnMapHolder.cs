@@ -124,7 +124,7 @@ public class ChallengeStarsOnMapHolder : MonoBehaviour
     private void checkIfLevelShouldHaveStarOpenCountIndication(ThemeInfo.THEME themeInfo, int levelId, int challengeId)
     {
         // Theme 0 and levels below 1 are skipped because both are used minus one as array indexes.
-        if ((int)themeInfo == 0 || levelId < 1)
+        if (themeInfo == 0 || levelId < 1)
         {
             return;
         }

@@ -389,7 +389,7 @@ public class CharacterUpgradePanel : MenuPanelBase
                 // The slider group is emptied before the stat sliders are rebuilt, so repeated
                 // setUp calls do not stack sliders.
                 GloFu.destroyChildren(infoRefComp.sliders_layout_group);
-                RectTransform spawnRect = (RectTransform)Instantiate(infoRefComp.slider_prefab, Vector3.zero, Quaternion.identity);
+                RectTransform spawnRect = Instantiate(infoRefComp.slider_prefab, Vector3.zero, Quaternion.identity);
                 spawnRect.SetParent(infoRefComp.sliders_layout_group, false);
                 setCharacterSliderValues(infoRefComp, false);
 
@@ -612,7 +612,7 @@ public class CharacterUpgradePanel : MenuPanelBase
     /// </summary>
     private void instantiateAndSetSliderValues(InfoPanelReferences infoPanelRefComp,float value, float nextValue, float maxValue, string textHeader, string textValue, bool upgrade)
     {
-        RectTransform spawnRect = (RectTransform)Instantiate(infoPanelRefComp.slider_prefab, Vector3.zero, Quaternion.identity);
+        RectTransform spawnRect = Instantiate(infoPanelRefComp.slider_prefab, Vector3.zero, Quaternion.identity);
 
         if (!upgrade)
         {
@@ -650,7 +650,7 @@ public class CharacterUpgradePanel : MenuPanelBase
         GloFu.destroyChildren(infoPanelRefComp.sliders_layout_group.transform);
         for (int i = 0; i < validValuesStruct.descriptions.Length; i++)
         {
-            RectTransform spawnRect = (RectTransform)Instantiate(infoPanelRefComp.slider_prefab, Vector3.zero, Quaternion.identity);
+            RectTransform spawnRect = Instantiate(infoPanelRefComp.slider_prefab, Vector3.zero, Quaternion.identity);
             spawnRect.SetParent(infoPanelRefComp.sliders_layout_group, false);
 
             spawnRect.GetChild(0).GetChild(0).GetComponent<LocalizationUIElement>().text = string.Format(Loc.getString(Loc.ID.ui_text_ability) + " " + validValuesStruct.descriptions[i], validValuesStruct.currentValues) ;

@@ -102,7 +102,7 @@ public static class DataUtils {
   public static int intToStringByteArr(int num, byte[] arr, int offset) {
     int charCount = 0;
     if (num == 0) {
-      arr[offset + (charCount++)] = (byte)48;
+      arr[offset + (charCount++)] = 48;
     }
     while (num > 0) {
       arr[offset + (charCount++)] = (byte)((num % 10) + 48);

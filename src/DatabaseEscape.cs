@@ -695,7 +695,7 @@ public class DatabaseEscape : Database
     {
         System.Random rand = new System.Random(id);
 
-        int numPairs = (int)(rand.Next(1, 3));
+        int numPairs = rand.Next(1, 3);
 
         string retVal = string.Empty;
 
@@ -2580,7 +2580,7 @@ public class DatabaseEscape : Database
 
             int levelIndex = (int)(Int64)o[1];
             int staminaUsed = (int)(Int64)o[2];
-            long timestampLastRegen = (long)(Int64)o[3];
+            long timestampLastRegen = (Int64)o[3];
 
             for (int j = 0; j < max; j++)
             {
@@ -2986,20 +2986,20 @@ public class DatabaseEscape : Database
     {
         Job job = new Job();
         job.statement = "SELECT achievementID FROM Achievements WHERE userID = ?;";
-        job.results = new List<System.Object[]>((int)Achievements.ENUML);
+        job.results = new List<System.Object[]>(Achievements.ENUML);
         job.binds = new List<System.Object>(1);
         job.binds.Add(userID);
 
         instance.execute(job);
 
-        bool[] found = new bool[(int)Achievements.ENUML];
+        bool[] found = new bool[Achievements.ENUML];
 
         int max = job.results.Count;
         for (int i = 0; i < max; i++)
         {
             System.Object[] arr = job.results[i];
             int id = (int)(Int64)arr[0];
-            if (id < 0 || id >= (int)Achievements.ENUML)
+            if (id < 0 || id >= Achievements.ENUML)
             {
                 continue;
             }
@@ -3016,7 +3016,7 @@ public class DatabaseEscape : Database
         string insertQuery = "INSERT INTO Achievements (userID, achievementID, value) VALUES (?1, ?2, ?3);";
         List<Job> listJobs = new List<Job>(50);
         listJobs.Add(begin());
-        max = (int)Achievements.ENUML;
+        max = Achievements.ENUML;
         int numAdded = 0;
         for (int i = 0; i < max; i++)
         {

@@ -258,7 +258,7 @@ public class EffectCaster : MonoBehaviour
 
 		string theme = "Prefabs/GeneralPrefabs/Totems/Slimetank_destroyed_" + ((ThemeInfo.THEME)GlobalController.currentThemeIndexValue + 1);
 		Transform toInstantiate = Resources.Load<Transform>(theme);
-		Transform newI = (Transform) Instantiate (toInstantiate, transform.GetChild(0).position, transform.GetChild(0).rotation);
+		Transform newI = Instantiate(toInstantiate, transform.GetChild(0).position, transform.GetChild(0).rotation);
 		
 		ExplodeObject e = newI.GetComponent<ExplodeObject>();
 		
@@ -277,7 +277,7 @@ public class EffectCaster : MonoBehaviour
 		
 		newI.GetComponent<ExplodeObject>().explode();
 		
-		Transform eff_boom = (Transform) Instantiate(ResLoad.instance.effAssets.BigboomEffect, myTransform.position, Quaternion.Euler(-90, 0, 0));
+		Transform eff_boom = Instantiate(ResLoad.instance.effAssets.BigboomEffect, myTransform.position, Quaternion.Euler(-90, 0, 0));
 		Destroy (eff_boom.gameObject, 3);
 		Destroy (gameObject);
 	}
@@ -421,7 +421,7 @@ public class EffectCaster : MonoBehaviour
 					defenceEffectPrefab = Resources.Load<Transform> ("Prefabs/GeneralPrefabs/Effects/WoodBreakEffect");
 				}
 				
-				Transform eff_boom = (Transform) Instantiate(defenceEffectPrefab, splashPosition, Quaternion.Euler(-90, 0, 0));
+				Transform eff_boom = Instantiate(defenceEffectPrefab, splashPosition, Quaternion.Euler(-90, 0, 0));
 				Destroy (eff_boom.gameObject, 2);
 				
 				defenceObjectPiece.gameObject.SetActive(false);
@@ -465,7 +465,7 @@ public class EffectCaster : MonoBehaviour
 	//spawn objects to override default gene
 	private void SpawnSingleObject(Transform prefab, Vector3 pos)
 	{
-		Transform instance = (Transform)Instantiate (prefab, pos, Quaternion.identity);
+		Transform instance = Instantiate(prefab, pos, Quaternion.identity);
 		listSpawnedObjects.Add(instance);
 	}
 
@@ -473,7 +473,7 @@ public class EffectCaster : MonoBehaviour
 	{
 		// Pick one random enemy type from the totem
 		int enemyType = Random.Range(0, prefabs.Count);
-		Transform instance = (Transform)Instantiate (prefabs[enemyType], pos, Quaternion.identity);
+		Transform instance = Instantiate(prefabs[enemyType], pos, Quaternion.identity);
         
         Enemy_Totem_Clone clone = instance.gameObject.AddComponent<Enemy_Totem_Clone>();
 		ObjectGlobalInfo ogi = instance.GetComponent<ObjectGlobalInfo>();
@@ -495,7 +495,7 @@ public class EffectCaster : MonoBehaviour
 		clone.localCenter = localCenter;
         clone.myMaterial.SetVector("_Center", new Vector4(localCenter.x, localCenter.y, localCenter.z, 0));
 		ogi.myModel.material = clone.myMaterial;
-		clone.myModel = ogi.myModel.transform as Transform;
+		clone.myModel = ogi.myModel.transform;
 		listSpawnedObjects.Add(instance);
 	}
 	
@@ -514,7 +514,7 @@ public class EffectCaster : MonoBehaviour
 			theme = "Prefabs/GeneralPrefabs/Totems/Slimetank_" + ((ThemeInfo.THEME)GlobalController.currentThemeIndexValue + 1);
 
 			Transform toInstantiate = Resources.Load<Transform>(theme);
-			Transform newI = (Transform) Instantiate (toInstantiate, Vector3.zero, Quaternion.Euler(0, 184, 0));
+			Transform newI = Instantiate(toInstantiate, Vector3.zero, Quaternion.Euler(0, 184, 0));
 			newI.SetParent(transform.GetChild(0), false);
 
 			triggerObjects = new Transform[2];
@@ -557,7 +557,7 @@ public class EffectCaster : MonoBehaviour
 			theme = "Prefabs/GeneralPrefabs/Totems/Defence_ORIENTAL";
 
 			Transform toInstantiate = Resources.Load<Transform>(theme);
-			Transform newI = (Transform) Instantiate (toInstantiate, Vector3.zero, Quaternion.identity);
+			Transform newI = Instantiate(toInstantiate, Vector3.zero, Quaternion.identity);
 			newI.SetParent(transform.GetChild(0), false);
 			instantiated_object = newI;
 
@@ -572,7 +572,7 @@ public class EffectCaster : MonoBehaviour
 
 			//SHOW BOSS INDICATOR
 			Transform prefab = Resources.Load<Transform> ("Prefabs/GeneralPrefabs/targetindicator_holder");
-			Transform npc = (Transform)Instantiate (prefab, Vector3.zero, Quaternion.identity);
+			Transform npc = Instantiate(prefab, Vector3.zero, Quaternion.identity);
 			npc.GetComponent<bossIndicator>().myTarget = transform;
 		}
 	}
@@ -637,7 +637,7 @@ public class EffectCaster : MonoBehaviour
 				
 				string huntersBasePath = "Prefabs/GeneralPrefabs/Hunters_base";
 				Transform huntersBase = Resources.Load<Transform> (huntersBasePath);
-				Transform instanceHuntersBase = (Transform)Instantiate (huntersBase, new Vector3 (-500, 5, -500), Quaternion.Euler(0, -252, 0));
+				Transform instanceHuntersBase = Instantiate(huntersBase, new Vector3(-500, 5, -500), Quaternion.Euler(0, -252, 0));
 				
 				
 				cameraTransform.position = instanceHuntersBase.position + new Vector3 (25, 30, 0);

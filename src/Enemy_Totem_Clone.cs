@@ -180,7 +180,7 @@ public class Enemy_Totem_Clone : MonoBehaviour , ObjectGlobalInfo.IKillableEnemy
 	void kill()
     {
         Transform deathCloud = Resources.Load<Transform>("Prefabs/GeneralPrefabs/Effects/CloneDeathEffect");
-        Transform instDCEffect = (Transform)Instantiate(deathCloud, transform.position, Quaternion.Euler(-90, 0, 0));
+        Transform instDCEffect = Instantiate(deathCloud, transform.position, Quaternion.Euler(-90, 0, 0));
         Destroy(instDCEffect.gameObject, 3);
         ParticleSystem[] temppart = instDCEffect.GetComponentsInChildren<ParticleSystem>();
         Color mainColor = transform.GetChild(0).GetComponent<Renderer>().material.GetColor("_Color");

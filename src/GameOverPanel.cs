@@ -39,7 +39,7 @@ public class GameOverPanel : MenuPanelBase {
 
 	public override void init () {
 		Transform prefab = Resources.Load<Transform>("Prefabs/Menu/InfoView");
-		Transform clone = (Transform)Instantiate(prefab, prefab.position, Quaternion.identity);
+		Transform clone = Instantiate(prefab, prefab.position, Quaternion.identity);
 		infoView = clone.GetComponent<InfoView>();
 		clone.SetParent(infoViewPositioner, false);
 		clone.localPosition = prefab.localPosition;

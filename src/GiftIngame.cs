@@ -78,7 +78,7 @@ public class GiftIngame : MonoBehaviour {
 			Transform fSpriteEffectPrefab = ResLoad.instance.effAssets.gameFloatingSprite;
 			if( fSpriteEffectPrefab != null )
 			{
-				Transform go = Instantiate( fSpriteEffectPrefab, new Vector3( Gval.player.position.x, 1f, Gval.player.position.z ), Quaternion.identity ) as Transform;
+				Transform go = Instantiate( fSpriteEffectPrefab, new Vector3( Gval.player.position.x, 1f, Gval.player.position.z ), Quaternion.identity );
 				go.GetComponent <SpriteRenderer>().sprite = boosts[i].getBoostIcon();
 			}
 			

@@ -176,7 +176,7 @@ public class GloFu : MonoBehaviour
 	}
 
 	public static void playEffect(ResLoad.EspecialEffects eff, Vector3 position, float scale, float fadeTime){	
-		Transform tempT = (Transform) Instantiate(ResLoad.instance.getEffect(eff), position, Quaternion.identity);
+		Transform tempT = Instantiate(ResLoad.instance.getEffect(eff), position, Quaternion.identity);
 		tempT.LookAt ( GlobalController.activeCamera.position, Vector3.up);
 		tempT.rotation = tempT.rotation * Quaternion.AngleAxis (180, Vector3.up);
 		tempT.localScale = new Vector3(tempT.localScale.x*scale, tempT.localScale.y*scale, tempT.localScale.z*scale);
@@ -185,7 +185,7 @@ public class GloFu : MonoBehaviour
 
 	public static Transform playEffect(ResLoad.EspecialEffects eff, Vector3 position, Transform lookTarget)
 	{	
-		Transform tempT = (Transform) Instantiate(ResLoad.instance.getEffect(eff), position, Quaternion.identity);
+		Transform tempT = Instantiate(ResLoad.instance.getEffect(eff), position, Quaternion.identity);
 		tempT.LookAt ( GlobalController.activeCamera.position, Vector3.up);
 
 		Destroy (tempT.gameObject, 3);
@@ -242,7 +242,7 @@ public class GloFu : MonoBehaviour
 				Transform tr = null;
 				if (ragdollItems [i].gameObject.layer == 19) {
 					//effective item, exclude from animation as well
-					tr = ((Transform)Instantiate (ragdollItems [i], ragdollItems [i].position, ragdollItems [i].rotation));
+					tr = Instantiate(ragdollItems[i], ragdollItems[i].position, ragdollItems[i].rotation);
 					Destroy (tr.gameObject, 10.0f);
 					forcemul = 100f;
 					upforcemul = -100f;
@@ -512,7 +512,7 @@ public class GloFu : MonoBehaviour
 	public static Transform heartObject;
 
 	public static IEnumerator effectEnlarger(Transform effect, Vector3 pos, float fadeTime, float size){
-		Transform tempT = (Transform) Instantiate(effect, pos, Quaternion.identity);
+		Transform tempT = Instantiate(effect, pos, Quaternion.identity);
 		tempT.rotation = tempT.rotation * Quaternion.Euler (90, 0, 0);
 		float targetSize = 1f;
 		while (targetSize < size) {
@@ -547,12 +547,12 @@ public class GloFu : MonoBehaviour
 	}
 
 	public static void PlayEffectAsset(Vector3 pos, Transform go){
-		Transform p = (Transform) Instantiate(go, pos, go.rotation);
+		Transform p = Instantiate(go, pos, go.rotation);
 		Destroy(p.gameObject, 3);
 	}
 
 	public static void PlayEffectAsset(Vector3 pos, Transform go, Transform followParent){
-		Transform tr = (Transform) Instantiate(go, pos, go.rotation);
+		Transform tr = Instantiate(go, pos, go.rotation);
 		if (followParent != null){
 			tr.SetParent(followParent);
 		}
@@ -560,7 +560,7 @@ public class GloFu : MonoBehaviour
 	}
 
 	public static void PlayEffectAsset(Vector3 pos, Transform go, Transform followParent, int maxParticles){
-		Transform tr = (Transform) Instantiate(go, pos, go.rotation);
+		Transform tr = Instantiate(go, pos, go.rotation);
 		tr.GetComponent<ParticleSystem>().maxParticles = maxParticles;
 		if (followParent != null){
 			tr.SetParent(followParent);
@@ -616,7 +616,7 @@ public class GloFu : MonoBehaviour
 		}
 
 		//when sound bank is full
-		Transform tx = (Transform) Instantiate(GGval.audioObjects[0].transform);
+		Transform tx = Instantiate(GGval.audioObjects[0].transform);
 		tx.SetParent(GGval.audioObjects[0].transform.parent, true);
 		AudioSource newAudioSource = tx.GetComponent<AudioSource>();
 		GGval.audioObjects.Add(newAudioSource);
@@ -726,7 +726,7 @@ public class GloFu : MonoBehaviour
 
 		List<ObjectGlobalInfo> enemies = ResLoad.instance.activeEnemies;
 		{
-			int iLen = (int)enemies.Count;
+			int iLen = enemies.Count;
 
 			for (int i = 0; i < iLen; i++)
 			{
@@ -898,7 +898,7 @@ public class GloFu : MonoBehaviour
 			throwOutKoins(amount * 10, pos, instances);
 		} else {
 			for (int i = 0; i < amount; i++){
-				Transform tempT = (Transform)Instantiate (prefab, pos, Quaternion.identity);
+				Transform tempT = Instantiate(prefab, pos, Quaternion.identity);
 				if (itemType == Gval.GLOBALTYPE.Koin && i != 0) {
 					Koin k = tempT.GetComponent<Koin> ();
 					k.setStartDisableTime (i * 0.25f, bunchForceValues [listPos]);
@@ -932,7 +932,7 @@ public class GloFu : MonoBehaviour
 				}
 				continue;
 			}
-			Transform tempT = (Transform)Instantiate (koinValues [i].prefab, pos, Quaternion.identity);
+			Transform tempT = Instantiate(koinValues[i].prefab, pos, Quaternion.identity);
 			Koin k = tempT.GetComponent<Koin> ();
 			k.setStartDisableTime (increaseTime * 0.25f, Vector3.up * 3);
 			main++;
@@ -1772,7 +1772,7 @@ public class GloFu : MonoBehaviour
     public static void debugDrawCircle(Vector3 center, float radius)
     {
         int numLines = 8;
-        float angle = 360f / (float)numLines;
+        float angle = 360f / numLines;
         for (int i=0; i<numLines; i++)
         {
             float from = i * angle * Mathf.Deg2Rad;

@@ -648,7 +648,7 @@ public class GlobalController : MonoBehaviour {
         }
 
         Transform reloader = Resources.Load<Transform>("Prefabs/Menu/ApplicationReloader");
-        Transform clone = Instantiate(reloader) as Transform;
+        Transform clone = Instantiate(reloader);
     }
 
 	public void configsChanged(List<ClientConfig> list)
@@ -697,7 +697,7 @@ public class GlobalController : MonoBehaviour {
             if (scoreCtr.multiplayerEnergy<100f)
             {
                 float depletionRatio = 100f - scoreCtr.multiplayerEnergy;
-                float timeForFullDrain = (float)(7200);
+                float timeForFullDrain = 7200;
                 int wait = (int)(timeForFullDrain * depletionRatio / 100f);
                 if (wait > 120)
                 {
@@ -722,7 +722,7 @@ public class GlobalController : MonoBehaviour {
             if (scoreCtr.multiplayerEnergy < 100)
             {
                 float depletionRatio = 100f - scoreCtr.multiplayerEnergy;
-                float timeForFullDrain = (float)(7200);
+                float timeForFullDrain = 7200;
                 int wait = (int)(timeForFullDrain * depletionRatio / 100f);
                 if (wait > 120)
                 {

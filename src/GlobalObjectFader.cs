@@ -88,7 +88,7 @@ public class GlobalObjectFader : MonoBehaviour
 
                 //remove
                 task.OnDone(task.Target);
-                if (task.OnDone == (DelegateOnDone)defaultOnDone)
+                if (task.OnDone == defaultOnDone)
                 {
                     for (int j = 0; j < task.materials.Length; j++) Destroy(task.materials[j]);
                 }

@@ -468,7 +468,7 @@ public class Gval : MonoBehaviour
         levelController = GameObject.FindGameObjectWithTag("LC").transform.GetComponent<LevelController>();
         if( levelController.hp_spawnPoints != null )
         {
-            hp_allRangedSpawnPoints = levelController.hp_spawnPoints.GetComponentsInChildren<rangedPosition>() as rangedPosition[];
+            hp_allRangedSpawnPoints = levelController.hp_spawnPoints.GetComponentsInChildren<rangedPosition>();
             for (int i = hp_allRangedSpawnPoints.Length; i-- > 0; )
             {
                 hp_allRangedSpawnPoints[i].gameObject.AddComponent<HPSpawnPoint>();

@@ -10,7 +10,7 @@ public class HeliBox : MonoBehaviour {
 	// Use this for initialization
 	private void Start () {
 		myTransform = transform;
-		anim = GetComponent<Animator>() as Animator;
+		anim = GetComponent<Animator>();
 	}
 
 	private void OnTriggerEnter (Collider collider) {

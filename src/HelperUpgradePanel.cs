@@ -196,7 +196,7 @@ public class HelperUpgradePanel : MenuPanelBase {
 
     private void setSliderValue(InfoPanelReferences infoPanelRefComp, bool upgrade) {
         if (GlobalController.currentGeneralUpgradeBoost != null && GlobalController.currentGeneralUpgradeBoost.curr.duration > 0) {
-            RectTransform duration_Slider = (RectTransform)Instantiate(infoPanelRefComp.slider_prefab, Vector3.zero, Quaternion.identity);
+            RectTransform duration_Slider = Instantiate(infoPanelRefComp.slider_prefab, Vector3.zero, Quaternion.identity);
             duration_Slider.SetParent(infoPanelRefComp.sliders_layout_group, false);
             duration_Slider.GetChild(0).GetChild(0).GetComponent<LocalizationUIElement>().text = string.Format(Loc.getString(Loc.ID.ui_text_power) + " " + Loc.getString(Loc.ID.boost_effect_duration));
 
@@ -224,7 +224,7 @@ public class HelperUpgradePanel : MenuPanelBase {
         }
 
         if (GlobalController.currentGeneralUpgradeBoost != null && GlobalController.currentGeneralUpgradeBoost.effectInfo != Loc.ID.loc_none) {
-            RectTransform effect_Slider = (RectTransform)Instantiate(infoPanelRefComp.slider_prefab, Vector3.zero, Quaternion.identity);
+            RectTransform effect_Slider = Instantiate(infoPanelRefComp.slider_prefab, Vector3.zero, Quaternion.identity);
             effect_Slider.SetParent(infoPanelRefComp.sliders_layout_group, false);
 
             //set title info of the slider

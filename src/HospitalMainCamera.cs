@@ -77,7 +77,7 @@ public class HospitalMainCamera : MonoBehaviour
 		cameraSetPanrotation = startPanPosition.rotation;
 		timeLastSnap = Time.time;
 		posPredictor.reset();
-		Transform newIcons = (Transform) Instantiate(IngameAssets.getPrefab(IngameAssets.IngameAsset_Prefab.MainCameraIcons));
+		Transform newIcons = Instantiate(IngameAssets.getPrefab(IngameAssets.IngameAsset_Prefab.MainCameraIcons));
 		icons = newIcons.GetComponent<MainCameraIcons>();
 	
 		newIcons.SetParent(myTransform, false);
@@ -197,7 +197,7 @@ public class HospitalMainCamera : MonoBehaviour
 		cameraIsFacingUp = !cameraIsFacingUp;
 		
 		if (!cameraIsFacingUp) {		
-			Transform newSun = (Transform)Instantiate(sun, sun.position, sun.rotation);
+			Transform newSun = Instantiate(sun, sun.position, sun.rotation);
 			newSun.Rotate(new Vector3(0f, 180f, 0f), Space.World);
 			Light sunLight = newSun.GetComponent<Light>();
 			sunLight.intensity = 0.25f;
@@ -410,7 +410,7 @@ public class HospitalMainCamera : MonoBehaviour
 
 	public void changeImageEffectState() {
 		try {
-			(GetComponent<UnityStandardAssets.ImageEffects.Grayscale>() as UnityStandardAssets.ImageEffects.Grayscale).enabled = !(GetComponent<UnityStandardAssets.ImageEffects.Grayscale>() as UnityStandardAssets.ImageEffects.Grayscale).enabled;
+			GetComponent<UnityStandardAssets.ImageEffects.Grayscale>().enabled = !GetComponent<UnityStandardAssets.ImageEffects.Grayscale>().enabled;
 		}catch {}
 	}
 
@@ -432,9 +432,9 @@ public class HospitalMainCamera : MonoBehaviour
 		Transform newBtnEffect;
 		if (buttonType == Gval.BOOSTTYPE.GENERALBOOST) {
 			Vector3 posTemp = new Vector3(target.position.x + 0.05f, target.position.y, target.position.z);
-			newBtnEffect = (Transform)Instantiate(ResLoad.instance.effAssets.ButtonFlash, posTemp, Quaternion.identity);
+			newBtnEffect = Instantiate(ResLoad.instance.effAssets.ButtonFlash, posTemp, Quaternion.identity);
 		}else {
-			newBtnEffect = (Transform)Instantiate(ResLoad.instance.effAssets.ButtonFlash, target.transform.position, Quaternion.identity);
+			newBtnEffect = Instantiate(ResLoad.instance.effAssets.ButtonFlash, target.transform.position, Quaternion.identity);
 		}
 		newBtnEffect.position = newBtnEffect.position + (-target.forward * 0.05f);
 		newBtnEffect.SetParent(target, true);

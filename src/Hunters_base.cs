@@ -73,7 +73,7 @@ public class Hunters_base : MonoBehaviour {
 		tChallenge = ScoreCounter.instance.getAchievement (Gval.CHALLENGETYPE.DestroyHunterBase);
 
 		Vector3 tPos = targets [tNextBase].position;
-		Transform tBigBoom = (Instantiate (ResLoad.instance.effAssets.BigboomEffect, targets [tNextBase].position, Quaternion.Euler (-90, 0, 0))) as Transform;
+		Transform tBigBoom = Instantiate (ResLoad.instance.effAssets.BigboomEffect, targets [tNextBase].position, Quaternion.Euler (-90, 0, 0));
 		GloFu.playAudioInSpot(targets [tNextBase].position, ResLoad.instance.returnAudioFile (ResLoad.SOUNDEFFCLIPS.game_effect_exprockhit), 1f);
 		Destroy (targets [tNextBase].gameObject);
 		NotificationEventDispatcher.instance.AddEventToNotificationEventList (Loc.ID.event_clientside, transform, 6.ToString (), "-555");

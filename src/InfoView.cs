@@ -233,7 +233,7 @@ public class InfoView : MonoBehaviour
 
         for (int i = 0; i < ScoreCounter.instance.currentRuntimeChallenges.Count; ++i)
         {
-            RectTransform goalInfoTempCurrent = (RectTransform)Instantiate(goalInfoTemplate);
+            RectTransform goalInfoTempCurrent = Instantiate(goalInfoTemplate);
             goalInfoTempCurrent.SetParent(infoTypeLayouter, false);
 
             goalInfoTempCurrent.GetChild(0).GetComponent<Image>().sprite = ResLoad.instance.getCorrectGoalIcon(ScoreCounter.instance.currentRuntimeChallenges[i]);

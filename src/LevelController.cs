@@ -69,7 +69,7 @@ public class LevelController : MonoBehaviour
 		Transform playerStage = null;
 		if (playerStage == null)
 		{
-			playerStage = (Transform)Object.Instantiate(GlobalController.selectedCharacter.myPrefab, transform.position, transform.rotation);
+			playerStage = Object.Instantiate(GlobalController.selectedCharacter.myPrefab, transform.position, transform.rotation);
 		}
 
 		// a defence stage: the catapult to defend stands at its point
@@ -82,7 +82,7 @@ public class LevelController : MonoBehaviour
 		{
 			prefabMainCont = Resources.Load<Transform>("Prefabs/GeneralPrefabs/MainController");
 		}
-		Transform mainControllerObj = Object.Instantiate(prefabMainCont) as Transform;
+		Transform mainControllerObj = Object.Instantiate(prefabMainCont);
 		mainControllerObj.name = mainControllerObj.name.Replace("(Clone)", string.Empty);
 
 
@@ -238,7 +238,7 @@ public class LevelController : MonoBehaviour
 				if (DatabaseEscape.instance.listUnlockedCharacters.Contains(myThemInfo.characters[j].myType))
 				{
 
-					Transform go = (Transform)Instantiate(myThemInfo.characters[j].myPrefab, characterStartPositions[j].position, characterStartPositions[j].rotation);
+					Transform go = Instantiate(myThemInfo.characters[j].myPrefab, characterStartPositions[j].position, characterStartPositions[j].rotation);
 
 					go.GetComponent<MainCharacterController>().enabled = false;
 					go.GetComponent<Animator>().SetBool("idle", true);
@@ -380,7 +380,7 @@ public class LevelController : MonoBehaviour
 
 		targetPosition.y += 1.5f + boundsExtents.y;
 
-		Transform highlightObj = (Transform)Instantiate(goalIndicatorPrefab, targetPosition, Quaternion.identity, target.myTransform);
+		Transform highlightObj = Instantiate(goalIndicatorPrefab, targetPosition, Quaternion.identity, target.myTransform);
 		float scale = Mathf.Clamp(0.5f + boundsExtents.sqrMagnitude * 0.1f, 0.75f, 1.5f);
 		highlightObj.GetComponent<PingPongPosition>().startPingPongPosition = 2 + boundsExtents.y;
 		highlightObj.localScale = new Vector3(scale, scale, scale);

@@ -118,7 +118,7 @@ public class LevelSelectClickable : MonoBehaviour
     }
     private void behaviour_genericEffect()
     {
-        instance = (Transform)Instantiate(prefab, targetPos.position, targetPos.rotation);
+        instance = Instantiate(prefab, targetPos.position, targetPos.rotation);
         if (duration > 0)
         {
             Destroy(instance.gameObject, duration);

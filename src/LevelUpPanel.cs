@@ -161,8 +161,8 @@ public class LevelUpPanel : MenuPanelBase {
 					if(doUnlock && GlobalController.currentGameMode != GlobalController.GAMEMODE.GAMEMODE_MULTIPLAYER_BATTLE) {
 						if (GloFu.unlockLevelDataSave(i, j)) {
 							// instantiate reward holder
-							RectTransform rTransform = (RectTransform)Instantiate (availableTemplate, availableTemplate.position,
-								availableTemplate.rotation);
+							RectTransform rTransform = Instantiate(availableTemplate, availableTemplate.position,
+                                availableTemplate.rotation);
 							rTransform.SetParent (availableLayouter, false);
 							rTransform.GetChild (0).GetComponent<Image> ().sprite = Resources.Load<Sprite> ("Sprites/Menu/UI_MapIcon");
 							rTransform.GetChild (1).GetComponent<LocalizationUIElement> ().text = ResLoad.instance.themeInfos[i].getLevelStageName(j);
@@ -184,8 +184,8 @@ public class LevelUpPanel : MenuPanelBase {
 		newText.GetComponent<LocalizationUIElement> ().text = Loc.getString (Loc.ID.ui_text_new);
 
 		// instantiate reward holder
-		RectTransform rTransform = (RectTransform)Instantiate(availableTemplate, availableTemplate.position,
-			availableTemplate.rotation);
+		RectTransform rTransform = Instantiate(availableTemplate, availableTemplate.position,
+            availableTemplate.rotation);
 		rTransform.SetParent (availableLayouter, false);
 
 		// unlock new goals
@@ -223,7 +223,7 @@ public class LevelUpPanel : MenuPanelBase {
 
 
 					//instantiate reward holder
-					RectTransform rTransform = (RectTransform)Instantiate (availableTemplate, availableTemplate.position, availableTemplate.rotation);
+					RectTransform rTransform = Instantiate(availableTemplate, availableTemplate.position, availableTemplate.rotation);
 					rTransform.SetParent (availableLayouter, false);
 					rTransform.GetChild (0).GetComponent<Image> ().sprite = generalBoostInfo.boosts [i].boostLevels [j].icon;
 					int boostLvl = j + 1;
@@ -253,7 +253,7 @@ public class LevelUpPanel : MenuPanelBase {
 				if (GloFu.unlockCharacterDataSave (ResLoad.instance.CharacterAssets.characters [i].myType, transform)) {
 
 					// intitalize unlocked character reference to character holder
-					RectTransform rTransform = (RectTransform)Instantiate (availableTemplate, availableTemplate.position, availableTemplate.rotation);
+					RectTransform rTransform = Instantiate(availableTemplate, availableTemplate.position, availableTemplate.rotation);
 					rTransform.SetParent (availableLayouter, false);
 					CharacterInfoAsset charInfo = ResLoad.instance.findCharacterInfoAsset (ResLoad.instance.CharacterAssets.characters [i].myType);
 					rTransform.GetChild (0).GetComponent<Image> ().sprite = charInfo.characterBoost.boosts [0].getBoostIcon ();
@@ -263,7 +263,7 @@ public class LevelUpPanel : MenuPanelBase {
 
 					// if starting themeIndex, and levelIndex
 					if ((int)charInfo.restrictionValues.themeRestriction - 1 == GlobalController.currentThemeIndexValue ||
-						((int)charInfo.restrictionValues.themeRestriction == 0) ) {
+						(charInfo.restrictionValues.themeRestriction == 0) ) {
 						GlobalController.selectedCharacter = charInfo;
 						if (!charInfo.restrictionValues.premiumCharacter) {
 							ResLoad.instance.themeInfos [((int)charInfo.restrictionValues.themeRestriction - 1)].selectedThemeCharacter = GlobalController.selectedCharacter;
@@ -279,8 +279,8 @@ public class LevelUpPanel : MenuPanelBase {
 	void unlockLevelDataSave(int themeIndex, int levelIndex) {
 		if (GlobalController.currentGameMode != GlobalController.GAMEMODE.GAMEMODE_MULTIPLAYER_BATTLE && GloFu.unlockLevelDataSave (themeIndex, levelIndex)) {
 			// instantiate reward holder
-			RectTransform rTransform = (RectTransform)Instantiate (availableTemplate, availableTemplate.position,
-				availableTemplate.rotation);
+			RectTransform rTransform = Instantiate(availableTemplate, availableTemplate.position,
+                availableTemplate.rotation);
 			rTransform.SetParent (availableLayouter, false);
 			rTransform.GetChild (0).GetComponent<Image> ().sprite = Resources.Load<Sprite> ("Sprites/Menu/UI_MapIcon");
 			rTransform.GetChild(1).GetComponent<LocalizationUIElement> ().text = ResLoad.instance.themeInfos[themeIndex].getLevelStageName(levelIndex);
@@ -290,8 +290,8 @@ public class LevelUpPanel : MenuPanelBase {
 
 	void addAlwaysShownItem() {
 		//instantiate reward holder
-		RectTransform rTransform = (RectTransform)Instantiate(availableTemplate, availableTemplate.position,
-			availableTemplate.rotation);
+		RectTransform rTransform = Instantiate(availableTemplate, availableTemplate.position,
+            availableTemplate.rotation);
 		rTransform.SetParent (availableLayouter, false);
 		rTransform.GetChild (0).GetComponent<Image> ().sprite = Resources.Load<Sprite> ("Sprites/Menu/highscoremenu_reward_present_closed");
 		rTransform.GetChild(1).GetComponent<LocalizationUIElement> ().text = Loc.getString (Loc.ID.ui_text_free_gift) + "!";

@@ -266,7 +266,7 @@ public class MainCharacterController : MonoBehaviour
             {
                 ray = new Ray(new Vector3(this.myTransform.position.x, this.myTransform.position.y + 2f, this.myTransform.position.z), Vector3.down);
                 int num; num = LayerMask.NameToLayer("Water");
-                if (!Physics.Raycast(ray, out raycastHit, 8f, (int)1 << num))
+                if (!Physics.Raycast(ray, out raycastHit, 8f, 1 << num))
                 {
                     this.killPlayer(Gval.KILLTYPE.FALL);
                     return;
@@ -746,7 +746,7 @@ public class MainCharacterController : MonoBehaviour
         {
             this.myGlobInfo.Health = this.myGlobInfo.myCharacterInfo.characterLevelValues[this.currLevelIndex].Health;
         }
-        Gval.mainCamScript.icons.setPlayerHp((float)this.myGlobInfo.Health / this.myGlobInfo.myCharacterInfo.characterLevelValues[this.currLevelIndex].Health);
+        Gval.mainCamScript.icons.setPlayerHp(myGlobInfo.Health / this.myGlobInfo.myCharacterInfo.characterLevelValues[this.currLevelIndex].Health);
     }
 
     public Transform killPlayer(Gval.KILLTYPE killType)
@@ -772,7 +772,7 @@ public class MainCharacterController : MonoBehaviour
                 ScoreCounter.instance.updateAchievement(Gval.CHALLENGETYPE.GoForSwim, 1f, false);
             }
             this.myGlobInfo.Health = 0f;
-            Gval.mainCamScript.icons.setPlayerHp((float)this.myGlobInfo.Health / this.myGlobInfo.myCharacterInfo.characterLevelValues[this.currLevelIndex].Health);
+            Gval.mainCamScript.icons.setPlayerHp(myGlobInfo.Health / this.myGlobInfo.myCharacterInfo.characterLevelValues[this.currLevelIndex].Health);
             this.killed = true;
             Gval.mainContScript.setSpawning(true);
             this.myKillType = killType;
@@ -969,7 +969,7 @@ public class MainCharacterController : MonoBehaviour
         }
         ContactPoint[] contactPointArray; contactPointArray = collisionInfo.contacts;
         int i = 0;
-        while (i < (int)contactPointArray.Length)
+        while (i < contactPointArray.Length)
         {
             ContactPoint contactPoint = contactPointArray[i];
             if (!contactPoint.thisCollider.CompareTag("killcheck") || contactPoint.otherCollider.gameObject.layer == this.layerProjectile || contactPoint.point.y <= 0.1f)
@@ -1045,7 +1045,7 @@ public class MainCharacterController : MonoBehaviour
         }
         ContactPoint[] contactPointArray; contactPointArray = collision.contacts;
         int i = 0;
-        while (i < (int)contactPointArray.Length)
+        while (i < contactPointArray.Length)
         {
             ContactPoint contactPoint = contactPointArray[i];
             if (!contactPoint.thisCollider.CompareTag("killcheck") || contactPoint.otherCollider.gameObject.layer == this.layerProjectile || contactPoint.otherCollider.gameObject.layer == this.layerDamObj)
@@ -1083,7 +1083,7 @@ public class MainCharacterController : MonoBehaviour
             }
             if (component.globalType == Gval.GLOBALTYPE.ThrowCons)
             {
-                this.UpdateHealth((float)component.Health, Gval.KILLTYPE.HEALTHADD);
+                this.UpdateHealth(component.Health, Gval.KILLTYPE.HEALTHADD);
                 ScoreCounter.instance.updateChallenge(Gval.CHALLENGETYPE.GainHP, Gval.GLOBALTYPE.None, 1f, false);
                 ScoreCounter.instance.analytic.num_hpCollected += 1;
                 UnityEngine.Object.Destroy(collision.gameObject);
@@ -1154,7 +1154,7 @@ public class MainCharacterController : MonoBehaviour
             ObjectGlobalInfo objectGlobalInfo; objectGlobalInfo = collider.gameObject.GetComponent<ObjectGlobalInfo>();
             if (objectGlobalInfo != null && objectGlobalInfo.globalType == Gval.GLOBALTYPE.ThrowCons)
             {
-                this.UpdateHealth((float)objectGlobalInfo.Health, Gval.KILLTYPE.HEALTHADD);
+                this.UpdateHealth(objectGlobalInfo.Health, Gval.KILLTYPE.HEALTHADD);
                 ScoreCounter.instance.updateChallenge(Gval.CHALLENGETYPE.GainHP, Gval.GLOBALTYPE.None, 1f, false);
                 ScoreCounter.instance.analytic.num_hpCollected += 1;
                 UnityEngine.Object.Destroy(collider.gameObject);
@@ -1166,7 +1166,7 @@ public class MainCharacterController : MonoBehaviour
                 {
                     component1.spawnTime = Gval.levelController.myThemInfo.levels[Gval.levelController.LevelID - 1].consumableSpawnTime;
                 }
-                this.UpdateHealth((float)objectGlobalInfo.Health, Gval.KILLTYPE.HEALTHADD);
+                this.UpdateHealth(objectGlobalInfo.Health, Gval.KILLTYPE.HEALTHADD);
                 ScoreCounter.instance.updateChallenge(Gval.CHALLENGETYPE.GainHP, Gval.GLOBALTYPE.None, 1f, false);
                 ScoreCounter.instance.analytic.num_hpCollected += 1;
                 UnityEngine.Object.Destroy(collider.gameObject);
@@ -1255,7 +1255,7 @@ public class MainCharacterController : MonoBehaviour
                             this.timeLastWallDamage = Time.time;
                             float single2; single2 = Mathf.Lerp(0f, 10f, single / 15f);
                             int num; num = (int)Mathf.Round(single2 * 0.25f);
-                            this.UpdateHealth((float)(-num), Gval.KILLTYPE.WALL);
+                            this.UpdateHealth(-num, Gval.KILLTYPE.WALL);
                             ScoreCounter.instance.updateTimePool(ScoreCounter.TimeAddition.WallDamage, single);
                             GloFu.playEffect(ResLoad.EspecialEffects.se_hit, contact.point, 0.5f, 0.5f);
                         }

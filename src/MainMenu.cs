@@ -1395,7 +1395,7 @@ public class MainMenu : MonoBehaviour
             GlobalController.setCartoonCamera();
         }
 
-        Transform inst = (Transform)UnityEngine.Object.Instantiate(prefCartoon, prefCartoon.position, Quaternion.identity);
+        Transform inst = UnityEngine.Object.Instantiate(prefCartoon, prefCartoon.position, Quaternion.identity);
         cartoonInstance = inst.GetComponent<CartoonPage>();
         inst.SetParent(hide.transform, false);
         inst.localPosition = prefCartoon.localPosition;

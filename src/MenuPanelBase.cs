@@ -136,7 +136,7 @@ public abstract class MenuPanelBase : MonoBehaviour {
 		for (int i = 0; i < accEffectsAmt; i++) {
 			if (ResLoad.instance.accessoryManager.infos [i].descriptionId == 0)
 				continue;
-			RectTransform rTransform = (RectTransform)Instantiate(instanceTemplate, Vector3.zero, Quaternion.identity);
+			RectTransform rTransform = Instantiate(instanceTemplate, Vector3.zero, Quaternion.identity);
 			rTransform.SetParent (refs.sliders_layout_group, false);
 			Sprite sprite = ResLoad.instance.getAccessoryEffectSprite ((Gval.ACCESSORYEFFECTTYPE)i);
 			if (sprite != null) {

@@ -148,7 +148,7 @@ public class MenuPanels : MonoBehaviour
 			old.destroy();
 		}
 
-		Transform t = (Transform)Instantiate(prefab);
+		Transform t = Instantiate(prefab);
 		t.SetParent(transform, false);
 		MenuPanelBase p = t.GetComponent<MenuPanelBase>();
 		if (p == null)

@@ -157,7 +157,7 @@ public class MultiPlayerBattlePanel : MenuPanelBase
 
         for (int n = 0; n < num_names; n++)
         {
-            RectTransform leaderboardUI = (RectTransform)Instantiate(leaderboardTemplate, leaderboardTemplate.position, leaderboardTemplate.rotation);
+            RectTransform leaderboardUI = Instantiate(leaderboardTemplate, leaderboardTemplate.position, leaderboardTemplate.rotation);
             leaderboardRows.Add(leaderboardUI);
 
             leaderboardUI.SetParent(leaderboardLayouter, false);
@@ -179,7 +179,7 @@ public class MultiPlayerBattlePanel : MenuPanelBase
 
         if (indexInsertMyRank == -1)
         {
-            RectTransform leaderboardUI = (RectTransform)Instantiate(leaderboardTemplate, leaderboardTemplate.position, leaderboardTemplate.rotation);
+            RectTransform leaderboardUI = Instantiate(leaderboardTemplate, leaderboardTemplate.position, leaderboardTemplate.rotation);
             leaderboardRows.Add(leaderboardUI);
 
             leaderboardUI.SetParent(leaderboardLayouter, false);
@@ -377,7 +377,7 @@ public class MultiPlayerBattlePanel : MenuPanelBase
         }
         else if (!available && startButton.gameObject.activeSelf)
         {
-            skipPrice = (int)((float)ResLoad.instance.generalConfigsAsset.MPEnergyTimerSkipPrice * ScoreCounter.instance.getMPEnergyFillAmount());
+            skipPrice = (int)(ResLoad.instance.generalConfigsAsset.MPEnergyTimerSkipPrice * ScoreCounter.instance.getMPEnergyFillAmount());
             getMPEnergyRect.GetChild(1).GetChild(0).GetChild(0).GetComponent<LocalizationUIElement>().text = skipPrice.ToString();
             GloFu.SetAdsAvailabeUI(Gval.ADSUITYPE.MULTIPLAYERAD, true, new Transform[] { getMPEnergyRect.GetChild(2).transform }, 0); //Show ad icon at startup if available
             if (ResLoad.instance.generalConfigsAsset.MPEnergyTimerSkipPrice * ScoreCounter.instance.getMPEnergyFillAmount() > 0)

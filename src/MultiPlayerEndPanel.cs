@@ -127,7 +127,7 @@ public class MultiPlayerEndPanel : MenuPanelBase
 	{
 		if (ScoreCounter.instance.onlineBattleData.gameWon)
 		{
-			fireWorksInstance = Instantiate(fireWorks, medalsIcon.position - Vector3.forward * 5f, Quaternion.Euler(-90f, 0f, 0f)) as Transform;
+			fireWorksInstance = Instantiate(fireWorks, medalsIcon.position - Vector3.forward * 5f, Quaternion.Euler(-90f, 0f, 0f));
 			GloFu.playAudioClipByType(playerStand.position, playerStand.GetChild(3).GetComponent<ObjectGlobalInfo>().myCharacterInfo.startSound, 1f);
 		}
 		else GloFu.playAudioClipByType(enemyStand.position, enemyStand.GetChild(3).GetComponent<ObjectGlobalInfo>().myCharacterInfo.startSound, 1f);
@@ -177,7 +177,7 @@ public class MultiPlayerEndPanel : MenuPanelBase
 			Gval.GLOBALTYPE charid = (Gval.GLOBALTYPE)ScoreCounter.instance.onlineBattleData.getData.charID;
 			string path = "Prefabs/Ragdolls/" + charid.ToString() + "_ragdoll";
 			Transform ragdoll = Resources.Load<Transform>(path);
-			Transform inst = Instantiate(ragdoll, pos.GetChild(0).position + Vector3.up, Quaternion.Euler(0, pos.GetChild(0).eulerAngles.y, 0)) as Transform;
+			Transform inst = Instantiate(ragdoll, pos.GetChild(0).position + Vector3.up, Quaternion.Euler(0, pos.GetChild(0).eulerAngles.y, 0));
 			inst.GetChild(0).gameObject.layer = LayerMask.NameToLayer("UI");
 			inst.SetParent(pos);
 		}
@@ -185,7 +185,7 @@ public class MultiPlayerEndPanel : MenuPanelBase
 		{
 			Gval.GLOBALTYPE charid = (Gval.GLOBALTYPE)ScoreCounter.instance.onlineBattleData.getData.charID;
 			Transform charTransform = ResLoad.instance.findCharacterInfoAsset(charid).myPrefab;
-			Transform mainCharacter = Instantiate(charTransform, pos.GetChild(0).position, Quaternion.Euler(0, pos.GetChild(0).eulerAngles.y, 0)) as Transform;
+			Transform mainCharacter = Instantiate(charTransform, pos.GetChild(0).position, Quaternion.Euler(0, pos.GetChild(0).eulerAngles.y, 0));
 			Animator anin = mainCharacter.GetComponent<Animator>();
 			if (anin.layerCount > 1)
 			{ //some characters might not have secondary layer

@@ -142,7 +142,7 @@ public class NotificationCreator : MonoBehaviour, IPointerClickHandler
         {
             // The template is created at the anchor's world position and parented to it, so it
             // moves with that UI element.
-            GameObject go = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/Menu/Templates/NotificationObject"), objects[0].position, Quaternion.identity, objects[0]);
+            GameObject go = GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/Menu/Templates/NotificationObject"), objects[0].position, Quaternion.identity, objects[0]);
             NotificationObject noteObject = go.GetComponent<NotificationObject>();
 
             if (noteObject != null)
@@ -188,7 +188,7 @@ public class NotificationCreator : MonoBehaviour, IPointerClickHandler
         // arg2 is set while online.
         if (type == (int)Gval.CLIENTSIDEEVENTS.DAILYEVENT)
         {
-            GameObject go = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/Menu/Templates/NotificationObject"), objects[0].position, Quaternion.identity, objects[0]);
+            GameObject go = GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/Menu/Templates/NotificationObject"), objects[0].position, Quaternion.identity, objects[0]);
             NotificationObject noteObject = go.GetComponent<NotificationObject>();
 
             if (noteObject != null)
@@ -223,7 +223,7 @@ public class NotificationCreator : MonoBehaviour, IPointerClickHandler
 
         if (type == (int)Gval.CLIENTSIDEEVENTS.CHARACTER_UNLOCK)
         {
-            GameObject go = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/Menu/Templates/NotificationObject"), objects[0].position, Quaternion.identity, objects[0]);
+            GameObject go = GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/Menu/Templates/NotificationObject"), objects[0].position, Quaternion.identity, objects[0]);
             NotificationObject noteObject = go.GetComponent<NotificationObject>();
 
             if (noteObject != null)
@@ -246,7 +246,7 @@ public class NotificationCreator : MonoBehaviour, IPointerClickHandler
 
         if (type == (int)Gval.CLIENTSIDEEVENTS.HELPER_UNLOCK)
         {
-            GameObject go = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/Menu/Templates/NotificationObject"), objects[0].position, Quaternion.identity, objects[0]);
+            GameObject go = GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/Menu/Templates/NotificationObject"), objects[0].position, Quaternion.identity, objects[0]);
             NotificationObject noteObject = go.GetComponent<NotificationObject>();
 
             if (noteObject != null)
@@ -266,7 +266,7 @@ public class NotificationCreator : MonoBehaviour, IPointerClickHandler
 
         if (type == (int)Gval.CLIENTSIDEEVENTS.FREE_CHARACTER_UPGRADE)
         {
-            GameObject go = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/Menu/Templates/NotificationObject"), objects[0].position, Quaternion.identity, objects[0]);
+            GameObject go = GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/Menu/Templates/NotificationObject"), objects[0].position, Quaternion.identity, objects[0]);
             NotificationObject noteObject = go.GetComponent<NotificationObject>();
 
             if (noteObject != null)
@@ -308,7 +308,7 @@ public class NotificationCreator : MonoBehaviour, IPointerClickHandler
 
         if (type == (int)Gval.CLIENTSIDEEVENTS.HUNTERSBASE_HIT)
         {
-            GameObject go = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/Menu/Templates/NotificationObject"), objects[0].position, Quaternion.identity, objects[0]);
+            GameObject go = GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/Menu/Templates/NotificationObject"), objects[0].position, Quaternion.identity, objects[0]);
             NotificationObject noteObject = go.GetComponent<NotificationObject>();
 
             if (noteObject != null)

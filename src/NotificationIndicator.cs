@@ -98,7 +98,7 @@ public class NotificationIndicator : MonoBehaviour
         {
             if(GlobalController.updgradeCharacter.myType.ToString() == arg)
             {
-                Transform newEff = (Transform)(Instantiate(ResLoad.instance.effAssets.characterUnlockedEffect, obj.position, Quaternion.Euler(-90f, 0f, 0f)));
+                Transform newEff = Instantiate(ResLoad.instance.effAssets.characterUnlockedEffect, obj.position, Quaternion.Euler(-90f, 0f, 0f));
 
                 newEff.gameObject.layer = LayerMask.NameToLayer("Player");
                 for (int i = 0, n = newEff.childCount; i < n; i++)
@@ -111,7 +111,7 @@ public class NotificationIndicator : MonoBehaviour
         }
         else
         {
-            Transform newEff = (Transform)(Instantiate(ResLoad.instance.effAssets.characterUnlockedEffect, obj.position, Quaternion.Euler(-90f, 0f, 0f)));
+            Transform newEff = Instantiate(ResLoad.instance.effAssets.characterUnlockedEffect, obj.position, Quaternion.Euler(-90f, 0f, 0f));
 
             newEff.gameObject.layer = LayerMask.NameToLayer("Player");
             for (int i = 0, n = newEff.childCount; i < n; i++)

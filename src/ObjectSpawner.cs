@@ -31,7 +31,7 @@ public class ObjectSpawner : MonoBehaviour {
     {
         int randomSelect = Random.Range(0, objectsToSpawn.Length);
         Vector3 spawnPos = spawnPoints[Random.Range(0, spawnPoints.Length)].position;
-        Transform t = ((Transform)Object.Instantiate(objectsToSpawn[randomSelect], spawnPos, Quaternion.identity));
+        Transform t = Object.Instantiate(objectsToSpawn[randomSelect], spawnPos, Quaternion.identity);
         if (endPos != null)
         {
             t.LookAt(endPos);

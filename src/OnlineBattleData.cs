@@ -85,7 +85,7 @@ public class OnlineBattleData
 		
 		arrSnaps[currSnapIndex].score = ScoreCounter.instance.getCurrentScoreF();
 		arrSnaps[currSnapIndex].t = time;
-		arrSnaps[currSnapIndex].knockouts = (float)ScoreCounter.instance.enemyKOs;
+		arrSnaps[currSnapIndex].knockouts = ScoreCounter.instance.enemyKOs;
 		
 		currSnapIndex++;
 	}
@@ -139,14 +139,14 @@ public class OnlineBattleData
 		
 		sendData.battleID = battleID;
 		sendData.battleTarget = 0;
-		sendData.battleType = (byte)1;
+		sendData.battleType = 1;
 		
 		sendData.charID = (short)(getCharacterIndex(GlobalController.selectedCharacter.myType) +1) ;
 		
 		
 		sendData.score = ScoreCounter.instance.getCurrentScoreF();
 		sendData.time =  ScoreCounter.instance.clockedTime;
-		sendData.kos =  (float)ScoreCounter.instance.enemyKOs;
+		sendData.kos = ScoreCounter.instance.enemyKOs;
 		
 		sendData.themeID = (byte)(ProgressPanelsV2.instance.selectedThemeIndex+1);
 		sendData.levelID = (byte)(ProgressPanelsV2.instance.selectedLevelIndex+1);
@@ -221,7 +221,7 @@ public class OnlineBattleData
 		
 		sendData.battleID = 0;
 		sendData.battleTarget = 0;
-		sendData.battleType = (byte)1;
+		sendData.battleType = 1;
 		
 		sendData.score = 0;
 		sendData.time =  0;

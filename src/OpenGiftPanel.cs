@@ -38,7 +38,7 @@ public class OpenGiftPanel : MenuPanelBase
         listJobs = new List<Database.Job>(10);
         listJobs.Add(null);
 
-        currencyIndicator = (Transform)Instantiate(koinIndicator, currencyIndicator.position, Quaternion.identity);
+        currencyIndicator = Instantiate(koinIndicator, currencyIndicator.position, Quaternion.identity);
         currencyIndicator.SetParent(transform, false);
         currencyIndicator.position = Vector3.zero;
         currencyIndicator.GetComponent<AnimatedMenuElement>().canvas = MainMenu.instance.menuCanvas;
@@ -284,7 +284,7 @@ public class OpenGiftPanel : MenuPanelBase
         if (type == GeneralConfigsAsset.GIFT_REWARDS.DIAMONDS)
         { 
             Transform trailPrefab = Resources.Load<Transform>("Prefabs/GeneralPrefabs/Effects/Menu_DiamondTrail");
-            inst = (Transform)Instantiate(trailPrefab, receivedLayouter.position, Quaternion.identity);
+            inst = Instantiate(trailPrefab, receivedLayouter.position, Quaternion.identity);
             inst.SetParent(receivedLayouter.parent, false);
             particle = inst.GetComponent<ParticleSystem>();
 
@@ -297,7 +297,7 @@ public class OpenGiftPanel : MenuPanelBase
         else if (type == GeneralConfigsAsset.GIFT_REWARDS.KOINS)
         {
             Transform trailPrefab = Resources.Load<Transform>("Prefabs/GeneralPrefabs/Effects/Menu_KoinTrail");
-            inst = (Transform)Instantiate(trailPrefab, receivedLayouter.position, Quaternion.identity);
+            inst = Instantiate(trailPrefab, receivedLayouter.position, Quaternion.identity);
             inst.SetParent(receivedLayouter.parent, false);
             particle = inst.GetComponent<ParticleSystem>();
 
@@ -348,7 +348,7 @@ public class OpenGiftPanel : MenuPanelBase
                 {
                     ResLoad.instance.generalBoostInfo.boosts[i].usesLeft += ResLoad.instance.generalConfigsAsset.gifts[(int)giftType].rewardValues[2].amounts[rewardAmountType].rewardSum;
 
-                    Database.Job job = DatabaseEscape.instance.setBoostUsesLeft(Settings.instance.currentUserID, (short)0, ResLoad.instance.generalBoostInfo.boosts[i].myGlobalType, ResLoad.instance.generalBoostInfo.boosts[i].usesLeft);
+                    Database.Job job = DatabaseEscape.instance.setBoostUsesLeft(Settings.instance.currentUserID, 0, ResLoad.instance.generalBoostInfo.boosts[i].myGlobalType, ResLoad.instance.generalBoostInfo.boosts[i].usesLeft);
                     listJobs.Add(job);
 
                     res.rewardType = GeneralConfigsAsset.GIFT_REWARDS.BOOSTBACK;

@@ -598,7 +598,7 @@ public class PacketHandlerEscape : Network.NetworkPacketHandler
 		
 		if ( MenuPanels.instance.isPanelActive( Gval.MENUPANEL.LoginPanel ) == true )
 		{
-			Component go = (Component) MenuPanels.instance.getInstance( Gval.MENUPANEL.LoginPanel );
+			Component go = MenuPanels.instance.getInstance(Gval.MENUPANEL.LoginPanel);
 			LoginPanel loginPanel = go.GetComponent< LoginPanel >();
 			loginPanel.okPressed();
 		}
@@ -879,7 +879,7 @@ public class PacketHandlerEscape : Network.NetworkPacketHandler
 		// the rate.
 		float dt = this.perfCounter.seconds();
 		if ( dt == 0.0f ) dt = 1.0f;
-		float itersPerSecond = ((float) iters ) / dt;
+		float itersPerSecond = iters / dt;
 		if ( itersPerSecond == 0.0f )
 		{
 			// 1.45 sec
@@ -1808,7 +1808,7 @@ public class PacketHandlerEscape : Network.NetworkPacketHandler
 			{
 				DatabaseEscape.BoostData bd = listBD[ i ];
 				int globType = (int) bd.id;
-				int level = (int) bd.level;
+				int level = bd.level;
 				builder.Append( characterInt );
 				builder.Append( '_' );
 				builder.Append( globType );

@@ -99,7 +99,7 @@ public class PersistentPhysicsObject : MonoBehaviour
 			return;
 		}
 		
-		Transform newObj = (Transform)Instantiate(myTransform, startPos, startRot);
+		Transform newObj = Instantiate(myTransform, startPos, startRot);
 		newObj.SetParent(myTransform.parent, true);
 		
 		enlargeObject	eo = newObj.gameObject.AddComponent<enlargeObject>();

@@ -47,7 +47,7 @@ public class PolygonConstellation : MonoBehaviour
 
 		for(int i=0; i<maxPoints; i++)
 		{
-			SpriteRenderer	obj = Instantiate(PrefabPolygonConstellationPoint) as SpriteRenderer;
+			SpriteRenderer	obj = Instantiate(PrefabPolygonConstellationPoint);
 
 			obj.transform.SetParent(myTransform, false);
 			obj.sprite = pointImage;

@@ -38,7 +38,7 @@ public class PrefabInstantiate : MonoBehaviour
 		// With instantiateObjectsOnFrame at 1, this happens on the first Update after enabling.
 		if(currentFrameAfterEnable >= instantiateObjectsOnFrame && instance == null)
 		{
-			instance = Instantiate(Resources.Load<Transform>("Prefabs/Menu/WorldMapInstantiatePrefabs"), transform.position, Quaternion.identity) as Transform;
+			instance = Instantiate(Resources.Load<Transform>("Prefabs/Menu/WorldMapInstantiatePrefabs"), transform.position, Quaternion.identity);
 			instance.SetParent(transform, false);
 			instance.localPosition = Vector3.zero;
 		}

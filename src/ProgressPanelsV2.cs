@@ -552,7 +552,7 @@ public class ProgressPanelsV2 : MonoBehaviour
         Transform groundRotate = tmp.GetChild(0);
         GloFu.destroyChildren(groundRotate);
 		Transform o = returnCharacterDisplayModel(index);
-        Transform obj = (Transform) Instantiate(o, Vector3.zero, o.rotation);
+        Transform obj = Instantiate(o, Vector3.zero, o.rotation);
         obj.SetParent(groundRotate, false);
     }
 
@@ -563,7 +563,7 @@ public class ProgressPanelsV2 : MonoBehaviour
 
 		if(boostInfo != null)
 		{
-		Transform boostObj = (Transform)Instantiate(boostInfo.curr.boostModel, positionObj.position, Quaternion.Euler(0, 200, 0));
+		Transform boostObj = Instantiate(boostInfo.curr.boostModel, positionObj.position, Quaternion.Euler(0, 200, 0));
 		boostObj.gameObject.layer= (LayerMask.NameToLayer("Player"));
 		boostObj.SetParent(positionObj);
 		GloFu.changeAllObjectLayernamesBasedOnRenderComponent(boostObj,"Player");
@@ -591,7 +591,7 @@ public class ProgressPanelsV2 : MonoBehaviour
 	    
         if (!destroyCharacter)
         {
-            Transform charObj = (Transform)Instantiate(characterInfoAsset.myPrefab, characterHolder.position, Quaternion.Euler(0, 215, 0));
+            Transform charObj = Instantiate(characterInfoAsset.myPrefab, characterHolder.position, Quaternion.Euler(0, 215, 0));
             Animator anim = charObj.GetComponent<Animator>();
             debugAnim = charObj.GetComponent<Animator>();
             if (anim.layerCount > 1)
@@ -788,7 +788,7 @@ public class ProgressPanelsV2 : MonoBehaviour
         }
 		
         if (GlobalController.selectedCharacter != null && GlobalController.selectedCharacter.restrictionValues.themeRestriction != ResLoad.instance.themeInfos[instance.selectedThemeIndex].theme
-            && (int)GlobalController.selectedCharacter.restrictionValues.themeRestriction != 0)
+            && GlobalController.selectedCharacter.restrictionValues.themeRestriction != 0)
         {
             return;
         }
@@ -1311,7 +1311,7 @@ public class ProgressPanelsV2 : MonoBehaviour
 		}
 
 		Transform floatingTextPrefab = Resources.Load<Transform>("Prefabs/Menu/FloatingText");
-		Transform floatingTextObj = (Transform)Instantiate(floatingTextPrefab);
+		Transform floatingTextObj = Instantiate(floatingTextPrefab);
 
 		FloatingText floatingTextScript = floatingTextObj.GetComponent<FloatingText>();
 		floatingTextScript.risingSpeed = risingSpeed;

@@ -198,7 +198,7 @@ public class ProjectileController : MonoBehaviour
         {
             if (ResLoad.instance != null)
             {
-                projectileTrail = (Transform)Instantiate(ResLoad.instance.getEffect(ResLoad.EspecialEffects.se_projectileTrail), myTransform.position, myTransform.rotation);
+                projectileTrail = Instantiate(ResLoad.instance.getEffect(ResLoad.EspecialEffects.se_projectileTrail), myTransform.position, myTransform.rotation);
                 projectileTrail.gameObject.SetActive(false);
             }
         }
@@ -1177,7 +1177,7 @@ public class ProjectileController : MonoBehaviour
                 {
                     for (int i = 0; i < 3; i++)
                     {
-                        Transform projectileTransform = (Transform)Instantiate(spinOffObjects[0], myTransform.position, Quaternion.identity);
+                        Transform projectileTransform = Instantiate(spinOffObjects[0], myTransform.position, Quaternion.identity);
                         ProjectileController projectileController = projectileTransform.GetComponent<ProjectileController>();
                         // Each fragment rises 1 to 45 degrees off vertical at an impulse between 5
                         // and 10.
@@ -1265,7 +1265,7 @@ public class ProjectileController : MonoBehaviour
             return;
         }
 
-        Transform explodeMark = (Transform)Instantiate(ResLoad.instance.getEffect(ResLoad.EspecialEffects.se_grenadeGroundMark), pos, Quaternion.Euler(90, 0, 0));
+        Transform explodeMark = Instantiate(ResLoad.instance.getEffect(ResLoad.EspecialEffects.se_grenadeGroundMark), pos, Quaternion.Euler(90, 0, 0));
         // The id is stored with the marker so OnDestroy can tell if the same ActionScale still
         // belongs to this projectile.
         groundMarker = Gval.anim.add_scale(explodeMark, 0.5f, 1.5f, time);

@@ -116,6 +116,6 @@ public class RandomEventManager : MonoBehaviour
         {
             return null;
         }
-        return (Transform)Instantiate(prefab, spot.position, rotation);
+        return Instantiate(prefab, spot.position, rotation);
     }
 }

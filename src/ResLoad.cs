@@ -376,7 +376,7 @@ public class ResLoad : MonoBehaviour
                 soundEffectFiles.Clear();
             }
 
-            currentLevelControllerMenu = (Transform)Instantiate(levelControllerMenuPrefab, this.transform.position, Quaternion.identity);
+            currentLevelControllerMenu = Instantiate(levelControllerMenuPrefab, this.transform.position, Quaternion.identity);
             currentLevelControllerMenu.SetParent(this.transform);
 
 
@@ -415,7 +415,7 @@ public class ResLoad : MonoBehaviour
                 Transform ragToPool = null;
                 if (GGval.ragdollsDict.TryGetValue(charType, out ragToPool))
                 {
-                    var ragFlash = (Transform)Instantiate(ragToPool, Vector3.zero, Quaternion.identity);
+                    var ragFlash = Instantiate(ragToPool, Vector3.zero, Quaternion.identity);
                     ragFlash.position = Vector3.up * getOutSideScreenSpot();
                     ragFlash.GetChild(0).GetComponent<SkinnedMeshRenderer>().enabled = false;
                     ragFlash.GetChild(1).gameObject.SetActive(false);
@@ -605,7 +605,7 @@ public class ResLoad : MonoBehaviour
     //NEW: projectilePool
     private void poolProjectiles(ThemeInfo.EnemyConfig enemyConf)
     {
-        WeaponAimer poolProjectile = (WeaponAimer)enemyConf.prefab.GetComponent<WeaponAimer>();
+        WeaponAimer poolProjectile = enemyConf.prefab.GetComponent<WeaponAimer>();
         if (poolProjectile == null)
         {
             return;
@@ -624,7 +624,7 @@ public class ResLoad : MonoBehaviour
         {
             for (int i = 0; i < poolProjectilesCount; i++)
             {
-                Transform re = (Transform)Instantiate(poolProjectile.projectile, Vector3.zero, Quaternion.identity);
+                Transform re = Instantiate(poolProjectile.projectile, Vector3.zero, Quaternion.identity);
                 ObjectGlobalInfo objInfo = re.GetComponent<ObjectGlobalInfo>();
                 objInfo.myPoolType = Gval.POOLTYPE.Projectile;
                 re.GetComponent<ObjectGlobalInfo>().destroyOrReturnToPool();
@@ -663,7 +663,7 @@ public class ResLoad : MonoBehaviour
         Transform[] ragdollArr = new Transform[enemyConf.enemyRagdollCount];
         for (int i = 0; i < enemyConf.enemyRagdollCount; i++)
         {
-            Transform re = (Transform)Instantiate(rag, Vector3.up * getOutSideScreenSpot(), Quaternion.identity);
+            Transform re = Instantiate(rag, Vector3.up * getOutSideScreenSpot(), Quaternion.identity);
 
             ObjectGlobalInfo objInfo = re.GetComponent<ObjectGlobalInfo>();
             objInfo.myPoolType = Gval.POOLTYPE.Ragdoll;
@@ -691,7 +691,7 @@ public class ResLoad : MonoBehaviour
         Transform[] enemyGArr = new Transform[enemyMaxSpawns];
         for (int i = 0; i < enemyMaxSpawns; i++)
         {
-            Transform enemy = (Transform)Instantiate(enemyConf.prefab, Vector3.zero, Quaternion.identity);
+            Transform enemy = Instantiate(enemyConf.prefab, Vector3.zero, Quaternion.identity);
             ObjectGlobalInfo objInfo = enemy.GetComponent<ObjectGlobalInfo>();
             objInfo.myPoolType = Gval.POOLTYPE.Enemy;
 
@@ -1591,11 +1591,11 @@ public class ResLoad : MonoBehaviour
         for (int i = 0; i < effectAndTextAnimatorsSize; i++)
         {
             //EffectAnimators
-            Transform newOb = (Transform)Instantiate(g, g.position, Quaternion.identity);
+            Transform newOb = Instantiate(g, g.position, Quaternion.identity);
             newOb.SetParent(g.parent);
             EffectAnimators[i] = newOb.GetChild(0).gameObject;
             //TextAnimators
-            newOb = (Transform)Instantiate(h, h.position, Quaternion.identity);
+            newOb = Instantiate(h, h.position, Quaternion.identity);
             newOb.SetParent(h.parent);
             TextAnimators[i] = newOb.GetChild(0).gameObject;
         }

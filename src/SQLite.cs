@@ -308,7 +308,7 @@ public class SQLite
             }
             else if (valType == typeof(byte[]))
             {
-                if (sqlite3_bind_blob(stmtHandle, i + 1, (byte[])bind, ((byte[])bind).Length, (System.IntPtr)SQLITE_TRANSIENT) != SQLITE_OK)
+                if (sqlite3_bind_blob(stmtHandle, i + 1, (byte[])bind, ((byte[])bind).Length, SQLITE_TRANSIENT) != SQLITE_OK)
                 {
                     return false;
                 }
@@ -318,7 +318,7 @@ public class SQLite
                 byte[] textBytes = System.Text.Encoding.UTF8.GetBytes((string)bind);
                 int byteCount = textBytes.Length;
 
-                if (sqlite3_bind_text(stmtHandle, i + 1, textBytes, byteCount, (System.IntPtr)SQLITE_TRANSIENT) != SQLITE_OK)
+                if (sqlite3_bind_text(stmtHandle, i + 1, textBytes, byteCount, SQLITE_TRANSIENT) != SQLITE_OK)
                 {
                     return false;
                 }

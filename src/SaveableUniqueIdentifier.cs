@@ -113,7 +113,7 @@ public class SaveableUniqueIdentifier : MonoBehaviour {
 				Debug.LogError("No prefab found at "+saveData.listPrefabs[i].prefabPath);
 				continue;
 			}
-			Transform obj = ((Transform)Instantiate(loadedPrefab));
+			Transform obj = Instantiate(loadedPrefab);
 			obj.name = obj.name.Replace("(Clone)", string.Empty);
 
 			// parent it

@@ -364,7 +364,8 @@ public class ScoreCounter : MonoBehaviour
 			}
 
 			if(levelId != 0){
-				if(chals[i].levelRestriction != (int) levelId){
+				if(chals[i].levelRestriction != levelId)
+                {
 					continue;
 				}
 			}
@@ -647,7 +648,7 @@ public class ScoreCounter : MonoBehaviour
 	}
 
 	public int getCurrentScoreFromKoinsOnly(){
-		return (int)instance.coinsCollected;
+		return instance.coinsCollected;
 	}
 
 	public bool isAchievementCompleted(Gval.CHALLENGETYPE chalType){
@@ -1181,7 +1182,7 @@ public class ScoreCounter : MonoBehaviour
 				
 				if(Gval.playerController.activeGeneralBoost != Gval.GLOBALTYPE.Boost_general_koinMagnet){
 					
-					Transform magt = (Transform) Instantiate(ResLoad.instance.effAssets.magnetPrefab, Gval.playerController.ridePoint.position, Gval.player.rotation);
+					Transform magt = Instantiate(ResLoad.instance.effAssets.magnetPrefab, Gval.playerController.ridePoint.position, Gval.player.rotation);
 					Destroy (magt.GetComponent<ObjectGlobalInfo>());
 					Destroy (magt.GetComponent<onDestroyEffect>());
 					magt.GetComponent<Renderer>().enabled = false;
@@ -1745,7 +1746,7 @@ public class ScoreCounter : MonoBehaviour
 	public int secondsUntilCharacterEnergyRegen(CharacterInfoAsset charInfo){
 		float secondsSinceCheck = GloFu.timeSince(charInfo.timestampLastStaminaRegen) / 1000f;
 		
-		float use = ((int)charInfo.staminaUsed + ResLoad.instance.generalConfigsAsset.cbes_default_time_add) * 60.0f * 60.0f * 1;
+		float use = (charInfo.staminaUsed + ResLoad.instance.generalConfigsAsset.cbes_default_time_add) * 60.0f * 60.0f * 1;
 		
 		return (int)(use - secondsSinceCheck);
 	}

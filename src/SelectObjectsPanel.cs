@@ -48,8 +48,8 @@ public class SelectObjectsPanel : MonoBehaviour
 		unselectAllHighlights();
 
 		//make sure we have right character for current theme
-		if(((int)GlobalController.selectedCharacter.restrictionValues.themeRestriction-1 != GlobalController.currentThemeIndexValue) || 
-		    (int)GlobalController.selectedCharacter.restrictionValues.themeRestriction == 0){
+		if(((int)GlobalController.selectedCharacter.restrictionValues.themeRestriction-1 != GlobalController.currentThemeIndexValue) ||
+            GlobalController.selectedCharacter.restrictionValues.themeRestriction == 0){
 			if(ResLoad.instance.themeInfos[GlobalController.currentThemeIndexValue].selectedThemeCharacter != null){
 				GlobalController.selectedCharacter = ResLoad.instance.themeInfos[GlobalController.currentThemeIndexValue].selectedThemeCharacter;
 			}else{
@@ -361,14 +361,14 @@ public class SelectObjectsPanel : MonoBehaviour
 	}
 	
 	void highLightMainButton(RectTransform selectionObject) {
-		RectTransform frame = (RectTransform) Instantiate(whiteFrame, new Vector3(0, 0), Quaternion.identity);
+		RectTransform frame = Instantiate(whiteFrame, new Vector3(0, 0), Quaternion.identity);
 		frame.SetParent(selectionObject, false);
 		frame.SetAsFirstSibling();
 		currentSelection[0] = frame;
 	}
 	
 	void selectAndHighLightObject(RectTransform selectedObject) {
-		RectTransform frame = (RectTransform) Instantiate(whiteFrame, new Vector3(0, 0), Quaternion.identity);
+		RectTransform frame = Instantiate(whiteFrame, new Vector3(0, 0), Quaternion.identity);
 		frame.SetParent(selectedObject, false);
 		frame.localScale *= 0.95f;
 		frame.SetAsFirstSibling();
@@ -393,8 +393,8 @@ public class SelectObjectsPanel : MonoBehaviour
 				levelId = Loc.getString(Loc.ID.ui_text_max_level);
 			}
 			
-			if(modelAsset.restrictionValues.themeRestriction == currentTheme || 
-				(int)modelAsset.restrictionValues.themeRestriction == 0){
+			if(modelAsset.restrictionValues.themeRestriction == currentTheme ||
+                modelAsset.restrictionValues.themeRestriction == 0){
 				if(GloFu.isCharacterUnlocked(modelAsset.myType)) {
 					
 					if(selectThisCharacter == modelAsset.myType && highlighttest == -1){
@@ -580,7 +580,7 @@ public class SelectObjectsPanel : MonoBehaviour
                     }
 	
 	public void populatePanelItemValues(string arg, Sprite sprite, Sprite backGroundImage, Gval.GLOBALTYPE globalType, Loc.ID id, string arg2, bool highlightObj, bool locked, int price, int count, string itemLevel) {
-		RectTransform o = (RectTransform) Instantiate(selection_item_template, items.position, Quaternion.identity);
+		RectTransform o = Instantiate(selection_item_template, items.position, Quaternion.identity);
 		o.SetParent(items, false);
 		o.GetComponent<MouseDownMethodCall>().arg1 = arg;
 		
@@ -638,7 +638,7 @@ public class SelectObjectsPanel : MonoBehaviour
 						}
 					}else if(aModelAsset.characterEnergyState == Gval.CHARACTERENERGYSTATE.SLEEPING){
 						
-						RectTransform sleepImage = (RectTransform) Instantiate(SelectionItemTemplateComp.item_image.rectTransform,Vector3.zero, Quaternion.identity);
+						RectTransform sleepImage = Instantiate(SelectionItemTemplateComp.item_image.rectTransform, Vector3.zero, Quaternion.identity);
 						sleepImage.GetComponent<Image>().raycastTarget = false;
 						sleepImage.SetParent(SelectionItemTemplateComp.item_image.rectTransform, false);
 						sleepImage.GetComponent<Image>().sprite = GloFu.getMenuImage(ResLoad.EMenuImages.Icon_Sleeping);
@@ -674,7 +674,7 @@ public class SelectObjectsPanel : MonoBehaviour
 		SelectionItemTemplateComp.arg2 = arg2;
 		
 		if(highlightObj){
-			selectAndHighLightObject((RectTransform) o);
+			selectAndHighLightObject(o);
 		}
 		
 		SelectionItemTemplateComp.caller = transform;
@@ -729,8 +729,8 @@ public class SelectObjectsPanel : MonoBehaviour
 
 	private void checkWeDontHaveThemeAndCharacterMissmatch(){
 		//make sure we have right character for current theme
-		if(((int)GlobalController.selectedCharacter.restrictionValues.themeRestriction-1 != GlobalController.currentThemeIndexValue) || 
-		    (int)GlobalController.selectedCharacter.restrictionValues.themeRestriction == 0){
+		if(((int)GlobalController.selectedCharacter.restrictionValues.themeRestriction-1 != GlobalController.currentThemeIndexValue) ||
+            GlobalController.selectedCharacter.restrictionValues.themeRestriction == 0){
 			if(ResLoad.instance.themeInfos[GlobalController.currentThemeIndexValue].selectedThemeCharacter != null){
 				GlobalController.selectedCharacter = ResLoad.instance.themeInfos[GlobalController.currentThemeIndexValue].selectedThemeCharacter;
 			}else{

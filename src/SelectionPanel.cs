@@ -86,7 +86,7 @@ public class SelectionPanel : MenuPanelBase {
         populatePanelItemValues(name, sprite, extraSprite, price, isUnlocked, color, openByDiamonds, childIndex, Gval.GLOBALTYPE.None, locId, starCountToOpen, level);
     }
     public void populatePanelItemValues(string name, Sprite sprite, Sprite extraSprite, string price, bool isUnlocked, Color color, bool openByDiamonds, int childIndex, Gval.GLOBALTYPE globalType, Loc.ID locId, int starCountToOpen, string level) {
-        Transform childTra = (Transform)Instantiate(selection_item_template, items.position, Quaternion.identity);
+        Transform childTra = Instantiate(selection_item_template, items.position, Quaternion.identity);
         childTra.SetParent(items, false);
         childTra.GetComponent<MouseDownMethodCall>().arg1 = "SelectionPanel";
 

@@ -135,7 +135,7 @@ public class ShopPanel : MenuPanelBase
 		checkIfStartedPackAvailable();
 		GridLayoutGroup gridLayout = shopItemsLayout.GetComponent<GridLayoutGroup>();
 		float cellWidth = gridLayout.cellSize.x + gridLayout.spacing.x;
-		float totalWidth = (float)shopItemsLayout.childCount * cellWidth - gridLayout.spacing.x;
+		float totalWidth = shopItemsLayout.childCount * cellWidth - gridLayout.spacing.x;
 		Vector2 sizeDelta = shopItemsLayout.sizeDelta;
 		sizeDelta.x = totalWidth;
 		shopItemsLayout.sizeDelta = sizeDelta;

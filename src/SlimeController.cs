@@ -50,7 +50,7 @@ public class SlimeController : MonoBehaviour
         {
             for (int i = 0; i < slimeCount; i++)
             {
-                Transform slime = (Transform)Instantiate(slimePrefab, transform.position, Quaternion.identity);
+                Transform slime = Instantiate(slimePrefab, transform.position, Quaternion.identity);
                 Slime_entity entity = slime.GetComponent<Slime_entity>();
                 entity.myLeadingParent = transform;
                 entity.myPositionAngleFromParent = 360f * i / slimeCount;

@@ -65,7 +65,7 @@ public class Slime_entity : MonoBehaviour, ObjectGlobalInfo.IKillableEnemy, Obje
     {
         if (playeffect)
         {
-            Transform des = (Transform)Instantiate(slimeDeathEffect, myTransform.position, Quaternion.identity);
+            Transform des = Instantiate(slimeDeathEffect, myTransform.position, Quaternion.identity);
             Destroy(des.gameObject, 2f);
         }
         ScoreCounter.instance.updateChallenge(Gval.CHALLENGETYPE.DestroyBufftotem_Slime, Gval.playerController.myGlobInfo.globalType, 1f, false, Gval.GLOBALTYPE.TotemSlime_spawn, Gval.GLOBALTYPE.None);

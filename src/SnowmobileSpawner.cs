@@ -32,7 +32,7 @@ public class SnowmobileSpawner : MonoBehaviour
         Vector3 startPos = lc.routes[randomRoute].points[0].position;
         Vector3 endPos = lc.routes[randomRoute].points[1].position;
 
-        Transform newSnowmobile = (Transform)Instantiate(SnowmobilePrefab, startPos, Quaternion.identity);
+        Transform newSnowmobile = Instantiate(SnowmobilePrefab, startPos, Quaternion.identity);
 
         newSnowmobile.LookAt(endPos);
      }

@@ -117,13 +117,13 @@ public class Tools : MonoBehaviour
 
     public static void PlayEffectAsset(Vector3 pos, Transform go)
     {
-        Transform puff = (Transform)Instantiate(go, pos, go.rotation);
+        Transform puff = Instantiate(go, pos, go.rotation);
         Destroy(puff.gameObject, 3.0f);
     }
 
     public static void PlayEffectAsset(Vector3 pos, Transform go, Transform followParent)
     {
-        Transform puff = (Transform)Instantiate(go, pos, go.rotation);
+        Transform puff = Instantiate(go, pos, go.rotation);
         if (followParent != null)
         {
             puff.SetParent(followParent);
@@ -134,7 +134,7 @@ public class Tools : MonoBehaviour
 
     public static void PlayEffectAsset(Vector3 pos, Transform go, Transform followParent, int maxParticles)
     {
-        Transform puff = (Transform)Instantiate(go, pos, go.rotation);
+        Transform puff = Instantiate(go, pos, go.rotation);
         puff.GetComponent<ParticleSystem>().maxParticles = maxParticles;
         if (followParent != null)
         {
@@ -615,7 +615,7 @@ public class PerfCounter
     // Returns millis since the last reset().
     public long millis()
     {
-        return (long)(System.DateTime.UtcNow.Ticks - ticksStart) / System.TimeSpan.TicksPerMillisecond;
+        return (System.DateTime.UtcNow.Ticks - ticksStart) / System.TimeSpan.TicksPerMillisecond;
     }
 
     public float millisf()

@@ -112,7 +112,7 @@ public class TableMap : MonoBehaviour
 		autoWanderLimits = new rangedPosition[c];
 		for (int i = 0; i < c; i++)
 		{
-			rangedPosition rgc= (autowanderBoundsParent.GetChild(i) as Transform).GetComponent<rangedPosition>();
+			rangedPosition rgc= autowanderBoundsParent.GetChild(i).GetComponent<rangedPosition>();
 			autoWanderLimits[i] = rgc;
 		}
 
@@ -369,7 +369,7 @@ public class TableMap : MonoBehaviour
 
         Vector3 chestSpawnPos = chestSpawnAreas.GetChild(spawnAreaIndex).position;
         Quaternion rot = Quaternion.Euler(UnityEngine.Random.Range(-15f, 15f), UnityEngine.Random.Range(0f, 360f), UnityEngine.Random.Range(-15f, 15f));
-        Transform newChest = (Transform)Instantiate(ChestPrefab, chestSpawnPos, rot);
+        Transform newChest = Instantiate(ChestPrefab, chestSpawnPos, rot);
 
         ChestSpawnInfo csi = new ChestSpawnInfo();
         csi.instance = newChest;

@@ -414,7 +414,7 @@ public class ThemeInfo : ScriptableObject
                 
                 if ((int)score >= challengeCompletionReward)
                     return string.Format("{0} / {0}", challengeCompletionReward);
-                return string.Format("{0} / {1}", (int)score, (int)challengeCompletionReward);
+                return string.Format("{0} / {1}", (int)score, challengeCompletionReward);
         }
 
         public float getFillAmount_goal()

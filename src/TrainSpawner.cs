@@ -31,7 +31,7 @@ public class TrainSpawner : MonoBehaviour {
 
         var p1 = lc.routes[routeChosen].points[0].position;
         var p2 = lc.routes[routeChosen].points[1].position;
-        var t = (Transform)Instantiate(TrainPrefab, p1, Quaternion.identity);
+        var t = Instantiate(TrainPrefab, p1, Quaternion.identity);
         var mo = t.GetComponent<MovingObject>();
         if (mo.destroyTriggered)
         {

@@ -47,7 +47,7 @@ public class UnlockPanel : MenuPanelBase
 	}
 	public override void show()
 	{
-		Image shade = (Image)myTransform.GetChild(0).GetComponent<Image>();
+		Image shade = myTransform.GetChild(0).GetComponent<Image>();
 		if (shadeMaterial == null)
 		{
 			shadeMaterial = new Material(shade.material);
@@ -156,7 +156,7 @@ public class UnlockPanel : MenuPanelBase
 		cancelButtonMouseDownMethodCall.GetComponent<RectTransform>().position = new Vector3(cancelButtonMouseDownMethodCall.GetComponent<RectTransform>().position.x, cancelButtonMouseDownMethodCall.GetComponent<RectTransform>().position.y * 0.2f, cancelButtonMouseDownMethodCall.GetComponent<RectTransform>().position.z);
 		okayButtonMouseDownMethodCall.GetComponent<RectTransform>().position = new Vector3(okayButtonMouseDownMethodCall.GetComponent<RectTransform>().position.x, okayButtonMouseDownMethodCall.GetComponent<RectTransform>().position.y * 0.2f, okayButtonMouseDownMethodCall.GetComponent<RectTransform>().position.z);
 		Vector3 v3 = GlobalController.activeCamera.GetComponent<Camera>().ViewportToWorldPoint(new Vector3(0.5f,0.5f,3.2f));
-		Transform accessoryVisual = (Transform)UnityEngine.Object.Instantiate(accInfo.model, v3 , Quaternion.identity);
+		Transform accessoryVisual = UnityEngine.Object.Instantiate(accInfo.model, v3, Quaternion.identity);
 		accessoryVisual.gameObject.layer = LayerMask.NameToLayer("UI");
 		for (int i = 0, lc = accessoryVisual.childCount; i < lc; i++)
 		{
@@ -168,7 +168,7 @@ public class UnlockPanel : MenuPanelBase
 		rotatingObject = accessoryVisual;
 
 		v3 = GlobalController.activeCamera.GetComponent<Camera>().ViewportToWorldPoint(new Vector3(0.5f, 0.5f, 4f));
-		Transform shineEffect = (Transform)UnityEngine.Object.Instantiate(Resources.Load<Transform>("Prefabs/GeneralPrefabs/Effects/ShineEffect_Starshaped_hat_buy"), v3, Quaternion.identity);
+		Transform shineEffect = UnityEngine.Object.Instantiate(Resources.Load<Transform>("Prefabs/GeneralPrefabs/Effects/ShineEffect_Starshaped_hat_buy"), v3, Quaternion.identity);
 		shineEffect.SetParent(transform);
 		shineEffect.localScale = Vector3.one;
 		shineEffect.gameObject.layer = LayerMask.NameToLayer("UI");
@@ -246,7 +246,7 @@ public class UnlockPanel : MenuPanelBase
 		coins -= amount;
 		if (coins < 0)
 			coins = 0;
-		ScoreCounter.instance.playerCoins = (long)coins;
+		ScoreCounter.instance.playerCoins = coins;
 		Settings.setSettingUser(DatabaseEscape.KeyValueUser.koins, ScoreCounter.instance.playerCoins.ToString());
 		Settings.saveSettingsUserAsync();
 		ProgressPanelsV2.instance.updateCoinValue();

@@ -38,7 +38,7 @@ public class Vehicle : MonoBehaviour, ObjectGlobalInfo.IKillableEnemy, ObjectGlo
 		
 		Transform rgPrab = null;
 		GGval.ragdollsDict.TryGetValue(objGloInf.globalType, out rgPrab);
-		rgPrab = (Transform)GameObject.Instantiate(rgPrab, myTransform.position, myTransform.rotation);
+		rgPrab = GameObject.Instantiate(rgPrab, myTransform.position, myTransform.rotation);
 		
 		Rigidbody rg = rgPrab.GetComponent<Rigidbody>();
 		rg.AddForce(myRigidbody.mass * forceDirection * collisionForce);

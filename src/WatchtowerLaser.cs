@@ -249,7 +249,7 @@ public class WatchtowerLaser : MonoBehaviour
     }
     void fire() //fires projectile at player
     {
-        Transform obj = (Transform)Instantiate(PrefabProjectile);
+        Transform obj = Instantiate(PrefabProjectile);
 
         //x,y,z scale
         if (randomScale)

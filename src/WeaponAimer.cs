@@ -268,7 +268,7 @@ public class WeaponAimer : MonoBehaviour
 
         //If there was no projectile to claim, instantiate a new one to fire
         if (firedProjectile == null)
-            firedProjectile = (Transform)Instantiate(projectile, firingPosition, Quaternion.identity);
+            firedProjectile = Instantiate(projectile, firingPosition, Quaternion.identity);
         //Deffine shoot type
         ProjectileController firedProjectileScript = firedProjectile.GetComponent<ProjectileController>();
 
@@ -382,7 +382,7 @@ public class WeaponAimer : MonoBehaviour
             for (int i = 0; i < chosenSpread; i++)
             {
                 Transform spreadFirePositionTransform = multifireWeapons[i];
-                Transform instantiatedProjectile2 = (Transform)Instantiate(instantiatedProjectile, spreadFirePositionTransform.position, Quaternion.identity);
+                Transform instantiatedProjectile2 = Instantiate(instantiatedProjectile, spreadFirePositionTransform.position, Quaternion.identity);
                 ProjectileController projectileScript2 = instantiatedProjectile2.GetComponent<ProjectileController>();
                 Quaternion rotationModifier = instantiatedProjectile.rotation * Quaternion.Euler(0, spreadFirePositionTransform.localEulerAngles.y, 0);
                 instantiatedProjectile2.rotation = rotationModifier;

@@ -51,7 +51,7 @@ public class WorldMapRouteController : MonoBehaviour
 		Vector3 start = levels[levelIndex].position;
 		Vector3 end = levelIndex + 1 < levels.Length && levels[levelIndex + 1] != null ? levels[levelIndex + 1].position : start + Vector3.right * 2f;
 
-		Transform walker = (Transform)Instantiate(enemies[0].prefab, start, Quaternion.identity);
+		Transform walker = Instantiate(enemies[0].prefab, start, Quaternion.identity);
 		// a figure only: its in-level scripts (AI, weapons) go; its ObjectGlobalInfo, body and collider
 		// stay for a tap, which LevelSelectClickable turns into a koin and a ragdoll
 		MonoBehaviour[] scripts = walker.GetComponents<MonoBehaviour>();

@@ -74,7 +74,7 @@ public class WorldMap_challengesign : MonoBehaviour
         {
             // The model is spawned with a yaw of 180 degrees and scaled by scaleMultilyer, then
             // its pitch and roll are cleared so it stands upright.
-            Transform instantiatedModel = (Transform)Instantiate(model, modelPosition, Quaternion.Euler(0, 180f, 0));
+            Transform instantiatedModel = Instantiate(model, modelPosition, Quaternion.Euler(0, 180f, 0));
             instantiatedModel.localScale = instantiatedModel.localScale * scaleMultilyer;
             instantiatedModel.localEulerAngles = new Vector3(0, instantiatedModel.localEulerAngles.y, 0);
             // Models on layer 11 are lifted an extra half unit.

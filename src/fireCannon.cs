@@ -16,7 +16,7 @@ public class fireCannon : MonoBehaviour
         {
             return;
         }
-        Transform shell = (Transform)Instantiate(projectile, transform.position + transform.forward * muzzleOffset, transform.rotation);
+        Transform shell = Instantiate(projectile, transform.position + transform.forward * muzzleOffset, transform.rotation);
         ProjectileController pc = shell.GetComponent<ProjectileController>();
         if (pc != null)
         {

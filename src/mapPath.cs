@@ -198,7 +198,7 @@ public class mapPath : MonoBehaviour {
     void triggerOpenEffect(Vector3 pos)
     {
         GloFu.playAudioInSpot(MainMenu.instance.audioListener.position, ResLoad.instance.returnAudioFile(ResLoad.SOUNDEFFCLIPS.map_unlock_levelbuff), 0.5f);
-        Transform effect = (Transform)Instantiate(ResLoad.instance.effAssets.levelOpenEffect, pos, Quaternion.Euler(-90, 0, 0));
+        Transform effect = Instantiate(ResLoad.instance.effAssets.levelOpenEffect, pos, Quaternion.Euler(-90, 0, 0));
         Destroy(effect.gameObject, 4);
     }
 }

@@ -157,16 +157,16 @@ public class mapPathController : MonoBehaviour {
             Destroy(transform.GetChild(i).gameObject);
         }
 
-        Transform toBeAdded = (Transform)Instantiate(ForestMapPathPrefab, forestSettings.position, forestSettings.rotation);
+        Transform toBeAdded = Instantiate(ForestMapPathPrefab, forestSettings.position, forestSettings.rotation);
         toBeAdded.SetParent(transform);
         ThemeMapPath[0] = toBeAdded;
-        Transform toBeAddedDesert = (Transform)Instantiate(wildWestMapPathPrefab, desertSettings.position, desertSettings.rotation);
+        Transform toBeAddedDesert = Instantiate(wildWestMapPathPrefab, desertSettings.position, desertSettings.rotation);
         toBeAddedDesert.SetParent(transform);
         ThemeMapPath[1] = toBeAddedDesert;
-        Transform toBeAddedArctic = (Transform)Instantiate(ArcticMapPathPrefab, arcticSettings.position, arcticSettings.rotation);
+        Transform toBeAddedArctic = Instantiate(ArcticMapPathPrefab, arcticSettings.position, arcticSettings.rotation);
         toBeAddedArctic.SetParent(transform);
         ThemeMapPath[2] = toBeAddedArctic;
-        Transform toBeAddedOriental = (Transform)Instantiate(OrientalMapPathPrefab, orientalSettings.position, orientalSettings.rotation);
+        Transform toBeAddedOriental = Instantiate(OrientalMapPathPrefab, orientalSettings.position, orientalSettings.rotation);
         toBeAddedOriental.SetParent(transform);
         ThemeMapPath[3] = toBeAddedOriental;
 

@@ -17,7 +17,7 @@ public class objectSlinger : MonoBehaviour {
     {
         if (prefab != null)
         {
-            Transform go = (Transform)Instantiate(prefab, myTransform.position, prefab.rotation);
+            Transform go = Instantiate(prefab, myTransform.position, prefab.rotation);
             Rigidbody rb = go.GetComponent<Rigidbody>();
 
             if (velChange)
@@ -33,7 +33,7 @@ public class objectSlinger : MonoBehaviour {
         {
             if (slingableObject != null)
             {
-                Transform go = (Transform)Instantiate(slingableObject, myTransform.position, slingableObject.rotation);
+                Transform go = Instantiate(slingableObject, myTransform.position, slingableObject.rotation);
                 Rigidbody rb = go.GetComponent<Rigidbody>();
 
                 if (velChange)

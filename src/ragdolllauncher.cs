@@ -23,8 +23,8 @@ public class ragdolllauncher : MonoBehaviour
 	IEnumerator launchRagdoll() {
 		while( true ) {
 			if( Random.Range( 0, 2 ) == 1 ) {
-				Transform o = ( Transform ) Instantiate( ragdoll, transform.position, transform.rotation );
-				( ( Rigidbody ) o.FindChild("Armature").FindChild("pelvis").FindChild("spine").GetComponent<Rigidbody>() ).AddRelativeForce( Vector3.forward * 40000 );
+				Transform o = Instantiate(ragdoll, transform.position, transform.rotation);
+                o.FindChild("Armature").FindChild("pelvis").FindChild("spine").GetComponent<Rigidbody>().AddRelativeForce( Vector3.forward * 40000 );
 				Destroy( o.gameObject, 5f );
 			}
 			yield return new WaitForSeconds( 6f );

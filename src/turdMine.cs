@@ -51,7 +51,7 @@ public class turdMine : MonoBehaviour
 				myTransform.localScale += enlargeVector;
 			}
 			if( pooInstInterval < 0 ) {
-				Transform spawnedObject = ( Transform ) Instantiate( flyingPoos[flyingPooIndex], myTransform.position, myTransform.rotation );
+				Transform spawnedObject = Instantiate(flyingPoos[flyingPooIndex], myTransform.position, myTransform.rotation);
 				spawnedObject.GetComponent<Collider>().enabled = true;
 				spawnedObject.localScale = flyingPoos[flyingPooIndex].lossyScale;
 				numPoosShot++;

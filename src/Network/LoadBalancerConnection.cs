@@ -154,7 +154,7 @@ namespace Network {
 			try{
 				lock(con.lock_socket)
 				{
-					con.socket.Connect(con.ip, (int)con.port);
+					con.socket.Connect(con.ip, con.port);
 					con.socket.BeginSend(con.myRandom, 0, con.myRandom.Length, 0, new System.AsyncCallback(thread_callbackSend), con);
 				}
 				

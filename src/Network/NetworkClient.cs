@@ -14,8 +14,8 @@ namespace Network
 	public class NetworkClient : MonoBehaviour
 	{
 		public static NetworkClient instance = null;
-		private byte encrypted = (byte)1;
-		private byte noDNSCheck = (byte)1;
+		private byte encrypted = 1;
+		private byte noDNSCheck = 1;
 		private List<Packet> listPackets = new List<Packet>(10);
 		
 		public NetworkPacketHandler packetHandler;
@@ -177,7 +177,7 @@ namespace Network
 			if (serverConnection == null) {
 				return false;
 			}
-			if (encrypted == (byte)0) {
+			if (encrypted == 0) {
 				if (serverConnection.socket == null) {
 					return false;
 				}
@@ -209,7 +209,7 @@ namespace Network
 			}
 			try {
 				IAsyncResult asyncResult = null;
-				if (encrypted == (byte)0) {
+				if (encrypted == 0) {
 					asyncResult = serverConnection.socket.BeginSend (data, 0, data.Length, 
 					                                               SocketFlags.None, 
 					                                               new AsyncCallback (OnSendCallback), 
@@ -329,7 +329,7 @@ namespace Network
 			}
 			bool flag3 = false;
 			bool flag4 = false;
-			if (this.noDNSCheck == (byte)1) {
+			if (this.noDNSCheck == 1) {
 				if (flag2 && flag) {
 					if (tryIPv4andIPv6Simultaneous == 1) {
 						if (tryIPv6First == 1 && tried_ipv6 <= tried_ipv4) {
@@ -404,7 +404,7 @@ namespace Network
 			serverConnection.port = port;
 			serverConnection.lastPing = -1;
 			try {
-				serverConnection.resultConnect = socket.BeginConnect (iPAddress, (int)port, 
+				serverConnection.resultConnect = socket.BeginConnect (iPAddress, port, 
 				                                                    new AsyncCallback (OnConnectCallback), 
 				                                                    serverConnection);
 			} catch (Exception) {
@@ -431,7 +431,7 @@ namespace Network
 			try {
 				serverConnection.resultConnect = null;
 				serverConnection.socket.EndConnect (ar);
-				if (encrypted == (byte)1) {
+				if (encrypted == 1) {
 					lock (conLock) {
 						if (this.con != null && this.con.getState () == State.Encrypted) {
 							serverConnection.close ();
@@ -551,7 +551,7 @@ namespace Network
 			}
 			try {
 				try {
-					if (encrypted == (byte)0) {
+					if (encrypted == 0) {
 						if (serverConnection.socket != null) {
 							serverConnection.socket.EndSend (ar);
 						}
@@ -573,7 +573,7 @@ namespace Network
 			if (sc == null) {
 				return false;
 			}
-			if (encrypted == (byte)0) {
+			if (encrypted == 0) {
 				if (sc.socket == null) {
 					return false;
 				}
@@ -594,7 +594,7 @@ namespace Network
 				}
 			}
 			try {
-				if (encrypted == (byte)0) {
+				if (encrypted == 0) {
 					sc.resultRead = sc.socket.BeginReceive (sc.buffer, sc.dataInBuffer, sc.buffer.Length - sc.dataInBuffer,
 					                                      SocketFlags.None, 
 					                                      new AsyncCallback (OnReceiveCallback), 
@@ -639,13 +639,13 @@ namespace Network
 			serverConnection.resultRead = null;
 			try {
 				if (ar != null) {
-					if (encrypted == (byte)0) {
+					if (encrypted == 0) {
 						if (serverConnection.socket != null) {
 							num = serverConnection.socket.EndReceive (ar);
 						}
 					} else {
 						if (serverConnection.socket != null && serverConnection.sslStream != null) {
-							num = (int)serverConnection.sslStream.EndRead (ar);
+							num = serverConnection.sslStream.EndRead(ar);
 						}
 					}
 				}
@@ -666,7 +666,7 @@ namespace Network
 			if (this.quitting) {
 				return;
 			}
-			if (encrypted == (byte)0) {
+			if (encrypted == 0) {
 				if (!serverConnection.socket.Connected) {
 					serverConnection.close ();
 					return;
@@ -810,12 +810,12 @@ namespace Network
 
 		public static bool isIPv6WellKnownIPv4Translation (byte[] addr)
 		{
-			if (addr [0] == (byte)0 &&
-			    addr [1] == (byte)100 &&
-			    addr [2] == (byte)255 &&
-			    addr [3] == (byte)155) {
+			if (addr [0] == 0 &&
+			    addr [1] == 100 &&
+			    addr [2] == 255 &&
+			    addr [3] == 155) {
 				for (int i = 4; i < 12; i++) {
-					if (addr [i] != (byte)0) {
+					if (addr [i] != 0) {
 						return false;
 					}
 				}
@@ -826,7 +826,7 @@ namespace Network
 
 		public bool checkIPv4EmbeddedInIPv6 (byte[] ipv4, byte[] ipv6)
 		{
-			if (ipv6 [8] != (byte)0) {
+			if (ipv6 [8] != 0) {
 				return false;
 			}
 			if (isIPv6WellKnownIPv4Translation (ipv6)) {
@@ -852,7 +852,7 @@ namespace Network
 				byte b4 = b3;
 				byte b5 = 0;
 				for (int k = 0; k < 4; k++) {
-					if (b4 == (byte)8) {
+					if (b4 == 8) {
 						b4++;
 						k--;
 						continue;

@@ -568,8 +568,8 @@ namespace CS.Boss
 		    "Prefabs/GeneralPrefabs/Effects/" + "WoodBreakEffect");
 
 	    Transform effectTransform =
-		(Transform)Instantiate(woodEffectPrefab, collision.transform.position,
-				       Quaternion.Euler(-90f, 0f, 0f));
+        Instantiate(woodEffectPrefab, collision.transform.position,
+                       Quaternion.Euler(-90f, 0f, 0f));
 
 	    Destroy(effectTransform.gameObject, 2f);
 	    Destroy(collision.gameObject);
@@ -790,7 +790,7 @@ namespace CS.Boss
                 startPos.x += distances.x;
                 startPos.z += distances.z;
 
-                Transform coin = (Transform)Instantiate(ResLoad.instance.PrefabKoin,
+                Transform coin = Instantiate(ResLoad.instance.PrefabKoin,
                                                         startPos,
                                                         Quaternion.identity);
                 Rigidbody coinRig = coin.GetComponent<Rigidbody>();

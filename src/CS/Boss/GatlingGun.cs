@@ -73,7 +73,7 @@ namespace CS.Boss
             Vector3 shootTargetPos = (Gval.playerController.shootTarget != null) ? Gval.playerController.shootTarget.bounds.center : Gval.player.position + Vector3.up * 0.5f;
             Vector3 ammoTargetPosition = new Vector3(ammoSpawnpoint.position.x, shootTargetPos.y, ammoSpawnpoint.position.z);
 
-            Rigidbody ammo = (Rigidbody)Instantiate(projectile, ammoTargetPosition, ammoSpawnpoint.rotation);
+            Rigidbody ammo = Instantiate(projectile, ammoTargetPosition, ammoSpawnpoint.rotation);
             ammo.GetComponent<ProjectileController>().fireProjectile(ammoSpawnpoint.forward, 10f);
             ScoreCounter.instance.analytic.num_projectilesShot++;
        

@@ -397,7 +397,7 @@ namespace CS.Boss
 													myRigidbody.velocity = Vector3.zero;
 													myRigidbody.angularVelocity = Vector3.zero;
 
-													Transform temp = (Transform) Instantiate(catapultAmmoPrefab, projectilePositioner.position, projectilePositioner.rotation);
+													Transform temp = Instantiate(catapultAmmoPrefab, projectilePositioner.position, projectilePositioner.rotation);
 													temp.SetParent(projectilePositioner);
 													
 													jumpBeaver(ammoLoadPoints[0].position - myTransform.position + new Vector3(0,14,0), 1200f, JUMPINGSTATUS.JUMPINGONLAND);

@@ -13,7 +13,7 @@ namespace CS.Boss
         {
             //OBJECT START
             objGloInf.Health = objGloInf.myCharacterInfo.health / 2;
-            Gval.mainCamScript.icons.setBossHp((float)(objGloInf.Health / (float)objGloInf.myCharacterInfo.health));
+            Gval.mainCamScript.icons.setBossHp((float)(objGloInf.Health / objGloInf.myCharacterInfo.health));
             levelControl = GameObject.FindGameObjectWithTag("LC").GetComponent<LevelController>();
 			if (chainSawAudioSource != null) 
 			{
@@ -25,7 +25,7 @@ namespace CS.Boss
 			}
             StartCoroutine("mainRoutine");
 
-            ((GetComponent<ObjectGlobalInfo>()) as Behaviour).enabled = true;
+            GetComponent<ObjectGlobalInfo>().enabled = true;
             GetComponent<Collider>().enabled = true;
             chainsaw.gameObject.SetActive(true);
             chainsaw.GetComponent<Collider>().enabled = true;
@@ -495,7 +495,7 @@ namespace CS.Boss
             }
             if (!killed)
             {
-                Gval.mainCamScript.icons.setBossHp((float)(objGloInf.Health / (float)objGloInf.myCharacterInfo.health));
+                Gval.mainCamScript.icons.setBossHp((float)(objGloInf.Health / objGloInf.myCharacterInfo.health));
             }
 
         }
@@ -571,7 +571,7 @@ namespace CS.Boss
                         myAudioSource.clip = ResLoad.instance.returnAudioFile(ResLoad.SOUNDEFFCLIPS.game_boss_lumberjack_fatigue);
                         myAudioSource.Play();
                         anim.SetTrigger("rest");
-                        sweatEffect = (Transform)Instantiate(ResLoad.instance.effAssets.bossSweatEffect, objGloInf.head.position, Quaternion.Euler(-90f, 0f, 0f));
+                        sweatEffect = Instantiate(ResLoad.instance.effAssets.bossSweatEffect, objGloInf.head.position, Quaternion.Euler(-90f, 0f, 0f));
                         sweatEffect.SetParent(objGloInf.head);
                         chainsaw.GetComponent<Collider>().enabled = false;
                         foxGuide.instance.foxGuideEventReceived(Loc.ID.boss_fatique, null);

@@ -691,7 +691,7 @@ public class MadamMainControl : MonoBehaviour {
         {
             
             //SPAWED PROJECTILE
-            Transform proj = (Transform)Instantiate(projectile , weapon.position, Quaternion.identity);
+            Transform proj = Instantiate(projectile, weapon.position, Quaternion.identity);
             //ADD AIM
             Vector3 shootTargetPos = Gval.playerController.shootTarget != null ? Gval.playerController.shootTarget.bounds.center : Gval.player.position + Vector3.up * 0.5f;
             Vector3 aim = shootTargetPos - weapon.position;
@@ -1283,7 +1283,7 @@ public class MadamMainControl : MonoBehaviour {
                     _rigidbody.angularDrag = 5;
                     anim.SetFloat("walkspeed", 0);
                     anim.SetTrigger("fatigue");
-                    sweatEffect = (Transform)Instantiate(ResLoad.instance.effAssets.bossSweatEffect, objGloInf.head.position, Quaternion.Euler(-90, 0, 0));
+                    sweatEffect = Instantiate(ResLoad.instance.effAssets.bossSweatEffect, objGloInf.head.position, Quaternion.Euler(-90, 0, 0));
                     sweatEffect.SetParent(objGloInf.head);
                 }
                 else if (currentBehaviour == MADAMBEHAVIOURTYPE.NONE)

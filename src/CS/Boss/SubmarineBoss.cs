@@ -237,7 +237,7 @@ namespace CS.Boss
             if (!killed)
             {
                 // The bar shows current health over maximum, for example 350 / 500 = 0.7.
-                Gval.mainCamScript.icons.setBossHp((float)objGloInf.Health / objGloInf.myCharacterInfo.health);
+                Gval.mainCamScript.icons.setBossHp(objGloInf.Health / objGloInf.myCharacterInfo.health);
             }
             return;
         }

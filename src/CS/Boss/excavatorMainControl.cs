@@ -56,7 +56,7 @@ namespace CS.Boss
 
         void spawnMinion(Rigidbody anchor)
         {
-            Transform minion = (Transform)Instantiate(minionPrefab, anchor.position + hangOffset, anchor.rotation);
+            Transform minion = Instantiate(minionPrefab, anchor.position + hangOffset, anchor.rotation);
             HingeJoint hinge = minion.GetComponent<HingeJoint>();
             if (hinge == null)
             {
