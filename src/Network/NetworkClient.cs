@@ -100,11 +100,11 @@ namespace Network
 
 		public int timeSinceLastAlive {
 			get {
-				long num = (DateTime.UtcNow.Ticks - ticksLastAlive) / 10000L;
-				if (num > 2147483647L) {
-					num = 2147483647L;
+				long milliseconds = (DateTime.UtcNow.Ticks - ticksLastAlive) / 10000L;
+				if (milliseconds > 2147483647L) {
+					milliseconds = 2147483647L;
 				}
-				return (int)num;
+				return (int)milliseconds;
 			}
 		}
 
@@ -267,7 +267,7 @@ namespace Network
 		private void checkConnection (ServerConnection sc)
 		{
 			State state = sc.getState ();
-			int num = Tools.timeSince (sc.ticksEnterState);
+			int msInState = Tools.timeSince (sc.ticksEnterState);
 			switch (state) {
 			case State.NotConnected:
 				break;
@@ -280,13 +280,13 @@ namespace Network
 			case State.GotPolicy:
 				break;
 			case State.Connecting:
-				if (num >= 10000) {
+				if (msInState >= 10000) {
 					sc.close ();
 					lock (listConnectionAttempts) { listConnectionAttempts.Remove (sc); }
 				}
 				break;
 			case State.Handshake:
-				if (num >= 10000) {
+				if (msInState >= 10000) {
 					sc.close ();
 					if (connected) {
 						lock (listConnectionAttempts) { listConnectionAttempts.Remove (sc); }
@@ -295,15 +295,15 @@ namespace Network
 				}
 				break;
 			case State.Encrypted:
-				if (num >= 60000) {
+				if (msInState >= 60000) {
 					sc.close ();
-				} else if (num >= 25000 && Tools.timeSince(sc.ticksLastPing) >= 25000) {
+				} else if (msInState >= 25000 && Tools.timeSince(sc.ticksLastPing) >= 25000) {
 					sc.ticksLastPing = Tools.getTicks ();
 					packetHandler.sendPing ();
 				}
 				break;
 			case State.Disconnected:
-				if (num >= 1000) {
+				if (msInState >= 1000) {
 					addConnection (sc.ip, sc.port, sc);
 				}
 				break;
@@ -319,55 +319,55 @@ namespace Network
 			}
 			shutdownSocket (State.Stopped);
 			this.connectingToNetwork++;
-			bool flag = NetworkClient.isIPv6Available ();
-			bool flag2 = NetworkClient.isIPv4Available ();
+			bool ipv6Available = NetworkClient.isIPv6Available ();
+			bool ipv4Available = NetworkClient.isIPv4Available ();
 			if (string.IsNullOrEmpty (hostDNS)) {
-				flag2 = false;
+				ipv4Available = false;
 			}
 			if (string.IsNullOrEmpty (hostDNS6)) {
-				flag = false;
+				ipv6Available = false;
 			}
-			bool flag3 = false;
-			bool flag4 = false;
+			bool tryIPv6 = false;
+			bool tryIPv4 = false;
 			if (this.noDNSCheck == 1) {
-				if (flag2 && flag) {
+				if (ipv4Available && ipv6Available) {
 					if (tryIPv4andIPv6Simultaneous == 1) {
 						if (tryIPv6First == 1 && tried_ipv6 <= tried_ipv4) {
-							flag3 = true;
+							tryIPv6 = true;
 						} else {
-							flag4 = true;
-							flag3 = true;
+							tryIPv4 = true;
+							tryIPv6 = true;
 						}
 					} else if (tryIPv6First == 1 && tried_ipv6 <= tried_ipv4) {
-						flag3 = true;
+						tryIPv6 = true;
 					} else if (tried_ipv6 < tried_ipv4) {
-						flag3 = true;
+						tryIPv6 = true;
 					} else {
-						flag4 = true;
+						tryIPv4 = true;
 					}
-				} else if (flag) {
-					flag3 = true;
-				} else if (flag2) {
-					flag4 = true;
+				} else if (ipv6Available) {
+					tryIPv6 = true;
+				} else if (ipv4Available) {
+					tryIPv4 = true;
 				}
 			}
 			else {
 				return false;
 			}
-			int num = 0;
-			if (flag3) {
+			int attemptsAdded = 0;
+			if (tryIPv6) {
 				tried_ipv6++;
 				if (addConnection (hostDNS6, hostGamePort6, null)) {
-					num++;
+					attemptsAdded++;
 				}
 			}
-			if (flag4) {
+			if (tryIPv4) {
 				tried_ipv4++;
 				if (addConnection (hostDNS, hostGamePort, null)) {
-					num++;
+					attemptsAdded++;
 				}
 			}
-			return num > 0;
+			return attemptsAdded > 0;
 		}
 
 		private bool addConnection (string ip, ushort port, ServerConnection reuse)
@@ -634,23 +634,23 @@ namespace Network
 			if (serverConnection.closing) {
 				return;
 			}
-			int num = 0;
+			int bytesRead = 0;
 			this.receiveCallsUntilRead++;
 			serverConnection.resultRead = null;
 			try {
 				if (ar != null) {
 					if (encrypted == 0) {
 						if (serverConnection.socket != null) {
-							num = serverConnection.socket.EndReceive (ar);
+							bytesRead = serverConnection.socket.EndReceive (ar);
 						}
 					} else {
 						if (serverConnection.socket != null && serverConnection.sslStream != null) {
-							num = serverConnection.sslStream.EndRead(ar);
+							bytesRead = serverConnection.sslStream.EndRead(ar);
 						}
 					}
 				}
-				if (num > 0) {
-					serverConnection.dataInBuffer += num;
+				if (bytesRead > 0) {
+					serverConnection.dataInBuffer += bytesRead;
 					serverConnection.ticksLastAlive = Tools.getTicks ();
 					ticksLastAlive = serverConnection.ticksLastAlive;
 					receiveCallsUntilRead = 0;
@@ -660,7 +660,7 @@ namespace Network
 			} catch (Exception) {
 				serverConnection.close (); return;
 			}
-			if (num < 1) {
+			if (bytesRead < 1) {
 				return;
 			}
 			if (this.quitting) {
@@ -683,23 +683,23 @@ namespace Network
 					Array.Reverse (serverConnection.buffer, 0, 4);
 					Array.Reverse (serverConnection.buffer, 4, 2);
 				}
-				int num2 = BitConverter.ToInt32 (serverConnection.buffer, 0);
-				short b = BitConverter.ToInt16 (serverConnection.buffer, 4);
+				int packetLength = BitConverter.ToInt32 (serverConnection.buffer, 0);
+				short packetId = BitConverter.ToInt16 (serverConnection.buffer, 4);
 				if (BitConverter.IsLittleEndian) {
 					Array.Reverse (serverConnection.buffer, 0, 4);
 					Array.Reverse (serverConnection.buffer, 4, 2);
 				}
-				if (num2 > 1048576 || num2 < Packet.minLen) {
+				if (packetLength > 1048576 || packetLength < Packet.minLen) {
 					serverConnection.close ();
 					return;
 				}
-				if (num2 > serverConnection.dataInBuffer) {
+				if (packetLength > serverConnection.dataInBuffer) {
 					break;
 				}
-				Packet packet = this.packetHandler.buildPacket (ref serverConnection.buffer, num2, b);
-				if (b == 1 && packet != null) {
-					long num3 = DateTime.UtcNow.Ticks - ((PacketPing)packet).data.ticks;
-					serverConnection.lastPing = (int)(num3 / 10000L);
+				Packet packet = this.packetHandler.buildPacket (ref serverConnection.buffer, packetLength, packetId);
+				if (packetId == 1 && packet != null) {
+					long pingTicks = DateTime.UtcNow.Ticks - ((PacketPing)packet).data.ticks;
+					serverConnection.lastPing = (int)(pingTicks / 10000L);
 					lock (packetHandler.listMessages) {
 						packetHandler.listMessages.Add (new NetworkPacketHandler.Message (
 							NetworkPacketHandler.MessageType.Ping, 
@@ -714,8 +714,8 @@ namespace Network
 						listPackets.Add (packet);
 					}
 				}
-				serverConnection.dataInBuffer -= num2;
-				DataUtils.cutDataFromArrayStart (ref serverConnection.buffer, num2, serverConnection.dataInBuffer);
+				serverConnection.dataInBuffer -= packetLength;
+				DataUtils.cutDataFromArrayStart (ref serverConnection.buffer, packetLength, serverConnection.dataInBuffer);
 			}
 			if (serverConnection.getState () == State.Encrypted) {
 				setupReceiveCallback (serverConnection);
@@ -743,12 +743,10 @@ namespace Network
 			tried_ipv6 = 0;
 			lock (lockIPv6) {
 				if (networkIPv6Prefix != null && !string.IsNullOrEmpty (ipv4)) {
-					string text = createIPv6_EmbeddedIPv4 (networkIPv6Prefix, networkIPv6Suffix, ipv4);
-					hostDNS6 = text;
+					hostDNS6 = createIPv6_EmbeddedIPv4 (networkIPv6Prefix, networkIPv6Suffix, ipv4);
 				}
 				else if (string.IsNullOrEmpty (ipv6)) {
-					string text2 = createIPv6_EmbeddedIPv4 (WellKnownIPv6Prefix, null, ipv4);
-					hostDNS6 = text2;
+					hostDNS6 = createIPv6_EmbeddedIPv4 (WellKnownIPv6Prefix, null, ipv4);
 				}
 			}
 		}
@@ -792,11 +790,11 @@ namespace Network
 			possiblyInternetIPv4Addresses = 0;
 			if (hostEntry != null) {
 				IPAddress[] addressList = hostEntry.AddressList;
-				int num = 0;
+				int addressCount = 0;
 				if (addressList != null) {
-					num = addressList.Length;
+					addressCount = addressList.Length;
 				}
-				for (int i = 0; i < num; i++) {
+				for (int i = 0; i < addressCount; i++) {
 					if (addressList [i].AddressFamily == AddressFamily.InterNetworkV6) {
 						if (!addressList [i].IsIPv6LinkLocal && !addressList [i].IsIPv6SiteLocal && !addressList [i].IsIPv6Multicast) {
 							possiblyInternetIPv6Addresses++;
@@ -831,14 +829,14 @@ namespace Network
 			}
 			if (isIPv6WellKnownIPv4Translation (ipv6)) {
 				networkIPv6Suffix = new byte[0];
-				int num = WellKnownIPv6Prefix.Length;
-				networkIPv6Prefix = new byte[num];
-				for (int i = 0; i < num; i++) {
+				int prefixLength = WellKnownIPv6Prefix.Length;
+				networkIPv6Prefix = new byte[prefixLength];
+				for (int i = 0; i < prefixLength; i++) {
 					networkIPv6Prefix [i] = WellKnownIPv6Prefix [i];
 				}
 				return true;
 			}
-			byte[] array = new byte[6] {
+			byte[] ipv4Offsets = new byte[6] {
 				4,
 				5,
 				6,
@@ -846,32 +844,32 @@ namespace Network
 				8,
 				12
 			};
-			int num2 = array.Length;
-			for (int j = 0; j < num2; j++) {
-				byte b3 = array [j];
-				byte b4 = b3;
-				byte b5 = 0;
+			int offsetCount = ipv4Offsets.Length;
+			for (int j = 0; j < offsetCount; j++) {
+				byte offset = ipv4Offsets [j];
+				byte position = offset;
+				byte matchingBytes = 0;
 				for (int k = 0; k < 4; k++) {
-					if (b4 == 8) {
-						b4++;
+					if (position == 8) {
+						position++;
 						k--;
 						continue;
 					}
-					if (k < ipv4.Length && ipv6 [b4] == ipv4 [k]) {
-						b5++;
+					if (k < ipv4.Length && ipv6 [position] == ipv4 [k]) {
+						matchingBytes++;
 					}
-					b4++;
+					position++;
 				}
-				if (b5 == 4) {
-					int num3 = 16 - b4;
-					networkIPv6Prefix = new byte[b3];
-					for (int l = 0; l < b3; l++) {
+				if (matchingBytes == 4) {
+					int suffixLength = 16 - position;
+					networkIPv6Prefix = new byte[offset];
+					for (int l = 0; l < offset; l++) {
 						networkIPv6Prefix [l] = ipv6 [l];
 					}
-					networkIPv6Suffix = new byte[num3];
-                    for (int m = b4; m < 16; m++)
+					networkIPv6Suffix = new byte[suffixLength];
+                    for (int m = position; m < 16; m++)
                     {
-                        networkIPv6Suffix[m - b4] = ipv6[m];
+                        networkIPv6Suffix[m - position] = ipv6[m];
                     }
 					return true;
 				}
@@ -885,29 +883,27 @@ namespace Network
 			if (!IPAddress.TryParse (ipv4, out iPAddress) || iPAddress.AddressFamily != AddressFamily.InterNetwork) {
 				return string.Empty;
 			}
-			byte[] array = new byte[16];
-			int num = 0;
+			byte[] address = new byte[16];
+			int position = 0;
 			for (int i = 0; i < networkPrefix.Length; i++) {
-				array [num++] = networkPrefix [i];
+				address [position++] = networkPrefix [i];
 			}
 			byte[] addressBytes = iPAddress.GetAddressBytes ();
-			int num2 = 4;
-			for (int j = 0; j < num2; j++) {
-				if (num == 8) {
-					array [num++] = 0;
+			for (int j = 0; j < addressBytes.Length; j++) {
+				if (position == 8) {
+					address [position++] = 0;
 				}
-				array [num++] = addressBytes [j];
+				address [position++] = addressBytes [j];
 			}
 			if (networkSuffix != null) {
 				for (int k = 0; k < networkSuffix.Length; k++) {
-					if (num >= 16) {
+					if (position >= 16) {
 						break;
 					}
-					array [num++] = networkSuffix [k];
+					address [position++] = networkSuffix [k];
 				}
 			}
-			IPAddress iPAddress2 = new IPAddress (array);
-			return iPAddress2.ToString ();
+			return new IPAddress (address).ToString ();
 		}
 	}
 }
