@@ -550,18 +550,14 @@ namespace Network
 				return;
 			}
 			try {
-				try {
-					if (encrypted == 0) {
-						if (serverConnection.socket != null) {
-							serverConnection.socket.EndSend (ar);
-						}
-					} else {
-						if (serverConnection.socket != null && serverConnection.sslStream != null) {
-							serverConnection.sslStream.EndWrite (ar);
-						}
+				if (encrypted == 0) {
+					if (serverConnection.socket != null) {
+						serverConnection.socket.EndSend (ar);
 					}
-				} catch (Exception) {
-					throw;
+				} else {
+					if (serverConnection.socket != null && serverConnection.sslStream != null) {
+						serverConnection.sslStream.EndWrite (ar);
+					}
 				}
 			} catch (Exception) {
 				serverConnection.close ();
