@@ -255,9 +255,9 @@ public class MainCharacterController : MonoBehaviour
 
     private void checkFall()
     {
-        Ray ray; ray = new Ray(new Vector3(this.myTransform.position.x, this.myTransform.position.y + 2f, this.myTransform.position.z), Vector3.down);
+        Ray ray = new Ray(new Vector3(this.myTransform.position.x, this.myTransform.position.y + 2f, this.myTransform.position.z), Vector3.down);
         RaycastHit raycastHit;
-        Vector3 vector3; vector3 = this.myTransform.position;
+        Vector3 vector3 = this.myTransform.position;
         vector3.y += 2f;
         if (!Physics.Raycast(ray, out raycastHit, 5f, this.terrainMask))
         {
@@ -265,8 +265,8 @@ public class MainCharacterController : MonoBehaviour
             if (this.fallKillTimer < 0f)
             {
                 ray = new Ray(new Vector3(this.myTransform.position.x, this.myTransform.position.y + 2f, this.myTransform.position.z), Vector3.down);
-                int num; num = LayerMask.NameToLayer("Water");
-                if (!Physics.Raycast(ray, out raycastHit, 8f, 1 << num))
+                int waterLayer = LayerMask.NameToLayer("Water");
+                if (!Physics.Raycast(ray, out raycastHit, 8f, 1 << waterLayer))
                 {
                     this.killPlayer(Gval.KILLTYPE.FALL);
                     return;
@@ -318,41 +318,41 @@ public class MainCharacterController : MonoBehaviour
 
     private void FixedUpdate()
     {
-        Vector3 position; position = this.myRigidbody.position;
-        float x; x = position.x - this.previousSpot.x;
-        float z; z = position.z - this.previousSpot.z;
-        float single; single = Mathf.Sqrt(x * x + z * z);
+        Vector3 position = this.myRigidbody.position;
+        float x = position.x - this.previousSpot.x;
+        float z = position.z - this.previousSpot.z;
+        float stepDistance = Mathf.Sqrt(x * x + z * z);
         this.attackEnemy_lastJump += Time.deltaTime;
         if (this.attackEnemy)
         {
             if (!this.moveFlagCheck(Gval.MovementMode.UncontrolledSpin) && !this.moveFlagCheck(Gval.MovementMode.Slipping) && this.aimTarget != null && this.activeBoost == Gval.GLOBALTYPE.None)
             {
-                this.aimTarget_distance -= single;
-                bool flag; flag = true;
-                ObjectGlobalInfo component; component = this.aimTarget.GetComponent<ObjectGlobalInfo>();
+                this.aimTarget_distance -= stepDistance;
+                bool targetActive = true;
+                ObjectGlobalInfo component = this.aimTarget.GetComponent<ObjectGlobalInfo>();
                 if (component != null && !component.active)
                 {
-                    flag = false;
+                    targetActive = false;
                 }
-                if (this.aimTarget_distance <= 0f || !flag)
+                if (this.aimTarget_distance <= 0f || !targetActive)
                 {
                     this.resetAttack();
                 }
                 else
                 {
-                    Vector3 vector3; vector3 = this.myTransform.forward;
-                    float single1; single1 = Vector2.Angle(new Vector2(vector3.x, vector3.z), new Vector2(this.aimTarget.position.x - position.x, this.aimTarget.position.z - position.z));
-                    if (single1 < 90f)
+                    Vector3 vector3 = this.myTransform.forward;
+                    float angleToTarget = Vector2.Angle(new Vector2(vector3.x, vector3.z), new Vector2(this.aimTarget.position.x - position.x, this.aimTarget.position.z - position.z));
+                    if (angleToTarget < 90f)
                     {
                         this.maxSpeed = this.myGlobInfo.myCharacterInfo.speed * 4f;
-                        if (this.attackEnemy_lastJump > 1f && single1 < 30f)
+                        if (this.attackEnemy_lastJump > 1f && angleToTarget < 30f)
                         {
                             this.attackEnemy_lastJump = 0f;
                             this.myRigidbody.AddRelativeForce(0f, 0f, this.myGlobInfo.myCharacterInfo.speed * this.myRigidbody.drag * 300f * this.myGlobInfo.myCharacterInfo.attackBounceForce, ForceMode.Force);
                         }
-                        Quaternion quaternion; quaternion = Quaternion.LookRotation(this.aimTarget.position - position);
-                        Quaternion quaternion1; quaternion1 = Quaternion.Lerp(this.myRigidbody.rotation, quaternion, Time.fixedDeltaTime * single1 * 0.5f);
-                        this.myRigidbody.MoveRotation(quaternion1);
+                        Quaternion targetRotation = Quaternion.LookRotation(this.aimTarget.position - position);
+                        Quaternion turnedRotation = Quaternion.Lerp(this.myRigidbody.rotation, targetRotation, Time.fixedDeltaTime * angleToTarget * 0.5f);
+                        this.myRigidbody.MoveRotation(turnedRotation);
                     }
                 }
             }
@@ -379,19 +379,19 @@ public class MainCharacterController : MonoBehaviour
                 this.moveFlagSet(Gval.MovementMode.Right);
             }
         }
-        float single2; single2 = this.rotationSpeed * Time.fixedDeltaTime * GlobalController.timeScale * this.rotationSpeedAdjust * this.rotationSpeedCameraViewValue;
-        GloFu.modifyGlobalAttributeRef(Gval.AttributeModifierType.PlayerMovementSpeed, ref single2);
+        float turnStep = this.rotationSpeed * Time.fixedDeltaTime * GlobalController.timeScale * this.rotationSpeedAdjust * this.rotationSpeedCameraViewValue;
+        GloFu.modifyGlobalAttributeRef(Gval.AttributeModifierType.PlayerMovementSpeed, ref turnStep);
         if (this.hasTurningAnimation && this.turnDir == 0)
         {
-            float single3; single3 = this.anim.GetFloat(MainCharacterController.anim_id_turning);
-            if (single3 > 0.6f)
+            float turning = this.anim.GetFloat(MainCharacterController.anim_id_turning);
+            if (turning > 0.6f)
             {
-                this.myRigidbody.AddRelativeTorque(Vector3.up * (single2 * 8000f));
+                this.myRigidbody.AddRelativeTorque(Vector3.up * (turnStep * 8000f));
                 this.checkRotation();
             }
-            else if (single3 < 0.4f)
+            else if (turning < 0.4f)
             {
-                this.myRigidbody.AddRelativeTorque(-Vector3.up * (single2 * 8000f));
+                this.myRigidbody.AddRelativeTorque(-Vector3.up * (turnStep * 8000f));
                 this.checkRotation();
             }
         }
@@ -419,18 +419,18 @@ public class MainCharacterController : MonoBehaviour
                     {
                         if (this.hasTurningAnimation)
                         {
-                            float single4; single4 = this.anim.GetFloat(MainCharacterController.anim_id_turning);
-                            if (single4 > 0.9f)
+                            float turningRight = this.anim.GetFloat(MainCharacterController.anim_id_turning);
+                            if (turningRight > 0.9f)
                             {
                                 this.checkRotation();
                             }
-                            this.anim.SetFloat(MainCharacterController.anim_id_turning, Mathf.Lerp(single4, 1f, Time.fixedDeltaTime * 1.5f));
-                            this.myRigidbody.AddRelativeTorque(Vector3.up * (single2 * 20000f * single4));
+                            this.anim.SetFloat(MainCharacterController.anim_id_turning, Mathf.Lerp(turningRight, 1f, Time.fixedDeltaTime * 1.5f));
+                            this.myRigidbody.AddRelativeTorque(Vector3.up * (turnStep * 20000f * turningRight));
                         }
                         else
                         {
                             this.checkRotation();
-                            this.myRigidbody.AddRelativeTorque(Vector3.up * (single2 * 6000f));
+                            this.myRigidbody.AddRelativeTorque(Vector3.up * (turnStep * 6000f));
                         }
                         if (this.lastRotationValue != 1)
                         {
@@ -454,18 +454,18 @@ public class MainCharacterController : MonoBehaviour
                     {
                         if (this.hasTurningAnimation)
                         {
-                            float single5; single5 = 1f - this.anim.GetFloat(MainCharacterController.anim_id_turning);
-                            if (single5 > 0.9f)
+                            float turningLeft = 1f - this.anim.GetFloat(MainCharacterController.anim_id_turning);
+                            if (turningLeft > 0.9f)
                             {
                                 this.checkRotation();
                             }
                             this.anim.SetFloat(MainCharacterController.anim_id_turning, Mathf.Lerp(this.anim.GetFloat(MainCharacterController.anim_id_turning), 0f, Time.fixedDeltaTime * 1.5f));
-                            this.myRigidbody.AddRelativeTorque(-Vector3.up * (single2 * 20000f * single5));
+                            this.myRigidbody.AddRelativeTorque(-Vector3.up * (turnStep * 20000f * turningLeft));
                         }
                         else
                         {
                             this.checkRotation();
-                            this.myRigidbody.AddRelativeTorque(-Vector3.up * (single2 * 6000f));
+                            this.myRigidbody.AddRelativeTorque(-Vector3.up * (turnStep * 6000f));
                         }
                         if (this.lastRotationValue != -1)
                         {
@@ -493,23 +493,23 @@ public class MainCharacterController : MonoBehaviour
             }
             if (this.wallCollisionMode == MainCharacterController.WallCollisionMode.TimeBased)
             {
-                int num; num = this.hittingObjects.Count;
-                if (this.lastSpeed - this.actualSpeed > this.crashSensitivity && !this.killed && num > 0)
+                int hitCount = this.hittingObjects.Count;
+                if (this.lastSpeed - this.actualSpeed > this.crashSensitivity && !this.killed && hitCount > 0)
                 {
-                    bool flag1; flag1 = false;
-                    for (int i = 0; i < num; i++)
+                    bool hitsNonRagdoll = false;
+                    for (int i = 0; i < hitCount; i++)
                     {
                         if (this.hittingObjects[i].layer != this.layerRagdoll)
                         {
-                            flag1 = true;
+                            hitsNonRagdoll = true;
                             break;
                         }
                     }
-                    if (flag1)
+                    if (hitsNonRagdoll)
                     {
-                        float single6; single6 = Time.time - this.timeLastWallDamage;
+                        float sinceWallDamage = Time.time - this.timeLastWallDamage;
                         this.timeLastHitWall = ScoreCounter.instance.clockedTime;
-                        if (single6 > this.hitTimer)
+                        if (sinceWallDamage > this.hitTimer)
                         {
                             this.timeLastWallDamage = Time.time;
                             GloFu.playEffect(ResLoad.EspecialEffects.se_hit, this.hitPoint, 0.5f, 0.5f);
@@ -916,7 +916,7 @@ public class MainCharacterController : MonoBehaviour
 
     private void callbackKill(ObjectGlobalInfo ogi)
     {
-        Vector3 vector3; vector3 = ogi.myTransform.position - this.myTransform.position;
+        Vector3 vector3 = ogi.myTransform.position - this.myTransform.position;
         vector3.Normalize();
         ogi.knockout(true, ogi.getRagdollExtraForce(), vector3, 10f, Gval.DEATHEFFECTTYPE.PLAYERHIT);
     }
@@ -928,7 +928,7 @@ public class MainCharacterController : MonoBehaviour
         GloFu.killEnemiesWithBoost_circle(this.myTransform.position, 20f, false, Gval.GLOBALTYPE.None, new GloFu.KillEnemiesCallback(this.callbackKill));
         if (GlobalController.currentGameMode == GlobalController.GAMEMODE.GAMEMODE_DEFENCE)
         {
-            int count; count = Gval.mainContScript.activeEffectCasters.Count;
+            int count = Gval.mainContScript.activeEffectCasters.Count;
             for (int i = 0; i < count; i++)
             {
                 GloFu.killEnemiesWithBoost_circle(Gval.mainContScript.activeEffectCasters[i].transform.position, 20f, false, Gval.GLOBALTYPE.None, new GloFu.KillEnemiesCallback(this.callbackKill));
@@ -940,11 +940,11 @@ public class MainCharacterController : MonoBehaviour
     {
         if (this.shootTarget.transform.childCount > 0)
         {
-            int num; num = this.shootTarget.transform.childCount;
-            for (int i = 0; i < num; i--, num--, i++)
+            int remaining = this.shootTarget.transform.childCount;
+            for (int i = 0; i < remaining; i--, remaining--, i++)
             {
                 this.shootTarget.transform.GetChild(i).gameObject.AddComponent<Rigidbody>();
-                Collider component; component = this.shootTarget.transform.GetChild(i).GetComponent<Collider>();
+                Collider component = this.shootTarget.transform.GetChild(i).GetComponent<Collider>();
                 component.enabled = true;
                 component.isTrigger = false;
                 this.shootTarget.transform.GetChild(i).gameObject.layer = LayerMask.NameToLayer("Ragdoll");
@@ -962,12 +962,12 @@ public class MainCharacterController : MonoBehaviour
         {
             return;
         }
-        float single; single = Time.time - this.timeLastWallDamage;
-        if (single < this.hitTimer)
+        float sinceWallDamage = Time.time - this.timeLastWallDamage;
+        if (sinceWallDamage < this.hitTimer)
         {
             return;
         }
-        ContactPoint[] contactPointArray; contactPointArray = collisionInfo.contacts;
+        ContactPoint[] contactPointArray = collisionInfo.contacts;
         int i = 0;
         while (i < contactPointArray.Length)
         {
@@ -991,8 +991,8 @@ public class MainCharacterController : MonoBehaviour
 
     private void OnCollisionExit(Collision collisionInfo)
     {
-        int num; num = this.hittingObjects.Count;
-        for (int i = num - 1; i >= 0; i--)
+        int hitCount = this.hittingObjects.Count;
+        for (int i = hitCount - 1; i >= 0; i--)
         {
             if (this.hittingObjects[i].instanceId != collisionInfo.collider.GetInstanceID())
             {
@@ -1006,14 +1006,14 @@ public class MainCharacterController : MonoBehaviour
     {
         if (other.transform.CompareTag("slips"))
         {
-            int num; num = this.slipSurfaceContacts.Count;
-            for (int i = 0; i < num; i++)
+            int contactCount = this.slipSurfaceContacts.Count;
+            for (int i = 0; i < contactCount; i++)
             {
                 if (this.slipSurfaceContacts[i] == other.transform.GetInstanceID())
                 {
                     this.slipSurfaceContacts.RemoveAt(i);
                     i--;
-                    num--;
+                    contactCount--;
                 }
             }
             if (this.slipSurfaceContacts.Count < 1)
@@ -1043,7 +1043,7 @@ public class MainCharacterController : MonoBehaviour
                 this.moveFlagSet(Gval.MovementMode.Right);
             }
         }
-        ContactPoint[] contactPointArray; contactPointArray = collision.contacts;
+        ContactPoint[] contactPointArray = collision.contacts;
         int i = 0;
         while (i < contactPointArray.Length)
         {
@@ -1076,7 +1076,7 @@ public class MainCharacterController : MonoBehaviour
         }
         else if (LayerMask.LayerToName(collision.gameObject.layer) == "Consumable")
         {
-            ObjectGlobalInfo component; component = collision.transform.GetComponent<ObjectGlobalInfo>();
+            ObjectGlobalInfo component = collision.transform.GetComponent<ObjectGlobalInfo>();
             if (component == null)
             {
                 return;
@@ -1118,13 +1118,13 @@ public class MainCharacterController : MonoBehaviour
                     this.attackEnemy = true;
                 }
             }
-            bool flag; flag = false;
+            bool boostAttack = false;
             if (this.hasBoostAttackAnimation && GlobalController.currentGeneralBoost != null && (GlobalController.currentCharacterBoost.timedBoostState == BoostInfoAsset.TIMED_BOOST_STATE.ACTIVE || GlobalController.currentGeneralBoost.timedBoostState == BoostInfoAsset.TIMED_BOOST_STATE.ACTIVE))
             {
                 this.anim.SetTrigger("boostatt");
-                flag = true;
+                boostAttack = true;
             }
-            if (!flag)
+            if (!boostAttack)
             {
                 if (this.hasSideAttackAnimations)
                 {
@@ -1151,7 +1151,7 @@ public class MainCharacterController : MonoBehaviour
         }
         if (collider.gameObject.layer == Gval.layer_consumable)
         {
-            ObjectGlobalInfo objectGlobalInfo; objectGlobalInfo = collider.gameObject.GetComponent<ObjectGlobalInfo>();
+            ObjectGlobalInfo objectGlobalInfo = collider.gameObject.GetComponent<ObjectGlobalInfo>();
             if (objectGlobalInfo != null && objectGlobalInfo.globalType == Gval.GLOBALTYPE.ThrowCons)
             {
                 this.UpdateHealth(objectGlobalInfo.Health, Gval.KILLTYPE.HEALTHADD);
@@ -1228,35 +1228,35 @@ public class MainCharacterController : MonoBehaviour
             case MainCharacterController.WallCollisionMode.AngleBased:
             case MainCharacterController.WallCollisionMode.AngleBasedAndTime:
                 {
-                    Vector3 vector3; vector3 = collision.relativeVelocity;
+                    Vector3 vector3 = collision.relativeVelocity;
                     vector3.y = 0f;
-                    float single; single = Vector3.Dot(vector3, new Vector3(contact.normal.x, 0f, contact.normal.z));
-                    if (single > 15f)
+                    float impactSpeed = Vector3.Dot(vector3, new Vector3(contact.normal.x, 0f, contact.normal.z));
+                    if (impactSpeed > 15f)
                     {
-                        single = 15f;
+                        impactSpeed = 15f;
                     }
-                    if (single > 0)
+                    if (impactSpeed > 0)
                     {
-                        bool flag; flag = true;
-                        if (single < 1f)
+                        bool damages = true;
+                        if (impactSpeed < 1f)
                         {
-                            single = 1f;
+                            impactSpeed = 1f;
                         }
                         if (this.wallCollisionMode == MainCharacterController.WallCollisionMode.AngleBasedAndTime)
                         {
-                            float single1; single1 = Time.time - this.timeLastWallDamage;
-                            if (single1 < this.hitTimer)
+                            float sinceWallDamage = Time.time - this.timeLastWallDamage;
+                            if (sinceWallDamage < this.hitTimer)
                             {
-                                flag = false;
+                                damages = false;
                             }
                         }
-                        if (flag)
+                        if (damages)
                         {
                             this.timeLastWallDamage = Time.time;
-                            float single2; single2 = Mathf.Lerp(0f, 10f, single / 15f);
-                            int num; num = (int)Mathf.Round(single2 * 0.25f);
-                            this.UpdateHealth(-num, Gval.KILLTYPE.WALL);
-                            ScoreCounter.instance.updateTimePool(ScoreCounter.TimeAddition.WallDamage, single);
+                            float impact = Mathf.Lerp(0f, 10f, impactSpeed / 15f);
+                            int damage = (int)Mathf.Round(impact * 0.25f);
+                            this.UpdateHealth(-damage, Gval.KILLTYPE.WALL);
+                            ScoreCounter.instance.updateTimePool(ScoreCounter.TimeAddition.WallDamage, impactSpeed);
                             GloFu.playEffect(ResLoad.EspecialEffects.se_hit, contact.point, 0.5f, 0.5f);
                         }
                     }
@@ -1299,7 +1299,7 @@ public class MainCharacterController : MonoBehaviour
 
     public Vector2 posVec2()
     {
-        Vector3 position; position = this.myTransform.position;
+        Vector3 position = this.myTransform.position;
         return new Vector2(position.x, position.z);
     }
 
