@@ -226,24 +226,24 @@ public class ChallengeStarsOnMapHolder : MonoBehaviour
         }
         if (themeInfo == ThemeInfo.THEME.FOREST)
         {
-            int num = ChallengeUpdater.instance.LEGACY_getCorrectLevelAchievementId(Gval.CHALLENGETYPE.DefeatForestBoss);
-            if (num != -1 && ResLoad.instance.levelAchievements.achievements[num].completed)
+            int bossAchievementId = ChallengeUpdater.instance.LEGACY_getCorrectLevelAchievementId(Gval.CHALLENGETYPE.DefeatForestBoss);
+            if (bossAchievementId != -1 && ResLoad.instance.levelAchievements.achievements[bossAchievementId].completed)
             {
                 instantiateGoldenLevelPrefab();
             }
         }
         else if (themeInfo == ThemeInfo.THEME.WILDWEST)
         {
-            int num2 = ChallengeUpdater.instance.LEGACY_getCorrectLevelAchievementId(Gval.CHALLENGETYPE.DefeatDesertBoss);
-            if (num2 != -1 && ResLoad.instance.levelAchievements.achievements[num2].completed)
+            int bossAchievementId = ChallengeUpdater.instance.LEGACY_getCorrectLevelAchievementId(Gval.CHALLENGETYPE.DefeatDesertBoss);
+            if (bossAchievementId != -1 && ResLoad.instance.levelAchievements.achievements[bossAchievementId].completed)
             {
                 instantiateGoldenLevelPrefab();
             }
         }
         else if (themeInfo == ThemeInfo.THEME.ARCTIC)
         {
-            int num3 = ChallengeUpdater.instance.LEGACY_getCorrectLevelAchievementId(Gval.CHALLENGETYPE.DefeatArcticBoss);
-            if (num3 != -1 && ResLoad.instance.levelAchievements.achievements[num3].completed)
+            int bossAchievementId = ChallengeUpdater.instance.LEGACY_getCorrectLevelAchievementId(Gval.CHALLENGETYPE.DefeatArcticBoss);
+            if (bossAchievementId != -1 && ResLoad.instance.levelAchievements.achievements[bossAchievementId].completed)
             {
                 instantiateGoldenLevelPrefab();
             }
@@ -252,8 +252,7 @@ public class ChallengeStarsOnMapHolder : MonoBehaviour
         {
             // Unlike the other themes, ORIENTAL uses a level-one goals check with arguments 3 and
             // 4.
-            bool flag = ChallengeUpdater.instance.areAllLevelOneGoalsCompleted(3, 4);
-            if (flag)
+            if (ChallengeUpdater.instance.areAllLevelOneGoalsCompleted(3, 4))
             {
                 instantiateGoldenLevelPrefab();
             }
