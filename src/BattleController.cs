@@ -173,11 +173,11 @@ public class BattleController : MonoBehaviour
 		}
 		int num = this.battleEventsArray.Length;
 		// The break delivers at most one event per frame.
-		for (int num2 = this.currentBattleEventIndex; num2 < num; num2++)
+		for (int i = this.currentBattleEventIndex; i < num; i++)
 		{
-			if (this.battleEventsArray[num2].time < ScoreCounter.instance.clockedTime)
+			if (this.battleEventsArray[i].time < ScoreCounter.instance.clockedTime)
 			{
-				this.opponentPlayer.BattleEventReceived(new BattleBarPlayer.BattleEvent(this.battleEventsArray[num2].battleEventType, this.battleEventsArray[num2].globalType, this.battleEventsArray[num2].value));
+				this.opponentPlayer.BattleEventReceived(new BattleBarPlayer.BattleEvent(this.battleEventsArray[i].battleEventType, this.battleEventsArray[i].globalType, this.battleEventsArray[i].value));
 				this.currentBattleEventIndex++;
 				if (this.currentBattleEventIndex > this.battleEventsArray.Length - 1)
 				{
