@@ -1592,7 +1592,7 @@ public class GloFu : MonoBehaviour
 
     public static int timeSince(long ticks)
     {
-        long elapsedMs = (getTicks() - ticks) / 10000L;
+        long elapsedMs = (getTicks() - ticks) / TimeSpan.TicksPerMillisecond;
         if (elapsedMs > int.MaxValue)
             elapsedMs = int.MaxValue;
         return (int)elapsedMs;

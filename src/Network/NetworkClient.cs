@@ -100,9 +100,9 @@ namespace Network
 
 		public int timeSinceLastAlive {
 			get {
-				long milliseconds = (DateTime.UtcNow.Ticks - ticksLastAlive) / 10000L;
-				if (milliseconds > 2147483647L) {
-					milliseconds = 2147483647L;
+				long milliseconds = (DateTime.UtcNow.Ticks - ticksLastAlive) / TimeSpan.TicksPerMillisecond;
+				if (milliseconds > int.MaxValue) {
+					milliseconds = int.MaxValue;
 				}
 				return (int)milliseconds;
 			}
@@ -695,7 +695,7 @@ namespace Network
 				Packet packet = this.packetHandler.buildPacket (ref serverConnection.buffer, packetLength, packetId);
 				if (packetId == 1 && packet != null) {
 					long pingTicks = DateTime.UtcNow.Ticks - ((PacketPing)packet).data.ticks;
-					serverConnection.lastPing = (int)(pingTicks / 10000L);
+					serverConnection.lastPing = (int)(pingTicks / TimeSpan.TicksPerMillisecond);
 					lock (packetHandler.listMessages) {
 						packetHandler.listMessages.Add (new NetworkPacketHandler.Message (
 							NetworkPacketHandler.MessageType.Ping, 
