@@ -514,7 +514,7 @@ public class Gval : MonoBehaviour
 
     public static bool flagCheck(int val, int flag)
     {
-        return ((val & flag) != 0 ? true : false);
+        return (val & flag) != 0;
     }
     public static int flagSet(int val, int flag)
     {
@@ -527,7 +527,7 @@ public class Gval : MonoBehaviour
 
     public static bool globalFlagCheck(GLOBALTYPE_FLAG val, GLOBALTYPE_FLAG check)
     {
-        return ((val & check) != 0 ? true : false);
+        return (val & check) != 0;
     }
     public static void globalFlagSet(ref GLOBALTYPE_FLAG ret, GLOBALTYPE_FLAG flag)
     {
@@ -535,7 +535,7 @@ public class Gval : MonoBehaviour
     }
     public static void globalFlagClear(ref GLOBALTYPE_FLAG ret, GLOBALTYPE_FLAG flag)
     {
-        ret &= ~flag; ;
+        ret &= ~flag;
     }
 
 
@@ -822,7 +822,7 @@ public class Gval : MonoBehaviour
 
     public static bool moveFlagCheck(MovementMode val, MovementMode check)
     {
-        return (((byte)val & (byte)check) != 0 ? true : false);
+        return ((byte)val & (byte)check) != 0;
     }
 
 

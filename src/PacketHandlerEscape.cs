@@ -836,7 +836,7 @@ public class PacketHandlerEscape : Network.NetworkPacketHandler
 			
 			// val1 of 1 means the server accepted the rename. The stored name is taken from the
 			// server's text, not from the nick that was sent.
-			bool nickChangeSuccess = ( cp.data.val1 == 1 ? true : false );
+			bool nickChangeSuccess = cp.data.val1 == 1;
 			if( nickChangeSuccess == true )
 			{
 				Settings.instance.currentAccount.name = cp.data.text;

@@ -221,7 +221,7 @@ public class PathFinding : MonoBehaviour
         //place first node into hex find
         HexVariables exploreNode = new HexVariables(0, 0, startPosition, new Vector2(0, 0));
 
-        int bestCostFactor = calculateMovementDistanceBetweenTwoPointsGRID(startPosition, endposition); ;
+        int bestCostFactor = calculateMovementDistanceBetweenTwoPointsGRID(startPosition, endposition);
         int currentCostFactor = 100000;
 
         int tempBestCF = bestCostFactor * 10000;
@@ -632,7 +632,7 @@ public class PathFinding : MonoBehaviour
         //place first node into hex find
         HexVariables exploreNode = new HexVariables(0, 0, startPosition, new Vector2(0, 0));
 
-        int bestCostFactor = calculateMovementDistanceBetweenTwoPointsGRID(startPosition, endposition); ;
+        int bestCostFactor = calculateMovementDistanceBetweenTwoPointsGRID(startPosition, endposition);
         int currentCostFactor = 100000;
 
         int tempBestCF = bestCostFactor * 10000;

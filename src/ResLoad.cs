@@ -849,7 +849,7 @@ public class ResLoad : MonoBehaviour
 
         float bossType = themeInfos[themeID - 1].levels[levelID - 1].BossLevelConfig.maxScoreValue;
 
-        return bossType >= 1f ? true : false;
+        return bossType >= 1f;
     }
 
     //2.9

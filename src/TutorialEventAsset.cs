@@ -73,7 +73,7 @@ public class TutorialEventAsset : ScriptableObject {
             // If parsing fails, val stays 0, so anything other than the number 1 reads as
             // disabled.
             int.TryParse(splitStrArray[0], out val);
-            enabled = val == 1 ? true : false;
+            enabled = val == 1;
 
             // A list with no events is written as the flag and a lone separator.
             if (numberOfSplitStr == 2 && splitStrArray[1].Length == 0)

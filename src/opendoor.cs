@@ -97,7 +97,7 @@ public class opendoor : MonoBehaviour
     void setDoorRotation()
     {
         moving = true;
-        Vector3 openDir = new Vector3(0, 0, 0); ;
+        Vector3 openDir = new Vector3(0, 0, 0);
         if (DoorOpenDirection == OPENDIRECTION.LEFT)
         {
             openDir = Vector3.left;

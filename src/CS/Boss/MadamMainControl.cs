@@ -756,7 +756,7 @@ public class MadamMainControl : MonoBehaviour {
 
             _transform.rotation = originalRotation;
             _transform.GetComponent<Collider>().enabled = false;
-            _transform.localEulerAngles = new Vector3(0, _transform.localEulerAngles.y, _transform.localEulerAngles.z); ;
+            _transform.localEulerAngles = new Vector3(0, _transform.localEulerAngles.y, _transform.localEulerAngles.z);
             lastFrameDistance = 555;
             jumpRotation = Quaternion.LookRotation( idleAltarPosition.forward);
 
@@ -801,7 +801,7 @@ public class MadamMainControl : MonoBehaviour {
              true);
             _transform.rotation = originalRotation;
             _transform.GetComponent<Collider>().enabled = false;
-            _transform.localEulerAngles = new Vector3(0, _transform.localEulerAngles.y, _transform.localEulerAngles.z); ;
+            _transform.localEulerAngles = new Vector3(0, _transform.localEulerAngles.y, _transform.localEulerAngles.z);
             lastFrameDistance = 555;
             jumpRotation = Quaternion.LookRotation(new Vector3( _transform.position.x, 0, _transform.position.z) - Gval.player.position);
 
