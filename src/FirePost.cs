@@ -23,7 +23,7 @@ public class FirePost : MonoBehaviour {
 		if(currentSpawnInterval > spawnInterval)
         {
 			currentSpawnInterval = 0;
-			Transform spawnTransform = Instantiate(spawn_prefab, transform.position + transform.forward * 2.5f + transform.up * 1.5f, Quaternion.identity);
+			Transform spawnTransform = Instantiate(spawn_prefab, transform.position + transform.forward*2.5f + transform.up*1.5f, Quaternion.identity);
 			spawnTransform.GetComponent<Rigidbody>().AddForce(myTransform.forward * 1200);
 		}
 	}

@@ -701,14 +701,14 @@ public class tornado : MonoBehaviour
 			{
 				// The int overload gives nodePos 2 to 5 here; the rock's (1, 2) below always gives
 				// 1.
-				objectsSuckedIn.Add(new objectsInTornado(characterShaken,0,0, UnityEngine.Random.Range(2, 6)));
+				objectsSuckedIn.Add(new objectsInTornado(characterShaken,0,0,UnityEngine.Random.Range (2,6)));
 			}
 		}
 		else if(other.CompareTag("ThrowRock"))
 		{
 			// Made non-kinematic so the release force at 3 seconds can move it.
 			other.GetComponent<Rigidbody>().isKinematic = false;
-			objectsSuckedIn.Add(new objectsInTornado(other.transform,0,0, UnityEngine.Random.Range(1, 2)));
+			objectsSuckedIn.Add(new objectsInTornado(other.transform,0,0,UnityEngine.Random.Range (1,2)));
 		}
 		else if(other.CompareTag("Vehicle"))
 		{

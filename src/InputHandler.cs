@@ -1251,7 +1251,7 @@ public class InputHandler: MonoBehaviour
 				temp3 = Loc.getString(Loc.ID.ui_text_clear_roadblock);
 
                 NotificationEventDispatcher.instance.AddEventToNotificationEventList(Loc.ID.event_show_roadblockinfo, info.target, c.ToString());
-                ProgressPanelsV2.instance.showFloatingText(temp3, Color.white, -1f, info.target, 0.1f, 5, 0, false);
+                ProgressPanelsV2.instance.showFloatingText(temp3, Color.white, -1f, info.target, 0.1f, 5,0, false);
             }
 		}
 

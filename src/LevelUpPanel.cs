@@ -162,7 +162,7 @@ public class LevelUpPanel : MenuPanelBase {
 						if (GloFu.unlockLevelDataSave(i, j)) {
 							// instantiate reward holder
 							RectTransform rTransform = Instantiate(availableTemplate, availableTemplate.position,
-                                availableTemplate.rotation);
+								availableTemplate.rotation);
 							rTransform.SetParent (availableLayouter, false);
 							rTransform.GetChild (0).GetComponent<Image> ().sprite = Resources.Load<Sprite> ("Sprites/Menu/UI_MapIcon");
 							rTransform.GetChild (1).GetComponent<LocalizationUIElement> ().text = ResLoad.instance.themeInfos[i].getLevelStageName(j);
@@ -185,7 +185,7 @@ public class LevelUpPanel : MenuPanelBase {
 
 		// instantiate reward holder
 		RectTransform rTransform = Instantiate(availableTemplate, availableTemplate.position,
-            availableTemplate.rotation);
+			availableTemplate.rotation);
 		rTransform.SetParent (availableLayouter, false);
 
 		// unlock new goals
@@ -280,7 +280,7 @@ public class LevelUpPanel : MenuPanelBase {
 		if (GlobalController.currentGameMode != GlobalController.GAMEMODE.GAMEMODE_MULTIPLAYER_BATTLE && GloFu.unlockLevelDataSave (themeIndex, levelIndex)) {
 			// instantiate reward holder
 			RectTransform rTransform = Instantiate(availableTemplate, availableTemplate.position,
-                availableTemplate.rotation);
+				availableTemplate.rotation);
 			rTransform.SetParent (availableLayouter, false);
 			rTransform.GetChild (0).GetComponent<Image> ().sprite = Resources.Load<Sprite> ("Sprites/Menu/UI_MapIcon");
 			rTransform.GetChild(1).GetComponent<LocalizationUIElement> ().text = ResLoad.instance.themeInfos[themeIndex].getLevelStageName(levelIndex);
@@ -291,7 +291,7 @@ public class LevelUpPanel : MenuPanelBase {
 	void addAlwaysShownItem() {
 		//instantiate reward holder
 		RectTransform rTransform = Instantiate(availableTemplate, availableTemplate.position,
-            availableTemplate.rotation);
+			availableTemplate.rotation);
 		rTransform.SetParent (availableLayouter, false);
 		rTransform.GetChild (0).GetComponent<Image> ().sprite = Resources.Load<Sprite> ("Sprites/Menu/highscoremenu_reward_present_closed");
 		rTransform.GetChild(1).GetComponent<LocalizationUIElement> ().text = Loc.getString (Loc.ID.ui_text_free_gift) + "!";

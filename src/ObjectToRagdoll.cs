@@ -13,7 +13,7 @@ public class ObjectToRagdoll : MonoBehaviour {
     public static Transform TurnObjectToRagdoll(Transform t,Vector3 extraForce){
         Transform r = DeterminePoolingAndCallRagdollSetting(t,extraForce,null,null);
         Transform head = r.GetComponent<ObjectGlobalInfo>().head ;
-		Transform star = Transform.Instantiate(ResLoad.instance.stars.transform, head.position, Quaternion.identity);
+		Transform star = Transform.Instantiate(ResLoad.instance.stars.transform,head.position,Quaternion.identity);
 		star.SetParent(head);
         return r;
     }
@@ -31,7 +31,7 @@ public class ObjectToRagdoll : MonoBehaviour {
         {
             GGval.ragdollsDict.TryGetValue(t.GetComponent<ObjectGlobalInfo>().globalType, out r);
             if(r != null){
-                r = Transform.Instantiate(r, t.position, t.rotation);
+                r = Transform.Instantiate(r,t.position,t.rotation );
                 r.localScale = t.localScale ;
             }
             newInstance = true ;
@@ -44,7 +44,7 @@ public class ObjectToRagdoll : MonoBehaviour {
         else{// need to create new
 		    GGval.ragdollsDict.TryGetValue(t.GetComponent<ObjectGlobalInfo>().globalType, out r);
             if(r != null){
-		        r = Transform.Instantiate(r, t.position, t.rotation);
+		        r = Transform.Instantiate(r,t.position,t.rotation );
                 ObjectGlobalInfo info = r.GetComponent<ObjectGlobalInfo>() ;
                 info.myPoolType = Gval.POOLTYPE.Managed ;
                 r.localScale = t.localScale ;
@@ -62,10 +62,10 @@ public class ObjectToRagdoll : MonoBehaviour {
 		Transform r = null ;
 
 		GGval.ragdollsDict.TryGetValue(t.GetComponent<ObjectGlobalInfo>().globalType, out r);
-		r = Transform.Instantiate(r, t.position, t.rotation);
+		r = Transform.Instantiate(r,t.position,t.rotation );
 		if(starsEnabled){
 			Transform head = r.GetComponent<ObjectGlobalInfo>().head ;
-			Transform star = Transform.Instantiate(ResLoad.instance.stars.transform, head.position, Quaternion.identity);
+			Transform star = Transform.Instantiate(ResLoad.instance.stars.transform,head.position,Quaternion.identity);
 			star.SetParent(head);
 		}
 		setRagdollBones(r,t,extraForce,newInstance,deathYell,false,null);

@@ -48,8 +48,8 @@ public class SelectObjectsPanel : MonoBehaviour
 		unselectAllHighlights();
 
 		//make sure we have right character for current theme
-		if(((int)GlobalController.selectedCharacter.restrictionValues.themeRestriction-1 != GlobalController.currentThemeIndexValue) ||
-            GlobalController.selectedCharacter.restrictionValues.themeRestriction == 0){
+		if(((int)GlobalController.selectedCharacter.restrictionValues.themeRestriction-1 != GlobalController.currentThemeIndexValue) || 
+		    GlobalController.selectedCharacter.restrictionValues.themeRestriction == 0){
 			if(ResLoad.instance.themeInfos[GlobalController.currentThemeIndexValue].selectedThemeCharacter != null){
 				GlobalController.selectedCharacter = ResLoad.instance.themeInfos[GlobalController.currentThemeIndexValue].selectedThemeCharacter;
 			}else{
@@ -393,8 +393,8 @@ public class SelectObjectsPanel : MonoBehaviour
 				levelId = Loc.getString(Loc.ID.ui_text_max_level);
 			}
 			
-			if(modelAsset.restrictionValues.themeRestriction == currentTheme ||
-                modelAsset.restrictionValues.themeRestriction == 0){
+			if(modelAsset.restrictionValues.themeRestriction == currentTheme || 
+				modelAsset.restrictionValues.themeRestriction == 0){
 				if(GloFu.isCharacterUnlocked(modelAsset.myType)) {
 					
 					if(selectThisCharacter == modelAsset.myType && highlighttest == -1){
@@ -638,7 +638,7 @@ public class SelectObjectsPanel : MonoBehaviour
 						}
 					}else if(aModelAsset.characterEnergyState == Gval.CHARACTERENERGYSTATE.SLEEPING){
 						
-						RectTransform sleepImage = Instantiate(SelectionItemTemplateComp.item_image.rectTransform, Vector3.zero, Quaternion.identity);
+						RectTransform sleepImage = Instantiate(SelectionItemTemplateComp.item_image.rectTransform,Vector3.zero, Quaternion.identity);
 						sleepImage.GetComponent<Image>().raycastTarget = false;
 						sleepImage.SetParent(SelectionItemTemplateComp.item_image.rectTransform, false);
 						sleepImage.GetComponent<Image>().sprite = GloFu.getMenuImage(ResLoad.EMenuImages.Icon_Sleeping);
@@ -729,8 +729,8 @@ public class SelectObjectsPanel : MonoBehaviour
 
 	private void checkWeDontHaveThemeAndCharacterMissmatch(){
 		//make sure we have right character for current theme
-		if(((int)GlobalController.selectedCharacter.restrictionValues.themeRestriction-1 != GlobalController.currentThemeIndexValue) ||
-            GlobalController.selectedCharacter.restrictionValues.themeRestriction == 0){
+		if(((int)GlobalController.selectedCharacter.restrictionValues.themeRestriction-1 != GlobalController.currentThemeIndexValue) || 
+		    GlobalController.selectedCharacter.restrictionValues.themeRestriction == 0){
 			if(ResLoad.instance.themeInfos[GlobalController.currentThemeIndexValue].selectedThemeCharacter != null){
 				GlobalController.selectedCharacter = ResLoad.instance.themeInfos[GlobalController.currentThemeIndexValue].selectedThemeCharacter;
 			}else{

@@ -71,7 +71,7 @@ public class WaterBalloon : MonoBehaviour
 
         if (collision.transform.CompareTag("Hunter"))
         {
-            Transform instantiatedSplashEffect = Instantiate(waterBalloonSplashEffect, myTransform.position, Quaternion.identity);
+            Transform instantiatedSplashEffect = Instantiate(waterBalloonSplashEffect,myTransform.position,Quaternion.identity);
             Destroy(instantiatedSplashEffect.gameObject,2f);
             Destroy(gameObject);
         }

@@ -24,7 +24,7 @@ public class ragdolllauncher : MonoBehaviour
 		while( true ) {
 			if( Random.Range( 0, 2 ) == 1 ) {
 				Transform o = Instantiate(ragdoll, transform.position, transform.rotation);
-                o.FindChild("Armature").FindChild("pelvis").FindChild("spine").GetComponent<Rigidbody>().AddRelativeForce( Vector3.forward * 40000 );
+				o.FindChild("Armature").FindChild("pelvis").FindChild("spine").GetComponent<Rigidbody>().AddRelativeForce( Vector3.forward * 40000 );
 				Destroy( o.gameObject, 5f );
 			}
 			yield return new WaitForSeconds( 6f );

@@ -568,8 +568,8 @@ namespace CS.Boss
 		    "Prefabs/GeneralPrefabs/Effects/" + "WoodBreakEffect");
 
 	    Transform effectTransform =
-        Instantiate(woodEffectPrefab, collision.transform.position,
-                       Quaternion.Euler(-90f, 0f, 0f));
+		Instantiate(woodEffectPrefab, collision.transform.position,
+				       Quaternion.Euler(-90f, 0f, 0f));
 
 	    Destroy(effectTransform.gameObject, 2f);
 	    Destroy(collision.gameObject);
