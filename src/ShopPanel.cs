@@ -93,7 +93,7 @@ public class ShopPanel : MenuPanelBase
 				}
 				continue;
 			}
-			if (ResLoad.instance.generalConfigsAsset.shopItems[i].itemType == GeneralConfigsAsset.SHOP_ITEM_TYPE.PACK || ResLoad.instance.generalConfigsAsset.shopItems[i].itemType == GeneralConfigsAsset.SHOP_ITEM_TYPE.ENERGY || ResLoad.instance.generalConfigsAsset.shopItems[i].itemType == GeneralConfigsAsset.SHOP_ITEM_TYPE.ENERGY_FILL || ResLoad.instance.generalConfigsAsset.shopItems[i].itemType == GeneralConfigsAsset.SHOP_ITEM_TYPE.ENERGY_FROM_AD)
+			if (hasNoShopItemChild(ResLoad.instance.generalConfigsAsset.shopItems[i].itemType))
 			{
 				continue;
 			}
@@ -111,10 +111,6 @@ public class ShopPanel : MenuPanelBase
 			}
 			else
 			{
-				if (ResLoad.instance.generalConfigsAsset.shopItems[i].itemType == GeneralConfigsAsset.SHOP_ITEM_TYPE.ENERGY || ResLoad.instance.generalConfigsAsset.shopItems[i].itemType == GeneralConfigsAsset.SHOP_ITEM_TYPE.ENERGY_FILL || ResLoad.instance.generalConfigsAsset.shopItems[i].itemType == GeneralConfigsAsset.SHOP_ITEM_TYPE.ENERGY_FROM_AD)
-				{
-					continue;
-				}
 				shopItem.GetChild(1).GetChild(0).GetComponent<LocalizationUIElement>().text = ResLoad.instance.generalConfigsAsset.shopItems[i].gainAmount.ToString();
 				shopItem.GetChild(3).GetChild(0).GetComponent<LocalizationUIElement>().text = ResLoad.instance.generalConfigsAsset.shopItems[i].costAmount.ToString();
 			}
@@ -283,13 +279,21 @@ public class ShopPanel : MenuPanelBase
 		for (int i = 0; i < itemIndex; i++)
 		{
 			GeneralConfigsAsset.SHOP_ITEM_TYPE itemType = ResLoad.instance.generalConfigsAsset.shopItems[i].itemType;
-			if (itemType == GeneralConfigsAsset.SHOP_ITEM_TYPE.PACK || itemType == GeneralConfigsAsset.SHOP_ITEM_TYPE.ENERGY_CAPACITY || itemType == GeneralConfigsAsset.SHOP_ITEM_TYPE.ENERGY || itemType == GeneralConfigsAsset.SHOP_ITEM_TYPE.ENERGY_FILL || itemType == GeneralConfigsAsset.SHOP_ITEM_TYPE.ENERGY_FROM_AD)
+			if (itemType == GeneralConfigsAsset.SHOP_ITEM_TYPE.ENERGY_CAPACITY || hasNoShopItemChild(itemType))
 			{
 				continue;
 			}
 			childIndex++;
 		}
 		return shopItemsLayout.GetChild(childIndex);
+	}
+
+	/// <summary>
+	/// Packs and the energy items are not listed in the shop (ENERGY_CAPACITY is, as the last item only).
+	/// </summary>
+	private static bool hasNoShopItemChild(GeneralConfigsAsset.SHOP_ITEM_TYPE itemType)
+	{
+		return itemType == GeneralConfigsAsset.SHOP_ITEM_TYPE.PACK || itemType == GeneralConfigsAsset.SHOP_ITEM_TYPE.ENERGY || itemType == GeneralConfigsAsset.SHOP_ITEM_TYPE.ENERGY_FILL || itemType == GeneralConfigsAsset.SHOP_ITEM_TYPE.ENERGY_FROM_AD;
 	}
 
 	public void packItemBought(int eventID)
