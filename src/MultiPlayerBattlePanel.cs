@@ -20,7 +20,6 @@ public class MultiPlayerBattlePanel : MenuPanelBase
     public RectTransform leaderboardLayouter;
     public RectTransform leaderboardTemplate;
     List<LeaderboardItem> leaderBoard = new List<LeaderboardItem>(20);
-    List<RectTransform> leaderboardRows = new List<RectTransform>();
     public LocalizationUIElement giftText;
 
     public Button startButton;
@@ -141,12 +140,7 @@ public class MultiPlayerBattlePanel : MenuPanelBase
 
     private void loadLeaderboard()
     {
-        for (int i = 0; i < leaderboardRows.Count; i++)
-        {
-            if (leaderboardRows[i] != null)
-                Destroy(leaderboardRows[i].gameObject);
-        }
-        leaderboardRows.Clear();
+        GloFu.destroyChildren(leaderboardLayouter);
 
         int num_names = leaderBoard.Count;
 
@@ -158,7 +152,6 @@ public class MultiPlayerBattlePanel : MenuPanelBase
         for (int n = 0; n < num_names; n++)
         {
             RectTransform leaderboardUI = Instantiate(leaderboardTemplate, leaderboardTemplate.position, leaderboardTemplate.rotation);
-            leaderboardRows.Add(leaderboardUI);
 
             leaderboardUI.SetParent(leaderboardLayouter, false);
 
@@ -180,7 +173,6 @@ public class MultiPlayerBattlePanel : MenuPanelBase
         if (indexInsertMyRank == -1)
         {
             RectTransform leaderboardUI = Instantiate(leaderboardTemplate, leaderboardTemplate.position, leaderboardTemplate.rotation);
-            leaderboardRows.Add(leaderboardUI);
 
             leaderboardUI.SetParent(leaderboardLayouter, false);
 
@@ -402,8 +394,6 @@ public class MultiPlayerBattlePanel : MenuPanelBase
             {
                 return false;
             }
-            indexInsertMyRank = -1;
-            changeAfterMyRank = 0;
         }
 
         PacketTopMedalList.Data requestData = new PacketTopMedalList.Data();
