@@ -1177,23 +1177,17 @@ public class ProgressPanelsV2 : MonoBehaviour
 
     void OnDestroy()
     {
-        if (renderTexture1 != null)
+        releaseRenderTexture(renderTexture1);
+        releaseRenderTexture(renderTexture2);
+        releaseRenderTexture(renderTextureResults);
+    }
+
+    static void releaseRenderTexture(RenderTexture texture)
+    {
+        if (texture != null)
         {
-            renderTexture1.Release();
-            Destroy(renderTexture1);
-            renderTexture1 = null;
-        }
-        if (renderTexture2 != null)
-        {
-            renderTexture2.Release();
-            Destroy(renderTexture2);
-            renderTexture2 = null;
-        }
-        if (renderTextureResults != null)
-        {
-            renderTextureResults.Release();
-            Destroy(renderTextureResults);
-            renderTextureResults = null;
+            texture.Release();
+            Destroy(texture);
         }
     }
 
