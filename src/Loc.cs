@@ -486,10 +486,7 @@ public class Loc
         boost_general_rejunevation_info = 493,
         boost_general_shield_info = 494,
         boost_general_headgehog_spikes_info = 495,
-        /// <summary>
-        /// Shares value 495 with the previous member, so both names read the same row of text.
-        /// </summary>
-        boost_general_koinmagnet_info = 495,
+        boost_general_koinmagnet_info = 490,
         boost_normal_ice_shards_info = 496,
         boost_normal_ice_mines_info = 497,
         boost_normal_aura_charge_info = 498,

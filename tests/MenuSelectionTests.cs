@@ -205,6 +205,8 @@ namespace Tests
             Assert.True(slomo.lock_image.gameObject.activeSelf);
             Assert.Equal("200", slomo.priceLayout.GetChild(0).GetComponent<LocalizationUIElement>().text);
             Assert.False(list.items.GetChild(1).GetComponent<SelectionItemTemplate>().lock_image.gameObject.activeSelf);
+            // the koin magnet's info is its own row, not the hedgehog spikes'
+            Assert.NotEqual(Loc.getString(Loc.ID.boost_general_headgehog_spikes_info), ResLoad.instance.returnHelperAsset(Gval.GLOBALTYPE.Boost_general_koinMagnet).getInfoText(0));
 
             Click(slomo);
             HelperUpgradePanel helper = (HelperUpgradePanel)MenuPanels.instance.getInstance(Gval.MENUPANEL.HelperUpgradePanel);
