@@ -61,13 +61,13 @@ public class MultiPlayerEndPanel : MenuPanelBase
 
 	protected override void closeMe()
 	{
-		if (playerStand.childCount > 0)
+		if (playerStand.childCount > 3)
 		{
-			Destroy(playerStand.GetChild(0).gameObject);
+			Destroy(playerStand.GetChild(3).gameObject);
 		}
-		if (enemyStand.childCount > 0)
+		if (enemyStand.childCount > 3)
 		{
-			Destroy(enemyStand.GetChild(0).gameObject);
+			Destroy(enemyStand.GetChild(3).gameObject);
 		}
 		animatedMenuElement.hideAnimated();
 	}
@@ -80,13 +80,13 @@ public class MultiPlayerEndPanel : MenuPanelBase
 			Destroy(fireWorksInstance.gameObject, 10);
 		}
 
-		if (playerStand.childCount > 0)
+		if (playerStand.childCount > 3)
 		{
-			Destroy(playerStand.GetChild(0).gameObject);
+			Destroy(playerStand.GetChild(3).gameObject);
 		}
-		if (enemyStand.childCount > 0)
+		if (enemyStand.childCount > 3)
 		{
-			Destroy(enemyStand.GetChild(0).gameObject);
+			Destroy(enemyStand.GetChild(3).gameObject);
 		}
 		if (!MenuPanels.instance.isPanelActiveOrLoading(Gval.MENUPANEL.MultiPlayerPanel))
 		{

@@ -447,6 +447,10 @@ namespace Tests
             Assert.NotEqual(stand, end.playerStand.position);
             Assert.Same(bar.transform, end.battleBar);
             Click(end.buttonClose.GetChild(0));
+            PlayerLoop.Run(1);
+            // the models leave the stands, their spots stay
+            Assert.Equal(3, end.enemyStand.childCount);
+            Assert.Equal("Spot", end.enemyStand.GetChild(0).name);
             Assert.True(PlayerLoop.RunUntil(() => MenuPanels.instance.getInstance(Gval.MENUPANEL.MultiPlayerPanel) != null, 100));
             Assert.Empty(PlayerLoop.Exceptions);
         }
