@@ -1,8 +1,7 @@
 /*
  * Destroys its GameObject once time seconds have passed; with needsToBeInvisible it also waits
  * until none of the object's renderers is seen by a camera. PersistentPhysicsObject adds it to a
- * prop that left the level and then clones that prop, so the respawned clone (the copy that gets
- * enlargeObject) drops its inherited copy of this component.
+ * prop that left the level once it has cloned that prop.
  */
 using UnityEngine;
 
@@ -16,11 +15,6 @@ public class DestroyAfterTime : MonoBehaviour
 
     void Start()
     {
-        if (GetComponent<enlargeObject>() != null)
-        {
-            Destroy(this);
-            return;
-        }
         timeLeft = time;
         renderers = GetComponentsInChildren<Renderer>();
     }

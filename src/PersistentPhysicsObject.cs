@@ -58,12 +58,12 @@ public class PersistentPhysicsObject : MonoBehaviour
 			{
 				if ((Time.time - timeCheckRespawn) >= respawnTime)
 				{
+					respawn();
+
 					// add a destroy if still invisible after a second
 					DestroyAfterTime	dat = gameObject.AddComponent<DestroyAfterTime>();
 					dat.time = 1;
 					dat.needsToBeInvisible = true;
-
-					respawn();
 				}
 			}
 			else
