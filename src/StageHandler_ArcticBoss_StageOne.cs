@@ -28,9 +28,9 @@ public class StageHandler_ArcticBoss_StageOne : StageController
         extraTransforms[2].GetComponent<GateArcticBoss>().init(extraTransforms[3], GateBase.GATEPOSITION.OPEN);
         extraTransforms[0].gameObject.SetActive(true);
         StageActive = true;
-        StartCoroutine("mainRoutine");
         // The thrower stays off until mainRoutine sees the start wait finish.
         extraTransforms[1].GetComponent<objectThrower>().scriptActive = false;
+        StartCoroutine("mainRoutine");
 
     }
     public override void done()
