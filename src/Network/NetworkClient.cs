@@ -215,9 +215,16 @@ namespace Network
 					                                               new AsyncCallback (OnSendCallback), 
 					                                               serverConnection);
 				} else {
-					asyncResult = serverConnection.sslStream.BeginWrite (data, 0, data.Length, 
-					                                                   new AsyncCallback (OnSendCallback), 
-					                                                   serverConnection);
+					// SslStream takes one write at a time, so a send waits for the one before it, at most the 10 s that a connection may hang while it connects
+					lock (serverConnection) {
+						if (serverConnection.resultWrite != null) {
+							serverConnection.resultWrite.AsyncWaitHandle.WaitOne (10000);
+						}
+						asyncResult = serverConnection.sslStream.BeginWrite (data, 0, data.Length, 
+						                                                   new AsyncCallback (OnSendCallback), 
+						                                                   serverConnection);
+						serverConnection.resultWrite = asyncResult;
+					}
 				}
 				result = asyncResult;
 				return true;

@@ -19,6 +19,7 @@ namespace Network {
     public IAsyncResult resultRead;
     public IAsyncResult resultConnect;
     public IAsyncResult resultAuthenticate;
+    public IAsyncResult resultWrite;
 
     public ServerConnection() {
       this.ticksEnterState = Tools.getTicks();
