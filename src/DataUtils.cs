@@ -154,11 +154,10 @@ public static class DataUtils {
   }
 
   public static string base64HashedSalted(string pass, out string salt) {
-    char[] buff = new char[8];
-    randomSaltChars(buff, 8);
-    salt = new string(buff, 0, 8);
-    byte[] data = Encoding.UTF8.GetBytes(pass + salt);
-    byte[] hash = sha512.ComputeHash(data);
+    char[] buff = new char[16];
+    randomSaltChars(buff, 16);
+    salt = new string(buff, 0, 16);
+    byte[] hash = new Rfc2898DeriveBytes(pass, Encoding.UTF8.GetBytes(salt), 210000, HashAlgorithmName.SHA512).GetBytes(64);
     string ret = System.Convert.ToBase64String(hash);
     return ret;
   }
