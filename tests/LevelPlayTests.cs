@@ -60,9 +60,12 @@ namespace Tests
             Assert.True(PlayerLoop.RunUntil(() => (hunter = Spawned<Enemy>()) != null && hunter.objGloInf.globalType == Gval.GLOBALTYPE.Hunter, 300));
             Assert.True(Vector3.Distance(hunter.transform.position, Gval.player.position) >= 10f);
 
-            // within its reach it draws an arrow (a shot that an ally would block waits for the next); the "shoot" clip throws it at the character
+            // within its reach it (or a hunter spawned after it, that is nearer) draws an arrow (a shot that an ally would block waits
+            // for the next); the "shoot" clip throws it at the character: the first shot of the level
             ProjectileController arrow = null;
-            Assert.True(PlayerLoop.RunUntil(() => (arrow = Array.Find(UnityEngine.Object.FindObjectsOfType<ProjectileController>(), p => p.shotBy == hunter.transform && !float.IsNaN(p.timeSinceFired))) != null, 600));
+            Assert.True(PlayerLoop.RunUntil(() => (arrow = Array.Find(UnityEngine.Object.FindObjectsOfType<ProjectileController>(), p => p.shotBy != null && p.shotBy.GetComponent<Enemy>() != null && !float.IsNaN(p.timeSinceFired))) != null, 600));
+            hunter = arrow.shotBy.GetComponent<Enemy>();
+            Assert.Equal(Gval.GLOBALTYPE.Hunter, hunter.objGloInf.globalType);
             Assert.Null(arrow.transform.parent);
             Assert.Equal(1, ScoreCounter.instance.analytic.num_projectilesShot);
             // it flies into the character (or, where its aim's dispersion made it miss, one of the hunter's next arrows):
