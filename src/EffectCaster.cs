@@ -258,7 +258,7 @@ public class EffectCaster : MonoBehaviour
 
 		string theme = "Prefabs/GeneralPrefabs/Totems/Slimetank_destroyed_" + ((ThemeInfo.THEME)GlobalController.currentThemeIndexValue + 1);
 		Transform toInstantiate = Resources.Load<Transform>(theme);
-		Transform newI = Instantiate(toInstantiate, transform.GetChild(0).position, transform.GetChild(0).rotation);
+		Transform newI = Instantiate (toInstantiate, transform.GetChild(0).position, transform.GetChild(0).rotation);
 		
 		ExplodeObject e = newI.GetComponent<ExplodeObject>();
 		
@@ -465,7 +465,7 @@ public class EffectCaster : MonoBehaviour
 	//spawn objects to override default gene
 	private void SpawnSingleObject(Transform prefab, Vector3 pos)
 	{
-		Transform instance = Instantiate(prefab, pos, Quaternion.identity);
+		Transform instance = Instantiate (prefab, pos, Quaternion.identity);
 		listSpawnedObjects.Add(instance);
 	}
 
@@ -473,7 +473,7 @@ public class EffectCaster : MonoBehaviour
 	{
 		// Pick one random enemy type from the totem
 		int enemyType = Random.Range(0, prefabs.Count);
-		Transform instance = Instantiate(prefabs[enemyType], pos, Quaternion.identity);
+		Transform instance = Instantiate (prefabs[enemyType], pos, Quaternion.identity);
         
         Enemy_Totem_Clone clone = instance.gameObject.AddComponent<Enemy_Totem_Clone>();
 		ObjectGlobalInfo ogi = instance.GetComponent<ObjectGlobalInfo>();
@@ -514,7 +514,7 @@ public class EffectCaster : MonoBehaviour
 			theme = "Prefabs/GeneralPrefabs/Totems/Slimetank_" + ((ThemeInfo.THEME)GlobalController.currentThemeIndexValue + 1);
 
 			Transform toInstantiate = Resources.Load<Transform>(theme);
-			Transform newI = Instantiate(toInstantiate, Vector3.zero, Quaternion.Euler(0, 184, 0));
+			Transform newI = Instantiate (toInstantiate, Vector3.zero, Quaternion.Euler(0, 184, 0));
 			newI.SetParent(transform.GetChild(0), false);
 
 			triggerObjects = new Transform[2];
@@ -557,7 +557,7 @@ public class EffectCaster : MonoBehaviour
 			theme = "Prefabs/GeneralPrefabs/Totems/Defence_ORIENTAL";
 
 			Transform toInstantiate = Resources.Load<Transform>(theme);
-			Transform newI = Instantiate(toInstantiate, Vector3.zero, Quaternion.identity);
+			Transform newI = Instantiate (toInstantiate, Vector3.zero, Quaternion.identity);
 			newI.SetParent(transform.GetChild(0), false);
 			instantiated_object = newI;
 
@@ -572,7 +572,7 @@ public class EffectCaster : MonoBehaviour
 
 			//SHOW BOSS INDICATOR
 			Transform prefab = Resources.Load<Transform> ("Prefabs/GeneralPrefabs/targetindicator_holder");
-			Transform npc = Instantiate(prefab, Vector3.zero, Quaternion.identity);
+			Transform npc = Instantiate (prefab, Vector3.zero, Quaternion.identity);
 			npc.GetComponent<bossIndicator>().myTarget = transform;
 		}
 	}
@@ -637,7 +637,7 @@ public class EffectCaster : MonoBehaviour
 				
 				string huntersBasePath = "Prefabs/GeneralPrefabs/Hunters_base";
 				Transform huntersBase = Resources.Load<Transform> (huntersBasePath);
-				Transform instanceHuntersBase = Instantiate(huntersBase, new Vector3(-500, 5, -500), Quaternion.Euler(0, -252, 0));
+				Transform instanceHuntersBase = Instantiate (huntersBase, new Vector3 (-500, 5, -500), Quaternion.Euler(0, -252, 0));
 				
 				
 				cameraTransform.position = instanceHuntersBase.position + new Vector3 (25, 30, 0);

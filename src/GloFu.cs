@@ -898,7 +898,7 @@ public class GloFu : MonoBehaviour
 			throwOutKoins(amount * 10, pos, instances);
 		} else {
 			for (int i = 0; i < amount; i++){
-				Transform tempT = Instantiate(prefab, pos, Quaternion.identity);
+				Transform tempT = Instantiate (prefab, pos, Quaternion.identity);
 				if (itemType == Gval.GLOBALTYPE.Koin && i != 0) {
 					Koin k = tempT.GetComponent<Koin> ();
 					k.setStartDisableTime (i * 0.25f, bunchForceValues [listPos]);
@@ -932,7 +932,7 @@ public class GloFu : MonoBehaviour
 				}
 				continue;
 			}
-			Transform tempT = Instantiate(koinValues[i].prefab, pos, Quaternion.identity);
+			Transform tempT = Instantiate (koinValues [i].prefab, pos, Quaternion.identity);
 			Koin k = tempT.GetComponent<Koin> ();
 			k.setStartDisableTime (increaseTime * 0.25f, Vector3.up * 3);
 			main++;

@@ -161,7 +161,7 @@ public class LevelUpPanel : MenuPanelBase {
 					if(doUnlock && GlobalController.currentGameMode != GlobalController.GAMEMODE.GAMEMODE_MULTIPLAYER_BATTLE) {
 						if (GloFu.unlockLevelDataSave(i, j)) {
 							// instantiate reward holder
-							RectTransform rTransform = Instantiate(availableTemplate, availableTemplate.position,
+							RectTransform rTransform = Instantiate (availableTemplate, availableTemplate.position,
 								availableTemplate.rotation);
 							rTransform.SetParent (availableLayouter, false);
 							rTransform.GetChild (0).GetComponent<Image> ().sprite = Resources.Load<Sprite> ("Sprites/Menu/UI_MapIcon");
@@ -223,7 +223,7 @@ public class LevelUpPanel : MenuPanelBase {
 
 
 					//instantiate reward holder
-					RectTransform rTransform = Instantiate(availableTemplate, availableTemplate.position, availableTemplate.rotation);
+					RectTransform rTransform = Instantiate (availableTemplate, availableTemplate.position, availableTemplate.rotation);
 					rTransform.SetParent (availableLayouter, false);
 					rTransform.GetChild (0).GetComponent<Image> ().sprite = generalBoostInfo.boosts [i].boostLevels [j].icon;
 					int boostLvl = j + 1;
@@ -253,7 +253,7 @@ public class LevelUpPanel : MenuPanelBase {
 				if (GloFu.unlockCharacterDataSave (ResLoad.instance.CharacterAssets.characters [i].myType, transform)) {
 
 					// intitalize unlocked character reference to character holder
-					RectTransform rTransform = Instantiate(availableTemplate, availableTemplate.position, availableTemplate.rotation);
+					RectTransform rTransform = Instantiate (availableTemplate, availableTemplate.position, availableTemplate.rotation);
 					rTransform.SetParent (availableLayouter, false);
 					CharacterInfoAsset charInfo = ResLoad.instance.findCharacterInfoAsset (ResLoad.instance.CharacterAssets.characters [i].myType);
 					rTransform.GetChild (0).GetComponent<Image> ().sprite = charInfo.characterBoost.boosts [0].getBoostIcon ();
@@ -279,7 +279,7 @@ public class LevelUpPanel : MenuPanelBase {
 	void unlockLevelDataSave(int themeIndex, int levelIndex) {
 		if (GlobalController.currentGameMode != GlobalController.GAMEMODE.GAMEMODE_MULTIPLAYER_BATTLE && GloFu.unlockLevelDataSave (themeIndex, levelIndex)) {
 			// instantiate reward holder
-			RectTransform rTransform = Instantiate(availableTemplate, availableTemplate.position,
+			RectTransform rTransform = Instantiate (availableTemplate, availableTemplate.position,
 				availableTemplate.rotation);
 			rTransform.SetParent (availableLayouter, false);
 			rTransform.GetChild (0).GetComponent<Image> ().sprite = Resources.Load<Sprite> ("Sprites/Menu/UI_MapIcon");

@@ -147,7 +147,7 @@ public class MainController : MonoBehaviour
 						Vector3 aPos = Gval.player.position;
 
 
-						Transform totem = Instantiate(totemPrefab, aPos, Quaternion.Euler(0, 184, 0));
+						Transform totem = Instantiate(totemPrefab,	aPos, Quaternion.Euler(0, 184, 0));
 
 						EffectCaster effCaster = totem.GetComponent<EffectCaster>();
 						effCaster.overrideSpawning = true;

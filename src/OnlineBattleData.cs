@@ -146,7 +146,7 @@ public class OnlineBattleData
 		
 		sendData.score = ScoreCounter.instance.getCurrentScoreF();
 		sendData.time =  ScoreCounter.instance.clockedTime;
-		sendData.kos = ScoreCounter.instance.enemyKOs;
+		sendData.kos =  ScoreCounter.instance.enemyKOs;
 		
 		sendData.themeID = (byte)(ProgressPanelsV2.instance.selectedThemeIndex+1);
 		sendData.levelID = (byte)(ProgressPanelsV2.instance.selectedLevelIndex+1);

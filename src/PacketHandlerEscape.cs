@@ -598,7 +598,7 @@ public class PacketHandlerEscape : Network.NetworkPacketHandler
 		
 		if ( MenuPanels.instance.isPanelActive( Gval.MENUPANEL.LoginPanel ) == true )
 		{
-			Component go = MenuPanels.instance.getInstance(Gval.MENUPANEL.LoginPanel);
+			Component go = MenuPanels.instance.getInstance( Gval.MENUPANEL.LoginPanel );
 			LoginPanel loginPanel = go.GetComponent< LoginPanel >();
 			loginPanel.okPressed();
 		}

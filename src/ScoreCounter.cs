@@ -364,8 +364,7 @@ public class ScoreCounter : MonoBehaviour
 			}
 
 			if(levelId != 0){
-				if(chals[i].levelRestriction != levelId)
-                {
+				if(chals[i].levelRestriction != levelId){
 					continue;
 				}
 			}

@@ -156,7 +156,7 @@ public class UnlockPanel : MenuPanelBase
 		cancelButtonMouseDownMethodCall.GetComponent<RectTransform>().position = new Vector3(cancelButtonMouseDownMethodCall.GetComponent<RectTransform>().position.x, cancelButtonMouseDownMethodCall.GetComponent<RectTransform>().position.y * 0.2f, cancelButtonMouseDownMethodCall.GetComponent<RectTransform>().position.z);
 		okayButtonMouseDownMethodCall.GetComponent<RectTransform>().position = new Vector3(okayButtonMouseDownMethodCall.GetComponent<RectTransform>().position.x, okayButtonMouseDownMethodCall.GetComponent<RectTransform>().position.y * 0.2f, okayButtonMouseDownMethodCall.GetComponent<RectTransform>().position.z);
 		Vector3 v3 = GlobalController.activeCamera.GetComponent<Camera>().ViewportToWorldPoint(new Vector3(0.5f,0.5f,3.2f));
-		Transform accessoryVisual = UnityEngine.Object.Instantiate(accInfo.model, v3, Quaternion.identity);
+		Transform accessoryVisual = UnityEngine.Object.Instantiate(accInfo.model, v3 , Quaternion.identity);
 		accessoryVisual.gameObject.layer = LayerMask.NameToLayer("UI");
 		for (int i = 0, lc = accessoryVisual.childCount; i < lc; i++)
 		{

@@ -62,7 +62,7 @@ public class VaultExplosion : MonoBehaviour {
 			{
 				if(!exploded)
 				{
-					Transform effect = Instantiate(explosionEffect, ProgressPanelsV2.instance.tableMap.huntersBase.position, Quaternion.Euler(new Vector3(-90f, 0f, 0f)));
+					Transform effect = Instantiate (explosionEffect, ProgressPanelsV2.instance.tableMap.huntersBase.position, Quaternion.Euler(new Vector3 (-90f, 0f, 0f)));
 					Destroy (effect.gameObject, explosionEffect.GetComponent<ParticleSystem>().duration);
 					exploded = true;
 
@@ -74,7 +74,7 @@ public class VaultExplosion : MonoBehaviour {
 					int rand = UnityEngine.Random.Range(0, 2);
 					if(rand == 0 && rewardKoinsCount > 0) //Koins
 					{
-						Transform effect = Instantiate(koinEffect, ProgressPanelsV2.instance.tableMap.huntersBase.position, Quaternion.Euler(new Vector3(-90f, 0f, 0f)));
+						Transform effect = Instantiate (koinEffect, ProgressPanelsV2.instance.tableMap.huntersBase.position, Quaternion.Euler(new Vector3 (-90f, 0f, 0f)));
 						effectTime = koinEffect.GetComponent<ParticleSystem>().duration;
 						Destroy (effect.gameObject, effectTime);
 						effectTime = effectTime / effectSpawnRate;
@@ -97,7 +97,7 @@ public class VaultExplosion : MonoBehaviour {
 					}
 					else if(rewardDiamondsCount > 0)//Dimonds
 					{
-						Transform effect = Instantiate(diamondEffect, ProgressPanelsV2.instance.tableMap.huntersBase.position, Quaternion.Euler(new Vector3(-90f, 0f, 0f)));
+						Transform effect = Instantiate (diamondEffect, ProgressPanelsV2.instance.tableMap.huntersBase.position, Quaternion.Euler(new Vector3 (-90f, 0f, 0f)));
 						effectTime = diamondEffect.GetComponent<ParticleSystem>().duration;
 						Destroy (effect.gameObject, effectTime);
 						effectTime = effectTime / effectSpawnRate;

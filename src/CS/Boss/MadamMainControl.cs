@@ -691,7 +691,7 @@ public class MadamMainControl : MonoBehaviour {
         {
             
             //SPAWED PROJECTILE
-            Transform proj = Instantiate(projectile, weapon.position, Quaternion.identity);
+            Transform proj = Instantiate(projectile , weapon.position, Quaternion.identity);
             //ADD AIM
             Vector3 shootTargetPos = Gval.playerController.shootTarget != null ? Gval.playerController.shootTarget.bounds.center : Gval.player.position + Vector3.up * 0.5f;
             Vector3 aim = shootTargetPos - weapon.position;
